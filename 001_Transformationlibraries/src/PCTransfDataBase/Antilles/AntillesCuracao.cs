@@ -1,0 +1,38 @@
+namespace AntillesTransformation.Region
+{
+    /// <summary>
+    /// Curacao contains the constants for Curacao. All Leward Antilles contain
+    /// the same system.
+    /// </summary>
+    public class Curacao : ILeewardIsland
+    {
+        public bool UseOldxyz { get; set; }
+        private readonly double _R1K0 = 0.9996;        //!< general gauss UTM factor
+        private readonly double _R2K2 = 8.362340515e-11; //!< sphere-ellipsoid  parameter gauss
+        private readonly double _Q1 = -0.00022935287924727904;              //!< gauss Q1 factor (Q[1])
+        private readonly double _Q2 = 4.712044951046223;        //!< (Q[2])
+        private readonly double _DN0 = 1348628.379;       //!< gauss y0 offset
+        private readonly double _DE0 = 503556.878;        //!< gauss x0 offset
+        private readonly double _XP0 = 46617.696;         //!< basis correction parameter Curacao
+        private readonly double _YP0 = 60043.662;         //!< basis correction parameter Curacao
+        private readonly double _CM = -69.0;             //!< basis correction parameter Curacao
+        private readonly double _dx = -266.511;          //!< transformation parameter  dx
+        private readonly double _dy = 111.238;           //!< transformation parameter  dy
+        private readonly double _dz = -360.912;          //!< transformation parameter  dz
+        private readonly double _dxO = -288.0;          //!< transformation parameter  dx OLD
+        private readonly double _dyO = 175.0;           //!< transformation parameter  dy OLD
+        private readonly double _dzO = -376.0;          //!< transformation parameter  dz OLD
+        public double R1K0 { get { return _R1K0; } }
+        public double R2K2 { get { return _R2K2; } }
+        public double DE0 { get { return _DE0; } }
+        public double DN0 { get { return _DN0; } }
+        public double XP0 { get { return _XP0; } }
+        public double YP0 { get { return _YP0; } }
+        public double CM { get { return _CM; } }
+        public double Q1 { get { return _Q1; } }
+        public double Q2 { get { return _Q2; } }
+        public double dx { get { if (UseOldxyz) return _dxO; else return _dx; } }
+        public double dy { get { if (UseOldxyz) return _dyO; else return _dy; } }
+        public double dz { get { if (UseOldxyz)return _dzO; else return _dz; } }
+    }
+}
