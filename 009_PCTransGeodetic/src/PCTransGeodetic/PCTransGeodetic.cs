@@ -185,9 +185,9 @@ namespace PCTransGeodetic
             GeoPoint P = new GeoPoint(coordinateS, radians);
             P.setEllips(axis, flattening);
             GeoLine Start = new GeoLine(P, Azimuth, dsiz*Distance, radians);
-            Start.TypeOfLine = GeoLine.LineType.ORTHODROME;
+            Start.TypeOfLine = GeoLine.LineType.geodetic;
             if (Loxodrome)
-                Start.TypeOfLine = GeoLine.LineType.LOXODROME;
+                Start.TypeOfLine = GeoLine.LineType.loxodrome;
 
             return Start.DirectGeodeticProblem(radians);
 
@@ -206,9 +206,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening);
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLs)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
            
                 GeoPoint Apr = new GeoPoint(AprPoint, radians);
                 Apr.setEllips(axis, flattening);
@@ -232,9 +232,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening); 
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLs)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 GeoPoint Apr = new GeoPoint(AprPoint, radians);
                 Apr.setEllips(axis, flattening);
@@ -255,9 +255,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening); 
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine1)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
                 
                 List<double> Line2points = Line2.ToList();
                 GeoPoint LineP3 = new GeoPoint(Line2points.GetRange(0, 3).ToArray(), radians);
@@ -267,9 +267,9 @@ namespace PCTransGeodetic
                 LineP4.setEllips(axis, flattening); 
 
                 GeoLine Az = new GeoLine(LineP3, LineP4);
-                Az.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Az.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine2)
-                    Az.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Az.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 return Ls.IntersectLines(Az, radians);
             }
@@ -288,9 +288,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening); 
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine1)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
                 
                 double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, azimuth,pointAL2, AZradians, loxodromeLine2);
 
@@ -301,9 +301,9 @@ namespace PCTransGeodetic
                 LineP4.setEllips(axis, flattening); 
 
                 GeoLine Az = new GeoLine(LineP3, LineP4);
-                Az.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Az.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine2)
-                    Az.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Az.TypeOfLine = GeoLine.LineType.loxodrome;
                 return Ls.IntersectLines(Az, radians);
             }
             else
@@ -323,9 +323,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening);
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine1)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 double[] A = DirectGeodeticProblem(axis, flattening, distanceL2, distsizeL2, azimuthL2, pointAL2, AZradiansL2, loxodromeLine2);
 
@@ -336,9 +336,9 @@ namespace PCTransGeodetic
                 LineP4.setEllips(axis, flattening);
 
                 GeoLine Az = new GeoLine(LineP3, LineP4);
-                Az.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Az.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine2)
-                    Az.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Az.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 return Ls.IntersectLines(Az, radians);
             }
@@ -358,9 +358,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening); 
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 GeoPoint LineP3 = new GeoPoint(new double[] { 0.0, Latitude, 0.0 }, radians);
                 LineP3.setEllips(axis, flattening); 
@@ -383,9 +383,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening); 
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 GeoPoint LineP3 = new GeoPoint(new double[] { 0.0, Latitude, 0.0 }, radians);
                 LineP3.setEllips(axis, flattening); 
@@ -407,9 +407,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening);
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 GeoPoint LineP3 = new GeoPoint(new double[] { Longitude, 0.0, 0.0 }, radians);
                 LineP3.setEllips(axis, flattening);
@@ -432,9 +432,9 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening); 
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 GeoPoint LineP3 = new GeoPoint(new double[] { Longitude, 0.0, 0.0 }, radians);
                 LineP3.setEllips(axis, flattening); 
@@ -460,16 +460,16 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening);
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 GeoPoint CP = new GeoPoint(CircleCP, radians);
                 CP.setEllips(axis, flattening);
 
                 GeoCircle Ca = new GeoCircle(CP, circleRadius);
-                Ca.unit = radiusUnit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.METER : GeoCircle.MeasuringUnit.SECONDS;
-                Ca.linetypeOfRadius = loxodromeCircleradius ? GeoCircle.RadiusType.LOXODROME : GeoCircle.RadiusType.ORTHODROME;
+                Ca.unit = radiusUnit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.m : GeoCircle.MeasuringUnit.nm;
+                Ca.linetypeOfRadius = loxodromeCircleradius ? GeoCircle.RadiusType.loxodrome : GeoCircle.RadiusType.geodetic;
                 return Ls.IntersectLineCircle(Ca, radians);
             }
             else
@@ -489,17 +489,17 @@ namespace PCTransGeodetic
                 LineP2.setEllips(axis, flattening); 
 
                 GeoLine Ls = new GeoLine(LineP1, LineP2);
-                Ls.TypeOfLine = GeoLine.LineType.ORTHODROME;
+                Ls.TypeOfLine = GeoLine.LineType.geodetic;
                 if (loxodromeLine)
-                    Ls.TypeOfLine = GeoLine.LineType.LOXODROME;
+                    Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
                 GeoPoint CP = new GeoPoint(CircleCP, radians);
                 CP.setEllips(axis, flattening);
                 
 
                 GeoCircle Ca = new GeoCircle(CP, circleRadius);
-                Ca.unit = radiusUnit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.METER : GeoCircle.MeasuringUnit.SECONDS;
-                Ca.linetypeOfRadius = loxodromeCircleradius ? GeoCircle.RadiusType.LOXODROME : GeoCircle.RadiusType.ORTHODROME;
+                Ca.unit = radiusUnit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.m : GeoCircle.MeasuringUnit.nm;
+                Ca.linetypeOfRadius = loxodromeCircleradius ? GeoCircle.RadiusType.loxodrome : GeoCircle.RadiusType.geodetic;
                 return Ls.IntersectLineCircle(Ca, radians);
             }
             else
@@ -513,14 +513,14 @@ namespace PCTransGeodetic
                 GeoPoint CirclecenterPoint1 = new GeoPoint(CircleCoords.GetRange(0, 3).ToArray(), radians);
                 CirclecenterPoint1.setEllips(axis, flattening);
                 GeoCircle CirCle1 = new GeoCircle(CirclecenterPoint1, radius1Circle);
-                CirCle1.unit = radiusUnit1.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.METER : GeoCircle.MeasuringUnit.SECONDS;
-                CirCle1.linetypeOfRadius = loxodromeCircle1Radius ? GeoCircle.RadiusType.LOXODROME : GeoCircle.RadiusType.ORTHODROME;
+                CirCle1.unit = radiusUnit1.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.m : GeoCircle.MeasuringUnit.nm;
+                CirCle1.linetypeOfRadius = loxodromeCircle1Radius ? GeoCircle.RadiusType.loxodrome : GeoCircle.RadiusType.geodetic;
 
                 GeoPoint CirclecenterPoint2 = new GeoPoint(CircleCoords.GetRange(3, 3).ToArray(), radians);
                 CirclecenterPoint2.setEllips(axis, flattening);
                 GeoCircle CirCle2 = new GeoCircle(CirclecenterPoint2, radius2Circle);
-                CirCle2.unit = radiusUnit2.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.METER : GeoCircle.MeasuringUnit.SECONDS;
-                CirCle2.linetypeOfRadius = loxodromeCircle2Radius ? GeoCircle.RadiusType.LOXODROME : GeoCircle.RadiusType.ORTHODROME;
+                CirCle2.unit = radiusUnit2.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.m : GeoCircle.MeasuringUnit.nm;
+                CirCle2.linetypeOfRadius = loxodromeCircle2Radius ? GeoCircle.RadiusType.loxodrome : GeoCircle.RadiusType.geodetic;
 
                 return CirCle1.TwoCircleIntersect(CirCle2);
             }
@@ -538,8 +538,8 @@ namespace PCTransGeodetic
                 CirclecenterPoint.setEllips(axis, flattening);
              
                 GeoCircle DaCircle = new GeoCircle(CirclecenterPoint, CircleRadius);
-                DaCircle.unit = radiusUnit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.METER : GeoCircle.MeasuringUnit.SECONDS;
-                DaCircle.linetypeOfRadius = radiusLoxodromeLinetype ? GeoCircle.RadiusType.LOXODROME : GeoCircle.RadiusType.ORTHODROME;
+                DaCircle.unit = radiusUnit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.m : GeoCircle.MeasuringUnit.nm;
+                DaCircle.linetypeOfRadius = radiusLoxodromeLinetype ? GeoCircle.RadiusType.loxodrome : GeoCircle.RadiusType.geodetic;
 
                 return DaCircle.TangentPointCircle(OriginPnt, tangentLoxodromeLinetype);
             }
@@ -554,15 +554,15 @@ namespace PCTransGeodetic
                 Circle1centerPoint.setEllips(axis, flattening);
 
                 GeoCircle Circle1 = new GeoCircle(Circle1centerPoint, circle1radius);
-                Circle1.unit = radius1Unit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.METER : GeoCircle.MeasuringUnit.SECONDS;
-                Circle1.linetypeOfRadius = loxodromeRadius1Type ? GeoCircle.RadiusType.LOXODROME : GeoCircle.RadiusType.ORTHODROME;
+                Circle1.unit = radius1Unit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.m : GeoCircle.MeasuringUnit.nm;
+                Circle1.linetypeOfRadius = loxodromeRadius1Type ? GeoCircle.RadiusType.loxodrome : GeoCircle.RadiusType.geodetic;
 
                 GeoPoint Circle2centerPoint = new GeoPoint(circle2centerpoint, radiansCC2);
                 Circle2centerPoint.setEllips(axis, flattening);
 
                 GeoCircle Circle2 = new GeoCircle(Circle2centerPoint, circle2radius);
-                Circle2.unit = radius2Unit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.METER : GeoCircle.MeasuringUnit.SECONDS;
-                Circle2.linetypeOfRadius = loxodromeRadius2Type ? GeoCircle.RadiusType.LOXODROME : GeoCircle.RadiusType.ORTHODROME;
+                Circle2.unit = radius2Unit.Trim().ToUpper().CompareTo("M") == 0 ? GeoCircle.MeasuringUnit.m : GeoCircle.MeasuringUnit.nm;
+                Circle2.linetypeOfRadius = loxodromeRadius2Type ? GeoCircle.RadiusType.loxodrome : GeoCircle.RadiusType.geodetic;
 
                 return Circle1.TangentTwoCircles(Circle2, TangentLineLoxodrome);
             }

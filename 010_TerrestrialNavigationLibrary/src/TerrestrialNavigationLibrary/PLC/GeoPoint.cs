@@ -49,7 +49,7 @@ namespace PCTransGeodeticLibrary.PLC
             }
             if (_PuntRS == null)
             {
-                _PuntRS = new PCTransGeodeticLibrary.ellipsoid(double.NaN, 
+                _PuntRS = new ellipsoid(double.NaN, 
                     double.NaN);
             }
         }
@@ -78,7 +78,7 @@ namespace PCTransGeodeticLibrary.PLC
             _RadPunt.Z = PointOf3Elements[2];
             if (_PuntRS == null)
             {
-                _PuntRS = new PCTransGeodeticLibrary.ellipsoid(double.NaN,
+                _PuntRS = new ellipsoid(double.NaN,
                     double.NaN);
             }
         }
@@ -204,7 +204,7 @@ namespace PCTransGeodeticLibrary.PLC
         {
             return new GeoPoint 
                 { 
-                    datumconstants = new PCTransGeodeticLibrary.ellipsoid(
+                    datumconstants = new ellipsoid(
                         datumconstants.axis,
                         datumconstants.flat),
                     _RadPunt =
