@@ -166,7 +166,7 @@ namespace PCTransGeodeticLibrary
         /// <param name="minutes">minutes string</param>
         /// <param name="seconds">seconds string</param>
         /// <param name="hemisphere">hemisphere string</param>
-        public void DegMinSecStrings(double GeoValue, bool Latitude, out string degrees, out string minutes, out string seconds, out string hemisphere)
+        public void DegMinSecStrings(double GeoValue, bool Latitude, ref string degrees, ref string minutes, ref string seconds, ref string hemisphere)
         {
             degrees = string.Empty;
             minutes = string.Empty;
@@ -259,7 +259,7 @@ namespace PCTransGeodeticLibrary
         /// <param name="Latitude">hemisphere: true is latitude, false is longitude</param>
         /// <param name="degrees">degrees string</param>
         /// <param name="hemisphere">hemisphere string</param>
-        public void DegStrings(double GeoValue, bool Latitude, out string degrees, out string hemisphere)
+        public void DegStrings(double GeoValue, bool Latitude, ref string degrees, ref string hemisphere)
         {
             degrees = string.Empty;
             hemisphere = string.Empty;
