@@ -66,7 +66,7 @@ namespace IHydro
                     if (string.IsNullOrEmpty(value) ||
                         value.Equals("\\App_Data\\") ||
                         value.Equals("\\App_Data\\IHydroSettings\\"))
-                        _hydroDataPath = AppRunningPath + "\\App_Data\\IHydroSettings";
+                        _hydroDataPath = System.IO.Path.Combine(AppRunningPath, "App_Data", "IHydroSettings");
                     else
                         _hydroDataPath = value;
                 }
