@@ -153,17 +153,9 @@ namespace PCTrans.Base
         private bool SetDataRootDirectory()
         {
             bool setDir = false;
-            string location = AppConfig.GetRunningPath + @"\PCTrans.exe.config";
             try
             {
-                Process RunSetDir = new Process();
-
-                RunSetDir.StartInfo.FileName = "SetDataDirectory.exe";
-                RunSetDir.StartInfo.Arguments = "\"" + location + "\" \"" + rootpath + "\"";
-
-                RunSetDir.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
-                RunSetDir.Start();
-                RunSetDir.WaitForExit();
+                AppConfig.SetKey("DataSetDirectory", rootpath);
                 setDir = true;
             }
             catch (System.Exception ex) { this.InitError(ex.Message); }

@@ -128,7 +128,7 @@ namespace PCTrans
             MessageBox.Accepted += new EventHandler(MB_Accepted);
             MessageBox.Message(DisclaimerText());
             MessageBox.Header("PCTrans 5 Disclaimer");
-            frmAdmin.NavigationService.Navigate(MessageBox);
+            SetViewToPage(MessageBox, true);
         }
 
         private string DisclaimerText()

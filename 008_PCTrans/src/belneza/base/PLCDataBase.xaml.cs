@@ -116,7 +116,7 @@ namespace PCTrans.Base
 							cmbbxOriginator.Visibility = Visibility.Visible;
 							releaseWidth += 35;
 							break;
-						case PoiAction.ActionType.store:
+						case PoiAction.ActionType.create:
 							btnStore.Tag = pa.ID;
 							btnStore.Visibility = Visibility.Visible;
 							lbPointsinDB.IsEnabled = false;
@@ -398,7 +398,7 @@ namespace PCTrans.Base
 			bool canWrite = status.ElementAt(this.selectedStatus).WritePriv;
 			foreach (PoiAction pa in ActiveModes) {
 				switch (pa.Action) {
-					case PoiAction.ActionType.store:
+					case PoiAction.ActionType.create:
 						if( canWrite ) btnStore.IsEnabled = true;
 						break;
 					case PoiAction.ActionType.update:
@@ -548,27 +548,27 @@ namespace PCTrans.Base
 			int filterCt = 0;
 
 			if (this.cmbbxStatus.SelectedIndex > -1) {
-				ql.Add(new QueryModel(QueryModel.field.status, this.cmbbxStatus.Text));
+				ql.Add(new QueryModel(QueryModel.field.stat, this.cmbbxStatus.Text));
 				++filterCt;
 			}
 			if (this.cmbbxSource.SelectedIndex > -1) {
-				ql.Add(new QueryModel(QueryModel.field.source, this.cmbbxSource.Text));
+				ql.Add(new QueryModel(QueryModel.field.src, this.cmbbxSource.Text));
 				++filterCt;
 			}
 			if (this.cmbbxOriginator.SelectedIndex > -1) {
-				ql.Add(new QueryModel(QueryModel.field.originator, this.cmbbxOriginator.Text));
+				ql.Add(new QueryModel(QueryModel.field.orig, this.cmbbxOriginator.Text));
 				++filterCt;
 			}
 			if (this.cmbbxProject.SelectedIndex > -1) {
-				ql.Add(new QueryModel(QueryModel.field.project, this.cmbbxProject.Text));
+				ql.Add(new QueryModel(QueryModel.field.proj, this.cmbbxProject.Text));
 				++filterCt;
 			}
 			if (!string.IsNullOrEmpty(this.txtbxdescptr.Text)) {
-				ql.Add(new QueryModel(QueryModel.field.description, this.txtbxdescptr.Text));
+				ql.Add(new QueryModel(QueryModel.field.descr, this.txtbxdescptr.Text));
 				++filterCt;
 			}
 			if (!string.IsNullOrEmpty( this.txtbxLabel.Text )) {
-				ql.Add(new QueryModel(QueryModel.field.label, this.txtbxLabel.Text));
+				ql.Add(new QueryModel(QueryModel.field.lbl, this.txtbxLabel.Text));
 				++filterCt;
 			}
 			FilterPOIList(ql);

@@ -294,7 +294,7 @@ namespace PCTrans.Base
                 }
             }
             Preferences ActivePreferences = Looser.IsManager ? AllSettings.PCXSettings.GetPreferences() : AllSettings.UserSettings.GetPreferences();
-            PreferencePage.SetFields(BitView, ActivePreferences, PCXRepository, AllSettings.pcxDL.InfraHomeDirectory.AbsolutePath);        
+            PreferencePage.SetFields(BitView, ActivePreferences, PCXRepository, AllSettings.pcxDL.InfraHomeDirectory.LocalPath);        
         }
 
         private void checkPoiExist()
@@ -839,6 +839,7 @@ namespace PCTrans.Base
             vvGeoGeo .Batch                  +=DoBatch;
             vvGeoGeo.EHFileBrowserPage += EHViewFFBrowserPage;
             vvGeoGeo.StartDocView += StartDocView; 
+            vvGeoGeo.Notifying += NotifyMessage;
             setApplic(vvGeoGeo);
         }
         private void DoGCTangentTwoCircle()
@@ -1328,8 +1329,8 @@ namespace PCTrans.Base
         {
             switch (e.CBPointType)
             {
-                case CBAttrib.PointType.IAmGeo:
-                    if (e.CBAction == CBAttrib.CopyOrPaste.Copy)
+                case CBAttrib.PointType.geo:
+                    if (e.CBAction == CBAttrib.CopyOrPaste.copy)
                     {
                         LastGeoCB = e.CBpoint as GeoCoordinate;
                         return;
@@ -1341,8 +1342,8 @@ namespace PCTrans.Base
                         pushSettings(Ps);
                     }
                     break;
-                case CBAttrib.PointType.IAmUTM:
-                    if (e.CBAction == CBAttrib.CopyOrPaste.Copy)
+                case CBAttrib.PointType.utm:
+                    if (e.CBAction == CBAttrib.CopyOrPaste.copy)
                     {
                         LastUTMCB = e.CBpoint as UTMCoordinate;
                         return;
@@ -1354,8 +1355,8 @@ namespace PCTrans.Base
                         pushSettings(Ps);
                     }
                     break;
-                case CBAttrib.PointType.IAmEcef:
-                    if (e.CBAction == CBAttrib.CopyOrPaste.Copy)
+                case CBAttrib.PointType.xyz:
+                    if (e.CBAction == CBAttrib.CopyOrPaste.copy)
                     {
                         LastXyzCB = e.CBpoint as XYZCoordinate;
                         return;
@@ -1367,8 +1368,8 @@ namespace PCTrans.Base
                         pushSettings(Ps);
                     }
                     break;
-                case CBAttrib.PointType.IAmRDOrNRO:
-                    if (e.CBAction == CBAttrib.CopyOrPaste.Copy)
+                case CBAttrib.PointType.rd:
+                    if (e.CBAction == CBAttrib.CopyOrPaste.copy)
                     {
                         LastRDCB = e.CBpoint as RDCoordinate;
                         return;
@@ -1380,8 +1381,8 @@ namespace PCTrans.Base
                         pushSettings(Ps);
                     }
                     break;
-                case CBAttrib.PointType.IAmMGRS:
-                    if (e.CBAction == CBAttrib.CopyOrPaste.Copy)
+                case CBAttrib.PointType.mgrs:
+                    if (e.CBAction == CBAttrib.CopyOrPaste.copy)
                     {
                         LastMGRSCB = e.CBpoint as String;
                         return;
@@ -1393,8 +1394,8 @@ namespace PCTrans.Base
                         pushSettings(Ps);
                     }
                     break;
-                case CBAttrib.PointType.IAmXYZ:
-                    if (e.CBAction == CBAttrib.CopyOrPaste.Copy)
+                case CBAttrib.PointType.ecef:
+                    if (e.CBAction == CBAttrib.CopyOrPaste.copy)
                     {
                         LastECEFCB = e.CBpoint as ECEFCoordinate;
                         return;

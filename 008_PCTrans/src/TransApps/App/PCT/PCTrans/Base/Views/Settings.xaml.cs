@@ -170,7 +170,7 @@ namespace PCTrans.Base
                     }  // to nofity person for certain the item chosen corresponds with the data to format
                     else if (dc.statusMessage.CompareTo("mismatch") == 0)
                     {
-                        if (dc.TypeOfData == DataCheck.DataFormat.tabularData)
+                        if (dc.TypeOfData == DataCheck.DataFormat.flatfile)
                         {
                             Tabulars(tabularFields,dc);
                             btnDone.IsEnabled = false;
@@ -342,10 +342,10 @@ namespace PCTrans.Base
             {
                 switch (cfg)
                 {
-                    case EnumFormatOfData.FormatOfData.OrtOut:
+                    case EnumFormatOfData.FormatOfData.CartOut:
                         this.tbtmCartOut.Visibility = Visibility.Visible;
                         break;
-                    case EnumFormatOfData.FormatOfData.OrtIn:
+                    case EnumFormatOfData.FormatOfData.CartIn:
                         this.tbtmCartIn.Visibility = Visibility.Visible;
                         startTab = 3;
                         break;
@@ -356,7 +356,7 @@ namespace PCTrans.Base
                         this.tbtmGeoIn.Visibility = Visibility.Visible;
                         startTab = 1;
                         break;
-                    case EnumFormatOfData.FormatOfData.Preferences:
+                    case EnumFormatOfData.FormatOfData.General:
                         this.tbtmGeneral.Visibility = Visibility.Visible;
                         startTab = 0;
                         break;
