@@ -31,7 +31,7 @@ namespace PCTrans.Base
     {
         private Administration administration;
         private MenuOptions menuOptions;
-        private DataFormat DataFormatTabs;
+        private PCXLibrary.DataFormat DataFormatTabs;
         private Preferences setter;
         private PCXLibrary.Repository ChartDatumRepository;
         private GeneralUserControls.NotificationCentre.Notification log = null;
