@@ -66,7 +66,7 @@ namespace Proj4Transformation
 		{
 			double[] output = null;
 			TransformationParameters.TransformationParameters transParms = new TransformationParameters.TransformationParameters();
-			EurefTables eurefTables = new EurefTables();
+			Proj4TransformationLibrary.Xecef.EurefTables eurefTables = new Proj4TransformationLibrary.Xecef.EurefTables();
 			EquationForms eqForms = new EquationForms();
 			IEnumerable<string> parmrows = transParms.Euref2018TRSParameters().ToList();
 			foreach (string oneparm in parmrows)
