@@ -9,7 +9,7 @@ namespace GridService.Grids
   public class LAT2018GESGrid
   {
     private string df_LAT2018 = string.Empty;
-    private bool gridloaded;
+    protected bool gridloaded;
     private double[] LATgeoid;
     private double[] LATellips;
     private double[] LATsepar;
@@ -74,7 +74,7 @@ namespace GridService.Grids
       return res;
     }
 
-    private bool LoadGridData()
+    protected bool LoadGridData()
     {
       bool loaded = false;
       int nr      = 0;

@@ -5,7 +5,7 @@ namespace GridService.Grids
 {
     public class Lam72Grid
     {
-        private bool Lam72gridloaded = false;
+        protected bool Lam72gridloaded = false;
 
         private double[] L72xCorr;
         private double[] L72yCorr;
@@ -15,7 +15,7 @@ namespace GridService.Grids
 
         private GridInfo matrixInfo;
 
-        private string df_Lam72Correction = string.Empty;
+        protected string df_Lam72Correction = string.Empty;
 
         public Lam72Grid(string CorrectionPath)
         {
@@ -69,7 +69,7 @@ namespace GridService.Grids
             return result;
         }
 
-        private bool LoadGridData()
+        protected bool LoadGridData()
         {
             bool gridloaded = false;
 
