@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using FeatureXML.Helpers;
-using FeatureXML.Geodetic;
 using FeatureXML.Entiteiten;
 using System.Xml.Linq;
 

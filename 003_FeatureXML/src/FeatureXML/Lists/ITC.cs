@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using FeatureXML.Helpers;
-using FeatureXML.Geodetic;
 using FeatureXML.Entiteiten;
 using System.Xml.Linq;
 

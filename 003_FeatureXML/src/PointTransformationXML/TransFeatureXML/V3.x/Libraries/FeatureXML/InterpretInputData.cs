@@ -57,8 +57,8 @@ namespace FeatureXML
             }
             else if (dm.DataMetaCheck(dataFormat, DataMeta.semafoor.geocart))
             {
-                feat = new PcxFeature(PcxFeature.SpecialType.geocentrisch);
-                feat.CreatePointFeature(coord, PcxFeature.metricUnit.meter, false);
+                feat = new PcxFeature(PcxFeature.SpecialType.geo);
+                feat.CreatePointFeature(coord, PcxFeature.metricUnit.deg, false);
             }
             else
             {
@@ -69,10 +69,10 @@ namespace FeatureXML
                 }
                 else
                 {
-                    feat = new PcxFeature(PcxFeature.SpecialType.geografisch2D);
+                    feat = new PcxFeature(PcxFeature.SpecialType.xyz);
                 }
 
-                feat.CreatePointFeature(coord, PcxFeature.metricUnit.degree, false);
+                feat.CreatePointFeature(coord, PcxFeature.metricUnit.m, false);
                 type2D = true;
             }
 

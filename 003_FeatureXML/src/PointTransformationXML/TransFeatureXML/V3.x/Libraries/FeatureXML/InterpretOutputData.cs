@@ -263,7 +263,7 @@ namespace FeatureXML
                     }
                 }
 
-                var ddd = new DegMinSec(DegMinSec.hemLanguage.English);
+                var ddd = new DegMinSec(DegMinSec.hemLanguage.international);
                 ddd.DecimalSeparator = decSep;
                 ddd.NrOfDecimals = nrDecimals;
 
@@ -304,14 +304,14 @@ namespace FeatureXML
                     }
                 }
 
-                var ddd = new DegMinSec(DegMinSec.hemLanguage.English);
+                var ddd = new DegMinSec(DegMinSec.hemLanguage.international);
                 ddd.DecimalSeparator = decSep;
                 ddd.NrOfDecimals = nrDecimals;
 
                 var deg = string.Empty;
                 var min = string.Empty;
                 var hem = string.Empty;
-                ddd.DegMinStrings(dec, lat, ref deg, ref min, ref hem);
+                ddd.DegMinStrings(dec, lat, out deg, out min, out hem);
 
                 var sep1 = separator(groupnr);
                 groupnr = groupnr + 1;
@@ -350,7 +350,7 @@ namespace FeatureXML
                     }
                 }
 
-                var ddd = new DegMinSec(DegMinSec.hemLanguage.English);
+                var ddd = new DegMinSec(DegMinSec.hemLanguage.international);
                 ddd.DecimalSeparator = decSep;
                 ddd.NrOfDecimals = nrDecimals;
 
