@@ -31,10 +31,10 @@ namespace BatchProcessControl
             {
                 DC = new DataCheck(XElement.Parse(FileMatchRuleElement));
                 try {
-                    if (DC.TypeOfData == DataCheck.DataFormat.flatFile)
+                    if (DC.TypeOfData == DataCheck.DataFormat.flatfile)
                     {
                         returnMessage = CheckTheMatch();
-                    }else if (DC.TypeOfData == DataCheck.DataFormat.xmlFile)
+                    }else if (DC.TypeOfData == DataCheck.DataFormat.xml)
                     {
                         returnMessage = CheckTheXml();
                     }
@@ -361,9 +361,9 @@ namespace BatchProcessControl
 
             InfoOfData.SetStep(0); 
 
-            if (InfoOfBatch.dataType == DataCheck.DataFormat.none)
+            if (InfoOfBatch.dataType == DataCheck.DataFormat.Nofile)
                 createOut = DoLogAction(BatchInput);
-            else if (InfoOfBatch.dataType == DataCheck.DataFormat.flatFile)
+            else if (InfoOfBatch.dataType == DataCheck.DataFormat.flatfile)
                 createOut = DoFlatFileBatch(BatchInput);
             else
                 createOut = DoXMLFileBatch(BatchInput);

@@ -190,10 +190,10 @@ namespace ModulesCode
 
                 PcxFeature ptF = new PcxFeature(sType);
                 ptF.CreatePointFeature(outputPoint, mUnit);
-                PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.na);
                 aziF.CreateAzimuthDistance(backAzDist[0], backAzDist[1],
-                    PcxFeature.metricUnit.degrees, backAzDist[2],
-                    PcxFeature.metricUnit.meters, backAzDist[3]);
+                    PcxFeature.metricUnit.deg, backAzDist[2],
+                    PcxFeature.metricUnit.m, backAzDist[3]);
                 modul.Add(CreateFeatureSet(a.trxID, ptF, a.remark, aziF));
                 #endregion DatumTransformation
             }
@@ -241,7 +241,7 @@ namespace ModulesCode
                     Resultaat.status += (100.0 * NZ97geoidZ[3]);
 
                     outputPoint = Resultaat.PointInArray();
-                    if (InfoOfBatch.dataType == DataCheck.DataFormat.ETRS && Double.IsNaN(Resultaat.NAPHeight))
+                    if (InfoOfBatch.dataType == DataCheck.DataFormat.flatfile && Double.IsNaN(Resultaat.NAPHeight))
                     {
                         outputPoint[3] = -999.0;
                     }
@@ -517,7 +517,7 @@ namespace ModulesCode
             {
                 #region Area
                 a.surface =proxyPG.GetArea(AreaList.axis, AreaList.flat, a.Polygon, false);
-                PcxFeature areaF = new PcxFeature(PcxFeature.FeatureType.area, sType);
+                PcxFeature areaF = new PcxFeature(PcxFeature.FeatureType.polygon, sType);
                 areaF.AddAreaSize(mUnit, a.surface);
                 modul.Add(CreateFeatureSet(a.trxID, areaF,null, null));
                 #endregion Area
@@ -544,13 +544,13 @@ namespace ModulesCode
                     double[] directPoint = new double[3] { directProb[0], directProb[1], directProb[2] };
                     PcxFeature ptF = new PcxFeature(sType);
                     ptF.CreatePointFeature(directPoint, mUnit);
-                    PcxFeature.metricUnit mDisU = PcxFeature.metricUnit.degrees;
-                    PcxFeature.metricUnit aUnit = PcxFeature.metricUnit.meters;
+                    PcxFeature.metricUnit mDisU = PcxFeature.metricUnit.deg;
+                    PcxFeature.metricUnit aUnit = PcxFeature.metricUnit.m;
                     if (azDist.distUnit.ToUpper().CompareTo("NM") == 0)
                     {
-                        aUnit = PcxFeature.metricUnit.nauticalmiles;
+                        aUnit = PcxFeature.metricUnit.NM;
                     }
-                    PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.na);
                     aziF.CreateAzimuthDistance(azDist.azimuthAB,
                         directProb[3], mDisU,
                         azDist.distance, aUnit);
@@ -574,10 +574,10 @@ namespace ModulesCode
                 double[] backGeodProb = proxyPG.GetAzimuthDistance(IGPlist.axis, IGPlist.flat, ptsDef.pointA.PointInArray(), ptsDef.pointB.PointInArray(), ptsDef.pointsInRadians, ptsDef.loxodrome);
                 if (backGeodProb.Length > 0)
                 {
-                    PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.na);
                     aziF.CreateAzimuthDistance(backGeodProb[0],
-                        backGeodProb[1], PcxFeature.metricUnit.degrees, backGeodProb[2],
-                        PcxFeature.metricUnit.meters);
+                        backGeodProb[1], PcxFeature.metricUnit.deg, backGeodProb[2],
+                        PcxFeature.metricUnit.m);
                     modul.Add(CreateFeatureSet(a.trxID, aziF, null, null));
                 }
                     #endregion GeodSprongvsLoxoInverse
@@ -836,13 +836,13 @@ namespace ModulesCode
                     tangenL[2] = tanL[2];
                     PcxFeature ptF1 = new PcxFeature(sType);
                     ptF1.CreatePointFeature(tangenL, mUnit);
-                    PcxFeature.metricUnit mDisU = PcxFeature.metricUnit.degrees;
-                    PcxFeature.metricUnit aUnit = PcxFeature.metricUnit.meters;
+                    PcxFeature.metricUnit mDisU = PcxFeature.metricUnit.deg;
+                    PcxFeature.metricUnit aUnit = PcxFeature.metricUnit.m;
                     if ((a.line.AzimuthDistance!=null) && (a.line.AzimuthDistance.distUnit.ToUpper().CompareTo("NM") == 0))
                     {
-                        aUnit = PcxFeature.metricUnit.nauticalmiles;
+                        aUnit = PcxFeature.metricUnit.NM;
                     }
-                    PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.na);
                     aziF.CreateAzimuthDistance(tanL[3],
                         tanL[4], mDisU,
                         tanL[5], aUnit);
@@ -878,17 +878,17 @@ namespace ModulesCode
                     double[] aziPointTangentC2 = linearList.GetRange(9, 3).ToArray();
                     PcxFeature ptF1 = new PcxFeature(sType);
                     ptF1.CreatePointFeature(pointTangentC1, mUnit);
-                    PcxFeature.metricUnit mDis1 = PcxFeature.metricUnit.meters;
-                    PcxFeature.metricUnit a1Unit = PcxFeature.metricUnit.degrees;
-                    PcxFeature aziF1 = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    PcxFeature.metricUnit mDis1 = PcxFeature.metricUnit.m;
+                    PcxFeature.metricUnit a1Unit = PcxFeature.metricUnit.deg;
+                    PcxFeature aziF1 = new PcxFeature(PcxFeature.SpecialType.na);
                     aziF1.CreateAzimuthDistance(aziPointTangentC1[0],
                         aziPointTangentC1[1], a1Unit,
                         aziPointTangentC1[2], mDis1);
                     PcxFeature ptF2 = new PcxFeature(sType);
                     ptF2.CreatePointFeature(pointTangentC2, mUnit);
-                    PcxFeature.metricUnit mDis2 = PcxFeature.metricUnit.meters;
-                    PcxFeature.metricUnit a2Unit = PcxFeature.metricUnit.degrees;
-                    PcxFeature aziF2 = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    PcxFeature.metricUnit mDis2 = PcxFeature.metricUnit.m;
+                    PcxFeature.metricUnit a2Unit = PcxFeature.metricUnit.deg;
+                    PcxFeature aziF2 = new PcxFeature(PcxFeature.SpecialType.na);
                     aziF2.CreateAzimuthDistance(aziPointTangentC2[0],
                         aziPointTangentC2[1], a2Unit,
                         aziPointTangentC2[2], mDis2);
@@ -937,18 +937,18 @@ namespace ModulesCode
                     ptF1.CreatePointFeature(pointTangentC1, mUnit);
                     PcxFeature ptF2 = new PcxFeature(sType);
                     ptF2.CreatePointFeature(pointTangentC2, mUnit);
-                    PcxFeature.metricUnit mDis1 = PcxFeature.metricUnit.meters;
-                    PcxFeature.metricUnit a1Unit = PcxFeature.metricUnit.degrees;
-                    PcxFeature aziF1 = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    PcxFeature.metricUnit mDis1 = PcxFeature.metricUnit.m;
+                    PcxFeature.metricUnit a1Unit = PcxFeature.metricUnit.deg;
+                    PcxFeature aziF1 = new PcxFeature(PcxFeature.SpecialType.na);
                     aziF1.CreateAzimuthDistance(aziPointTangentC1[0], aziPointTangentC1[1],
                         a1Unit, aziPointTangentC1[2], mDis1);
                     PcxFeature ptF3 = new PcxFeature(sType);
                     ptF3.CreatePointFeature(pointTangentC3, mUnit);
                     PcxFeature ptF4 = new PcxFeature(sType);
                     ptF4.CreatePointFeature(pointTangentC4, mUnit);
-                    PcxFeature.metricUnit mDis2 = PcxFeature.metricUnit.meters;
-                    PcxFeature.metricUnit a2Unit = PcxFeature.metricUnit.degrees;
-                    PcxFeature aziF2 = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    PcxFeature.metricUnit mDis2 = PcxFeature.metricUnit.m;
+                    PcxFeature.metricUnit a2Unit = PcxFeature.metricUnit.deg;
+                    PcxFeature aziF2 = new PcxFeature(PcxFeature.SpecialType.na);
                     aziF2.CreateAzimuthDistance(aziPointTangentC2[0],
                         aziPointTangentC2[1], a2Unit, aziPointTangentC2[2], mDis2);
                     XElement multifeature = new XElement("featureset");
@@ -1247,7 +1247,7 @@ namespace ModulesCode
                     tabula.Add(Coef[4]);
                     double[] Result =proxyPG.Astronomic(ASTRlist.axis, ASTRlist.flat, 6.0, 6.0, tabula.ToArray(), false);
                     double[] AscendingDescle = new double[3] { Result[4], Result[5], processed[2] };
-                    resultFeature = new PcxFeature(PcxFeature.SpecialType.geoidheightastro);
+                    resultFeature = new PcxFeature(PcxFeature.SpecialType.geo);
                     resultFeature.CreateGeoidAstro(AscendingDescle, ellipsoidH, deviationH, 
                         Result[0], Result[1], Result[2], Result[3]);
                     #endregion convertToAstro
@@ -1330,7 +1330,7 @@ namespace ModulesCode
                     totAzRefr.Add(backCoef[3]);
                     totAzRefr.Add(backCoef[4]);
                     double[] ndTotal =proxyPG.Astronomic(ASTRlist.axis, ASTRlist.flat, 6.0, 6.0, totAzRefr.ToArray(), false);
-                    resultFeature = new PcxFeature(PcxFeature.SpecialType.geoidheightastro);
+                    resultFeature = new PcxFeature(PcxFeature.SpecialType.geo);
                     resultFeature.CreateGeoidAstro(geoidal, nGeoid, deviationHeight, ndTotal[0], ndTotal[1],ndTotal[2], ndTotal[3]);
                     #endregion convertToEllipsoid
                 }
@@ -1451,7 +1451,7 @@ namespace ModulesCode
                 double[] Z2014inETRS89 = proxyP4.Transform(Tidallist.FromCRS_S1, inputXYZ, Tidallist.ToCRS_S1);
 
                 double[] TidesResult =  proxyGS.GetLAT2018GES(Z2014inETRS89);
-                PcxFeature TidesLAT = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                PcxFeature TidesLAT = new PcxFeature(PcxFeature.SpecialType.na);
                 TidesLAT.CreateLAT2018(TidesResult);
                 modul.Add(CreateFeatureSet(a.trxID, TidesLAT,null, null));
                 
@@ -1504,7 +1504,7 @@ namespace ModulesCode
                     if (magvaluenull.Length == 14)
                     {
                         //Feature
-                        PcxFeature mvF = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                        PcxFeature mvF = new PcxFeature(PcxFeature.SpecialType.na);
                         mvF.CreateMagneticVariation(WMMCOEF[1], a.date, magvaluenull[0], magvaluenull[1],
                             magvaluenull[2], magvaluenull[3], magvaluenull[4], magvaluenull[5], magvaluenull[6],
                             magvaluenull[7], magvaluenull[8], magvaluenull[9], magvaluenull[10], magvaluenull[11],
@@ -1578,10 +1578,10 @@ namespace ModulesCode
                     double[] neededP =proxyP4.Transform(MGlist.FromCRS_S1.ToString(),inputP, changedCRSstr);
                     string MgrsCodeM =proxyPG.MGRSEncode(a.Precision, zoneInfoP, inputP, neededP, MGlist.ellipsname);
                     //Featuremaken(droppen in List als Feature)
-                    featureMGRScode = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    featureMGRScode = new PcxFeature(PcxFeature.SpecialType.na);
                     featureMGRScode.CreateMgrsCode(MgrsCodeM, a.Precision);
-                    featureGeopoint = new PcxFeature(PcxFeature.SpecialType.managedgeodetic);
-                    featureGeopoint.CreatePointFeature(neededP, PcxFeature.metricUnit.meters);
+                    featureGeopoint = new PcxFeature(PcxFeature.SpecialType.utm);
+                    featureGeopoint.CreatePointFeature(neededP, PcxFeature.metricUnit.m);
                 }
                 else if (InfoOfBatch.ActionCode == 308)
                 {   //MGRS->CH8P1, CH4P2
@@ -1605,10 +1605,10 @@ namespace ModulesCode
                         string changedCRSP2 = MGlist.ChangeToUpsOrNotM(backoutP2, 3);
                         double[] neededP2 =proxyP4.Transform(changedCRSP2, ptToBe, MGlist.ToCRS_S2.ToString());
                         //Featuremaken (droppen in list als Feature)
-                        featureMGRScode = new PcxFeature(PcxFeature.SpecialType.geoidheightastro);
-                        featureMGRScode.CreatePointFeature(neededP2, PcxFeature.metricUnit.degrees);
-                        featureGeopoint = new PcxFeature(PcxFeature.SpecialType.managedgeodetic);
-                        featureGeopoint.CreatePointFeature(ptToBe, PcxFeature.metricUnit.meters);
+                        featureMGRScode = new PcxFeature(PcxFeature.SpecialType.geo);
+                        featureMGRScode.CreatePointFeature(neededP2, PcxFeature.metricUnit.deg);
+                        featureGeopoint = new PcxFeature(PcxFeature.SpecialType.utm);
+                        featureGeopoint.CreatePointFeature(ptToBe, PcxFeature.metricUnit.m);
                     }
                 }
                 else if (InfoOfBatch.ActionCode == 309)
@@ -1633,10 +1633,10 @@ namespace ModulesCode
                     double[] neededP =proxyP4.Transform(MGlist.FromCRS_S2.ToString(), ptW, correctP2);
                     string MGRiToUro =proxyPG.MGRSEncode(a.Precision, resu, ptW, neededP, MGlist.ellipsname);
                     //Featuremaken (droppen in list als Feature)
-                    featureMGRScode = new PcxFeature(PcxFeature.SpecialType.AzimuthDistance);
+                    featureMGRScode = new PcxFeature(PcxFeature.SpecialType.na);
                     featureMGRScode.CreateMgrsCode(MGRiToUro, a.Precision);
-                    featureGeopoint = new PcxFeature(PcxFeature.SpecialType.managedgeodetic);
-                    featureGeopoint.CreatePointFeature(neededP, PcxFeature.metricUnit.meters);
+                    featureGeopoint = new PcxFeature(PcxFeature.SpecialType.utm);
+                    featureGeopoint.CreatePointFeature(neededP, PcxFeature.metricUnit.m);
                 }
                 modul.Add(CreateFeatureSet(a.trxID, featureMGRScode, a.remark, featureGeopoint));
             }

@@ -310,7 +310,7 @@ namespace PCXFeature
         /// <param name="sod">
         /// Describes the metric unit of the following distance information.
         /// </param>
-        public void CreateAzimuthDistance(Double Azimuth, Double azimuthB, metricUnit soab, Double distance, metricUnit sod, Double HeightDif)
+        public void CreateAzimuthDistance(Double Azimuth, Double azimuthB, metricUnit soab, Double distance, metricUnit sod, Double HeightDif = Double.NaN)
         {
             this.geometric = FeatureType.azdis;
             plcFeature.SetAzimuthDistance(Azimuth, azimuthB, soab, distance, sod, HeightDif, false);
@@ -462,7 +462,7 @@ namespace PCXFeature
             plcFeature.SetDate(Date);
         }
 
-        public void CreateMgrsCode(string Code, int precision, int[] zoneparams)
+        public void CreateMgrsCode(string Code, int precision, int[] zoneparams = null)
         {
             this.geometric = FeatureType.mgrs;
             this.plcFeature.SetMgrs(Code, precision, zoneparams);
