@@ -66,6 +66,8 @@ namespace BatchProcessControl
                 }
 
             }
+            else
+                returnMessage = DoTheBatch(BatchInput);
             return returnMessage;
         }
 
@@ -106,7 +108,7 @@ namespace BatchProcessControl
             DateTime Now = DateTime.Now.Date;
 
             logdatestring = Now.ToString("yyyyMMdd");
-            logfile = String.Format("{0}\\Sessions_{1}.xml", DirectoryName.LocalPath, logdatestring);
+            logfile = Path.Combine(DirectoryName.LocalPath, String.Format("Sessions_{0}.xml", logdatestring));
 
             if (!File.Exists(logfile))
             {
@@ -423,6 +425,7 @@ namespace BatchProcessControl
                         if (inputFile.Position >= length)
                             NeedAnotherLoop = true;
 
+                        InfoOfData.SetStep(0);
                         InfoOfData.InputNode = MatchToFeatures(Matches, iid, moduleName, ref GeneratedNummers);
                         TheModules tm = new TheModules(InfoOfBatch, InfoOfData);
                         XElement moduleOut = tm.DoModule();
@@ -498,6 +501,7 @@ namespace BatchProcessControl
                 String firstLine="<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n";
                 while (!NeedAnotherLoop)
                 {
+                    InfoOfData.SetStep(0);
                     InfoOfData.InputNode = MatchedFeatures(reader, maxLinesPerSplit, ref linecounter, ref linecountermatch);
                     if (reader.EOF)
                         NeedAnotherLoop = true;
@@ -685,7 +689,7 @@ namespace BatchProcessControl
                                          ref int linecounter, ref int linecountermatch)
         {
              XElement ret = new XElement("input", new XElement("PCXFeatures"));
-            XElement tempPCXModule = null;
+            XElement tempPCXModule = xmlFeatureCounter > 0 ? new XElement("PCXModule") : null; //vervolg van de module van de vorige run
             String tempPCXFeature = string.Empty;
 
             while (inputFeatureFile.Read())
@@ -734,6 +738,11 @@ namespace BatchProcessControl
                                 tempPCXModule.Add(XElement.Parse(tempPCXFeature));
                                 tempPCXFeature = string.Empty;
                                 xmlFeatureCounter++;
+                                if (xmlFeatureCounter % MaxFeaturesInOneRun == 0)
+                                {
+                                    ret.Element("PCXFeatures").Add(tempPCXModule);
+                                    break;
+                                }
                             }
                             catch { tempPCXFeature = string.Empty; }
                         }
@@ -743,8 +752,6 @@ namespace BatchProcessControl
                             tempPCXFeature = String.Format("<{0}>", inputFeatureFile.Name); ;
                         }
                     }
-                    if (xmlFeatureCounter == MaxFeaturesInOneRun)
-                        break;
                 }
             }
             linecountermatch = xmlFeatureCounter;
@@ -764,7 +771,7 @@ namespace BatchProcessControl
         {
             //Save to a file named Batch_"number".xml
             String numberString =  DateTime.Now.Ticks.ToString();
-            String batchfile = string.Format("{0}\\Batch_{1}.xml", DataPath.LocalPath, numberString);
+            String batchfile = Path.Combine(DataPath.LocalPath, string.Format("Batch_{0}.xml", numberString));
             try
             {
                 XDocument batchDocument = new XDocument();
@@ -791,7 +798,7 @@ namespace BatchProcessControl
         {
             //Save to a file named FeatureData_"number".xml
             String numberString = DateTime.Now.Ticks.ToString();
-            String batchfile = string.Format("{0}\\FeatureData_{1}.xml", DataPath.LocalPath, numberString);
+            String batchfile = Path.Combine(DataPath.LocalPath, string.Format("FeatureData_{0}.xml", numberString));
             try
             {
                 XElement tempBatchData = BatchData;

@@ -771,7 +771,7 @@ namespace ModulesCode
                     interLS =proxyPG.IntersectLineAz(ILSlist.axis, ILSlist.flat, a.lineB.pointAandBInOneArray(),
                         a.lineA.AzimuthDistance.azimuthAB, a.lineA.AzimuthDistance.azimuthInRad,
                         a.lineA.AzimuthDistance.distance, a.lineA.AzimuthDistance.distUnit, a.lineA.pointA.PointInArray(),
-                        a.lineA.pointsInRadians, a.lineA.loxodrome, a.lineB.loxodrome);
+                        a.lineA.pointsInRadians, a.lineB.loxodrome, a.lineA.loxodrome);
                 }
                 else if ((!a.lineA.LineDefinedBy2P) && (!a.lineB.LineDefinedBy2P))
                 {
@@ -1236,7 +1236,7 @@ namespace ModulesCode
                     #region convertToAstro
                     double[] processed = proxyP4.Transform(ASTRlist.FromCRS, a.GeoPoint.PointInArray(), ASTRlist.ToCRS);
                     double[] Coef = proxyGS.GetEGM96Coef(processed);
-                    double ellipsoidH = Coef[0] + (processed[2] - processed[2]); //z-z berekening
+                    double ellipsoidH = Coef[0] + (processed[2] - a.GeoPoint.PointInArray()[2]); //z-z berekening
                     double deviationH = processed[2] - ellipsoidH;
                     List<double> tabula = new List<double>();
                     tabula.Add(processed[0]);

@@ -144,7 +144,7 @@ namespace FeatureXML.Lists
                 if (south)
                 {
                     left = left * -1;
-                    Params.Element("y_0").Value = "10000000.0"; 
+                    Params.Element("y_0").Value = "2000000.0"; 
                 }
                 Params.AddFirst(new XElement("lat_ts", left.ToString()));
                 Params.Element("lat_0").Value = left.ToString();
@@ -155,6 +155,7 @@ namespace FeatureXML.Lists
             }
 
             CRSToChange.Element("Proj4params").Element("lon_0").Value = zoneparams[1].ToString();
+            CRSToChange.Element("Proj4params").Element("y_0").Value = south ? "10000000.0" : "0.0";
         }
     }
 

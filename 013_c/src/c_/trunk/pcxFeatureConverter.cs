@@ -20,7 +20,7 @@ namespace PCXFeature
                 case "UTM":
                     sp = PcxFeature.SpecialType.utm;
                     break;
-                case "GKUTM":
+                case "GKTM":
                     sp = PcxFeature.SpecialType.gktm;
                     break;
                 case "XYZ":

@@ -15,7 +15,8 @@ namespace FeatureXML
         public LineMatchedOrNot(byte[] inputline, int nrBytes, string regexString, int nrMatchGroups)
         {
             var pureString = string.Empty;
-            for (var count = 0; count < nrBytes - 1; count++)
+            var lineEnd = (nrBytes > 0 && inputline[nrBytes] == 0x0a && inputline[nrBytes - 1] != 0x0d) ? nrBytes : nrBytes - 1; //regel met alleen LF: geen CR over te slaan
+            for (var count = 0; count < lineEnd; count++)
             {
                 pureString += System.Convert.ToChar(inputline[count]);
             }

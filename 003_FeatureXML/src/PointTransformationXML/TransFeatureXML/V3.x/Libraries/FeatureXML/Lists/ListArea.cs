@@ -47,7 +47,7 @@ namespace FeatureXML.Lists
                 var point = FSet.DefinedPoint().PointInArray();
                 //De onderstaand type is bepalend voor de polygon-berekening.
                 point[2] = FSet.DefinedLine().loxodrome ? 10 : 100;
-                pointlist.AddRange(point);
+                pointlist.AddRange(new double[] { point[1], point[0], point[2] }); //GetArea verwacht lat, lon (als vdGCArea)
             }
 
             Polygon = pointlist.ToArray();
