@@ -456,7 +456,7 @@ namespace PCXModules.ModuleView
 
                 if (BatchData != null)
                 {
-                    BatchData.filenameIn = FileForOutputData;
+                    BatchData.filenameOut = FileForOutputData;
                 }
             }
         }
@@ -481,7 +481,7 @@ namespace PCXModules.ModuleView
                 ExportPoi = false;
                 if (BatchData != null)
                 {
-                    BatchData.filenameIn = FileForOutputData;
+                    BatchData.filenameOut = FileForOutputData;
                 }
             }
         }
@@ -539,7 +539,7 @@ namespace PCXModules.ModuleView
         {
             if (BatchData != null)
             {
-                if (BatchData.TypeOfData == FeatureXML.DataCheck.DataFormat.FlatFile)
+                if (BatchData.TypeOfData == FeatureXML.DataCheck.DataFormat.flatfile)
                 {
                     XElement regexIn = new XElement("regexIn");
                     XElement dataformatIn = new XElement("dataFormatIn");
@@ -553,21 +553,21 @@ namespace PCXModules.ModuleView
                     {
                         switch (field)
                         {
-                            case EnumFormatOfData.FormatOfData.OutCartesian:
+                            case EnumFormatOfData.FormatOfData.CartOut:
                                 regexOut.Value = UserDataFormat.OutCart.GetRegex(false);
                                 dataformatOut.Value = UserDataFormat.OutCart.GetMetaFlags().ToString();
                                 break;
-                            case EnumFormatOfData.FormatOfData.InCartesian:
+                            case EnumFormatOfData.FormatOfData.CartIn:
                                 regexIn.Value = UserDataFormat.InCart.GetRegex(true);
                                 comment = UserDataFormat.InCart.comment_char;
                                 match = UserDataFormat.InCart.MatchGroups();
                                 dataformatIn.Value = UserDataFormat.InCart.GetMetaFlags().ToString();
                                 break;
-                            case EnumFormatOfData.FormatOfData.OutGeo_ell:
+                            case EnumFormatOfData.FormatOfData.GeoOut:
                                 regexOut.Value = UserDataFormat.OutGeo.GetRegex(false);
                                 dataformatOut.Value = UserDataFormat.OutGeo.GetMetaFlags().ToString();
                                 break;
-                            case EnumFormatOfData.FormatOfData.InGeo_ell:
+                            case EnumFormatOfData.FormatOfData.GeoIn:
                                 regexIn.Value = UserDataFormat.InGeo.GetRegex(true);
                                 comment = UserDataFormat.InGeo.comment_char;
                                 match = UserDataFormat.InGeo.MatchGroups();
@@ -703,18 +703,18 @@ namespace PCXModules.ModuleView
                 {
                     switch (field)
                     {
-                        case EnumFormatOfData.FormatOfData.OutCartesian:
+                        case EnumFormatOfData.FormatOfData.CartOut:
                             UserDataFormat.OutCart.GetRegex(false);
                             break;
-                        case EnumFormatOfData.FormatOfData.InCartesian:
+                        case EnumFormatOfData.FormatOfData.CartIn:
                             regex = UserDataFormat.InCart.GetRegex(true);
                             match = UserDataFormat.InCart.MatchGroups();
                             comment = UserDataFormat.InCart.comment_char;
                             break;
-                        case EnumFormatOfData.FormatOfData.OutGeo_ell:
+                        case EnumFormatOfData.FormatOfData.GeoOut:
                             UserDataFormat.OutGeo.GetRegex(false);
                             break;
-                        case EnumFormatOfData.FormatOfData.InGeo_ell:
+                        case EnumFormatOfData.FormatOfData.GeoIn:
                             regex = UserDataFormat.InGeo.GetRegex(true);
                             match = UserDataFormat.InGeo.MatchGroups();
                             comment = UserDataFormat.InGeo.comment_char;
@@ -732,7 +732,7 @@ namespace PCXModules.ModuleView
                 BatchData.CommentChar = comment;
                 BatchData.matchline = regex;
                 BatchData.NrMatchGroups = match;
-                BatchData.TypeOfData = FeatureXML.DataCheck.DataFormat.FlatFile;
+                BatchData.TypeOfData = FeatureXML.DataCheck.DataFormat.flatfile;
             }
 
             /// <summary>
@@ -746,7 +746,7 @@ namespace PCXModules.ModuleView
                     this.BatchData = new FeatureXML.DataCheck();
                 }
 
-                BatchData.TypeOfData = FeatureXML.DataCheck.DataFormat.XML;
+                BatchData.TypeOfData = FeatureXML.DataCheck.DataFormat.xml;
                 BatchData.matchline = DataTemplate;               
             }
             #endregion
