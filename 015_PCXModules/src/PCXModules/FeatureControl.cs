@@ -150,7 +150,7 @@ namespace PCXModules
         {
             switch (UC.TypeOfCoordinate)
             {
-                case CoordinateType.Geographic:
+                case CoordinateType.geo:
                     UC.SetAccuracy(AccuracySettings.GeoCoord, AccuracySettings.Height); //Nodig voor de goede afronding!
                     GeoCoordinate geo = new GeoCoordinate();
                     geo.GeoDatum = datum;
@@ -160,7 +160,7 @@ namespace PCXModules
                     UC.Point = geo;
                     UC.DatumFieldReadonly = true;
                     break;
-                case CoordinateType.MapXY:
+                case CoordinateType.utm:
                     UC.SetAccuracy(AccuracySettings.CartCoord, AccuracySettings.Height);
                     UTMCoordinate utm = new UTMCoordinate();
                     utm.UtmDatum = datum;
@@ -176,7 +176,7 @@ namespace PCXModules
                     UC.EnableCM = true;
                     UC.DatumFieldReadonly = true;
                     break;
-                case CoordinateType.OldDutch:
+                case CoordinateType.rd:
                     UC.SetAccuracy(AccuracySettings.CartCoord, AccuracySettings.Height);
                     RDCoordinate rd = new RDCoordinate();
                     rd.RDDatum = datum;
@@ -188,7 +188,7 @@ namespace PCXModules
                     UC.Point = rd;
                     UC.DatumFieldReadonly = true;
                     break;
-                case CoordinateType.XYZ:
+                case CoordinateType.xyz:
                     if (cartesian == true)
                         UC.SetAccuracy(AccuracySettings.CartCoord, AccuracySettings.Height);
                     else
@@ -207,7 +207,7 @@ namespace PCXModules
                     UC.Point = xyz;
                     UC.DatumFieldReadonly = true;
                     break;
-                case CoordinateType.ECEF:
+                case CoordinateType.ecef:
                     UC.SetAccuracy(AccuracySettings.CartCoord, AccuracySettings.Height);
                     ECEFCoordinate ecef = new ECEFCoordinate();
                     ecef.XYZFrame = datum;
@@ -284,7 +284,7 @@ namespace PCXModules
                 switch (element.Name.ToString().ToUpper())
                 {
                     case "SIZE":
-                        if (element.Value.CompareTo("deg") == 0)
+                        if (element.Value.CompareTo("m") == 0)
                             DV.DistanceUnit = distanceUnit.Metre;
                         else
                             DV.DistanceUnit = distanceUnit.Feet;
