@@ -149,7 +149,7 @@ namespace PCXModules.ModuleView
         /// <param name="field">ActionHeader or something more specific</param>
         /// <param name="Errormessage">raw errormessage</param>
         /// <param name="Explainmessage">additional message, when blank no message</param>
-        public void notify(string field, string Errormessage, string Explainmessage, GeneralUserControls.NotificationCentre.NotificationDisplay.severity sev)
+        public void notify(string field, string Errormessage, string Explainmessage, GeneralUserControls.NotificationCentre.NotificationDisplay.severity sev = GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information)
         {
             log = new GeneralUserControls.NotificationCentre.Notification(field, sev);
             log.Message = Errormessage + " " + Explainmessage;
