@@ -31,7 +31,7 @@ namespace GeneralControls
                     d.Path = new ManagementPath(string.Format("Win32_LogicalDisk='{0}'", Folder));
                     //  Test for a networked drive
                     if (Convert.ToUInt32(d["DriveType"]) == 4)
-                        functionReturnValue = Convert.ToString(d["ProviderName"]);
+                        functionReturnValue = Convert.ToString(d["ProviderName"]) + _Path.Substring(Folder.Length);
                 }
             }
 

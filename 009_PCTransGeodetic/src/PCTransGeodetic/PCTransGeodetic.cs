@@ -35,17 +35,15 @@ namespace PCTransGeodetic
             if (UtmZone[0] > 60)
                 UtmZone[0] = 1;
 
-            if (coordInDeg[1] > 55 && coordInDeg[1] < 64 && coordInDeg[0] > -1 && coordInDeg[0] < 3)
-                UtmZone[0] = 31;
-            if (coordInDeg[1] > 55 && coordInDeg[1] < 64 && coordInDeg[0] > 2 && coordInDeg[0] < 12)
+            if (coordInDeg[1] >= 56 && coordInDeg[1] < 64 && coordInDeg[0] >= 3 && coordInDeg[0] < 12)
                 UtmZone[0] = 32;
-            if (coordInDeg[1] > 71 && coordInDeg[0] > -1 && coordInDeg[0] < 9)
+            if (coordInDeg[1] >= 72 && coordInDeg[0] >= 0 && coordInDeg[0] < 9)
                 UtmZone[0] = 31;
-            if (coordInDeg[1] > 71 && coordInDeg[0] > 8 && coordInDeg[0] < 21)
+            if (coordInDeg[1] >= 72 && coordInDeg[0] >= 9 && coordInDeg[0] < 21)
                 UtmZone[0] = 33;
-            if (coordInDeg[1] > 71 && coordInDeg[0] > 20 && coordInDeg[0] < 33)
+            if (coordInDeg[1] >= 72 && coordInDeg[0] >= 21 && coordInDeg[0] < 33)
                 UtmZone[0] = 35;
-            if (coordInDeg[1] > 71 && coordInDeg[0] > 32 && coordInDeg[0] < 42)
+            if (coordInDeg[1] >= 72 && coordInDeg[0] >= 33 && coordInDeg[0] < 42)
                 UtmZone[0] = 37;
 
             if (OverRideZone != 0)
@@ -699,9 +697,7 @@ namespace PCTransGeodetic
             if (plInRad)
                 convergence *= GeodeticFunctions.DtR(1.0);
 
-            if (phiRad < 0)
-                return -1.0*convergence;
-            else return convergence;
+            return convergence;
         }
         public double ScaleFactorUTM(double axis, double flattening,  double dphi , bool PhiRadians, double UTMScaleFactor, double FalseEasting)
         {
@@ -766,9 +762,9 @@ namespace PCTransGeodetic
             double ParallelInRad = PhiRadians ? ScaleParallel : GeodeticFunctions.DtR(ScaleParallel);
             double flat = GeodeticFunctions.FlatteningCheck(flattening);
             double eps2 = flat * (2.0 - flat);
-            double PdiffB= (PhiRad - ParallelInRad);
-            double sinPdif= Math.Sin(PdiffB);
-            return Math.Sqrt(1-(eps2 * sinPdif * sinPdif))/Math.Cos(PdiffB);
+            double sinP1 = Math.Sin(ParallelInRad);
+            double sinB = Math.Sin(PhiRad);
+            return (Math.Cos(ParallelInRad) / Math.Sqrt(1 - (eps2 * sinP1 * sinP1))) * (Math.Sqrt(1 - (eps2 * sinB * sinB)) / Math.Cos(PhiRad));
         }
 
         public double ScaleFactorRD(double RDx, double RDy)
@@ -833,7 +829,7 @@ namespace PCTransGeodetic
         }
         public double[] ConvergenceStereo(double axis, double flattening, double phi, double lab, double phiOrg, double labOrg, bool plInRad, double kO)
         {
-            double k0 = 0.9999079; 
+            double k0 = kO; 
             double[] result = new double[2];
             double PhiRad = plInRad ? phi : GeodeticFunctions.DtR(phi);
             double labRad = plInRad ? lab : GeodeticFunctions.DtR(lab);

@@ -9,22 +9,22 @@ namespace PCTransInfrastructure
     public class PCTransInfrastructure : IPCTransInfrastructure
     {
         
-    private string InternalUsersLoginFile = @"\usersLogin.xml";
+    private string InternalUsersLoginFile = Path.DirectorySeparatorChar + "usersLogin.xml";
         
      //file names     
-        private string StandardMenuOptionsFile   = @"\PCXMenuOptions.xml";
-        private string StandardRegionDistrictFile = @"\PCXRegionAndDistricts.xml";
-        private string StandardDatumSectionFile = @"\PCXDatumSections.xml";
-        private string StandardPreferencesFile = @"\PCXPreferences.xml";
-        private string UserMenuOptionsFile = @"\UserMenuOptions.xml";
+        private string StandardMenuOptionsFile   = Path.DirectorySeparatorChar + "PCXMenuOptions.xml";
+        private string StandardRegionDistrictFile = Path.DirectorySeparatorChar + "PCXRegionAndDistricts.xml";
+        private string StandardDatumSectionFile = Path.DirectorySeparatorChar + "PCXDatumSections.xml";
+        private string StandardPreferencesFile = Path.DirectorySeparatorChar + "PCXPreferences.xml";
+        private string UserMenuOptionsFile = Path.DirectorySeparatorChar + "UserMenuOptions.xml";
         private string UserDatumSectionFile = @"\UserDatumsFile.xml";
-        private string UserPreferencesFile = @"\UsersPreferences.xml";
-        private string AdministrationFile = @"\Administrator.xml";
+        private string UserPreferencesFile = Path.DirectorySeparatorChar + "UsersPreferences.xml";
+        private string AdministrationFile = Path.DirectorySeparatorChar + "Administrator.xml";
        
-        private string DataStructureAdministration = @"\Administration";
-        private string DataStructureUsers = @"\Users";
-        private string DataStructureTransformationData = @"\CalculationLog";
-        private string DataStructureAddons = @"\Addition";
+        private string DataStructureAdministration = Path.DirectorySeparatorChar + "Administration";
+        private string DataStructureUsers = Path.DirectorySeparatorChar + "Users";
+        private string DataStructureTransformationData = Path.DirectorySeparatorChar + "CalculationLog";
+        private string DataStructureAddons = Path.DirectorySeparatorChar + "Addition";
 
         private string PoiDataFile = "PoiData.xml";
         private string Services = "Services.xml";
@@ -37,7 +37,7 @@ namespace PCTransInfrastructure
     
         public bool CheckPathStructure(string homeDirectory, int fileStructureVersion)
         {
-            bool returnValue = true;
+            bool returnValue = false;
             string AdministrationFolder = homeDirectory + this.DataStructureAdministration;
             string UsersFolder = homeDirectory + this.DataStructureUsers;
 
@@ -64,23 +64,23 @@ namespace PCTransInfrastructure
                 Directory.CreateDirectory(homeDirectory + this.DataStructureAdministration);
                 Directory.CreateDirectory(homeDirectory + this.DataStructureUsers);
 
-                UriBuilder ub = new UriBuilder(homeDirectory + this.DataStructureAdministration + this.StandardMenuOptionsFile);
+                UriBuilder ub = new UriBuilder(new Uri(homeDirectory + this.DataStructureAdministration + this.StandardMenuOptionsFile));
                 
                 CreateStandardFile(ub.Uri, GenerateModulesInXML(VersionID));
 
-                ub = new UriBuilder(homeDirectory + this.DataStructureAdministration + this.StandardRegionDistrictFile);
+                ub = new UriBuilder(new Uri(homeDirectory + this.DataStructureAdministration + this.StandardRegionDistrictFile));
                 CreateStandardFile(ub.Uri, this.GenerateStandardRegionDistrictsFile());
 
-                ub = new UriBuilder(homeDirectory + this.DataStructureAdministration + this.StandardDatumSectionFile);
+                ub = new UriBuilder(new Uri(homeDirectory + this.DataStructureAdministration + this.StandardDatumSectionFile));
                 CreateStandardFile(ub.Uri, this.GenerateStandardDatumSectionFile());
 
-                ub = new UriBuilder(homeDirectory + this.DataStructureAdministration + this.StandardPreferencesFile);
+                ub = new UriBuilder(new Uri(homeDirectory + this.DataStructureAdministration + this.StandardPreferencesFile));
                 CreateStandardFile(ub.Uri, this.GenerateStandardPreferencesFile());
 
-                ub = new UriBuilder(homeDirectory + this.DataStructureAdministration + this.InternalUsersLoginFile);
+                ub = new UriBuilder(new Uri(homeDirectory + this.DataStructureAdministration + this.InternalUsersLoginFile));
                 CreateStandardFile(ub.Uri, this.GenerateUsersFile());
 
-                ub = new UriBuilder(homeDirectory + this.DataStructureAdministration + this.AdministrationFile);
+                ub = new UriBuilder(new Uri(homeDirectory + this.DataStructureAdministration + this.AdministrationFile));
                 CreateStandardFile(ub.Uri, this.GenerateAdministrationFile("Anonymous", "", "init", VersionID));
              }
             catch (Exception x)
@@ -99,7 +99,7 @@ namespace PCTransInfrastructure
         private string UpdateVersion(string AdministrationFolder, string UsersFolder, string ThisVersionID)
         {
             string result = string.Empty;
-            UriBuilder ub = new UriBuilder(AdministrationFolder + this.AdministrationFile);
+            UriBuilder ub = new UriBuilder(new Uri(AdministrationFolder + this.AdministrationFile));
             if (File.Exists(ub.Uri.LocalPath))
             { bool exit = false;
                 do
@@ -1103,7 +1103,7 @@ namespace PCTransInfrastructure
         { 
             string result = string.Empty;
 
-            UriBuilder ub = new UriBuilder(HomeDirectory);
+            UriBuilder ub = new UriBuilder(new Uri(HomeDirectory));
             ub.Scheme = "file";
 
             if (Version != Int32.MaxValue)
@@ -1118,7 +1118,7 @@ namespace PCTransInfrastructure
    
             string result = string.Empty;
 
-            UriBuilder ub = new UriBuilder(HomeDirectory);
+            UriBuilder ub = new UriBuilder(new Uri(HomeDirectory));
             ub.Scheme = "file";
             if (string.IsNullOrEmpty(SectionFileInXmlStructure))
             {
@@ -1133,7 +1133,7 @@ namespace PCTransInfrastructure
 
         public string StorePreferenceData(string HomeDirectory, string user, string FileContentInXmlStructure, bool IsAnonymous)
         {
-            UriBuilder ub = new UriBuilder(HomeDirectory);
+            UriBuilder ub = new UriBuilder(new Uri(HomeDirectory));
             ub.Scheme = "file";
             string path = string.Empty;
             if (string.IsNullOrEmpty(user))
@@ -1159,7 +1159,7 @@ namespace PCTransInfrastructure
         {
             string result = string.Empty;
             UriBuilder ub = new UriBuilder(RootPath) { Scheme = "file" };
-            string extension = string.Format(@"{0}\Anonymous\{1}", this.DataStructureUsers, userName); 
+            string extension = Path.Combine(this.DataStructureUsers, "Anonymous", userName); 
             ub.Path = ub.Path + extension ;
             if (!Directory.Exists(ub.Uri.LocalPath))
             {
@@ -1174,7 +1174,7 @@ namespace PCTransInfrastructure
             string result = string.Empty;
             try
             {
-                string HomeUser = string.Format(@"{0}{1}\{2}", Homedirectory, this.DataStructureUsers, username);
+                string HomeUser = Path.Combine(Homedirectory + this.DataStructureUsers, username);
                 Directory.CreateDirectory(HomeUser);
 
                 string sourceMenuFile = string.Format(@"{0}{1}{2}", Homedirectory, this.DataStructureAdministration, this.StandardMenuOptionsFile);
@@ -1184,7 +1184,7 @@ namespace PCTransInfrastructure
                 toUserMenuFile = string.Format(@"{0}{1}", HomeUser, this.DataStructureTransformationData);
                 Directory.CreateDirectory(toUserMenuFile);
 
-                UriBuilder ub = new UriBuilder(HomeUser + this.UserPreferencesFile);
+                UriBuilder ub = new UriBuilder(new Uri(HomeUser + this.UserPreferencesFile));
                 ub.Scheme = "file";
                 string userMenuFile = string.Format(@"{0}\{1}{2}", this.DataStructureUsers, username, this.UserMenuOptionsFile);
                 string userLogDataDir = string.Format(@"{0}\{1}{2}", this.DataStructureUsers, username, this.DataStructureTransformationData); 
@@ -1212,7 +1212,7 @@ namespace PCTransInfrastructure
                 toUserMenuFile = string.Format(@"{0}{1}", HomeAnoUser, this.DataStructureTransformationData);
                 Directory.CreateDirectory(toUserMenuFile);
 
-                UriBuilder ub = new UriBuilder(HomeAnoUser + this.UserPreferencesFile);
+                UriBuilder ub = new UriBuilder(new Uri(HomeAnoUser + this.UserPreferencesFile));
                 ub.Scheme = "file";
                 string userMenuFile = string.Format("{0}{1}", AnoPath, this.UserMenuOptionsFile);
                 string userLogDataDir = string.Format("{0}{1}", AnoPath, this.DataStructureTransformationData);
@@ -1362,7 +1362,7 @@ namespace PCTransInfrastructure
                 try
                 {
                     Directory.CreateDirectory(FullFileName.LocalPath);
-                    string filename = string.Format("{0}\\{1}", FullFileName.LocalPath, this.PoiDataFile);
+                    string filename = Path.Combine(FullFileName.LocalPath, this.PoiDataFile);
                     XElement dbIinfo = new XElement("info",
                                         new XElement("createdate", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ")),
                                         new XElement("owner", originator),
@@ -1392,7 +1392,7 @@ namespace PCTransInfrastructure
         public string CollectPoiData(Uri FullFileName)
         {
             string result = string.Empty;
-            string filename = string.Format("{0}\\{1}", FullFileName.LocalPath, this.PoiDataFile);
+            string filename = Path.Combine(FullFileName.LocalPath, this.PoiDataFile);
             XDocument PoiStore = null;
             XElement plcs = this.GetPlcs(filename, out PoiStore);
             if (plcs != null) { result = plcs.ToString(); }
@@ -1401,7 +1401,7 @@ namespace PCTransInfrastructure
 
         public  bool CUDpoiData(Uri poiDB, string CUD, string featureData) 
         { 
-          string filename = string.Format("{0}\\{1}", poiDB.LocalPath, this.PoiDataFile);
+          string filename = Path.Combine(poiDB.LocalPath, this.PoiDataFile);
           bool succes = false;
 
            switch (CUD.ToUpper())
