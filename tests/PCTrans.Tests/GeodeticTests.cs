@@ -189,6 +189,7 @@ namespace PCTrans.Tests
         [InlineData(20.5, 75.0, 33, 15, 0, 0)]
         [InlineData(21.5, 75.0, 35, 27, 0, 0)]
         [InlineData(40.0, 75.0, 37, 39, 0, 0)]
+        [InlineData(double.NaN, 52.0, 0, 0, 0, 0)]
         public void UtmZoneAndCentralMeridian(double lon, double lat, int zone, int cm, int hemisphere, int ups)
         {
             Assert.Equal(new[] { zone, cm, hemisphere, ups }, geo.ZoneCmAtGeoCoordinate(new[] { lon, lat, 0 }, false, 0));
