@@ -165,6 +165,8 @@ namespace PCTrans.Tests
             // [lat, lon, legtype] in degrees; legs 10 = loxodrome. Authalic: a^2/2 dLambda (q(53) - q(52)) = 7556.735896 km2
             double area = geo.GetArea(A, F, new double[] { 52, 4, 10, 53, 4, 10, 53, 5, 10, 52, 5, 10 }, false);
             Assert.Equal(7556.735896, area, 4);
+            // geodesic legs (legtype 0) bulge poleward: + 5.23 km2 at 53N, - 5.40 km2 at 52N (2/3 width x offset)
+            Assert.InRange(geo.GetArea(A, F, new double[] { 52, 4, 0, 53, 4, 0, 53, 5, 0, 52, 5, 0 }, false), 7556.54, 7556.60);
         }
 
         [Theory]
