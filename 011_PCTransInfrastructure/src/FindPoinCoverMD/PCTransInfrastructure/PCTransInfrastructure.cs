@@ -24,7 +24,7 @@ namespace PCTransInfrastructure
         private string DataStructureAdministration = Path.DirectorySeparatorChar + "Administration";
         private string DataStructureUsers = Path.DirectorySeparatorChar + "Users";
         private string DataStructureTransformationData = Path.DirectorySeparatorChar + "CalculationLog";
-        private string DataStructureAddons = Path.DirectorySeparatorChar + "Addition";
+        private string DataStructureAddons = @"\Addition";
 
         private string PoiDataFile = "PoiData.xml";
         private string Services = "Services.xml";
