@@ -17,7 +17,7 @@ namespace GeneralControls.ConfigurationControl
             if (CF != null)
             {
                 appConfig = CF;  // the anchor point
-                int off = appConfig.FilePath.LastIndexOf(@"\");
+                int off = appConfig.FilePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 AbsolutePath = appConfig.FilePath.Substring(0, off + 1);
                 appSettings = (AppSettingsSection)appConfig.GetSection("appSettings");
             }

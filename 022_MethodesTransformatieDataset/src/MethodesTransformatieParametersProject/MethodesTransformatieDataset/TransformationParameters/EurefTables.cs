@@ -14,7 +14,7 @@ namespace TransformationParameters
 			List<string> rv = new List<string>();
 			
 			string p = path.LocalPath;
-			string separator = "\\";
+			string separator = Path.DirectorySeparatorChar.ToString();
 			int sepindex = p.LastIndexOf(separator);
 			if ((p.Length - sepindex) == 1)
 			{

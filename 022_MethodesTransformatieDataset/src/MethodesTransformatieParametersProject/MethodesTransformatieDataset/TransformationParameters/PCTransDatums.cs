@@ -20,7 +20,7 @@ namespace TransformationParameters
 			CultureInfo C = new CultureInfo("nl-NL");
 			List<string> rv = new List<string>();
 			string p = path.LocalPath;
-			string separator = "\\";
+			string separator = Path.DirectorySeparatorChar.ToString();
 			int sepindex = p.LastIndexOf(separator);
 			if ((p.Length - sepindex) == 1)
 			{

@@ -365,7 +365,7 @@ namespace AntillesTransformation.Region
             double E168 = 16.83261321;
             double F1622 = 0.021984374;
 
-            double av = YWGS / (AWGS * (1 - B1) * p * 0.9996);
+            double av = YWGS / (0.9996 * C1);
             double phi = av;
 
 
