@@ -34,16 +34,13 @@ namespace Proj4TransformationLibrary
     {
         private readonly CrsSide _src;
         private readonly CrsSide _tgt;
-        private readonly MathTransform _datumShift;
+        private readonly bool _datumShift;
 
         public BasicCoordinateTransform(CoordinateReferenceSystem src, CoordinateReferenceSystem tgt)
         {
             _src = new CrsSide(src);
             _tgt = new CrsSide(tgt);
-            if (!_src.IsHelmert && !_tgt.IsHelmert && !CrsSide.SameDatum(src, tgt))
-            {
-                _datumShift = new CoordinateTransformationFactory().CreateFromCoordinateSystems(_src.Geocentric, _tgt.Geocentric).MathTransform;
-            }
+            _datumShift = !_src.IsHelmert && !_tgt.IsHelmert && !CrsSide.SameDatum(src, tgt);
         }
 
         public Coordinate Transform(Coordinate src, Coordinate tgt)
@@ -59,14 +56,13 @@ namespace Proj4TransformationLibrary
                 {
                     // geocentric on the source side, the similarity transformation, geocentric on the target side
                     p = _src.ToGeocentric(p);
-                    p = _src.IsHelmert ? _src.Helmert(p) : _tgt.Helmert(p);
+                    p = _src.IsHelmert ? _src.Helmert(p, false) : _tgt.Helmert(p, false);
                     p = _tgt.FromGeocentric(p);
                 }
-                else if (_datumShift != null)
+                else if (_datumShift)
                 {
-                    p = _src.ToGeocentric(p);
-                    var r = _datumShift.Transform(p[0], p[1], p[2]);
-                    p = _tgt.FromGeocentric(new double[] { r.o1, r.o2, r.o3 });
+                    // over WGS84: source datum parameters forward, target datum parameters inverse
+                    p = _tgt.FromGeocentric(_tgt.Helmert(_src.Helmert(_src.ToGeocentric(p), false), true));
                 }
                 else
                 {
@@ -86,14 +82,15 @@ namespace Proj4TransformationLibrary
 
     /// <summary>
     /// One side of a transformation: converts between the CRS's own coordinates, geographic and geocentric
-    /// coordinates on its datum. ProjNET does the conversions it has; polar stereographic, gnomonic and the
+    /// coordinates on its datum. ProjNET does the map projections it has; geocentric conversion, datum shifts,
+    /// polar stereographic, gnomonic and the
     /// rdnap18V1 step are computed here.
     /// </summary>
     internal class CrsSide
     {
         private const double Rad = Math.PI / 180.0;
         private const double SecToRad = Math.PI / (180.0 * 3600.0);
-        private enum Kind { Geographic, Geocentric, ProjNet, PolarStereographic, Gnomonic, Helmert, Unsupported }
+        private enum Kind { Geographic, Geocentric, ProjNet, ObliqueStereographic, PolarStereographic, Gnomonic, Helmert, Unsupported }
 
         private readonly CoordinateReferenceSystem _crs;
         private readonly Kind _kind;
@@ -101,9 +98,6 @@ namespace Proj4TransformationLibrary
         private readonly double _e;
         private readonly double _toMeter = 1.0;
         private readonly GeographicCoordinateSystem _geographic;
-        private readonly GeocentricCoordinateSystem _geocentric;
-        private readonly MathTransform _geoToGeoc;
-        private readonly MathTransform _geocToGeo;
         private readonly MathTransform _projForward;
         private readonly MathTransform _projInverse;
 
@@ -129,10 +123,7 @@ namespace Proj4TransformationLibrary
             HorizontalDatum datum = csf.CreateHorizontalDatum(crs.DatumName, DatumType.HD_Geocentric, pnEll, toWgs);
             _geographic = csf.CreateGeographicCoordinateSystem(crs.Name, AngularUnit.Degrees, datum, PrimeMeridian.Greenwich,
                 new AxisInfo("Lon", AxisOrientationEnum.East), new AxisInfo("Lat", AxisOrientationEnum.North));
-            _geocentric = csf.CreateGeocentricCoordinateSystem(crs.Name, datum, LinearUnit.Metre, PrimeMeridian.Greenwich);
             CoordinateTransformationFactory ctf = new CoordinateTransformationFactory();
-            _geoToGeoc = ctf.CreateFromCoordinateSystems(_geographic, _geocentric).MathTransform;
-            _geocToGeo = ctf.CreateFromCoordinateSystems(_geocentric, _geographic).MathTransform;
 
             string projection = crs.Projection.Name.ToLowerInvariant();
             switch (projection)
@@ -149,6 +140,11 @@ namespace Proj4TransformationLibrary
                     break;
                 case "rdnap18v1":
                     _kind = Kind.Helmert;
+                    break;
+                case "sterea":
+                case "rdnap":
+                    // ProjNET's inverse returns the origin for points within metres of it
+                    _kind = Kind.ObliqueStereographic;
                     break;
                 case "stere":
                 case "ups":
@@ -176,8 +172,6 @@ namespace Proj4TransformationLibrary
         }
 
         public bool IsHelmert { get { return _kind == Kind.Helmert; } }
-
-        public GeocentricCoordinateSystem Geocentric { get { return _geocentric; } }
 
         /// <summary>
         /// Same datum: same ellipsoid and the same parameters towards WGS84.
@@ -217,15 +211,7 @@ namespace Proj4TransformationLibrary
             switch (projection)
             {
                 case "tmerc":
-                case "utm":
                     className = "transverse_mercator";
-                    pars.Add(new ProjectionParameter("latitude_of_origin", Param("lat_0", 0)));
-                    pars.Add(new ProjectionParameter("central_meridian", Param("lon_0", 0)));
-                    pars.Add(new ProjectionParameter("scale_factor", ScaleFactor()));
-                    break;
-                case "sterea":
-                case "rdnap":
-                    className = "oblique_stereographic";
                     pars.Add(new ProjectionParameter("latitude_of_origin", Param("lat_0", 0)));
                     pars.Add(new ProjectionParameter("central_meridian", Param("lon_0", 0)));
                     pars.Add(new ProjectionParameter("scale_factor", ScaleFactor()));
@@ -274,9 +260,11 @@ namespace Proj4TransformationLibrary
                     return p;
                 case Kind.Geocentric:
                 case Kind.Helmert:
-                    return Apply(_geocToGeo, p);
+                    return GeocentricToGeographic(p);
                 case Kind.ProjNet:
                     return Apply(_projInverse, new double[] { p[0] * _toMeter, p[1] * _toMeter, p[2] });
+                case Kind.ObliqueStereographic:
+                    return ObliqueStereographicInverse(p);
                 case Kind.PolarStereographic:
                     return PolarStereographicInverse(p);
                 case Kind.Gnomonic:
@@ -295,10 +283,12 @@ namespace Proj4TransformationLibrary
                     return g;
                 case Kind.Geocentric:
                 case Kind.Helmert:
-                    return Apply(_geoToGeoc, g);
+                    return GeographicToGeocentric(g);
                 case Kind.ProjNet:
                     double[] p = Apply(_projForward, g);
                     return new double[] { p[0] / _toMeter, p[1] / _toMeter, p[2] };
+                case Kind.ObliqueStereographic:
+                    return ObliqueStereographicForward(g);
                 case Kind.PolarStereographic:
                     return PolarStereographicForward(g);
                 case Kind.Gnomonic:
@@ -314,7 +304,7 @@ namespace Proj4TransformationLibrary
             {
                 return p;
             }
-            return Apply(_geoToGeoc, ToGeographic(p));
+            return GeographicToGeocentric(ToGeographic(p));
         }
 
         public double[] FromGeocentric(double[] p)
@@ -323,7 +313,51 @@ namespace Proj4TransformationLibrary
             {
                 return p;
             }
-            return FromGeographic(Apply(_geocToGeo, p));
+            return FromGeographic(GeocentricToGeographic(p));
+        }
+
+        /// <summary>lon, lat (degrees), h to X, Y, Z on this ellipsoid.</summary>
+        private double[] GeographicToGeocentric(double[] g)
+        {
+            double phi = g[1] * Rad;
+            double lam = g[0] * Rad;
+            double h = double.IsNaN(g[2]) ? 0.0 : g[2];
+            double e2 = _e * _e;
+            double sp = Math.Sin(phi);
+            double n = _a / Math.Sqrt(1 - e2 * sp * sp);
+            return new double[]
+            {
+                (n + h) * Math.Cos(phi) * Math.Cos(lam),
+                (n + h) * Math.Cos(phi) * Math.Sin(lam),
+                (n * (1 - e2) + h) * sp
+            };
+        }
+
+        /// <summary>X, Y, Z to lon, lat (degrees), h on this ellipsoid (iterated to 1e-12 rad).</summary>
+        private double[] GeocentricToGeographic(double[] p)
+        {
+            double e2 = _e * _e;
+            double r = Math.Sqrt(p[0] * p[0] + p[1] * p[1]);
+            double lam = Math.Atan2(p[1], p[0]);
+            double phi = Math.Atan2(p[2], r * (1 - e2));
+            double n = _a;
+            double h = 0;
+            for (int i = 0; i < 30; i++)
+            {
+                double sp = Math.Sin(phi);
+                n = _a / Math.Sqrt(1 - e2 * sp * sp);
+                double next = Math.Atan2(p[2] + e2 * n * sp, r);
+                bool done = Math.Abs(next - phi) < 1e-12;
+                phi = next;
+                if (done)
+                {
+                    break;
+                }
+            }
+            double s = Math.Sin(phi);
+            n = _a / Math.Sqrt(1 - e2 * s * s);
+            h = Math.Abs(phi) < Math.PI / 4 ? r / Math.Cos(phi) - n : p[2] / s - n * (1 - e2);
+            return new double[] { lam / Rad, phi / Rad, h };
         }
 
         private static double[] Apply(MathTransform mt, double[] p)
@@ -334,9 +368,9 @@ namespace Proj4TransformationLibrary
 
         /// <summary>
         /// 3D similarity transformation with this datum's parameters (m, arc-seconds, ppm), position-vector
-        /// convention, with the rigorous rotation matrix as RDNAPTRANS 2018 prescribes.
+        /// convention, with the rigorous rotation matrix as RDNAPTRANS 2018 prescribes; or its exact inverse.
         /// </summary>
-        public double[] Helmert(double[] p)
+        public double[] Helmert(double[] p, bool inverse)
         {
             double[] w = _crs.ToWgs84;
             double a = w[3] * SecToRad, b = w[4] * SecToRad, c = w[5] * SecToRad;
@@ -346,6 +380,16 @@ namespace Proj4TransformationLibrary
             double r11 = cb * cc, r12 = -cb * sc, r13 = sb;
             double r21 = ca * sc + sa * sb * cc, r22 = ca * cc - sa * sb * sc, r23 = -sa * cb;
             double r31 = sa * sc - ca * sb * cc, r32 = sa * cc + ca * sb * sc, r33 = ca * cb;
+            if (inverse)
+            {
+                double x = (p[0] - w[0]) / s, y = (p[1] - w[1]) / s, z = (p[2] - w[2]) / s;
+                return new double[]
+                {
+                    r11 * x + r21 * y + r31 * z,
+                    r12 * x + r22 * y + r32 * z,
+                    r13 * x + r23 * y + r33 * z
+                };
+            }
             return new double[]
             {
                 w[0] + s * (r11 * p[0] + r12 * p[1] + r13 * p[2]),
@@ -353,6 +397,70 @@ namespace Proj4TransformationLibrary
                 w[2] + s * (r31 * p[0] + r32 * p[1] + r33 * p[2])
             };
         }
+
+        #region oblique stereographic (EPSG method 9809, Guidance Note 7-2)
+        private double _n, _c, _chi0, _r;
+
+        private void ObliqueStereographicConstants()
+        {
+            double phi0 = Param("lat_0", 0) * Rad;
+            double e2 = _e * _e;
+            double s0 = Math.Sin(phi0);
+            double rho0 = _a * (1 - e2) / Math.Pow(1 - e2 * s0 * s0, 1.5);
+            double nu0 = _a / Math.Sqrt(1 - e2 * s0 * s0);
+            _r = Math.Sqrt(rho0 * nu0);
+            _n = Math.Sqrt(1 + e2 * Math.Pow(Math.Cos(phi0), 4) / (1 - e2));
+            double w1 = Math.Pow((1 + s0) / (1 - s0) * Math.Pow((1 - _e * s0) / (1 + _e * s0), _e), _n);
+            double sinChi0 = (w1 - 1) / (w1 + 1);
+            _c = (_n + s0) * (1 - sinChi0) / ((_n - s0) * (1 + sinChi0));
+            double w2 = _c * w1;
+            _chi0 = Math.Asin((w2 - 1) / (w2 + 1));
+        }
+
+        private double[] ObliqueStereographicForward(double[] g)
+        {
+            ObliqueStereographicConstants();
+            double phi = g[1] * Rad;
+            double dl = _n * (g[0] - Param("lon_0", 0)) * Rad;
+            double s = Math.Sin(phi);
+            double w = _c * Math.Pow((1 + s) / (1 - s) * Math.Pow((1 - _e * s) / (1 + _e * s), _e), _n);
+            double chi = Math.Asin((w - 1) / (w + 1));
+            double b = 1 + Math.Sin(chi) * Math.Sin(_chi0) + Math.Cos(chi) * Math.Cos(_chi0) * Math.Cos(dl);
+            double k2r = 2 * _r * ScaleFactor();
+            double x = k2r * Math.Cos(chi) * Math.Sin(dl) / b;
+            double y = k2r * (Math.Sin(chi) * Math.Cos(_chi0) - Math.Cos(chi) * Math.Sin(_chi0) * Math.Cos(dl)) / b;
+            return new double[] { Param("x_0", 0) + x / _toMeter, Param("y_0", 0) + y / _toMeter, g[2] };
+        }
+
+        private double[] ObliqueStereographicInverse(double[] p)
+        {
+            ObliqueStereographicConstants();
+            double x = (p[0] - Param("x_0", 0)) * _toMeter;
+            double y = (p[1] - Param("y_0", 0)) * _toMeter;
+            double rk = _r * ScaleFactor();
+            double g = 2 * rk * Math.Tan(Math.PI / 4 - _chi0 / 2);
+            double h = 4 * rk * Math.Tan(_chi0) + g;
+            double i = Math.Atan(x / (h + y));
+            double j = Math.Atan(x / (g - y)) - i;
+            double chi = _chi0 + 2 * Math.Atan((y - x * Math.Tan(j / 2)) / (2 * rk));
+            double lon = Param("lon_0", 0) + (j + 2 * i) / _n / Rad;
+            double psi = 0.5 * Math.Log((1 + Math.Sin(chi)) / (_c * (1 - Math.Sin(chi)))) / _n;
+            double phi = 2 * Math.Atan(Math.Exp(psi)) - Math.PI / 2;
+            for (int k = 0; k < 30; k++)
+            {
+                double s = Math.Sin(phi);
+                double psiI = Math.Log(Math.Tan(phi / 2 + Math.PI / 4) * Math.Pow((1 - _e * s) / (1 + _e * s), _e / 2));
+                double next = phi - (psiI - psi) * Math.Cos(phi) * (1 - _e * _e * s * s) / (1 - _e * _e);
+                bool done = Math.Abs(next - phi) < 1e-14;
+                phi = next;
+                if (done)
+                {
+                    break;
+                }
+            }
+            return new double[] { lon, phi / Rad, p[2] };
+        }
+        #endregion
 
         #region polar stereographic (Snyder 1987, 21-33 .. 21-41)
         private double TFunc(double phi)
@@ -411,6 +519,7 @@ namespace Proj4TransformationLibrary
                 phi = next;
             }
             double lon = Param("lon_0", 0) + (south ? Math.Atan2(x, y) : Math.Atan2(x, -y)) / Rad;
+            lon = lon > 180 ? lon - 360 : (lon < -180 ? lon + 360 : lon);
             return new double[] { lon, (south ? -phi : phi) / Rad, p[2] };
         }
         #endregion
@@ -446,7 +555,9 @@ namespace Proj4TransformationLibrary
             double c = Math.Atan(rho / (_a * ScaleFactor()));
             double phi = Math.Asin(Math.Cos(c) * Math.Sin(phi0) + y * Math.Sin(c) * Math.Cos(phi0) / rho);
             double lam = Math.Atan2(x * Math.Sin(c), rho * Math.Cos(phi0) * Math.Cos(c) - y * Math.Sin(phi0) * Math.Sin(c));
-            return new double[] { lam0 + lam / Rad, phi / Rad, p[2] };
+            double lon = lam0 + lam / Rad;
+            lon = lon > 180 ? lon - 360 : (lon < -180 ? lon + 360 : lon);
+            return new double[] { lon, phi / Rad, p[2] };
         }
         #endregion
     }

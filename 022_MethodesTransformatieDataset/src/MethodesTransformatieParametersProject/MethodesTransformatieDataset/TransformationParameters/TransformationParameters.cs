@@ -86,14 +86,14 @@ namespace TransformationParameters
 
 		private string[] PCTransFetchDatums()
 		{
-			Uri uri = new UriBuilder(new AppConfigControl(this).GetAbsoluteSetting("PCTransDatums")) {Scheme="file"}.Uri;
+			Uri uri = new UriBuilder(new Uri(new AppConfigControl(this).GetAbsoluteSetting("PCTransDatums"))) {Scheme="file"}.Uri;
 			return PCTransDatums.getDatumsPCTrans(uri);
 		}
 
 		private string[] EurefFetchTables(double version)
 		{
 			string keystring = "EurefTables_" + version.ToString();
-			Uri uri = new UriBuilder(new AppConfigControl(this).GetAbsoluteSetting(keystring)) {Scheme="file"}.Uri;
+			Uri uri = new UriBuilder(new Uri(new AppConfigControl(this).GetAbsoluteSetting(keystring))) {Scheme="file"}.Uri;
 			return EurefTables.getEurefTables(uri);
 		}
 		
@@ -109,7 +109,7 @@ namespace TransformationParameters
 
 		private string[] Proj4FetchParameters()
 		{
-			Uri uri = new UriBuilder(new AppConfigControl(this).GetAbsoluteSetting("Proj4Datums")) {Scheme="file"}.Uri;
+			Uri uri = new UriBuilder(new Uri(new AppConfigControl(this).GetAbsoluteSetting("Proj4Datums"))) {Scheme="file"}.Uri;
 			return Proj4Parameters.getParameters(uri);
 		}
 		protected static class DatumChecker
