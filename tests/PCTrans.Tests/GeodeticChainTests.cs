@@ -142,6 +142,17 @@ namespace PCTrans.Tests
             Near(new[] { 2963503.91, 254759.80 }, en.Take(2).ToArray(), 0.05);
         }
 
+        [Fact]
+        public void MercatorWithScaleParallelInChartUnits()
+        {
+            // chart projection (mercsl): true scale at 52°N, to_meter = chart scale 1:50000; by hand:
+            // x = a k1 dlon / 50000, y = a k1 ln(tan(pi/4 + phi/2) ((1 - e sin phi) / (1 + e sin phi))^(e/2)) / 50000
+            string geo = Crs("WGS84;WGS84;World", "longlat", NoParams);
+            string merc = Crs("WGS84;WGS84;World", "mercsl", "lat_1, 52", "lon_0, 0", "x_0, 0", "y_0, 0", "to_meter, 50000", "k_0, 1");
+            double[] xy = _p4.Transform(geo, new[] { 5.0, 52.0, 0 }, merc);
+            Near(new[] { 6.8678016, 83.4903495, 0 }, xy, 1e-6);
+        }
+
         private static string Clarke(string type, string prms)
         {
             return "<projection><Proj4type>" + type + "</Proj4type><Proj4params>" + prms + "<no_defs/></Proj4params><datum><name>NAD27</name>"

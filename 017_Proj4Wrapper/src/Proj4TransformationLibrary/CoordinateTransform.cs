@@ -227,15 +227,16 @@ namespace Proj4TransformationLibrary
                 case "mercsl":
                     if (_crs.Projection.Parameters.ContainsKey("lat_1") || _crs.Projection.Parameters.ContainsKey("lat_ts"))
                     {
+                        // ProjNET takes the standard parallel of the 2SP form from latitude_of_origin
                         className = "mercator_2sp";
-                        pars.Add(new ProjectionParameter("standard_parallel_1", Param("lat_1", Param("lat_ts", 0))));
+                        pars.Add(new ProjectionParameter("latitude_of_origin", Param("lat_1", Param("lat_ts", 0))));
                     }
                     else
                     {
                         className = "mercator_1sp";
+                        pars.Add(new ProjectionParameter("latitude_of_origin", 0));
                         pars.Add(new ProjectionParameter("scale_factor", ScaleFactor()));
                     }
-                    pars.Add(new ProjectionParameter("latitude_of_origin", 0));
                     pars.Add(new ProjectionParameter("central_meridian", Param("lon_0", 0)));
                     break;
                 case "laea":
