@@ -235,9 +235,9 @@ namespace PCTrans.Tests
         }
 
         [Theory]
-        [InlineData("Curacao;Antilles;Antilles Leewards", "Curacao", -69.0, 12.2144190)]
-        [InlineData("St. Maarten;Antilles;Antilles Windwards", "St. Maarten", -63.0, 18.04)]
-        public void AntillesUtmWgs84ToGeographicMatchesTheProjection(string datum, string area, double cm, double lat)
+        [InlineData("Curacao", -69.0, 12.2144190)]
+        [InlineData("St. Maarten", -63.0, 18.04)]
+        public void AntillesUtmWgs84ToGeographicMatchesTheProjection(string area, double cm, double lat)
         {
             // UTM-WGS84 input (Antilles.cs InputIsUTMwgs) must invert the forward UTM to the mm (it was 6-9 cm north)
             IAntilles antilles = new Antilles();
