@@ -655,8 +655,8 @@ namespace PCXModules.ModuleView
 
                 if (datumA.Length > 0 && datumB.Length > 0)
                 {
-                    global::TransformationParameters.TransformationParameters tp = new global::TransformationParameters.TransformationParameters();
-                    global::Proj4Transformation.Proj4Transformation proj4Trans = new global::Proj4Transformation.Proj4Transformation();
+                    TransformationParameters.TransformationParameters tp = new TransformationParameters.TransformationParameters();
+                    Proj4Transformation.Proj4Transformation proj4Trans = new Proj4Transformation.Proj4Transformation();
                     GridService.GridService gridservice = new GridService.GridService();
 
                     string[] crsSpec = new string[0];
@@ -714,7 +714,7 @@ namespace PCXModules.ModuleView
                         this.vdObject.DestinationGeoPoint = proj4Trans.Transform(frAhead, XYZ_A, frBtype);
 
                         AxisAndFlattening afA = this.GetAxisFlat(frAhead);
-                        global::PCTransGeodetic.PCTransGeodetic pTg = new global::PCTransGeodetic.PCTransGeodetic();
+                        PCTransGeodetic.PCTransGeodetic pTg = new PCTransGeodetic.PCTransGeodetic();
                         double[] AziDis = pTg.GetAzimuthDistance(afA.Axis, afA.Flattening, this.vdObject.SourceGeoPoint, this.vdObject.DestinationGeoPoint, false);
                         this.vdObject.Azimuth = AziDis[0];
                         this.vdObject.Distance = AziDis[2];
