@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GeneralControls;
 using GeneralUserControls;
+using NotificationCentre = GeneralUserControls.NotificationCentre;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -6,6 +6,7 @@ using System.Windows;
 using FeatureXML.Entiteiten;
 using GeneralControls;
 using GeneralUserControls;
+using NotificationCentre = GeneralUserControls.NotificationCentre;
 using PCXFeature;
 using PCXLibrary;
 using PCXLibrary.POI;

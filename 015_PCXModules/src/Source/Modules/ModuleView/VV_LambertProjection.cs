@@ -1,5 +1,6 @@
 using GeneralControls;
 using GeneralUserControls;
+using NotificationCentre = GeneralUserControls.NotificationCentre;
 using PCXFeature;
 using PCXLibrary;
 using PCXLibrary.POI;
