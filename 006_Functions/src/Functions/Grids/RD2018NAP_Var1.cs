@@ -144,7 +144,7 @@ namespace GridService.Grids
 
                         Result[0] = 0;
 
-                        if (h00 != Double.MaxValue && h00 != Double.MinValue)
+                        if (h00 != Double.MaxValue && h00 != Double.MinValue && !Double.IsNaN(h00))
                         {
                             double w00 = (1 - d1) * (1 - d2);
                             Result[0] = h00 * w00;
@@ -152,7 +152,7 @@ namespace GridService.Grids
                             numbNaNs++;
                         }
 
-                        if (h10 != Double.MaxValue && h10 != Double.MinValue)
+                        if (h10 != Double.MaxValue && h10 != Double.MinValue && !Double.IsNaN(h10))
                         {
                             double w10 = d1 * (1 - d2);
                             Result[0] += h10 * w10;
@@ -160,14 +160,14 @@ namespace GridService.Grids
                             numbNaNs++;
                         }
 
-                        if (h01 != Double.MaxValue && h01 != Double.MinValue)
+                        if (h01 != Double.MaxValue && h01 != Double.MinValue && !Double.IsNaN(h01))
                         {
                             double w01 = (1 - d1) * d2;
                             Result[0] += h01 * w01;
                             SumWeights += w01;
                             numbNaNs++;
                         }
-                        if (h11 != Double.MaxValue && h11 != Double.MinValue)
+                        if (h11 != Double.MaxValue && h11 != Double.MinValue && !Double.IsNaN(h11))
                         {
                             double w11 = d1 * d2;
                             Result[0] += h11 * w11;

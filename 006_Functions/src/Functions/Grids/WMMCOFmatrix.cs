@@ -15,13 +15,13 @@ namespace GridService.Grids
         public WMMCOFmatrix() { }
 
         /// <summary>
-        /// Returns g, h, gdot and hdot, each (nMax+1)(nMax+2)/2 long, at index n(n+1)/2+m (index 0 unused).
+        /// Returns g, h, gdot and hdot, each 91 long (n up to 12), at index n(n+1)/2+m (index 0 unused).
         /// </summary>
         public List<double> GetData(string WMMFilePath)
         {
             NumberFormatInfo provider = new CultureInfo("en-US", false).NumberFormat;
             XElement vois = XDocument.Load(WMMFilePath).Element("matrix").Element("vois");
-            int nMax = vois.Elements("voi").Max(voi => Convert.ToInt32(voi.Element("n").Value));
+            const int nMax = 12; // the WMM is of degree and order 12; absent lines stay 0
             int nterms = (nMax + 1) * (nMax + 2) / 2;
             double[] coefficients = new double[4 * nterms];
             foreach (XElement voi in vois.Elements("voi"))

@@ -85,11 +85,13 @@ namespace GridService
                 {
                     executiveEGM = new global::GridService.Grids.EGMmatrix();
                     executiveEGM.SetDataPath(dataPath);
+                    success = true;
                 }
                 else if (setting.Equals(GridService.LAT2018GES))
                 {
                     excecutiveLAT2018 = new global::GridService.Grids.LAT2018GESGrid();
                     excecutiveLAT2018.SetDataPath(dataPath);
+                    success = true;
                 }
             }
             return success;
