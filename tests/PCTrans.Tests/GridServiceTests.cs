@@ -172,15 +172,18 @@ namespace PCTrans.Tests
         }
 
         private static readonly object egmLock = new object();
+        private static bool egmWritten;
 
         /// <summary>
         /// EGM96 needs all 65341 coefficients (too large to ship): write a file in the same place and format whose
         /// even zonals cancel the normal field that EGMmatrix adds, with EGM96's C22 and S22 as the only anomaly.
         /// </summary>
-        private static void WriteEgm96()
+        internal static void WriteEgm96()
         {
             lock (egmLock)
             {
+                if (egmWritten)
+                    return;
                 string path = Path.Combine(AppContext.BaseDirectory, "Grids", "EGM96.xml");
                 double[] zonals = { 1.08262982131E-3, -2.37091120053E-6, 6.08346498882E-9, -1.42681087920E-11, 1.21439275882E-14 };
                 int[] zonalIndex = { 4, 11, 22, 37, 56 };
@@ -202,6 +205,7 @@ namespace PCTrans.Tests
                 }
                 sb.Append("</vois></matrix>");
                 File.WriteAllText(path, sb.ToString());
+                egmWritten = true;
             }
         }
     }
