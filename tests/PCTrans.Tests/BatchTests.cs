@@ -170,5 +170,107 @@ namespace PCTrans.Tests
                 Assert.Equal(expected[i], values[i], expected[i] > 1000.0 ? 0.1 : 1e-5);
             }
         }
+
+        private const string RegexGeo = @"^(\d+)\s+(-?\d{1,3}[.]\d+)\s+(-?\d{1,3}[.]\d+)\s+(-?\d+[.]\d+)$";
+
+        /// <summary>The format check as the settings screen builds it (DataCheck -> DCToXml -> CheckBatchProcess).</summary>
+        private XElement Check(string fileName, string content, string matchLine, FeatureXML.DataCheck.DataFormat type)
+        {
+            string file = Path.Combine(dir, fileName);
+            File.WriteAllText(file, content);
+            var dc = new FeatureXML.DataCheck { filenameIn = new Uri(file), matchline = matchLine, TypeOfData = type, NrMatchGroups = 4, CommentChar = "#" };
+            return XElement.Parse(new BatchProcessControl.BatchProcessControl().CheckBatchProcess(dc.DCToXml().ToString()));
+        }
+
+        [Theory]
+        [InlineData("# nr lat lon h\r\n1 52.1 5.2 43.125\r\n2 52.2 5.3 1.5\r\n3 52.3 5.4 -2.25", "match", "3", "3", "")]
+        [InlineData("1 52.1 5.2 43.125\n2 52.1 abc 4.5\n", "mismatch", "2", "1", "2 52.1 abc 4.5\n")]
+        public void CheckOfAFlatFileCountsTheLinesThatMatch(string content, string status, string read, string matched, string notMatched)
+        {
+            XElement dc = Check("in.txt", content, RegexGeo, FeatureXML.DataCheck.DataFormat.flatfile);
+
+            Assert.Equal(status, dc.Element("Status").Value);
+            Assert.Equal(read, dc.Element("DataMatch").Element("Count").Element("linesRead").Value);
+            Assert.Equal(matched, dc.Element("DataMatch").Element("Count").Element("linesMatch").Value);
+            Assert.Equal(notMatched, dc.Element("DataMatch").Element("FileLines").Value);
+        }
+
+        [Fact]
+        public void CheckOfAnXmlFileComparesItsSchemaWithTheModuleTemplate()
+        {
+            string template = new FeatureXML.FeatureSchema("<featureset>" + Pt(0, 0) + "</featureset>").ToString();
+            string points = "<PCXFeatures><PCXModule name=\"M\">" + Feature("1", Pt(52, 5, 1)) + Feature("2", Pt(53, 6, 2)) + "</PCXModule></PCXFeatures>";
+            string lines = "<PCXFeatures><PCXModule name=\"M\">" + Feature("1", LineAB("geodetic", 52, 4, 53, 5)) + "</PCXModule></PCXFeatures>";
+
+            XElement match = Check("points.xml", points, template, FeatureXML.DataCheck.DataFormat.xml);
+            XElement mismatch = Check("lines.xml", lines, template, FeatureXML.DataCheck.DataFormat.xml);
+
+            Assert.Equal("match", match.Element("Status").Value);
+            Assert.Equal("mismatch", mismatch.Element("Status").Value);
+        }
+
+        [Theory]
+        [InlineData(1, true, false, false)]
+        [InlineData(2, false, true, false)]
+        [InlineData(3, true, false, true)]
+        [InlineData(4, true, true, false)]
+        [InlineData(5, true, true, true)]
+        public void CreateFilesWritesTheBatchAndFeatureFiles(int option, bool batchFile, bool featureFile, bool emptyInput)
+        {
+            string batch = Batch(603, Step(Feature("L", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0)), Crs()), createFiles: option);
+
+            XElement output = XElement.Parse(Run(batch)).Element("output");
+
+            Assert.Equal(batchFile, output.Element("BatchFile") != null);
+            Assert.Equal(featureFile, output.Element("FeatureFile") != null);
+            if (batchFile)
+            {
+                XElement saved = XElement.Load(output.Element("BatchFile").Value);
+                Assert.Equal("0", saved.Element("batch").Element("batchflags").Element("createFiles").Value);
+                Assert.Equal(emptyInput, !saved.Element("step").Element("input").HasElements);
+            }
+            if (featureFile)
+            {
+                XElement saved = XElement.Load(output.Element("FeatureFile").Value);
+                Assert.Equal("L", saved.Element("PCXModule").Element("PCXFeature").Element("featureID").Value);
+            }
+            Assert.Empty(Directory.GetFiles(dir, "Sessions_*.xml"));
+        }
+
+        [Fact]
+        public void SessionLogKeepsTheActionsOfEachSession()
+        {
+            string batch = Batch(603, Step(Feature("L", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0)), Crs()));
+            Guid session = Guid.NewGuid();
+            var bpc = new BatchProcessControl.BatchProcessControl();
+
+            bpc.BatchProcessPCTrans(session, new Uri(dir), batch);
+            new BatchProcessControl.BatchProcessControl().BatchProcessPCTrans(session, new Uri(dir), batch);
+            new BatchProcessControl.BatchProcessControl().BatchProcessPCTrans(Guid.NewGuid(), new Uri(dir), batch);
+
+            XElement log = XElement.Load(Path.Combine(dir, "Sessions_" + DateTime.Now.ToString("yyyyMMdd") + ".xml"));
+            List<XElement> sessions = log.Elements("session").ToList();
+            Assert.Equal(2, sessions.Count);
+            Assert.Equal(session.ToString(), sessions[0].Element("ID").Value);
+            Assert.Equal(2, sessions[0].Elements("PCTransAction").Count());
+            Assert.Single(sessions[1].Elements("PCTransAction"));
+            Assert.NotNull(sessions[0].Element("PCTransAction").Element("output").Descendants("azimuthAB").FirstOrDefault());
+        }
+
+        [Fact]
+        public void MalformedBatchGivesAnError()
+        {
+            XElement result = XElement.Parse(Run("<PCTransAction><batch><trxCode>101</batch>"));
+
+            Assert.Equal("error", result.Name.LocalName);
+        }
+
+        [Fact]
+        public void UnknownTrxCodeGivesAnEmptyOutput()
+        {
+            XElement result = XElement.Parse(Run(Batch(612, Step(Feature("L", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0)), Crs()))));
+
+            Assert.False(result.Element("output").HasElements);
+        }
     }
 }
