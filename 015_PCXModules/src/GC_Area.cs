@@ -151,29 +151,29 @@ namespace PCXModules.ModuleView
                         
                         UpdateView(true);
                         
-                        notify("Batch", "", output, NotificationDisplay.severity.notice);
+                        notify("Batch", "", output, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BR.IsBatchFile())
                         {
-                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.notice);
+                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
 
                         if (BR.IsFeatureFile())
                         {
-                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.notice);
+                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationDisplay.severity.warning);
+                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", NotificationDisplay.severity.warning);
+                notify("Batch", ex.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -423,7 +423,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Area", " ", "No proper input value", NotificationDisplay.severity.warning);
+                notify("Area", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -439,7 +439,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Area", " ", "No proper input value", NotificationDisplay.severity.warning);
+                notify("Area", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

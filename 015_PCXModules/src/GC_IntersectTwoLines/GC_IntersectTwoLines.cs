@@ -154,14 +154,14 @@ namespace PCXModules.ModuleView
                             action = "Batch process done.";
 
                         UpdateView(true);
-                        notify("Batch", "", action, NotificationDisplay.severity.info);
+                        notify("Batch", "", action, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         if (result.IsFeatureFile())
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                     }
                 }
                 else

@@ -196,29 +196,29 @@ namespace PCXModules.ModuleView
 
                         UpdateView(dstOnly: true);
 
-                        notify("Batch", "", actionMessage, NotificationDisplay.severity.Info);
+                        notify("Batch", "", actionMessage, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BR.IsBatchFile())
                         {
-                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.Info);
+                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
 
                         if (BR.IsFeatureFile())
                         {
-                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.Info);
+                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationDisplay.severity.Alert);
+                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception e)
             {
-                notify("Batch", e.Message, "Batch result", NotificationDisplay.severity.Alert);
+                notify("Batch", e.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -810,7 +810,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("InversetGeodeticProblem", " ", "No proper input value", NotificationDisplay.severity.Alert);
+                notify("InversetGeodeticProblem", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

@@ -123,9 +123,9 @@ namespace PCXModules.ModuleView
                     }
                 }
                 else
-                    notify("Batch", batch.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Critical);
+                    notify("Batch", batch.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
-            catch (Exception ex) { notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Critical); }
+            catch (Exception ex) { notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error); }
         }
 
         public override void GetViewDataObject()
@@ -277,7 +277,7 @@ namespace PCXModules.ModuleView
             if (pcxPoint != null)
                 StoreFeatureToDB(pcxPoint, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("DirectGeodeticProblem", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Critical);
+                notify("DirectGeodeticProblem", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
@@ -287,7 +287,7 @@ namespace PCXModules.ModuleView
             if (pcxPoint != null)
                 UpdateFeature(pcxPoint, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("DirectGeodeticProblem", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Critical);
+                notify("DirectGeodeticProblem", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -386,7 +386,7 @@ namespace PCXModules.ModuleView
             if (pcxPoint != null)
                 StoreFeatureToDB(pcxPoint, vdObject.DestinationDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("DirectGeodeticProblem", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Critical);
+                notify("DirectGeodeticProblem", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void DstPanel_UpdatePOI(object sender, EventArgs e)
@@ -396,7 +396,7 @@ namespace PCXModules.ModuleView
             if (pcxPoint != null)
                 UpdateFeature(pcxPoint, vdObject.DestinationDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("DirectGeodeticProblem", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Critical);
+                notify("DirectGeodeticProblem", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void DstField_CBpointAction(object sender, CBAttrib e)
@@ -520,7 +520,7 @@ namespace PCXModules.ModuleView
             if (LoggedCalculation)
                 UpdateView(true);
             else
-                notify("DirectGeodeticProblem", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Critical);
+                notify("DirectGeodeticProblem", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
 

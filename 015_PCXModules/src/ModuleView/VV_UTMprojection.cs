@@ -173,28 +173,28 @@ namespace PCXModules.ModuleView
                             msg = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", msg, NotificationDisplay.severity.blue);
+                        notify("Batch", "", msg, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (batch.IsBatchFile())
                         {
-                            notify("Batch", batch.BatchFile(), "create file", NotificationDisplay.severity.blue);
+                            notify("Batch", batch.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (batch.IsFeatureFile())
                         {
-                            notify("Batch", batch.FeatureFile(), "create file", NotificationDisplay.severity.blue);
+                            notify("Batch", batch.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    this.notify("Batch", batch.BatchError(), "Error in Batch", NotificationDisplay.severity.red);
+                    this.notify("Batch", batch.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception ex)
             {
-                this.notify("Batch", ex.Message, "Batch result", NotificationDisplay.severity.red);
+                this.notify("Batch", ex.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -631,7 +631,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("UTM Projection", " ", "No proper input value", NotificationDisplay.severity.red);
+                notify("UTM Projection", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
         /// <summary>
@@ -653,7 +653,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("UTM Projection", " ", "No proper input value", NotificationDisplay.severity.red);
+                notify("UTM Projection", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
         /// <summary>
@@ -812,7 +812,7 @@ namespace PCXModules.ModuleView
                 }
                 else
                 {
-                    notify("UTM Projection", " ", "No proper output value", NotificationDisplay.severity.red);
+                    notify("UTM Projection", " ", "No proper output value", NotificationDisplay.severity.error);
                 }
             }
            /// <summary>
@@ -834,7 +834,7 @@ namespace PCXModules.ModuleView
                 }
                 else
                 {
-                    notify("UTM Projection", " ", "No proper output value", NotificationDisplay.severity.red);
+                    notify("UTM Projection", " ", "No proper output value", NotificationDisplay.severity.error);
                 }
             }
             /// <summary>
@@ -1160,7 +1160,7 @@ namespace PCXModules.ModuleView
                 }
                 else
                 {
-                    notify("UTM Projection", " ", "No proper input value", NotificationDisplay.severity.red);
+                    notify("UTM Projection", " ", "No proper input value", NotificationDisplay.severity.error);
                 }
             }
 

@@ -58,8 +58,8 @@ namespace PCTrans.Base
     private void FFBrowserDefaults()
     {
       FileBrowser.Visibility = System.Windows.Visibility.Visible;
-      FolderMode = GeneralUserControls.FileExplorer.FileExplorerMode.Text_files_only;
-      FileMode = GeneralUserControls.FileExplorer.FileExplorerMode.Files_only;
+      FolderMode = GeneralUserControls.FileExplorer.FileExplorerMode.Folders;
+      FileMode = GeneralUserControls.FileExplorer.FileExplorerMode.FileSelectOK;
       FileBrowser.MaskForFiles = "*.*";
       _startPath = "C:\\";
     }

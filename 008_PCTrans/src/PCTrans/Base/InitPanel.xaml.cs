@@ -61,7 +61,7 @@ namespace PCTrans.Base
 
         private void SetFolderBrowser()
         {
-            FolderBrowser.ExplorerMode = FileExplorer.FileExplorerMode.FolderSelection;
+            FolderBrowser.ExplorerMode = FileExplorer.FileExplorerMode.FoldersSelectOK;
             startPath = FolderBrowser.SelectedPath;
             FolderBrowser.LoadTreeView(startPath);
         }
@@ -175,7 +175,7 @@ namespace PCTrans.Base
         {
             if (this.Notifying != null)
             {
-                Notification notice = new Notification("Initialization", NotificationDisplay.severity.ALERT)
+                Notification notice = new Notification("Initialization", NotificationDisplay.severity.warning)
                 {
                     Message = message,
                     Expand = true

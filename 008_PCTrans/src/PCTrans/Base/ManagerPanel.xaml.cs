@@ -132,7 +132,7 @@ namespace PCTrans.Base
                 this.txtbxUN.Text = String.Empty;
                 this.txtbxUP.Text = String.Empty;
             }
-            else { this.SystemIsBusy("User selection changed", "User name not Allowed!", NotificationDisplay.severity.ALERT); }
+            else { this.SystemIsBusy("User selection changed", "User name not Allowed!", NotificationDisplay.severity.warning); }
         }
 
         #endregion
@@ -203,7 +203,7 @@ namespace PCTrans.Base
                             PCXLibrary.Defaults prefs = new PCXLibrary.Defaults(this.administration.pcxDL.CollectPreferencesData(selectedUser, false, false), selectedUser);
                             if (prefs.ErrorMessage.Length > 0)
                             {
-                                this.SystemIsBusy("User selection changed", prefs.ErrorMessage, NotificationDisplay.severity.ALERT);
+                                this.SystemIsBusy("User selection changed", prefs.ErrorMessage, NotificationDisplay.severity.warning);
                             }
                             else
                             {
@@ -227,7 +227,7 @@ namespace PCTrans.Base
                 PCXLibrary.Defaults prefs = new PCXLibrary.Defaults(this.administration.pcxDL.CollectPreferencesData(selectedUser, true, false), selectedUser);
                 if (prefs.ErrorMessage.Length > 0)
                 {
-                    this.SystemIsBusy("AnonymousUser selection changed", prefs.ErrorMessage, NotificationDisplay.severity.ALERT);
+                    this.SystemIsBusy("AnonymousUser selection changed", prefs.ErrorMessage, NotificationDisplay.severity.warning);
                 }
                 else
                 {

@@ -290,7 +290,7 @@ namespace PCTrans
 
         private void FatalError(int startuplevel)
         {
-            Notification note = new Notification("Initializing ", NotificationDisplay.severity.Fatal);
+            Notification note = new Notification("Initializing ", NotificationDisplay.severity.fatal);
             note.Message = "No proper config file found.";
             note.Expand = true;
             if (startuplevel == 2)
@@ -300,7 +300,7 @@ namespace PCTrans
 
         private void LogInError(bool AnonymousIn = false)
         {
-            Notification note = new Notification("System", NotificationDisplay.severity.Fatal);
+            Notification note = new Notification("System", NotificationDisplay.severity.fatal);
             if (AnonymousIn)
                 note.Message = "Anonymous not allowed in LogIn mode";
             else

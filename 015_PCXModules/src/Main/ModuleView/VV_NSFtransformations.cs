@@ -108,14 +108,14 @@ namespace PCXModules.ModuleView
                         {
                             ActionResult = "Batch process done.";
                         }
-                        notify("Batch", "", ActionResult, NotificationDisplay.severity.info);
+                        notify("Batch", "", ActionResult, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BR.IsBatchFile())
-                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.information);
                         if (BR.IsFeatureFile())
-                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.information);
                     }
                 }
                 else

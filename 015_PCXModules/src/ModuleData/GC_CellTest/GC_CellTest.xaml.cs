@@ -114,27 +114,27 @@ namespace PCXModules.ModuleView
                         {
                             logMsg = "Batch process done.";
                         }
-                        notify("Batch", "", logMsg, Display.severity.INFO);
+                        notify("Batch", "", logMsg, Display.severity.information);
                     }
                     else
                     {
                         if (bR.IsBatchFile())
                         {
-                            notify("Batch", bR.BatchFile(), "create file", Display.severity.INFO);
+                            notify("Batch", bR.BatchFile(), "create file", Display.severity.information);
                         }
                         if (bR.IsFeatureFile())
                         {
-                            notify("Batch", bR.FeatureFile(), "create file", Display.severity.INFO);
+                            notify("Batch", bR.FeatureFile(), "create file", Display.severity.information);
                         }
                     }
                 }
                 else {
-                    notify("Batch", bR.BatchError(), "Error in Batch", Display.severity.FAULT);
+                    notify("Batch", bR.BatchError(), "Error in Batch", Display.severity.error);
                 }
             }
             catch (Exception xbatch)
             {
-                notify("Batch", xbatch.Message, "Batch result", Display.severity.FAULT);
+                notify("Batch", xbatch.Message, "Batch result", Display.severity.error);
 
             }
         }
@@ -308,7 +308,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Point in Polygon?", " ", "No proper input value", Display.severity.FAULT);
+                notify("Point in Polygon?", " ", "No proper input value", Display.severity.error);
             }
         }
 
@@ -322,7 +322,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Point in Polygon?", " ", "No proper input value", Display.severity.FAULT);
+                notify("Point in Polygon?", " ", "No proper input value", Display.severity.error);
             }
         }
 
@@ -512,7 +512,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("CellTest", " ", "something wrong", Display.severity.FAULT);
+                notify("CellTest", " ", "something wrong", Display.severity.error);
             }
         }
 

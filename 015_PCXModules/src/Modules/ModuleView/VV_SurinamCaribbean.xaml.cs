@@ -173,21 +173,21 @@ namespace PCXModules.ModuleView {
                             noFile = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", noFile, severity.Info);
+                        notify("Batch", "", noFile, severity.information);
                     } else {
                         //  Batch files created.
                         if (result.IsBatchFile()) {
-                            notify("Batch", result.BatchFile(), "create file", severity.Info);
+                            notify("Batch", result.BatchFile(), "create file", severity.information);
                         }
                         if (result.IsFeatureFile()) {
-                            notify("Batch", result.FeatureFile(), "create file", severity.Info);
+                            notify("Batch", result.FeatureFile(), "create file", severity.information);
                         }
                     }
                 } else {
                     //  Error(s) in batch process.
-                    notify("Batch", result.BatchError(), "Error in Batch", severity.Critical);
+                    notify("Batch", result.BatchError(), "Error in Batch", severity.error);
                 }
-            } catch (Exception exp) { notify("Batch", exp.Message, "Batch result", severity.Critical); }
+            } catch (Exception exp) { notify("Batch", exp.Message, "Batch result", severity.error); }
         }
 
         public override void GetViewDataObject() {
@@ -328,7 +328,7 @@ namespace PCXModules.ModuleView {
             if (storeFeature != null) {
                 StoreFeatureToDB(storeFeature, datumInUse(), Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             } else {
-                notify("SuriCarib Projection", " ", "No proper input value", severity.Critical);
+                notify("SuriCarib Projection", " ", "No proper input value", severity.error);
             }
         }
 
@@ -341,7 +341,7 @@ namespace PCXModules.ModuleView {
             if (updateFeature != null) {
                 UpdateFeature(updateFeature, datumInUse(), Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             } else {
-                notify("SuriCarib Projection", " ", "No proper input value", severity.Critical);
+                notify("SuriCarib Projection", " ", "No proper input value", severity.error);
             }
         }
 
@@ -721,7 +721,7 @@ namespace PCXModules.ModuleView {
             if (destinationFeature != null) {
                 StoreFeatureToDB(destinationFeature, datumInUse(true), Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             } else {
-                notify("SuriCarib Projection", " ", "No proper output value", severity.Critical);
+                notify("SuriCarib Projection", " ", "No proper output value", severity.error);
             }
         }
 
@@ -731,7 +731,7 @@ namespace PCXModules.ModuleView {
             if (destinationFeature != null) {
                 UpdateFeature(destinationFeature, datumInUse(true), Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             } else {
-                notify("SuriCarib Projection", " ", "No proper output value", severity.Critical);
+                notify("SuriCarib Projection", " ", "No proper output value", severity.error);
             }
         }
 
@@ -1140,7 +1140,7 @@ namespace PCXModules.ModuleView {
             if (successVal) {
                 UpdateView(true);
             } else {
-                notify(Module.Name + " Projection", " ", "No proper input value", severity.Critical);
+                notify(Module.Name + " Projection", " ", "No proper input value", severity.error);
             } 
         }
 

@@ -152,28 +152,28 @@ namespace PCXModules.ModuleView
                             message = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", message, NotificationDisplay.severity.Info);
+                        notify("Batch", "", message, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.Info);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (result.IsFeatureFile())
                         {
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.Info);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.Error);
+                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", NotificationDisplay.severity.Error);
+                notify("Batch", ex.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -358,7 +358,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Geos Astronomy", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Geos Astronomy", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
@@ -371,7 +371,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Geos Astronomy", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Geos Astronomy", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -423,7 +423,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Geos Astronomy", " ", "No proper output value", NotificationDisplay.severity.Error);
+                notify("Geos Astronomy", " ", "No proper output value", NotificationDisplay.severity.error);
             }
         }
         private void DstPanel_UpdatePOI(object sender, EventArgs e)
@@ -436,7 +436,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Geos Astronomy", " ", "No proper output value", NotificationDisplay.severity.Error);
+                notify("Geos Astronomy", " ", "No proper output value", NotificationDisplay.severity.error);
             }
         }
         private void DstGeoField_CBpointAction(object sender, CBAttrib e)
@@ -726,7 +726,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Geos Astronomy", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Geos Astronomy", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

@@ -206,17 +206,17 @@ namespace PCXModules.ModuleView
 
                         UpdateView(dstOnly:true);
 
-                        notify("Batch", "", msg, NotificationDisplay.severity.info);
+                        notify("Batch", "", msg, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (myresult.IsBatchFile())
                         {
-                            notify("Batch", myresult.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", myresult.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (myresult.IsFeatureFile())
                         {
-                            notify("Batch", myresult.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", myresult.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }

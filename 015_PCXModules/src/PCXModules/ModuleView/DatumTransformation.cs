@@ -143,28 +143,28 @@ namespace PCXModules.ModuleView
                             message = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", message, NotificationDisplay.severity.Informational);
+                        notify("Batch", "", message, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.Informational);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (result.IsFeatureFile())
                         {
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.Informational);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.Critical);
+                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch(Exception err)
             {
-                notify("Batch", err.Message, "Batch result", NotificationDisplay.severity.Critical);
+                notify("Batch", err.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -325,7 +325,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -340,7 +340,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -455,7 +455,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper ouput value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper ouput value", NotificationDisplay.severity.error);
             }
         }
 
@@ -470,7 +470,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper ouput value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper ouput value", NotificationDisplay.severity.error);
             }
         }
 
@@ -629,7 +629,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

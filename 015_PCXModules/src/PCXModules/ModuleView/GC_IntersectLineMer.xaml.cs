@@ -116,29 +116,29 @@ namespace PCXModules.ModuleView
                         }
 
                         UpdateView(true);
-                        notify("Batch", "", message, NotificationDisplay.severity.info);
+                        notify("Batch", "", message, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
 
                         if (result.IsFeatureFile())
                         {
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.critical);
+                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception Er)
             {
-                notify("Batch", Er.Message, "Batch result", NotificationDisplay.severity.critical);
+                notify("Batch", Er.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -318,7 +318,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -332,7 +332,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -522,7 +522,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper output value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper output value", NotificationDisplay.severity.error);
             }
         }
 
@@ -536,7 +536,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper output value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper output value", NotificationDisplay.severity.error);
             }
         }
 
@@ -710,7 +710,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

@@ -151,22 +151,22 @@ namespace PCXModules.ModuleView
                         }
                         else mssg = "Batch process done.";
                         UpdateView(true);
-                        notify("Batch", "", mssg, severity.INFO);
+                        notify("Batch", "", mssg, severity.information);
                     }
                     else
                     {
-                        if (batchResult1.IsBatchFile()) notify("Batch", batchResult1.BatchFile(), "create file", severity.INFO);
-                        if (batchResult1.IsFeatureFile()) notify("Batch", batchResult1.FeatureFile(), "create file", severity.INFO);
+                        if (batchResult1.IsBatchFile()) notify("Batch", batchResult1.BatchFile(), "create file", severity.information);
+                        if (batchResult1.IsFeatureFile()) notify("Batch", batchResult1.FeatureFile(), "create file", severity.information);
                     }
                 }
                 else
                 {
-                    notify("Batch", batchResult1.BatchError(), "Error in Batch", severity.ERROR);
+                    notify("Batch", batchResult1.BatchError(), "Error in Batch", severity.error);
                 }
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", severity.ERROR);
+                notify("Batch", ex.Message, "Batch result", severity.error);
             }
         }
         public override void GetViewDataObject()
@@ -508,7 +508,7 @@ namespace PCXModules.ModuleView
             if (feature != null)
                 StoreFeatureToDB(feature, vdObject.SourceGeoDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("MagneticVariation", " ", "No proper input value", severity.ERROR);
+                notify("MagneticVariation", " ", "No proper input value", severity.error);
         }
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
         {
@@ -517,7 +517,7 @@ namespace PCXModules.ModuleView
             if (feature != null)
                 UpdateFeature(feature, vdObject.SourceGeoDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("MagneticVariation", " ", "No proper input value", severity.ERROR);
+                notify("MagneticVariation", " ", "No proper input value", severity.error);
         }
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
         {
@@ -667,10 +667,10 @@ namespace PCXModules.ModuleView
                 if (GetWMMValues(WGS84Point, vdObject.PointOfTime))
                     UpdateView(true);
                 else
-                    notify("MagneticVariation", " ", "Model to use Unknown", severity.ERROR);
+                    notify("MagneticVariation", " ", "Model to use Unknown", severity.error);
             }
             else
-                notify("MagneticVariation", " ", "No proper input value", severity.ERROR);
+                notify("MagneticVariation", " ", "No proper input value", severity.error);
         }
         private double[] GetWGS84PointFromGeoInput()
         {

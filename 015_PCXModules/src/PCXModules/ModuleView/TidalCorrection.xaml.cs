@@ -104,19 +104,19 @@ namespace PCXModules.ModuleView
                             rt = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", rt, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.success);
+                        notify("Batch", "", rt, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
                             notify("Batch", result.BatchFile(), "create file",
-                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.success);
+                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                         if (result.IsFeatureFile())
                         {
                             notify("Batch", result.FeatureFile(), "create file",
-                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.success);
+                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }

@@ -117,15 +117,15 @@ namespace PCXModules.ModuleView
                             msg = "Batch process done.";
 
                         UpdateView(true);
-                        notify("Batch", "", msg, NotificationDisplay.severity.info);
+                        notify("Batch", "", msg, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BR.IsBatchFile())
-                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.information);
 
                         if (BR.IsFeatureFile())
-                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.information);
                     }
                 }
                 else

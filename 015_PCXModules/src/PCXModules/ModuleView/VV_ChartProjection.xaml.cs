@@ -124,28 +124,28 @@ namespace PCXModules.ModuleView
                             logMessage = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", logMessage, NotificationCentre.NotificationDisplay.severity.ok);
+                        notify("Batch", "", logMessage, NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BR.IsBatchFile())
                         {
-                            notify("Batch", BR.BatchFile(), "create file", NotificationCentre.NotificationDisplay.severity.ok);
+                            notify("Batch", BR.BatchFile(), "create file", NotificationCentre.NotificationDisplay.severity.information);
                         }
                         if (BR.IsFeatureFile())
                         {
-                            notify("Batch", BR.FeatureFile(), "create file", NotificationCentre.NotificationDisplay.severity.ok);
+                            notify("Batch", BR.FeatureFile(), "create file", NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationCentre.NotificationDisplay.severity.warning);
+                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             catch (System.Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Batch", ex.Message, "Batch result", NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -447,7 +447,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Chart Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Chart Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -466,7 +466,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Chart Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Chart Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -824,7 +824,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Chart Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Chart Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -843,7 +843,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Chart Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Chart Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -1062,7 +1062,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Chart Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Chart Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 

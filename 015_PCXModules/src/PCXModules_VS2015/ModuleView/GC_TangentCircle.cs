@@ -167,12 +167,12 @@ namespace PCXModules.ModuleView
                 }
                 else
                 {
-                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationDisplay.severity.critical);
+                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception E)
             {
-                notify("Batch", E.Message, "Batch result", NotificationDisplay.severity.critical);
+                notify("Batch", E.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -399,7 +399,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.error);
                 return;
             }
         }
@@ -420,7 +420,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.error);
                 return;
             }
         }
@@ -590,7 +590,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.error);
                 return;
             }
         }
@@ -611,7 +611,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.error);
                 return;
             }
         }
@@ -879,7 +879,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Tangent Circle", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

@@ -183,19 +183,19 @@ namespace PCXModules.ModuleView
                         }
                         this.UpdateView(true);
                         this.notify("Batch", "", log, 
-                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (res.IsBatchFile())
                         {
                             this.notify("Batch", res.BatchFile(), "create file",
-                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                         if (res.IsFeatureFile())
                         {
                             this.notify("Batch", res.FeatureFile(), "create file",
-                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                                GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
 
                     }
@@ -203,13 +203,13 @@ namespace PCXModules.ModuleView
                 else
                 {//There is a problem
                     this.notify("Batch", res.BatchError(), "Error in Batch",
-                        GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                        GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             catch (Exception e)
             {
                 this.notify("Batch", e.Message, "Batch result",
-                    GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                    GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }     
 
@@ -447,7 +447,7 @@ namespace PCXModules.ModuleView
             else
             {
                 notify("RDNAP Projection", " ", "No proper input value",
-                   GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                   GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -469,7 +469,7 @@ namespace PCXModules.ModuleView
             else
             {
                 notify("RDNAP Projection", " ", "No proper input value",
-                   GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                   GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
         //Filter Inputpoints
@@ -631,7 +631,7 @@ namespace PCXModules.ModuleView
             else
             {
                 notify("RDNAP Projection", " ", "No proper output value",
-                   GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                   GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -655,7 +655,7 @@ namespace PCXModules.ModuleView
             else
             {
                 notify("RDNAP Projection", " ", "No proper output value",
-                   GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                   GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
         
@@ -947,7 +947,7 @@ namespace PCXModules.ModuleView
             else
             {
                 this.notify("RDNAP Projection", " ", "No proper input value",
-                            GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                            GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -1067,7 +1067,7 @@ namespace PCXModules.ModuleView
             else
             {
                 this.notify("RDNAP Projection", " ", "No proper input value", 
-                            GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                            GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 

@@ -140,7 +140,7 @@ namespace PCXModules.ModuleView
         /// </summary>
         public void notifyStartBatchError()
         {
-            notify(this.ActionHeader, " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+            notify(this.ActionHeader, " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace PCXModules.ModuleView
             log = new GeneralUserControls.NotificationCentre.Notification(field, sev);
             log.Message = Errormessage + " " + Explainmessage;
             log.Expand = true;
-            if (sev != GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error)
+            if (sev != GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error)
                 log.Expand = false;
 
             if (Notifying != null)
@@ -389,8 +389,8 @@ namespace PCXModules.ModuleView
             {                            
                 GeneralUserControls.FileExplorerSet set = new GeneralUserControls.FileExplorerSet();
                 set.Mask = "dat;txt";
-                set.FileModus = GeneralUserControls.FileExplorer.FileExplorerMode.File;
-                set.FolderModus = GeneralUserControls.FileExplorer.FileExplorerMode.List;
+                set.FileModus = GeneralUserControls.FileExplorer.FileExplorerMode.FileSelectOK;
+                set.FolderModus = GeneralUserControls.FileExplorer.FileExplorerMode.Folders;
                 set.RootFolder = null;
                 set.Tag = "IFF";
 
@@ -415,8 +415,8 @@ namespace PCXModules.ModuleView
             {
                 GeneralUserControls.FileExplorerSet set = new GeneralUserControls.FileExplorerSet();
                 set.Mask = "xml";
-                set.FileModus = GeneralUserControls.FileExplorer.FileExplorerMode.File;
-                set.FolderModus = GeneralUserControls.FileExplorer.FileExplorerMode.List;
+                set.FileModus = GeneralUserControls.FileExplorer.FileExplorerMode.FileSelectOK;
+                set.FolderModus = GeneralUserControls.FileExplorer.FileExplorerMode.Folders;
                 set.RootFolder = null;
                 set.Tag = "IXML";
 
@@ -443,8 +443,8 @@ namespace PCXModules.ModuleView
             {
                 GeneralUserControls.FileExplorerSet set = new GeneralUserControls.FileExplorerSet();
                 set.Mask = "";
-                set.FileModus = GeneralUserControls.FileExplorer.FileExplorerMode.ClosedNewFile;
-                set.FolderModus = GeneralUserControls.FileExplorer.FileExplorerMode.TreeClosedNewFolder;
+                set.FileModus = GeneralUserControls.FileExplorer.FileExplorerMode.CreateFileSelectOK;
+                set.FolderModus = GeneralUserControls.FileExplorer.FileExplorerMode.CreateFolder;
                 set.RootFolder = null;
                 set.Tag = "out";
 
@@ -468,8 +468,8 @@ namespace PCXModules.ModuleView
             {
                 GeneralUserControls.FileExplorerSet set = new GeneralUserControls.FileExplorerSet();
                 set.Mask = "";
-                set.FileModus = GeneralUserControls.FileExplorer.FileExplorerMode.ClosedNewFile;
-                set.FolderModus = GeneralUserControls.FileExplorer.FileExplorerMode.TreeClosedNewFolder;
+                set.FileModus = GeneralUserControls.FileExplorer.FileExplorerMode.CreateFileSelectOK;
+                set.FolderModus = GeneralUserControls.FileExplorer.FileExplorerMode.CreateFolder;
                 set.RootFolder = null;
                 set.Tag = "exp";
 
@@ -887,7 +887,7 @@ namespace PCXModules.ModuleView
 
                 if (message.Contains("<error>"))
                 {
-                    notify(this.ActionHeader, message, "on create POI input file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                    notify(this.ActionHeader, message, "on create POI input file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             #endregion

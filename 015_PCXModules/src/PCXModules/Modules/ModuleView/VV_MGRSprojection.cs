@@ -211,28 +211,28 @@ namespace PCXModules.ModuleView
                         }
 
                         UpdateView(true);   // only change the destination
-                        notify("Batch", "", message, NotificationDisplay.severity.INFO);
+                        notify("Batch", "", message, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.INFO);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (result.IsFeatureFile())
                         {
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.INFO);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.CRITICAL);
+                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception e)
             {
-                notify("Batch", e.Message, "Batch result", NotificationDisplay.severity.CRITICAL);
+                notify("Batch", e.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -659,7 +659,7 @@ namespace PCXModules.ModuleView
             if (pcxPOIfeature != null)
                 StoreFeatureToDB(pcxPOIfeature, poiDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
@@ -672,7 +672,7 @@ namespace PCXModules.ModuleView
             if (pcxPOIfeature != null)
                 UpdateFeature(pcxPOIfeature, poiDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -860,7 +860,7 @@ namespace PCXModules.ModuleView
             if (pcxPOIfeature != null)
                 StoreFeatureToDB(pcxPOIfeature, poiDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("MGRSprojection", " ", "No proper output value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper output value", NotificationDisplay.severity.error);
         }
 
         private void DstPanel_UpdatePOI(object sender, EventArgs e)
@@ -873,7 +873,7 @@ namespace PCXModules.ModuleView
             if (pcxPOIfeature != null)
                 UpdateFeature(pcxPOIfeature, poiDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("MGRSprojection", " ", "No proper output value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper output value", NotificationDisplay.severity.error);
         }
 
         private void DstMgrsField_CBCopyPaste(object sender, CBAttrib e)
@@ -1245,7 +1245,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

@@ -188,29 +188,29 @@ namespace PCXModules.ModuleView
                         }
 
                         this.UpdateView(true);
-                        this.notify("Batch", string.Empty, info, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Log);
+                        this.notify("Batch", string.Empty, info, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
-                            this.notify("Batch", result.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Log);
+                            this.notify("Batch", result.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
 
                         if (result.IsFeatureFile())
                         {
-                            this.notify("Batch", result.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Log);
+                            this.notify("Batch", result.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    this.notify("Batch", result.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                    this.notify("Batch", result.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             catch (Exception ex)
             {
-                this.notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                this.notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
         #endregion
@@ -665,7 +665,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                this.notify("Transformation", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                this.notify("Transformation", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -679,7 +679,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                this.notify("Transformation", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                this.notify("Transformation", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -699,7 +699,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                this.notify("Transformation", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                this.notify("Transformation", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -713,7 +713,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                this.notify("Transformation", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                this.notify("Transformation", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -1783,7 +1783,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                this.notify("Transformation", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                this.notify("Transformation", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 

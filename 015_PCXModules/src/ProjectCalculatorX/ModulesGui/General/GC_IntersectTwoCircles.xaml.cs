@@ -143,14 +143,14 @@ namespace PCXModules.ModuleView
                         }
                         
                         UpdateView(true);
-                        notify("Batch", "", actionLogMessage, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                        notify("Batch", "", actionLogMessage, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (Result.IsBatchFile())
-                            notify("Batch", Result.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                            notify("Batch", Result.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         if (Result.IsFeatureFile())
-                            notify("Batch", Result.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                            notify("Batch", Result.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                 }
                 else

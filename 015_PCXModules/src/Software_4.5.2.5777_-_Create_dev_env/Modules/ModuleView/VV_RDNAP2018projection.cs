@@ -162,29 +162,29 @@ namespace PCXModules.ModuleView
                             resMessage = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", resMessage, NotificationCentre.NotificationDisplay.severity.info);
+                        notify("Batch", "", resMessage, NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BRes.IsBatchFile())
                         {
-                            notify("Batch", BRes.BatchFile(), "create file", NotificationCentre.NotificationDisplay.severity.info);
+                            notify("Batch", BRes.BatchFile(), "create file", NotificationCentre.NotificationDisplay.severity.information);
                         }
 
                         if (BRes.IsFeatureFile())
                         {
-                            notify("Batch", BRes.FeatureFile(), "create file", NotificationCentre.NotificationDisplay.severity.info);
+                            notify("Batch", BRes.FeatureFile(), "create file", NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", BRes.BatchError(), "Error in Batch", NotificationCentre.NotificationDisplay.severity.critical);
+                    notify("Batch", BRes.BatchError(), "Error in Batch", NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             catch (Exception e)
             {
-                notify("Batch", e.Message, "Batch result", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("Batch", e.Message, "Batch result", NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -401,7 +401,7 @@ namespace PCXModules.ModuleView
             if (bp1Feature != null)
                 StoreFeatureToDB(bp1Feature, Datum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("RDNAP2018 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP2018 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
@@ -416,7 +416,7 @@ namespace PCXModules.ModuleView
             if (bp1Feature != null)
                 UpdateFeature(bp1Feature, Datum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("RDNAP2018 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP2018 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -559,7 +559,7 @@ namespace PCXModules.ModuleView
             if (bp3Feature != null)
                 StoreFeatureToDB(bp3Feature, Datum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("RDNAP18 Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP18 Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void DstPanel_UpdatePOI(object sender, EventArgs e)
@@ -574,7 +574,7 @@ namespace PCXModules.ModuleView
             if (bp3Feature != null)
                 UpdateFeature(bp3Feature, Datum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("RDNAP18 Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP18 Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         void bp3_ChangeDatum(object sender, System.EventArgs e)
@@ -806,7 +806,7 @@ namespace PCXModules.ModuleView
                 UpdateView(true);
             }
             else
-                notify("RDNAP18 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP18 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
         }
         /// calculates: CRS transformation  >  RD2018
         /// no geoid correction, no baseYear handling
@@ -834,7 +834,7 @@ namespace PCXModules.ModuleView
                 UpdateView(true);
             }
             else
-                notify("RDNAP18 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP18 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         /// <summary>

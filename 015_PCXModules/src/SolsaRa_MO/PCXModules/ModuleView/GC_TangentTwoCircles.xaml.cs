@@ -190,30 +190,30 @@ namespace PCXModules.ModuleView
                         }
 
                         UpdateView(true);
-                        notify("Batch", "", msg, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.INFORMATION);
+                        notify("Batch", "", msg, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         // log file to user in event queue
                         if (jsonResult.IsBatchFile())
                         {
-                            notify("Batch", jsonResult.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.INFORMATION);
+                            notify("Batch", jsonResult.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                         // log file to user in event queue
                         if (jsonResult.IsFeatureFile())
                         {
-                            notify("Batch", jsonResult.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.INFORMATION);
+                            notify("Batch", jsonResult.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", jsonResult.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                    notify("Batch", jsonResult.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
         #endregion
@@ -505,7 +505,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -520,7 +520,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -710,7 +710,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -725,7 +725,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -1000,7 +1000,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 

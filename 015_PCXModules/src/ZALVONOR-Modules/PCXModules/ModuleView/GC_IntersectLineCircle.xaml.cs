@@ -132,24 +132,24 @@ namespace PCXModules.ModuleView
 
                         UpdateView(true);
 
-                        notify("Batch", "", msgSessionFile, NotificationDisplay.severity.Info);
+                        notify("Batch", "", msgSessionFile, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BatchResult.IsBatchFile())
-                            notify("Batch", BatchResult.BatchFile(), "create file", NotificationDisplay.severity.Info);
+                            notify("Batch", BatchResult.BatchFile(), "create file", NotificationDisplay.severity.information);
 
                         if (BatchResult.IsFeatureFile())
-                            notify("Batch", BatchResult.FeatureFile(), "create file", NotificationDisplay.severity.Info);
+                            notify("Batch", BatchResult.FeatureFile(), "create file", NotificationDisplay.severity.information);
                     }
                 }
                 else
-                    notify("Batch", BatchResult.BatchError(), "Error in Batch", NotificationDisplay.severity.Error);
+                    notify("Batch", BatchResult.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
 
             }
             catch (Exception eParser)
             {
-                notify("Batch", eParser.Message, "Batch result", NotificationDisplay.severity.Error);
+                notify("Batch", eParser.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -373,7 +373,7 @@ namespace PCXModules.ModuleView
             if (POI2EnterHere != null)
                 StoreFeatureToDB(POI2EnterHere, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
@@ -384,7 +384,7 @@ namespace PCXModules.ModuleView
             if (POI2UpdateHere != null)
                 UpdateFeature(POI2UpdateHere, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -553,7 +553,7 @@ namespace PCXModules.ModuleView
             if (POI2EnterHere != null)
                 StoreFeatureToDB(POI2EnterHere, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput2Store);
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel2_UpdatePOI(object sender, EventArgs e)
@@ -564,7 +564,7 @@ namespace PCXModules.ModuleView
             if (POI2UpdateHere != null)
                 UpdateFeature(POI2UpdateHere, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput2Store);
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel2_FilterPOI(object sender, EventArgs e)
@@ -820,7 +820,7 @@ namespace PCXModules.ModuleView
                 UpdateView(true);
             }
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private XElement CreateBatchContent(int FilesToCreate = 0)

@@ -145,17 +145,17 @@ namespace PCXModules.ModuleView
                             str = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", str, NotificationDisplay.severity.info);
+                        notify("Batch", "", str, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (batch.IsBatchFile())
                         {
-                            notify("Batch", batch.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", batch.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (batch.IsFeatureFile())
                         {
-                            notify("Batch", batch.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", batch.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }

@@ -121,18 +121,18 @@ namespace PCXModules.ModuleView
                         }
 
                         this.UpdateView(true);
-                        this.notify("Batch", string.Empty, msg, NotificationDisplay.severity.message);
+                        this.notify("Batch", string.Empty, msg, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (bR.IsBatchFile())
                         {
-                            this.notify("Batch", bR.BatchFile(), "create file", NotificationDisplay.severity.message);
+                            this.notify("Batch", bR.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
 
                         if (bR.IsFeatureFile())
                         {
-                            this.notify("Batch", bR.FeatureFile(), "create file", NotificationDisplay.severity.message);
+                            this.notify("Batch", bR.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }

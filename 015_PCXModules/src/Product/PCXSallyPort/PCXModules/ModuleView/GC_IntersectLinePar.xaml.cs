@@ -136,28 +136,28 @@ namespace PCXModules.ModuleView
                         else
                             strMess = "Batch process done.";
                         UpdateView(true);
-                        notify("Batch", "", strMess, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.notice);
+                        notify("Batch", "", strMess, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (br.IsBatchFile())
                         {
-                            notify("Batch", br.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.notice);
+                            notify("Batch", br.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
 
                         if (br.IsFeatureFile())
                         {
-                            notify("Batch", br.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.notice);
+                            notify("Batch", br.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
 
-                    notify("Batch", br.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                    notify("Batch", br.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -349,7 +349,7 @@ namespace PCXModules.ModuleView
                 StoreFeatureToDB(PF, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             }
             else
-                notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
         /// <summary>
         /// register as FROM to Specific POI collection store
@@ -365,7 +365,7 @@ namespace PCXModules.ModuleView
                 UpdateFeature(PF, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             }
             else
-                notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -539,7 +539,7 @@ namespace PCXModules.ModuleView
                 StoreFeatureToDB(PF, vdObject.SourceDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store); // here PoiSource1Opt is equal to PoiSource 2 Opt to prevent lon/lat in inconvenient DBs                               
             }
             else
-                notify("Intersection Line Parallel", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Intersection Line Parallel", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
         // 
         // register as FROM to Specific Destination POI collection store
@@ -553,7 +553,7 @@ namespace PCXModules.ModuleView
                 UpdateFeature(PF, vdObject.SourceDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             }
             else
-                notify("Intersection Line Parallel", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Intersection Line Parallel", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         //
@@ -733,7 +733,7 @@ namespace PCXModules.ModuleView
                 UpdateView(true);
             }
             else
-               notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+               notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         //

@@ -197,8 +197,8 @@ namespace PCXUserControls
         {
             FileExplorerSet fset = new FileExplorerSet();
             fset.Mask = "*.*";
-            fset.FileModus = FileExplorer.FileExplorerMode.file;
-            fset.FolderModus = FileExplorer.FileExplorerMode.none;
+            fset.FileModus = FileExplorer.FileExplorerMode.FileSelectOK;
+            fset.FolderModus = FileExplorer.FileExplorerMode.Folders;
             fset.RootFolder = string.Empty;
             if (FileBrowser != null) { FileBrowser(this, fset); }
         }
@@ -207,8 +207,8 @@ namespace PCXUserControls
         {
             FileExplorerSet fset = new FileExplorerSet();
             fset.Mask = "MD5;SHA1;SHA256;SHA384;SHA512;txt;dat";
-            fset.FileModus = FileExplorer.FileExplorerMode.file;
-            fset.FolderModus = FileExplorer.FileExplorerMode.none;
+            fset.FileModus = FileExplorer.FileExplorerMode.FileSelectOK;
+            fset.FolderModus = FileExplorer.FileExplorerMode.Folders;
             fset.RootFolder = string.Empty;
             if (FileBrowser != null) { FileBrowser(this, fset); }
         }

@@ -163,7 +163,7 @@ namespace PCTrans.Base
                     dc = new DataCheck(XElement.Parse(returnedDataCheck));
                     if (dc.fileError.Length > 0)
                     {
-                        log = new GeneralUserControls.NotificationCentre.Notification("Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Medium);
+                        log = new GeneralUserControls.NotificationCentre.Notification("Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
                         log.Message = dc.fileError + "probably the service can't reach the input file";
                         log.Expand = true;
                         NotifyMessage(log);
@@ -178,7 +178,7 @@ namespace PCTrans.Base
                         }
                         else
                         {
-                            GeneralUserControls.NotificationCentre.Notification e = new GeneralUserControls.NotificationCentre.Notification("Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Medium); e.Message = "input file does not match feature type";
+                            GeneralUserControls.NotificationCentre.Notification e = new GeneralUserControls.NotificationCentre.Notification("Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning); e.Message = "input file does not match feature type";
                             e.Expand = true;
                             NotifyMessage(e);
                             rslt = 3;
@@ -186,7 +186,7 @@ namespace PCTrans.Base
                     }
                     else if (dc.statusMessage.CompareTo("match") != 0)
                     {
-                        log = new GeneralUserControls.NotificationCentre.Notification("Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Medium);
+                        log = new GeneralUserControls.NotificationCentre.Notification("Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
                         log.Message = dc.statusMessage;
                         log.Expand = true;
                         NotifyMessage(log);
@@ -201,7 +201,7 @@ namespace PCTrans.Base
                 }
                 catch (Exception)
                 {
-                    GeneralUserControls.NotificationCentre.Notification e = new GeneralUserControls.NotificationCentre.Notification("Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Medium);
+                    GeneralUserControls.NotificationCentre.Notification e = new GeneralUserControls.NotificationCentre.Notification("Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
                     e.Message = "something wrong on check data input file " + returnedDataCheck;
                     e.Expand = true;
                     NotifyMessage(e);
@@ -436,7 +436,7 @@ namespace PCTrans.Base
                     this.cbxOption1.SelectedItem = startmodule.Cat.name;
                     if (cbxOption1.SelectedItem == null)
                     {
-                        log = new GeneralUserControls.NotificationCentre.Notification("System", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Medium);
+                        log = new GeneralUserControls.NotificationCentre.Notification("System", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
                         log.Message = "Default main option not active/present.";
                         log.Expand = true;
                         NotifyMessage(log);
@@ -446,7 +446,7 @@ namespace PCTrans.Base
                         this.cbxOption2.SelectedItem = startmodule.Name;
                         if (cbxOption2.SelectedItem == null)
                         {
-                            log = new GeneralUserControls.NotificationCentre.Notification("System", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Medium);
+                            log = new GeneralUserControls.NotificationCentre.Notification("System", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
                             log.Message = "Default sub option not active/present.";
                             log.Expand = true;
                             NotifyMessage(log);
@@ -779,8 +779,8 @@ namespace PCTrans.Base
         {
             FileExplorerSet DVset = new FileExplorerSet();
             DVset.Mask = "";
-            DVset.FileModus = FileExplorer.FileExplorerMode.NoFileSelect;
-            DVset.FolderModus = FileExplorer.FileExplorerMode.ChoseFolder;
+            DVset.FileModus = FileExplorer.FileExplorerMode.Files;
+            DVset.FolderModus = FileExplorer.FileExplorerMode.FoldersSelectOK;
             DVset.ViewFoldersOnly = true;
             DVset.RootFolder = string.Empty;
             DVset.Tag = "set.0"; // reference for the tabstrip
@@ -807,7 +807,7 @@ namespace PCTrans.Base
         private string CreateDB()
         {
             string filename = string.Empty;
-            log = new GeneralUserControls.NotificationCentre.Notification("Set preference options", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Medium);
+            log = new GeneralUserControls.NotificationCentre.Notification("Set preference options", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
             log.Message = "Set preference options.";
             if (txtbxDB.Text.Length == 0)
             {
@@ -1675,8 +1675,8 @@ namespace PCTrans.Base
         {
             FileExplorerSet DVset = new FileExplorerSet();
             DVset.Mask = "";
-            DVset.FileModus = FileExplorer.FileExplorerMode.NoFileSelect;
-            DVset.FolderModus = FileExplorer.FileExplorerMode.ChoseFolder;
+            DVset.FileModus = FileExplorer.FileExplorerMode.Files;
+            DVset.FolderModus = FileExplorer.FileExplorerMode.FoldersSelectOK;
             DVset.ViewFoldersOnly = true;
             DVset.RootFolder = string.Empty;
             DVset.Tag = "set.1"; // reference for the tabstrip
