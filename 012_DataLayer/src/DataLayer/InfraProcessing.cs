@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.IO;
 using System.Xml.Linq;
 using BatchProcessControl;
 using FeatureXML;
@@ -128,7 +129,7 @@ namespace PCXDataLayer
             if (MenuOptionFileName != null && MenuOptionFileName.Length > 0)
             {
                 PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-                UriBuilder builder = new UriBuilder(this.InfraHomeDirectory.LocalPath + "\\" + MenuOptionFileName);
+                UriBuilder builder = new UriBuilder(new Uri(this.InfraHomeDirectory.LocalPath + Path.DirectorySeparatorChar + MenuOptionFileName));
                 builder.Scheme = "file";
                 retVal = infra.CollectStandardData(builder.Uri);
             }
@@ -146,7 +147,7 @@ namespace PCXDataLayer
             if (SectionFileName != null && SectionFileName.Length > 0)
             {
                 PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-                UriBuilder builder = new UriBuilder(this.InfraHomeDirectory.LocalPath + "\\" + SectionFileName);
+                UriBuilder builder = new UriBuilder(new Uri(this.InfraHomeDirectory.LocalPath + Path.DirectorySeparatorChar + SectionFileName));
                 builder.Scheme = "file";
                 retVal = infra.CollectStandardData(builder.Uri);
             }
@@ -161,7 +162,7 @@ namespace PCXDataLayer
         public String CollectRegionDistrictData(String OptionsFileName)
         {
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory.LocalPath + "\\" + OptionsFileName);
+            UriBuilder builder = new UriBuilder(new Uri(this.InfraHomeDirectory.LocalPath + Path.DirectorySeparatorChar + OptionsFileName));
             builder.Scheme = "file";
             return infra.CollectStandardData(builder.Uri);
         }
@@ -254,7 +255,7 @@ namespace PCXDataLayer
         public bool CheckAdmin(String code)
         {
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory.LocalPath);
+            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory);
             builder.Scheme = "file";
 
             return infra.CheckAdmin(builder.Uri, code);
@@ -269,7 +270,7 @@ namespace PCXDataLayer
         public bool CheckUser(String Name, String code)
         {
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory.LocalPath);
+            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory);
             builder.Scheme = "file";
 
             return infra.CheckUser(builder.Uri, Name, code);
@@ -287,7 +288,7 @@ namespace PCXDataLayer
         {
             bool retVal = true;
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory.LocalPath);
+            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory);
             builder.Scheme = "file";
 
             String error = infra.GenerateAdministrator(builder.Uri, name, code, versionID);
@@ -310,7 +311,7 @@ namespace PCXDataLayer
         public bool SaveStatus(bool status)
         {
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory.LocalPath);
+            UriBuilder builder = new UriBuilder(this.InfraHomeDirectory);
             builder.Scheme = "file";
             return infra.SaveStatus(builder.Uri, status);
         }
@@ -350,16 +351,15 @@ namespace PCXDataLayer
         public void GenerateOptionFile(String optionFile, int MenuVersion)
         {
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            String fullpath = String.Format("{0}\\{1}", InfraHomeDirectory.LocalPath, optionFile);
+            String fullpath = String.Format("{0}{1}{2}", InfraHomeDirectory.LocalPath, Path.DirectorySeparatorChar, optionFile);
             Notification note = new Notification("Create Option File", NotificationDisplay.severity.information);
             note.Message = "DataPath: " + fullpath;
-            note.Level = NotificationDisplay.severity.fatal;
             String error = infra.GenerateMenuOptionFile(fullpath, MenuVersion);
             if (error.Length > 0)
             {
                 XElement xError = XElement.Parse(error);
                 note.Message = xError.Value;
-                note.Level = NotificationDisplay.severity.warning;
+                note.Level = NotificationDisplay.severity.fatal;
             }
             NotifyMessage(note);
         }
@@ -372,7 +372,7 @@ namespace PCXDataLayer
         public void GenerateSectionFile(String optionFile)
         {
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            String fullpath = String.Format("{0}\\{1}", InfraHomeDirectory.LocalPath, optionFile);
+            String fullpath = String.Format("{0}{1}{2}", InfraHomeDirectory.LocalPath, Path.DirectorySeparatorChar, optionFile);
             String error = infra.GenerateSectionFile(fullpath, String.Empty);
             if (error.Length > 0)
             {
@@ -405,7 +405,7 @@ namespace PCXDataLayer
         public String CreatePOIDB(String FullFileName, String UserName, String PoiStoreName)
         {
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            UriBuilder builder = new UriBuilder(FullFileName);
+            UriBuilder builder = new UriBuilder(new Uri(FullFileName));
             builder.Scheme = "file";
 
             return infra.CreatePoiDB(builder.Uri, UserName, PoiStoreName);
@@ -466,7 +466,7 @@ namespace PCXDataLayer
         {
             UriBuilder builder = null;
             if (logDirectory.Length > 0)
-                builder = new UriBuilder(InfraHomeDirectory.LocalPath);
+                builder = new UriBuilder(InfraHomeDirectory);
             else
                 builder = new UriBuilder();
 
@@ -489,7 +489,7 @@ namespace PCXDataLayer
         {
             String Result = String.Empty;
             PCTransInfrastructure.PCTransInfrastructure infra = new PCTransInfrastructure.PCTransInfrastructure();
-            UriBuilder builder = new UriBuilder(InfraHomeDirectory.LocalPath);
+            UriBuilder builder = new UriBuilder(InfraHomeDirectory);
             builder.Scheme = "file";
 
             return infra.CollectServices(builder.Uri);
@@ -520,7 +520,7 @@ namespace PCXDataLayer
             UriBuilder builder = null;
             try
             {
-                builder = new UriBuilder(path);
+                builder = new UriBuilder(new Uri(path));
                 builder.Scheme = "file";
             }
             catch (Exception em)
