@@ -109,17 +109,17 @@ namespace PCTrans.Tests
         }
 
         [Theory]
-        [InlineData("Administration", NotificationDisplay.severity.information)]
-        [InlineData("NoSuchFolder", NotificationDisplay.severity.fatal)]   // a data-layer error
-        public void GenerateOptionFileReportsItsOutcome(string folder, NotificationDisplay.severity expected)
+        [InlineData("Administration", "information")]
+        [InlineData("NoSuchFolder", "fatal")]   // a data-layer error
+        public void GenerateOptionFileReportsItsOutcome(string folder, string expected)
         {
             InfraProcessing store = NewStore();
             List<Notification> notes = new List<Notification>();
             store.Notifying += (s, n) => notes.Add(n);
 
             store.GenerateOptionFile(Path.Combine(folder, "menu.xml"), Version);
-            Assert.Equal(expected, notes.Single().Level);
-            Assert.Equal(expected == NotificationDisplay.severity.information, File.Exists(Path.Combine(home, folder, "menu.xml")));
+            Assert.Equal(expected, notes.Single().Level.ToString());
+            Assert.Equal(expected == "information", File.Exists(Path.Combine(home, folder, "menu.xml")));
         }
 
         #region Digest
