@@ -108,6 +108,52 @@ namespace PCTrans.Tests
             Assert.Equal("NL1", XElement.Parse(store.ReadPolygonFile(new Uri(gml))).Element("FeatureMember").Element("ID").Value);
         }
 
+        [Fact]
+        public void CollectsTheDatumRepository()
+        {
+            InfraProcessing store = NewStore();
+            XElement datums = store.CollectRepository("pctrans");
+            Assert.Equal("datums", datums.Name.LocalName);
+            Assert.Equal(16, datums.Elements().Count());
+            Assert.Contains(datums.Elements(), d => d.Element("name").Value == "WGS84");
+
+            XElement projections = store.CollectRepository("Proj4");
+            Assert.Equal("projections", projections.Name.LocalName);
+            Assert.Equal("sterea", projections.Elements().Single(p => p.Element("Proj4EpsgCode").Value == "28992").Element("Proj4type").Value);
+        }
+
+        [Fact]
+        public void StartsABatchAndLogsTheSession()
+        {
+            // the module screen's batch (inverse problem, 603) with the user's log folder from the preferences, as ModulePanel.DoBatch
+            InfraProcessing store = NewStore();
+            store.AdministrateUser("bob", "x");
+            string logDirectory = XElement.Parse(store.CollectPreferencesData("bob", false)).Element("FileSettings").Element("CalculationDataDirectory").Value;
+            CalculationLog done = null;
+            store.BatchDone += (s, e) => done = e;
+
+            store.StartBatch(logDirectory, BatchTests.Batch(603, BatchTests.Step(BatchTests.Feature("L", BatchTests.LineAB("geodetic", 52.0, 4.0, 53.0, 5.0)), BatchTests.Crs())));
+            Assert.Equal(130359.285521, double.Parse(XElement.Parse(done.CalculationResult).Element("output").Descendants("distance").First().Value, System.Globalization.CultureInfo.InvariantCulture), 0.1);
+            Assert.Single(Directory.GetFiles(Path.Combine(home, "Users", "bob", "CalculationLog"), "Sessions_*.xml"));
+        }
+
+        [Theory]
+        [InlineData("52.0 4.0\n53.5 5.25\n", "match")]
+        [InlineData("52.0 4.0\nN52 E4\n", "mismatch")]
+        public void ChecksAnInputFileAgainstItsFormat(string lines, string status)
+        {
+            InfraProcessing store = NewStore();
+            FeatureXML.DataCheck dc = new FeatureXML.DataCheck()
+            {
+                filenameIn = new Uri(WriteFile("input.txt", lines)),
+                matchline = @"^(-?\d+[.]\d+)\s+(-?\d+[.]\d+)$",
+                NrMatchGroups = 2,
+                CommentChar = "*",
+                TypeOfData = FeatureXML.DataCheck.DataFormat.flatfile
+            };
+            Assert.Equal(status, new FeatureXML.DataCheck(XElement.Parse(store.CheckBatch(dc))).statusMessage);
+        }
+
         [Theory]
         [InlineData("Administration", "information")]
         [InlineData("NoSuchFolder", "fatal")]   // a data-layer error
