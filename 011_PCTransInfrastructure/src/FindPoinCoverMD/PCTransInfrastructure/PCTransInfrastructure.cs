@@ -1186,8 +1186,8 @@ namespace PCTransInfrastructure
 
                 UriBuilder ub = new UriBuilder(new Uri(HomeUser + this.UserPreferencesFile));
                 ub.Scheme = "file";
-                string userMenuFile = string.Format(@"{0}\{1}{2}", this.DataStructureUsers, username, this.UserMenuOptionsFile);
-                string userLogDataDir = string.Format(@"{0}\{1}{2}", this.DataStructureUsers, username, this.DataStructureTransformationData); 
+                string userMenuFile = string.Format(@"{0}{3}{1}{2}", this.DataStructureUsers, username, this.UserMenuOptionsFile, Path.DirectorySeparatorChar);
+                string userLogDataDir = string.Format(@"{0}{3}{1}{2}", this.DataStructureUsers, username, this.DataStructureTransformationData, Path.DirectorySeparatorChar); 
                 result = this.CreateStandardFile(ub.Uri, this.GenerateUserPreferencesFile(userMenuFile, userLogDataDir)); 
             }
             catch (Exception x)
