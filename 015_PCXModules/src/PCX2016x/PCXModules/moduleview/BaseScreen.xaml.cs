@@ -140,7 +140,7 @@ namespace PCXModules.ModuleView
         /// </summary>
         public void notifyStartBatchError()
         {
-            notify(this.ActionHeader, " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+            notify(this.ActionHeader, " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace PCXModules.ModuleView
             log = new GeneralUserControls.NotificationCentre.Notification(field, sev);
             log.Message = Errormessage + " " + Explainmessage;
             log.Expand = true;
-            if (sev != GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error)
+            if (sev != GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error)
                 log.Expand = false;
 
             if (Notifying != null)
@@ -887,7 +887,7 @@ namespace PCXModules.ModuleView
 
                 if (message.Contains("<error>"))
                 {
-                    notify(this.ActionHeader, message, "on create POI input file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.Error);
+                    notify(this.ActionHeader, message, "on create POI input file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             #endregion

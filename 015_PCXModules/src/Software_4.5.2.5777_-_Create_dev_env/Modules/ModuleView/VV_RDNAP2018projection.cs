@@ -163,29 +163,29 @@ namespace PCXModules.ModuleView
                             resMessage = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", resMessage, NotificationCentre.NotificationDisplay.severity.info);
+                        notify("Batch", "", resMessage, NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BRes.IsBatchFile())
                         {
-                            notify("Batch", BRes.BatchFile(), "create file", NotificationCentre.NotificationDisplay.severity.info);
+                            notify("Batch", BRes.BatchFile(), "create file", NotificationCentre.NotificationDisplay.severity.information);
                         }
 
                         if (BRes.IsFeatureFile())
                         {
-                            notify("Batch", BRes.FeatureFile(), "create file", NotificationCentre.NotificationDisplay.severity.info);
+                            notify("Batch", BRes.FeatureFile(), "create file", NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", BRes.BatchError(), "Error in Batch", NotificationCentre.NotificationDisplay.severity.critical);
+                    notify("Batch", BRes.BatchError(), "Error in Batch", NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             catch (Exception e)
             {
-                notify("Batch", e.Message, "Batch result", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("Batch", e.Message, "Batch result", NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -402,7 +402,7 @@ namespace PCXModules.ModuleView
             if (bp1Feature != null)
                 StoreFeatureToDB(bp1Feature, Datum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("RDNAP2018 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP2018 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
@@ -417,7 +417,7 @@ namespace PCXModules.ModuleView
             if (bp1Feature != null)
                 UpdateFeature(bp1Feature, Datum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("RDNAP2018 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP2018 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -560,7 +560,7 @@ namespace PCXModules.ModuleView
             if (bp3Feature != null)
                 StoreFeatureToDB(bp3Feature, Datum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("RDNAP18 Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP18 Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void DstPanel_UpdatePOI(object sender, EventArgs e)
@@ -575,7 +575,7 @@ namespace PCXModules.ModuleView
             if (bp3Feature != null)
                 UpdateFeature(bp3Feature, Datum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("RDNAP18 Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP18 Projection", " ", "No proper output value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         void bp3_ChangeDatum(object sender, System.EventArgs e)
@@ -807,7 +807,7 @@ namespace PCXModules.ModuleView
                 UpdateView(true);
             }
             else
-                notify("RDNAP18 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP18 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
         }
         /// calculates: CRS transformation  >  RD2018
         /// no geoid correction, no baseYear handling
@@ -835,7 +835,7 @@ namespace PCXModules.ModuleView
                 UpdateView(true);
             }
             else
-                notify("RDNAP18 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.critical);
+                notify("RDNAP18 Projection", " ", "No proper input value", NotificationCentre.NotificationDisplay.severity.error);
         }
 
         /// <summary>
