@@ -21,7 +21,10 @@ namespace PCXLibrary
 
         public readonly string DatumsOriginator;
         
-        List<Datum> _allDatums;
+        List<Datum> _allDatums = new List<Datum>();
+
+        // a notice raised while constructing waits for the first subscriber
+        GeneralUserControls.NotificationCentre.Notification _pendingNotice;
 
         public DatumsRepository(XElement repositoryData, string DatumMap)
         {
@@ -33,13 +36,10 @@ namespace PCXLibrary
             }
             catch (Exception ex)
             {
-                if (Notifying != null)
-                {
-                    GeneralUserControls.NotificationCentre.Notification notify = new GeneralUserControls.NotificationCentre.Notification("Datum Collector", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
-                    notify.Message = ex.Message; ;
-                    notify.Expand = true;
-                    Notifying(this, notify);
-                }
+                GeneralUserControls.NotificationCentre.Notification notify = new GeneralUserControls.NotificationCentre.Notification("Datum Collector", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
+                notify.Message = ex.Message; ;
+                notify.Expand = true;
+                _pendingNotice = notify;
 
             }
         }
@@ -172,7 +172,21 @@ namespace PCXLibrary
         }
 
 
-        public event EventHandler<NotificationCentre.Notification> Notifying;
+        EventHandler<GeneralUserControls.NotificationCentre.Notification> _notifying;
+
+        public event EventHandler<GeneralUserControls.NotificationCentre.Notification> Notifying
+        {
+            add
+            {
+                _notifying += value;
+                if (_pendingNotice != null && value != null)
+                {
+                    value(this, _pendingNotice);
+                    _pendingNotice = null;
+                }
+            }
+            remove { _notifying -= value; }
+        }
     }
 
     #endregion

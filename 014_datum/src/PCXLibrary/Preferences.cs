@@ -148,7 +148,7 @@ namespace PCXLibrary
                                                 else
                                                 {
                                                     Distance_Unity = "m";
-                                                    Distance_Accuracy = "m.xxx";
+                                                    Distance_Accuracy = "xxx";
                                                 }
                                                 break;
                                             case "HEIGHTS":
@@ -226,6 +226,7 @@ namespace PCXLibrary
                 ef.Add(new XElement("MenuOptionsFile", preferences.MenuOptionsFile));
                 ef.Add(new XElement("RegionAndDistrictsFile", preferences.RegionDistrictFile));
                 ef.Add(new XElement("DatumSectionsFile", preferences.DatumSectionFile));
+                ef.Add(new XElement("CalculationDataDirectory", preferences.CalculationLogDirectory));
                 ef.Add(new XElement("PLCDataBaseFile", preferences.PoiDBFileName));
                 ef.Add(new XElement("FileDataDirectory", preferences.FileDataDirectory));
             }
@@ -325,7 +326,7 @@ namespace PCXLibrary
                     else
                     {
                         Distance_Unity = "m";
-                        Distance_Accuracy = "m.xx";
+                        Distance_Accuracy = "xx";
                     }
                     
                 }

@@ -63,7 +63,7 @@ namespace PCXLibrary.Converters
         case PCXFeature.PcxFeature.SpecialType.geo:
           cty = CoordinateType.geo;
           break;
-        case PCXFeature.PcxFeature.SpecialType.gtkm:
+        case PCXFeature.PcxFeature.SpecialType.gktm:
         case PCXFeature.PcxFeature.SpecialType.utm:
           cty = CoordinateType.utm;
           break;
@@ -71,7 +71,7 @@ namespace PCXLibrary.Converters
         case PCXFeature.PcxFeature.SpecialType.xyz:
           cty = CoordinateType.xyz;
           break;
-        case PCXFeature.PcxFeature.SpecialType.rd:
+        case PCXFeature.PcxFeature.SpecialType.rdnap:
           cty = CoordinateType.rd;
           break;
 
@@ -129,16 +129,16 @@ namespace PCXLibrary.Converters
 
     public PCXFeature.PcxFeature.metricUnit GetPcxMetric(azimuthUnit azu)
     {
-      PCXFeature.PcxFeature.metricUnit mu = PCXFeature.PcxFeature.metricUnit.azimuth_deg;
+      PCXFeature.PcxFeature.metricUnit mu = PCXFeature.PcxFeature.metricUnit.deg;
       if (azu.Equals(azimuthUnit.rad))
-        mu = PCXFeature.PcxFeature.metricUnit.azimuth_rad;
+        mu = PCXFeature.PcxFeature.metricUnit.rad;
       return mu;
     }
     public PCXFeature.PcxFeature.metricUnit GetPcxMetric(distanceUnit disu)
     {
-      PCXFeature.PcxFeature.metricUnit mu = PCXFeature.PcxFeature.metricUnit.distance_m;
+      PCXFeature.PcxFeature.metricUnit mu = PCXFeature.PcxFeature.metricUnit.m;
       if (disu.Equals(distanceUnit.NM))
-        mu = PCXFeature.PcxFeature.metricUnit.distance_NM;
+        mu = PCXFeature.PcxFeature.metricUnit.NM;
       return mu;
     }
 
@@ -151,7 +151,7 @@ namespace PCXLibrary.Converters
     {
 
       azimuthUnit au = azimuthUnit.deg;
-      if (mu.Equals(PCXFeature.PcxFeature.metricUnit.azimuth_rad))
+      if (mu.Equals(PCXFeature.PcxFeature.metricUnit.rad))
         au = azimuthUnit.rad;
 
       return au;
@@ -159,7 +159,7 @@ namespace PCXLibrary.Converters
     public distanceUnit GetHydroAzimuthMetric(PCXFeature.PcxFeature.metricUnit mu)
     {
       distanceUnit du = distanceUnit.m;
-      if (mu.Equals(PCXFeature.PcxFeature.metricUnit.distance_NM))
+      if (mu.Equals(PCXFeature.PcxFeature.metricUnit.NM))
         du = distanceUnit.NM;
 
       return du;

@@ -399,7 +399,7 @@ namespace PCXLibrary.POI
 
             XElement doc = new XElement(FeatureMeta.ToXElement());
 
-            XElement pcxfeature = FeatureGeo.pcxFeature;
+            XElement pcxfeature = new XElement(FeatureGeo.pcxFeature);
             if(pcxfeature.Elements("pcxID").Count()>0)
             pcxfeature.Element("pcxID").Remove();
 

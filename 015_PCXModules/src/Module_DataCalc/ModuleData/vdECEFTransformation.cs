@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using PCXLibrary;
-using PCXLibrary.Utilities.Misc;
-using PCXLibrary.Data.Feature;
 
 using PCXUserControls;
 

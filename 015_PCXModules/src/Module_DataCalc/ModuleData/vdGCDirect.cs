@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using PCXLibrary;
-using PCXLibrary.Utilities.Misc;
-using PCXLibrary.Data.Feature;
 using PCXUserControls;
 
 namespace PCXModules.ModuleData

@@ -5,8 +5,6 @@ using System.Windows.Automation.Peers;
 using PCXUserControls;
 
 using PCXLibrary;
-using PCXLibrary.Utilities.Misc;
-using PCXLibrary.Data.Feature;
 
 
 namespace PCXModules.ModuleData
