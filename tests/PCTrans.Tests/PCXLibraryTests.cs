@@ -293,11 +293,14 @@ namespace PCTrans.Tests
         public void VersionsAndModules_UserMenuOfAnotherVersion_IsEmpty()
         {
             InfraProcessing pdl = NewDataRoot(out string root);
-            new Administration(pdl, null, Version).AddUser("bob", "bobpw");
-            string userMenu = new UserPreferences(pdl, "bob", Version, null).MenuOptionsFile();
+            Administration adm = new Administration(pdl, null, Version);
+            adm.AddUser("bob", "bobpw");
+            adm.UserPreferences("bob");
+            string userMenu = adm.UserSettings.MenuOptionsFile();
+            List<module> all = adm.PCXSettings.ActiveModules.TheKnownModules;
 
-            Assert.NotEmpty(new VersionsAndModules(Version, pdl, userMenu, "bob", null).TheKnownModules);
-            Assert.Empty(new VersionsAndModules(20200615, pdl, userMenu, "bob", null).TheKnownModules);
+            Assert.Equal(all.Count, new VersionsAndModules(Version, pdl, userMenu, "bob", all).TheKnownModules.Count);
+            Assert.Empty(new VersionsAndModules(20200615, pdl, userMenu, "bob", all).TheKnownModules);
         }
 
         // ------------------------------------------------------------------ regions, sections, datums
