@@ -233,11 +233,12 @@ namespace PCTrans.Tests
 
             Assert.Equal(@"^(-?\d{1,3}[.]\d+)\s+(\w)\s+(-?\d{1,3}[.]\d+)\s+(\w)\s+(-?\d+[.]\d+)$", geo.GetRegex(true));
             Assert.Equal(5, geo.MatchGroups());
-            Assert.Equal(@"^(-?\d{1,3}[.]\d{4})\s+(\w)\s+(-?\d{1,3}[.]\d{4})\s+(\w)\s+(-?\d+[.]-?\d{2})$", geo.GetRegex());
             // valid 1024 + degrees 128 + hemisphere letters 16 + latitude first 8 + height 4
             Assert.Equal(1180, geo.GetMetaFlags());
             Assert.Equal("52.6666 N 3.6666 E 0.66", geo.Translate());
+            // written lines have exactly the decimals of the preferences
             Assert.Matches(geo.GetRegex(), geo.Translate());
+            Assert.DoesNotMatch(geo.GetRegex(), "52.66 N 3.6666 E 0.66");
         }
 
         [Fact]
