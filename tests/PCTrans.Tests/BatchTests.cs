@@ -102,11 +102,10 @@ namespace PCTrans.Tests
             return new BatchProcessControl.BatchProcessControl().BatchProcessPCTrans(Guid.NewGuid(), new Uri(dir), batch);
         }
 
-        /// <summary>The result features of the inline batch: one featureset per input feature.</summary>
-        private static List<XElement> ResultSets(string result)
+        /// <summary>The result PCXFeatures of an inline batch.</summary>
+        private static List<XElement> ResultFeatures(string result)
         {
-            return XElement.Parse(result).Element("output").Element("PCXFeatures").Element("PCXModule").Elements("PCXFeature")
-                           .Select(f => f.Element("featureset")).ToList();
+            return XElement.Parse(result).Element("output").Element("PCXFeatures").Element("PCXModule").Elements("PCXFeature").ToList();
         }
 
         private static double D(XElement e, string name)
@@ -272,5 +271,230 @@ namespace PCTrans.Tests
 
             Assert.False(result.Element("output").HasElements);
         }
+
+        #region transformations
+
+        private static readonly TransformationParameters.TransformationParameters Tp = new TransformationParameters.TransformationParameters();
+        private const string Etrs = "ETRS89;ETRS89;Europe", Wgs = "WGS84;WGS84;World", Rd08 = "RDNAP;RDNAP 2008;Netherlands", Ed50 = "ED50;ED50;Europe";
+        private static readonly string[] RdParams = { "lat_0,52.15616055555", "lon_0,5.38763888888", "x_0,155000", "y_0,463000", "k,0.9999079" };
+
+        /// <summary>A CRS feature as the screens make it from the datum repository (022 CRSPCTrans).</summary>
+        internal static string CrsOf(string datum, string type, params string[] parms)
+        {
+            return "<PCXFeature><feature><featuretype><geometric>CRS</geometric></featuretype>" + Tp.CRSPCTrans(datum, type, parms) + "</feature></PCXFeature>";
+        }
+
+        private static string Utm(string datum, int cm, bool south = false)
+        {
+            return CrsOf(datum, "tmerc", "lat_0,0", "lon_0," + cm, "k,0.9996", "x_0,500000", "y_0," + (south ? "10000000" : "0"));
+        }
+
+        private static string Ecef(string frame, string epoch)
+        {
+            return CrsOf(Etrs, "ecef").Replace("</projection>", "<CRSecef><frame>" + frame + "</frame><epoch>" + epoch + "</epoch></CRSecef></projection>");
+        }
+
+        private static string PointOf(string specialize, string coordinates)
+        {
+            return "<feature><featuretype><geometric>point</geometric><specialize>" + specialize + "</specialize></featuretype><pointa><size>m</size><coordinate>" +
+                   coordinates + "</coordinate></pointa></feature>";
+        }
+
+        private static string Mgrs(string code, int precision, string zoneparams = "")
+        {
+            return "<feature><featuretype><geometric>mgrs</geometric></featuretype><MGRScode><code>" + code + "</code><precision>" + precision + "</precision>" +
+                   zoneparams + "</MGRScode></feature>";
+        }
+
+        /// <summary>
+        /// One batch per trxCode group, as the module screens build it; expected "element value tolerance" in document order,
+        /// from published examples (EPSG Guidance Note 7-2, EUREF TN-1), an independent PROJ computation with the same
+        /// parameters, or the shipped grid node the point lies on.
+        /// </summary>
+        public static IEnumerable<object[]> TransformationJobs()
+        {
+            // ETRS89 -> ED50 (International 1924, towgs84 -87 -98 -121) and the shift as azimuth/distance
+            yield return new object[] { 101, Batch(101, Step(Feature("P", Pt(52.1, 5.2, 43.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Datum transformation"),
+                new[] { "lat 52.100787250719 1e-9", "lon 5.201309142753 1e-9", "hgt 2.977954556 1e-4", "distance 125.38243 1e-3", "height 40.022045444 1e-4" } };
+            // EPSG GN 7-2 geographic/geocentric example (WGS 84)
+            yield return new object[] { 102, Batch(102, Step(Feature("P", Pt(53 + 48 / 60.0 + 33.82 / 3600, 2 + 7 / 60.0 + 46.38 / 3600, 73.0)), CrsOf(Wgs, "longlat"), CrsOf(Wgs, "ecef")), "ecef", "m", "Geographic to ECEF"),
+                new[] { "X 3771793.968 0.001", "Y 140253.342 0.001", "Z 5124304.349 0.001" } };
+            yield return new object[] { 103, Batch(103, Step(Feature("P", PointOf("ecef", "<X>3771793.968</X><Y>140253.342</Y><Z>5124304.349</Z>")), CrsOf(Wgs, "ecef"), CrsOf(Wgs, "longlat")), "geo", "deg", "ECEF to geographic"),
+                new[] { "lat 53.809394444 1e-8", "lon 2.129550000 1e-8", "hgt 73.0 0.1" } };
+            // EUREF TN-1: ITRF2014 -> ETRF2000 at epoch 2020.0
+            yield return new object[] { 104, Batch(104, Step(Feature("P", PointOf("ecef", "<X>3924687.0</X><Y>301132.0</Y><Z>5001910.0</Z><VX>-0.0145</VX><VY>0.0171</VY><VZ>0.0098</VZ>")), Ecef("ITRF2014", "2020.0"), Ecef("ETRF2000", "2020.0")), "ecef", "m", "ECEF to ECEF"),
+                new[] { "X 3924687.4725 0.0002", "Y 301131.5261 0.0002", "Z 5001909.6376 0.0002", "vX -0.000930 0.000002", "vY 0.000199 0.000002", "vZ -0.000755 0.000002" } };
+            // RD origin Amersfoort; the RDNAP 2008 correction grid is zero there; NAP = h - N(NLGEO2004) + 0.0088, MSL = h - N(NZ97)
+            yield return new object[] { 201, Batch(201, Step(Feature("P", Pt(52.15517440, 5.38720621, 43.0)), CrsOf(Etrs, "longlat"), CrsOf(Rd08, "rdnap", RdParams)) + Step(null, CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "rdnap", "m", "ETRS89 to RDNAP2008"),
+                new[] { "X 155000.18497 0.001", "Y 463000.23413 0.001", "NAPHeight -0.2551 0.0001", "MSLHeight -0.5702 0.0001", "status 111 0" } };
+            yield return new object[] { 202, Batch(202, Step(Feature("P", PointOf("rdnap", "<X>155000</X><Y>463000</Y><Z>NaN</Z><NAPHeight>NaN</NAPHeight><MSLHeight>NaN</MSLHeight>")), CrsOf(Rd08, "rdnap", RdParams), CrsOf(Etrs, "longlat")) + Step(null, CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "geo", "deg", "RDNAP2008 to ETRS89"),
+                new[] { "lat 52.155172301 1e-8", "lon 5.387203509 1e-8" } };
+            // Curacao, Zanderij (Surinam TM without the 500 km false easting), Lambert 1972 (BD72)
+            yield return new object[] { 208, Batch(208, Step(Feature("P", Pt(5.8, -55.2, 0.0)), CrsOf(Wgs, "longlat"), CrsOf("ZAN;ZANDERIJ;Suriname", "tmerc", "lat_0,0", "lon_0,-55.68333333333333", "k,0.9996", "x_0,500000", "y_0,0")), "utm", "m", "Surinam"),
+                new[] { "eas 53660.903 0.001", "nor 641475.320 0.001" } };
+            yield return new object[] { 215, Batch(215, Step(Feature("P", Pt(50.8, 4.4, 100)), CrsOf(Etrs, "longlat"), CrsOf("BD72;Belgian datum 72;Belgium", "lcc", "lat_1,51.16666723333333", "lat_2,49.8333339", "lat_0,90", "lon_0,4.367486666666666", "x_0,150000.013", "y_0,5400088.438"))
+                + Step(null, CrsOf(Etrs, "longlat"), CrsOf("BD72;Belgian datum 72;Belgium", "longlat")), "xyz", "m", "Geographic - Lambert Belgium"),
+                new[] { "X 152202.884 0.005", "Y 165505.135 0.005" } };
+            // CN Tower, Toronto, UTM 17N
+            yield return new object[] { 301, Batch(301, Step(Feature("P", Pt(43 + 38 / 60.0 + 33.24 / 3600, -(79 + 23 / 60.0 + 13.7 / 3600), 0)), CrsOf(Wgs, "longlat"), Utm(Wgs, -81)), "utm", "m", "Geographic to (U)TM"),
+                new[] { "eas 630084.3105 0.001", "nor 4833438.5488 0.001" } };
+            yield return new object[] { 302, Batch(302, Step(Feature("P", PointOf("utm", "<eas>630084</eas><nor>4833438</nor><hem>N</hem>")), Utm(Wgs, -81), CrsOf(Wgs, "longlat")), "geo", "deg", "(U)TM to geographic"),
+                new[] { "lat 43.642561781 1e-8", "lon -79.387142870 1e-8" } };
+            yield return new object[] { 303, Batch(303, Step(Feature("P", Pt(-85.0, 30.0, 0)), CrsOf(Wgs, "longlat"), CrsOf(Wgs, "stere", "lat_0,-90", "lon_0,0", "k,0.994", "x_0,2000000", "y_0,2000000")), "utm", "m", "Geographic to UPS"),
+                new[] { "eas 2277728.6957 0.001", "nor 2481040.2117 0.001" } };
+            // MGRS: northern UTM, southern UTM (false northing 10 000 km) and southern UPS (false northing 2000 km)
+            yield return new object[] { 307, Batch(307, Step(Feature("R", Pt(52.1, 5.2, 0), Mgrs("", 5)) + Feature("S", Pt(-33.8568, 151.2153, 0), Mgrs("", 5)) + Feature("Q", Pt(-85.0, 30.0, 0), Mgrs("", 5)), CrsOf(Wgs, "longlat"), Utm(Wgs, 3))
+                + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "Geographic to MGRS"),
+                new[] { "code 31UFT5068574444 0", "eas 650685.3780 0.001", "nor 5774443.8683 0.001", "code 56HLH3490152289 0", "eas 334900.5697 0.001", "nor 6252288.7529 0.001",
+                        "code BCS7772981040 0", "eas 2277728.6957 0.001", "nor 2481040.2117 0.001" } };
+            yield return new object[] { 308, Batch(308, Step(Feature("P", Mgrs("31UFT4302574389", 5)), CrsOf(Wgs, "longlat"), Utm(Wgs, 3)) + Step(null, Utm(Wgs, 3), CrsOf(Wgs, "longlat")), "geo", "deg", "MGRS to UTM and geographic"),
+                new[] { "lat 52.101540328 1e-8", "lon 5.088218328 1e-8", "eas 643025 0.001", "nor 5774389 0.001" } };
+            yield return new object[] { 309, Batch(309, Step(Feature("P", PointOf("utm", "<eas>643025</eas><nor>5774389</nor><hem>N</hem>"), Mgrs("", 5, "<zoneparams><zone>31</zone><CM>3</CM><hem>0</hem><zp4>0</zp4></zoneparams>")), Utm(Wgs, 3), CrsOf(Wgs, "longlat"))
+                + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "UTM to MGRS"),
+                new[] { "code 31UFT4302574389 0" } };
+            // EPSG GN 7-2 oblique stereographic example (Amersfoort / RD New)
+            yield return new object[] { 403, Batch(403, Step(Feature("P", Pt(53.0, 6.0, 0)), CrsOf(Rd08, "longlat"), CrsOf(Rd08, "sterea", RdParams)), "xyz", "m", "Geographic to stereographic"),
+                new[] { "X 196105.283 0.001", "Y 557057.739 0.001" } };
+            yield return new object[] { 502, Batch(502, Step(Feature("P", PointOf("rdnap", "<X>155000</X><Y>463000</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>")), CrsOf(Rd08, "rdnap", RdParams), Utm(Etrs, 3)), "utm", "m", "RD to (U)TM"),
+                new[] { "eas 663303.928 0.001", "nor 5780984.300 0.001" } };
+            // N and H of the EGM96 stand-in (C22/S22 only: N = 2.9548 m at 52N 22.5E); H = h - N whatever the datum does to h
+            yield return new object[] { 701, Batch(701, Step(Feature("P", Pt(52.0, 22.5, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Geoid to astronomy"),
+                new[] { "H 97.0452 0.001" } };
+            // LAT2018 stand-in grid node (4E, 52.5N)
+            yield return new object[] { 703, Batch(703, Step(Feature("P", Pt(52.5, 4.0, 0)), CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "na", "m", "Tidal reduction levels"),
+                new[] { "LAT18G -1.2 1e-9", "LAT18E 40.8114 1e-9", "LAT18S 42.0114 1e-9" } };
+            // WMM2020 stand-in (degrees 1-4 of the real coefficients), synthesised by hand for 52N 5E on 2022-01-01
+            yield return new object[] { 7040, Batch(7040, Step(Feature("P", Pt(52.0, 5.0, 0), "<feature><featuretype><geometric>date</geometric></featuretype><date>2022-01-01T00:00:00Z</date></feature>"), CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation"),
+                new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
+        }
+
+        [Theory]
+        [MemberData(nameof(TransformationJobs))]
+        public void TransformationJobGivesTheKnownValues(int trxCode, string batch, string[] expected)
+        {
+            GridServiceTests.WriteEgm96();
+            XElement output = XElement.Parse(Run(batch)).Element("output");
+
+            string[] names = expected.Select(e => e.Split(' ')[0]).Distinct().ToArray();
+            List<string> values = output.Descendants().Where(e => names.Contains(e.Name.LocalName)).Select(e => e.Name.LocalName + " " + e.Value).ToList();
+            Assert.True(values.Count >= expected.Length, trxCode + ": " + output);
+            for (int i = 0; i < expected.Length; i++)
+            {
+                string[] want = expected[i].Split(' ');
+                string[] got = values[i].Split(' ');
+                Assert.Equal(want[0], got[0]);
+                double tolerance = double.Parse(want[2], CultureInfo.InvariantCulture);
+                if (double.TryParse(want[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double number))
+                    Assert.Equal(number, double.Parse(got[1], CultureInfo.InvariantCulture), tolerance);
+                else
+                    Assert.Equal(want[1], got[1]);
+            }
+        }
+
+        /// <summary>Forward batch and the batch back (its input is the forward result), as the two directions of a module.</summary>
+        public static IEnumerable<object[]> RoundTrips()
+        {
+            string bd72 = "BD72;Belgian datum 72;Belgium", dhdn = "DHDN;DHDN;Germany", rd18 = "RDNAP18V1;RDNAP 2018V1;Netherlands";
+            string lambert = CrsOf(bd72, "lcc", "lat_1,51.16666723333333", "lat_2,49.8333339", "lat_0,90", "lon_0,4.367486666666666", "x_0,150000.013", "y_0,5400088.438");
+            string gk = CrsOf(dhdn, "tmerc", "lat_0,0", "lon_0,9", "k,1", "x_0,500000", "y_0,0");
+            // WGS84 (ITRF2014) <-> ETRS89 (ETRF2000) with the velocity of the nearest EUREF station
+            yield return new object[] { 105, 52.0, 5.0, 40.0,
+                Batch(105, Step("{0}", CrsOf(Wgs, "longlat"), CrsOf(Wgs, "ecef")) + Step(null, Ecef("ITRF2014", "2020.0"), Ecef("ETRF2000", "2020.0")) + Step(null, CrsOf(Etrs, "ecef"), CrsOf(Etrs, "longlat")), "geo", "deg", "WGS84 to ETRS89"),
+                Batch(106, Step("{0}", CrsOf(Etrs, "longlat"), CrsOf(Etrs, "ecef")) + Step(null, Ecef("ETRF2000", "2020.0"), Ecef("ITRF2014", "2020.0")) + Step(null, CrsOf(Wgs, "ecef"), CrsOf(Wgs, "longlat")), "geo", "deg", "ETRS89 to WGS84") };
+            yield return new object[] { 215, 50.8, 4.4, 100.0,
+                Batch(215, Step("{0}", CrsOf(Etrs, "longlat"), lambert) + Step(null, CrsOf(Etrs, "longlat"), CrsOf(bd72, "longlat")), "xyz", "m", "Geographic - Lambert Belgium"),
+                Batch(216, Step("{0}", lambert, CrsOf(Etrs, "longlat")) + Step(null, CrsOf(Etrs, "longlat"), CrsOf(bd72, "longlat")), "geo", "deg", "Lambert Belgium - geographic") };
+            yield return new object[] { 230, 52.15517440, 5.38720621, 43.0,
+                Batch(230, Step("{0}", CrsOf(Etrs, "longlat"), CrsOf(rd18, "sterea", RdParams)), "rdnap", "m", "ETRS89 to RDNAP2018"),
+                Batch(231, Step("{0}", CrsOf(rd18, "sterea", RdParams), CrsOf(Etrs, "longlat")), "geo", "deg", "RDNAP2018 to ETRS89") };
+            yield return new object[] { 207, 12.1, -68.9, 10.0,
+                Batch(207, Step("{0}", CrsOf(Wgs, "longlat"), CrsOf("Curacao;Antilles;Antilles Leewards", "curacaolr")), "xyz", "m", "Antilles", "<trxIsland>Curacao</trxIsland>"),
+                Batch(207, Step("{0}", CrsOf("Curacao;Antilles;Antilles Leewards", "curacaolr"), CrsOf(Wgs, "longlat")), "geo", "deg", "Antilles", "<trxIsland>Curacao</trxIsland>") };
+            // Gauss-Krueger zone 3 (BeTA2007 grid); the zone number stands before the easting
+            yield return new object[] { 305, 52.0, 9.0, 0.0,
+                Batch(305, Step("{0}", CrsOf(Etrs, "longlat"), CrsOf(dhdn, "longlat")) + Step(null, CrsOf(dhdn, "longlat"), gk), "gktm", "m", "Geographic to Gauss-Kruger", "<ZoneInRechts>3</ZoneInRechts>"),
+                Batch(306, Step("{0}", gk, CrsOf(dhdn, "longlat")) + Step(null, CrsOf(dhdn, "longlat"), CrsOf(Etrs, "longlat")), "geo", "deg", "Gauss-Kruger to geographic", "<ZoneInRechts>3</ZoneInRechts>") };
+        }
+
+        [Theory]
+        [MemberData(nameof(RoundTrips))]
+        public void TransformationAndItsInverseReturnThePoint(int trxCode, double lat, double lon, double h, string forward, string back)
+        {
+            XElement there = ResultFeatures(Run(forward.Replace("{0}", Feature("P", Pt(lat, lon, h))))).Single();
+            XElement home = ResultFeatures(Run(back.Replace("{0}", there.ToString()))).Single().Descendants("coordinate").First();
+
+            Assert.Equal(lat, D(home, "lat"), 1e-8);
+            Assert.Equal(lon, D(home, "lon"), 1e-8);
+            if (trxCode == 305)
+                Assert.StartsWith("3", there.Descendants("eas").Single().Value); // Gauss-Krueger drops the height
+            else
+                Assert.Equal(h, D(home, "hgt"), trxCode == 207 ? 0.05 : 0.001);
+        }
+
+        private const string RegexGeoOut = @"^(\d+)\s+(-?\d{1,3}[.]\d{9})\s+(-?\d{1,3}[.]\d{9})\s+(-?\d+[.]\d{3})$";
+
+        /// <summary>inputInformation of a flat-file batch (BaseScreen.DoBatching); 1420 = geographic, number, decimal degrees, lat first, height.</summary>
+        private string FlatFile(string content, string regexOut = RegexGeoOut, int formatOut = 1420)
+        {
+            string input = Path.Combine(dir, "in.txt");
+            File.WriteAllText(input, content);
+            return "<inputInformation><batchType>flatfile</batchType><commentChar>#</commentChar><nrMatchGroups>4</nrMatchGroups><inputFile>" + new Uri(input) +
+                   "</inputFile><outputFile>" + new Uri(Path.Combine(dir, "out.txt")) + "</outputFile><regexIn>" + RegexGeo.Replace("<", "&lt;") + "</regexIn><dataFormatIn>1420</dataFormatIn><regexOut>" +
+                   regexOut + "</regexOut><dataFormatOut>" + formatOut + "</dataFormatOut></inputInformation>";
+        }
+
+        [Fact]
+        public void FlatFileBatchWritesTheTransformedLines()
+        {
+            string content = "# nr lat lon h\r\n1 52.1 5.2 43.125\r\n2 52.2 5.3 10.75\n3 bad line here\r\n4 52.3 5.4 1.500";
+            string batch = Batch(101, Step(null, CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Datum transformation", "", FlatFile(content));
+
+            XElement result = XElement.Parse(Run(batch));
+
+            Assert.Equal(new[] { "1 52.100787251 5.201309143 3.103", "2 52.200783013 5.301309645 -29.024", "4 52.300778762 5.401310145 -38.026" },
+                         File.ReadAllLines(Path.Combine(dir, "out.txt")));
+            Assert.Equal("4", result.Descendants("LinesRead").Single().Value);
+            Assert.Equal("3", result.Descendants("LinesMatched").Single().Value);
+        }
+
+        [Fact]
+        public void FlatFileBatchOfTwoStepsKeepsStepOneAfterTheFirst500Lines()
+        {
+            string dhdn = "DHDN;DHDN;Germany";
+            string content = string.Concat(Enumerable.Range(1, 501).Select(i => i + " 52.0 9.0 0.000\r\n"));
+            string batch = Batch(305, Step(null, CrsOf(Etrs, "longlat"), CrsOf(dhdn, "longlat")) + Step(null, CrsOf(dhdn, "longlat"), CrsOf(dhdn, "tmerc", "lat_0,0", "lon_0,9", "k,1", "x_0,500000", "y_0,0")),
+                                 "gktm", "m", "Geographic to Gauss-Kruger", "<ZoneInRechts>3</ZoneInRechts>", FlatFile(content, @"^(\d+)\s+(\d+[.]\d{3})\s+(\d+[.]\d{3})$", 392));
+
+            Run(batch);
+
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "out.txt"));
+            Assert.Equal(501, lines.Length);
+            Assert.StartsWith("1 35000", lines[0]);
+            Assert.Equal(lines[0].Substring(1), lines[500].Substring(3));
+        }
+
+        [Fact]
+        public void XmlFileBatchTransformsEveryFeatureAlsoPast500()
+        {
+            string input = Path.Combine(dir, "in.xml"), output = Path.Combine(dir, "out.xml");
+            File.WriteAllText(input, "<PCXFeatures><PCXModule name=\"Datum transformation\">" +
+                              string.Concat(Enumerable.Range(1, 501).Select(i => Feature("P" + i, Pt(52.1, 5.2, 43.125)))) + "</PCXModule></PCXFeatures>");
+            string xsd = new FeatureXML.FeatureSchema("<featureset>" + Pt(0, 0) + "</featureset>").ToString();
+            string info = "<inputInformation><batchType>xml</batchType><XsdString>" + System.Security.SecurityElement.Escape(xsd) + "</XsdString><inputFile>" + new Uri(input) +
+                          "</inputFile><outputFile>" + new Uri(output) + "</outputFile></inputInformation>";
+
+            XElement result = XElement.Parse(Run(Batch(101, Step(null, CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Datum transformation", "", info)));
+
+            Assert.Equal("501", result.Descendants("LinesMatched").Single().Value);
+            // one <PCXFeatures> block per run of 500 features
+            XElement blocks = XElement.Parse("<runs>" + File.ReadAllText(output).Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "") + "</runs>");
+            List<XElement> features = blocks.Descendants("PCXFeature").ToList();
+            Assert.Equal(501, features.Count);
+            Assert.Equal("P501", features[500].Element("featureID").Value);
+            Assert.Equal(52.100787251, D(features[500], "lat"), 1e-9);
+            Assert.Equal(3.103, D(features[500], "hgt"), 1e-3);
+        }
+
+        #endregion transformations
     }
 }
