@@ -33,11 +33,12 @@ namespace PCTrans.Tests
             return v.ToString("R", CultureInfo.InvariantCulture);
         }
 
-        internal static string Crs(string type = "longlat", string parms = "no_defs", double a = 6378137.0, double rf = 298.257222101, string datum = "PCTrans;ETRS89;ETRS89;Europe")
+        /// <summary>ETRS89 geographic CRS as PcxFeature.CreateCoordinateReferenceSystem writes it (GRS80, inverse flattening).</summary>
+        internal static string Crs()
         {
             return "<PCXFeature><feature><featuretype><geometric>CRS</geometric></featuretype><projection><Proj4Comment>PCTrans</Proj4Comment>" +
-                   "<Proj4type>" + type + "</Proj4type><Proj4params>" + parms + "</Proj4params><datum><name>" + datum + "</name>" +
-                   "<ellipsoide><acronym>E</acronym><name>GRS80</name><axis_a>" + F(a) + "</axis_a><axis_b>0.0</axis_b><flattening>" + F(rf) +
+                   "<Proj4type>longlat</Proj4type><Proj4params>no_defs</Proj4params><datum><name>PCTrans;ETRS89;ETRS89;Europe</name>" +
+                   "<ellipsoide><acronym>GRS80</acronym><name>GRS80</name><axis_a>6378137.0</axis_a><axis_b>0.0</axis_b><flattening>298.257222101" +
                    "</flattening></ellipsoide></datum></projection></feature></PCXFeature>";
         }
 
@@ -64,7 +65,7 @@ namespace PCTrans.Tests
             return "<pointa><size>deg</size><coordinate><lat>" + F(lat) + "</lat><lon>" + F(lon) + "</lon><hgt>0</hgt></coordinate></pointa>";
         }
 
-        internal static string Pt(double lat, double lon, double h = 0.0)
+        private static string Pt(double lat, double lon, double h = 0.0)
         {
             return "<feature><featuretype><geometric>point</geometric><specialize>geo</specialize></featuretype>" +
                    Coord(lat, lon).Replace("<hgt>0</hgt>", "<hgt>" + F(h) + "</hgt>") + "</feature>";
@@ -80,21 +81,21 @@ namespace PCTrans.Tests
             return Line(def, Coord(lat1, lon1) + Coord(lat2, lon2).Replace("pointa>", "pointb>"));
         }
 
-        internal static string LineAz(string def, double lat, double lon, double az, double dist, string unit = "m")
+        private static string LineAz(string def, double lat, double lon, double az, double dist)
         {
             return Line(def, Coord(lat, lon) + "<AzimuthDistance><Azimuth><size>deg</size><azimuthAB>" + F(az) + "</azimuthAB></Azimuth>" +
-                        "<Distance><size>" + unit + "</size><distance>" + F(dist) + "</distance></Distance></AzimuthDistance>");
+                        "<Distance><size>m</size><distance>" + F(dist) + "</distance></Distance></AzimuthDistance>");
         }
 
-        internal static string DefLine(string def)
+        private static string DefLine(string def)
         {
             return "<feature><featuretype><geometric>line</geometric><specialize>definition</specialize></featuretype><definition>" + def + "</definition></feature>";
         }
 
-        internal static string Circle(double lat, double lon, double r, string unit = "m", string def = "geodetic")
+        private static string Circle(double lat, double lon, double r)
         {
             return "<feature><featuretype><geometric>circle</geometric><specialize>geo</specialize></featuretype>" + Coord(lat, lon) +
-                   "<radius><size>" + unit + "</size><r>" + F(r) + "</r><definition>" + def + "</definition></radius></feature>";
+                   "<radius><size>m</size><r>" + F(r) + "</r><definition>geodetic</definition></radius></feature>";
         }
 
         private string Run(string batch)
@@ -183,6 +184,7 @@ namespace PCTrans.Tests
 
         [Theory]
         [InlineData("# nr lat lon h\r\n1 52.1 5.2 43.125\r\n2 52.2 5.3 1.5\r\n3 52.3 5.4 -2.25", "match", "3", "3", "")]
+        // LF-only lines keep their last character (the non-matching line is reported whole)
         [InlineData("1 52.1 5.2 43.125\n2 52.1 abc 4.5\n", "mismatch", "2", "1", "2 52.1 abc 4.5\n")]
         public void CheckOfAFlatFileCountsTheLinesThatMatch(string content, string status, string read, string matched, string notMatched)
         {
@@ -279,7 +281,7 @@ namespace PCTrans.Tests
         private static readonly string[] RdParams = { "lat_0,52.15616055555", "lon_0,5.38763888888", "x_0,155000", "y_0,463000", "k,0.9999079" };
 
         /// <summary>A CRS feature as the screens make it from the datum repository (022 CRSPCTrans).</summary>
-        internal static string CrsOf(string datum, string type, params string[] parms)
+        private static string CrsOf(string datum, string type, params string[] parms)
         {
             return "<PCXFeature><feature><featuretype><geometric>CRS</geometric></featuretype>" + Tp.CRSPCTrans(datum, type, parms) + "</feature></PCXFeature>";
         }
@@ -320,7 +322,7 @@ namespace PCTrans.Tests
             yield return new object[] { 102, Batch(102, Step(Feature("P", Pt(53 + 48 / 60.0 + 33.82 / 3600, 2 + 7 / 60.0 + 46.38 / 3600, 73.0)), CrsOf(Wgs, "longlat"), CrsOf(Wgs, "ecef")), "ecef", "m", "Geographic to ECEF"),
                 new[] { "X 3771793.968 0.001", "Y 140253.342 0.001", "Z 5124304.349 0.001" } };
             yield return new object[] { 103, Batch(103, Step(Feature("P", PointOf("ecef", "<X>3771793.968</X><Y>140253.342</Y><Z>5124304.349</Z>")), CrsOf(Wgs, "ecef"), CrsOf(Wgs, "longlat")), "geo", "deg", "ECEF to geographic"),
-                new[] { "lat 53.809394444 1e-8", "lon 2.129550000 1e-8", "hgt 73.0 0.1" } };
+                new[] { "lat 53.809394444 1e-8", "lon 2.129550000 1e-8", "hgt 73.0 0.001" } };
             // EUREF TN-1: ITRF2014 -> ETRF2000 at epoch 2020.0
             yield return new object[] { 104, Batch(104, Step(Feature("P", PointOf("ecef", "<X>3924687.0</X><Y>301132.0</Y><Z>5001910.0</Z><VX>-0.0145</VX><VY>0.0171</VY><VZ>0.0098</VZ>")), Ecef("ITRF2014", "2020.0"), Ecef("ETRF2000", "2020.0")), "ecef", "m", "ECEF to ECEF"),
                 new[] { "X 3924687.4725 0.0002", "Y 301131.5261 0.0002", "Z 5001909.6376 0.0002", "vX -0.000930 0.000002", "vY 0.000199 0.000002", "vZ -0.000755 0.000002" } };
@@ -446,6 +448,7 @@ namespace PCTrans.Tests
         [Fact]
         public void FlatFileBatchWritesTheTransformedLines()
         {
+            // a comment, CRLF, LF-only, a line that does not match, and a last line without line end
             string content = "# nr lat lon h\r\n1 52.1 5.2 43.125\r\n2 52.2 5.3 10.75\n3 bad line here\r\n4 52.3 5.4 1.500";
             string batch = Batch(101, Step(null, CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Datum transformation", "", FlatFile(content));
 
