@@ -1,5 +1,3 @@
-using PCXLibrary.SupportClasses;
-using PCXLibrary.ProjectionClasses;
 
 namespace PCXUserControls
 {

@@ -6,8 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using GeneralUserControls;
-using GeneralProcedures;
-using PCXLogon;
 
 namespace PCXUserControls
 {
