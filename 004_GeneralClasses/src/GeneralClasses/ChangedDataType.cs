@@ -8,7 +8,7 @@ namespace GeneralControls
 	public class ChangedDataType : EventArgs
 	{
 		public enum cdt { deg, min, sec, hem, datum, num, ad, list }
-		public enum dim { xVector, yVector, zVector, PI2, dis, disUnit }
+		public enum dim { xVector, yVector, zVector, PI2, dis, disUnit, areaUnit }
 
 		public cdt type { get; set; }
 		public dim Vector { get; set; }

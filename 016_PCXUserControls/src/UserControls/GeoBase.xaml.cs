@@ -401,7 +401,7 @@ namespace PCXUserControls
             if (this.DataChanged != null)
             {
                 ChangedDataType ChngdDT = new ChangedDataType();
-                ChngdDT.type = ChangedDataType.cdt.CU_LongitudeLatitude;
+                ChngdDT.type = ChangedDataType.cdt.hem;
                 this.DataChanged(this, ChngdDT);
             }
         }
@@ -557,7 +557,7 @@ namespace PCXUserControls
             if (this.DataChanged != null)
             {
                 ChangedDataType ChngdDT = new ChangedDataType();
-                ChngdDT.type = ChangedDataType.cdt.CU_Seconds;
+                ChngdDT.type = ChangedDataType.cdt.sec;
                 this.DataChanged(this, ChngdDT);
             }
         }
@@ -579,7 +579,7 @@ namespace PCXUserControls
             if (this.DataChanged != null)
             {
                 ChangedDataType ChngdDT = new ChangedDataType();
-                ChngdDT.type = ChangedDataType.cdt.CU_Minutes;
+                ChngdDT.type = ChangedDataType.cdt.min;
                 this.DataChanged(this, ChngdDT);
             }
         }
@@ -601,7 +601,7 @@ namespace PCXUserControls
             if (this.DataChanged != null)
             {
                 GeneralControls.ChangedDataType ChngdDT = new ChangedDataType();
-                ChngdDT.type = GeneralControls.ChangedDataType.cdt.CU_Degree;
+                ChngdDT.type = GeneralControls.ChangedDataType.cdt.deg;
                 this.DataChanged(this, ChngdDT);
             }
         }

@@ -25,7 +25,7 @@ namespace PCXUserControls
 
         #region Public methods
 
-        public void setsize( double width, double boxheight, double textSize, string text )
+        public void setsize( double width, double boxheight, double textSize = 0, string text = null )
         {
             if (string.IsNullOrEmpty( text ))
             {
@@ -46,7 +46,7 @@ namespace PCXUserControls
                     double lineSize         = ( width - textSizeInPixels ) / 2;
 
                     Line linea1 = CreateLine( 0,              lineSize, boxheight );
-                    CreateLine( width - lineSize, width, boxheight );
+                    Line linea2 = CreateLine( width - lineSize, width, boxheight );
                     var lblText = new TextBlock();
                     lblText.FontSize = textSize;
                     lblText.VerticalAlignment = VerticalAlignment.Bottom;
@@ -60,6 +60,7 @@ namespace PCXUserControls
                     cnvsDevider.Height = boxheight;
                     cnvsDevider.Children.Add( linea1 );
                     cnvsDevider.Children.Add( lblText );
+                    cnvsDevider.Children.Add( linea2 );
                 }
             }
         }

@@ -39,7 +39,7 @@ namespace PCXUserControls
         private void cbLineType_ChangeSelection(object sender, SelectionChangedEventArgs e)
         {
             ChangedDataType c = new ChangedDataType();
-            c.type = ChangedDataType.cdt.LineTypeChanged;
+            c.type = ChangedDataType.cdt.list;
             if (e.AddedItems.Count > 0)
                 c.NewListItem = e.AddedItems[0].ToString();
             if (DataChanged != null)

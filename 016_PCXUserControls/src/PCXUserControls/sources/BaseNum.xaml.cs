@@ -454,7 +454,7 @@ namespace PCXUserControls
             if (this.DataChanged != null)
             {
                 ChangedDataType cdt = new ChangedDataType();
-                cdt.type = ChangedDataType.cdt.BaseValue;
+                cdt.type = ChangedDataType.cdt.num;
                 DataChanged(this, cdt);
             }
         }

@@ -376,7 +376,7 @@ namespace PCXUserControls
             if (DataChanged != null)
             {
                 ChangedDataType changed = new ChangedDataType();
-                changed.type = ChangedDataType.cdt.listitem;
+                changed.type = ChangedDataType.cdt.list;
                 changed.NewListItem = sphere.GetComboxOption();
                 DataChanged(this, changed);
             }
@@ -388,11 +388,11 @@ namespace PCXUserControls
             {
                 if (((GeoBase)sender).Type == GeoBase.GeoBaseType.latitude)
                 {
-                    e.Vector = ChangedDataType.dim.latitude;
+                    e.Vector = ChangedDataType.dim.yVector;
                 }
                 else
                 {
-                    e.Vector = ChangedDataType.dim.longitude;
+                    e.Vector = ChangedDataType.dim.xVector;
                 }
             }
             if (DataChanged != null)

@@ -363,7 +363,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.X;
+                e.Vector = ChangedDataType.dim.xVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }
@@ -372,7 +372,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.Y;
+                e.Vector = ChangedDataType.dim.yVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }
@@ -381,7 +381,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.Z;
+                e.Vector = ChangedDataType.dim.zVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }
@@ -390,7 +390,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.X;
+                e.Vector = ChangedDataType.dim.xVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }
@@ -399,7 +399,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.Y;
+                e.Vector = ChangedDataType.dim.yVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }
@@ -408,7 +408,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.Z;
+                e.Vector = ChangedDataType.dim.zVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }

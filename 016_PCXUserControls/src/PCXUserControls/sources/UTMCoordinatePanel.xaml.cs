@@ -67,7 +67,7 @@ namespace PCXUserControls
                 if (DataChanged != null)
                 {
                     GeneralControls.ChangedDataType cType = new GeneralControls.ChangedDataType();
-                    cType.type = GeneralControls.ChangedDataType.cdt.newListItem;
+                    cType.type = GeneralControls.ChangedDataType.cdt.datum;
                     cType.NewListItem = (string)e.AddedItems[0];
                     FireDDataChange(sender, cType);
                 }
@@ -407,7 +407,7 @@ namespace PCXUserControls
             if (DataChanged != null)
             {
                 GeneralControls.ChangedDataType cType = new GeneralControls.ChangedDataType();
-                cType.type = GeneralControls.ChangedDataType.cdt.cpm;
+                cType.type = GeneralControls.ChangedDataType.cdt.hem;
                 DataChanged(this, cType);
             }
         }
@@ -422,7 +422,7 @@ namespace PCXUserControls
         private void FireXDataChange(object sender, GeneralControls.ChangedDataType e)
         {
             if (e != null)
-                e.Vector = GeneralControls.ChangedDataType.dim.x_dim;
+                e.Vector = GeneralControls.ChangedDataType.dim.xVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }
@@ -431,7 +431,7 @@ namespace PCXUserControls
         private void FireYDataChange(object sender, GeneralControls.ChangedDataType e)
         {
             if (e != null)
-                e.Vector = GeneralControls.ChangedDataType.dim.y_dim;
+                e.Vector = GeneralControls.ChangedDataType.dim.yVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
             
@@ -441,7 +441,7 @@ namespace PCXUserControls
         private void FireZDataChange(object sender, GeneralControls.ChangedDataType e)
         {
             if (e != null)
-                e.Vector = GeneralControls.ChangedDataType.dim.z_dim;
+                e.Vector = GeneralControls.ChangedDataType.dim.zVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }

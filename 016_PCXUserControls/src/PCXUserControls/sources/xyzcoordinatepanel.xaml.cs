@@ -365,7 +365,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.X;
+                e.Vector = ChangedDataType.dim.xVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }
@@ -374,7 +374,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.Y;
+                e.Vector = ChangedDataType.dim.yVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }
@@ -383,7 +383,7 @@ namespace PCXUserControls
         {
             // Changed Coordinate
             if (e != null)
-                e.Vector = ChangedDataType.dim.Z;
+                e.Vector = ChangedDataType.dim.zVector;
             if (DataChanged != null)
                 DataChanged(sender, e);
         }

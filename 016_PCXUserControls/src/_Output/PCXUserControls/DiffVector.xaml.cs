@@ -61,22 +61,22 @@ namespace PCXUserControls
             this.nbHghtDif.SetLabel("Height difference");
 
             this.cbDist.ItemsSource = new List<String>() { " m.", " NM" };
-            this.activeDistUnit = distanceUnit.dU_m;
-            this.activeAziUnit = azimuthUnit.aU_deg;
+            this.activeDistUnit = distanceUnit.m;
+            this.activeAziUnit = azimuthUnit.deg;
         }
 
         private void FireAziDataChanged(object sender, ChangedDataType e)
         {
             ChangedDataType cd = new ChangedDataType();
-            cd.type = ChangedDataType.cdt.AzimDataChanged;
-            cd.Vector = ChangedDataType.dim.AzimuthChanged;
+            cd.type = ChangedDataType.cdt.ad;
+            cd.Vector = ChangedDataType.dim.PI2;
             this.FireDataChange(this, cd);
         }
         private void FireDisDataChanged(object sender, ChangedDataType e)
         {
             ChangedDataType cd = new ChangedDataType();
-            cd.type = ChangedDataType.cdt.AzimDataChanged;
-            cd.Vector = ChangedDataType.dim.DistanceChanged;
+            cd.type = ChangedDataType.cdt.ad;
+            cd.Vector = ChangedDataType.dim.dis;
             this.FireDataChange(this, cd);
         }
 
@@ -84,16 +84,16 @@ namespace PCXUserControls
         {
             if (e.AddedItems.Count > 0)
             {
-                this.activeDistUnit = distanceUnit.dU_m;
+                this.activeDistUnit = distanceUnit.m;
                 int accurwant = this.mDistanceAccur;
 
-                if (e.AddedItems[0].ToString().CompareTo(" NM") == 0) { this.activeDistUnit = distanceUnit.dU_nm; accurwant = this.NMDistanceAccur; }
+                if (e.AddedItems[0].ToString().CompareTo(" NM") == 0) { this.activeDistUnit = distanceUnit.NM; accurwant = this.NMDistanceAccur; }
                 
                 this.nbDistance.UseAccuracy(accurwant);
             }
             ChangedDataType cd = new ChangedDataType();
-            cd.type = ChangedDataType.cdt.AzimDataChanged;
-            cd.Vector = ChangedDataType.dim.DistanceUnitChanged;
+            cd.type = ChangedDataType.cdt.ad;
+            cd.Vector = ChangedDataType.dim.disUnit;
             this.FireDataChange(this, cd);
         }
 
@@ -155,7 +155,7 @@ namespace PCXUserControls
                 this.nbDistance.Visibility = Visibility.Hidden;
             }    
         }
-        public void EnableRadius(bool enable)
+        public void EnableRadius(bool enable = true)
         {
             if( enable)
             { 
@@ -187,7 +187,7 @@ namespace PCXUserControls
             
             this.nbDistance.SetAccurate(DisplayAndGetDistanceUnit(distanceaccurate));
             int nrOfDecimals = this.nbDistance.NrOfDecimals();
-            if (this.activeDistUnit == distanceUnit.dU_nm)
+            if (this.activeDistUnit == distanceUnit.NM)
             {
                 this.NMDistanceAccur = nrOfDecimals;
                 this.mDistanceAccur = this.NMDistanceAccur - 3;
@@ -285,16 +285,16 @@ namespace PCXUserControls
             String[] split = accurate.Split('.');
             if (split.Count() > 1)
             {
-                this.activeDistUnit = distanceUnit.dU_m;
-                if (split[0].ToUpper().CompareTo("NM") == 0) { this.activeDistUnit = distanceUnit.dU_nm; }
+                this.activeDistUnit = distanceUnit.m;
+                if (split[0].ToUpper().CompareTo("NM") == 0) { this.activeDistUnit = distanceUnit.NM; }
 
                 switch (this.activeDistUnit)
                 {
-                    case distanceUnit.dU_m:
+                    case distanceUnit.m:
                         {
                             this.cbDist.SelectedValue = " m."; break;
                         }
-                    case distanceUnit.dU_nm:
+                    case distanceUnit.NM:
                         {
                             this.cbDist.SelectedValue = " NM"; break;
                         }

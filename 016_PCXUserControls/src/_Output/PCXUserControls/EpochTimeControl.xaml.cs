@@ -48,7 +48,7 @@ namespace PCXUserControls
             if (this.DataChanged != null)
             {
                 GeneralControls.ChangedDataType res = new GeneralControls.ChangedDataType();
-                res.type = GeneralControls.ChangedDataType.cdt.Epochdate;
+                res.type = GeneralControls.ChangedDataType.cdt.num;
                 this.DataChanged(this, res);
             }
         }

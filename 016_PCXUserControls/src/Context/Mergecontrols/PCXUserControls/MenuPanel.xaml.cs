@@ -5,6 +5,11 @@ using System.Windows.Input;
 
 namespace PCXUserControls
 {
+   /// <summary>
+   /// The read options of the File menu (bits of AddReadFile options)
+   /// </summary>
+   public enum fileMenu { flat = 1, xml = 2, any = 4 }
+
    public partial class MenuPanel : UserControl
    {
       #region Constructor
@@ -42,6 +47,11 @@ namespace PCXUserControls
             fkp.Click += fkp_Click;
             mnPOI.Items.Add(fkp);
          }
+      }
+
+      public void AddReadFile(int itemchecked, fileMenu options)
+      {
+         AddReadFile(itemchecked, (int)options);
       }
 
       public void AddReadFile(int itemchecked, int options = 0)
@@ -140,7 +150,7 @@ namespace PCXUserControls
          AddStoreDB();
       }
 
-      public void ResetFileInputSelection(Uri FileNameIn, Uri FileNameOut)
+      public void ResetFileInputSelection(Uri FileNameIn = null, Uri FileNameOut = null)
       {
          string fi = FileNameIn == null ? "" : FileNameIn.AbsolutePath;
          string fo = FileNameOut == null ? "" : FileNameOut.AbsolutePath;

@@ -43,7 +43,7 @@ namespace PCXUserControls
             cb.CBAction = CBAttrib.CopyOrPaste.copy;
             cb.CBPointType = CBAttrib.PointType.geo;
             cb.CBpoint = this.GetGeographicCoordinate();
-            Clipboard.SetText(cb.CBpoint.CBToString);
+            Clipboard.SetText(((GeoCoordinate)cb.CBpoint).CBToString);
             CBCopyPaste(this, cb);
         }
 
@@ -65,7 +65,7 @@ namespace PCXUserControls
                 if (DataChanged != null)
                 {
                     GeneralControls.ChangedDataType cd = new GeneralControls.ChangedDataType();
-                    cd.type = GeneralControls.ChangedDataType.cdt.selecteditem;
+                    cd.type = GeneralControls.ChangedDataType.cdt.datum;
                     cd.NewListItem = (String)e.AddedItems[0];
                     FireDataChange(sender, cd);
                 }
@@ -310,8 +310,8 @@ namespace PCXUserControls
                 if (sender.GetType().Equals(typeof(GeoBase)))
                 {
                     if (((GeoBase)sender).Type == GeoBase.GeoBaseType.latitude) 
-                    { e.Vector = GeneralControls.ChangedDataType.dim.horizontal; }
-                    else { e.Vector = GeneralControls.ChangedDataType.dim.vertical;}
+                    { e.Vector = GeneralControls.ChangedDataType.dim.yVector; }
+                    else { e.Vector = GeneralControls.ChangedDataType.dim.xVector;}
                 }
             }
 

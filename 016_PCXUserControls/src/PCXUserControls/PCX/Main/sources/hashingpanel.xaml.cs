@@ -162,7 +162,7 @@ namespace PCXUserControls
             if (DataChanged != null)
             {
                 GeneralControls.ChangedDataType cd = new GeneralControls.ChangedDataType();
-                cd.type = GeneralControls.ChangedDataType.cdt.hashalgorithm;
+                cd.type = GeneralControls.ChangedDataType.cdt.list;
                 SelectionChangedEventArgs args = e as SelectionChangedEventArgs;
                 if (args.AddedItems.Count > 0) { cd.NewListItem = args.AddedItems[0].ToString(); }
                 DataChanged(sender, cd);
@@ -195,8 +195,8 @@ namespace PCXUserControls
         {
             FileExplorerSet fset = new FileExplorerSet();
             fset.Mask = "*.*";
-            fset.FileModus = FileExplorer.FileExplorerMode.file;
-            fset.FolderModus = FileExplorer.FileExplorerMode.none;
+            fset.FileModus = FileExplorer.FileExplorerMode.FileSelectOK;
+            fset.FolderModus = FileExplorer.FileExplorerMode.Folders;
             fset.RootFolder = string.Empty;
             if (FileBrowser != null) { FileBrowser(this, fset); }
         }
@@ -205,8 +205,8 @@ namespace PCXUserControls
         {
             FileExplorerSet fset = new FileExplorerSet();
             fset.Mask = "MD5;SHA1;SHA256;SHA384;SHA512;txt;dat";
-            fset.FileModus = FileExplorer.FileExplorerMode.file;
-            fset.FolderModus = FileExplorer.FileExplorerMode.none;
+            fset.FileModus = FileExplorer.FileExplorerMode.FileSelectOK;
+            fset.FolderModus = FileExplorer.FileExplorerMode.Folders;
             fset.RootFolder = string.Empty;
             if (FileBrowser != null) { FileBrowser(this, fset); }
         }

@@ -93,7 +93,7 @@ namespace PCXUserControls
                 if (this.DataChanged != null)
                 {
                     ChangedDataType newMessage = new ChangedDataType();
-                    newMessage.type = ChangedDataType.cdt.autocalc;
+                    newMessage.type = ChangedDataType.cdt.datum;
                     newMessage.NewListItem = (string)M.AddedItems[0];
 
                     FireDDataChange(sender, newMessage);
@@ -473,7 +473,7 @@ namespace PCXUserControls
 
         private void FireXDataChange(object sender, ChangedDataType e)
         {
-            if (e != null) { e.Vector = ChangedDataType.dim.x; };
+            if (e != null) { e.Vector = ChangedDataType.dim.xVector; };
             if (this.DataChanged != null)
             {
                 this.DataChanged(sender, e);
@@ -482,7 +482,7 @@ namespace PCXUserControls
 
         private void FireYDataChange(object sender, ChangedDataType e)
         {
-            if (e != null) { e.Vector = ChangedDataType.dim.y; };
+            if (e != null) { e.Vector = ChangedDataType.dim.yVector; };
             if (this.DataChanged != null)
             {
                 this.DataChanged(sender, e);
@@ -491,7 +491,7 @@ namespace PCXUserControls
 
         private void FireZDataChange(object sender, ChangedDataType e)
         {
-            if (e != null) { e.Vector = ChangedDataType.dim.z; };
+            if (e != null) { e.Vector = ChangedDataType.dim.zVector; };
             if (this.DataChanged != null)
             {
                 this.DataChanged(sender, e);

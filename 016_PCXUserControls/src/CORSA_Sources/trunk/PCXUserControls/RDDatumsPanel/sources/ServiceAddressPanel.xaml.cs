@@ -57,7 +57,7 @@ namespace PCXUserControls
                 if (DataChanged != null)
                 {
                     ChangedDataType newMessage = new ChangedDataType();
-                    newMessage.type = ChangedDataType.cdt.getserviceurl;
+                    newMessage.type = ChangedDataType.cdt.list;
                     newMessage.NewListItem = (string)e.AddedItems[0];
 
                     DataChanged(sender, newMessage);
