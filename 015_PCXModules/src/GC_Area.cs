@@ -358,7 +358,7 @@ namespace PCXModules.ModuleView
         /// <param name="e"></param>
         void AreaPanel_DataChanged(object sender, ChangedDataType e)
         {
-            if (e != null && e.type == ChangedDataType.cdt.txtFocus_lost && e.Vector == ChangedDataType.dim.areaUnit)
+            if (e != null && e.type == ChangedDataType.cdt.list && e.Vector == ChangedDataType.dim.areaUnit)
             {
                 /*
                  * Send the switch to individual surface units per selection
@@ -554,7 +554,7 @@ namespace PCXModules.ModuleView
 
         void DiffVector_DataChanged(object sender, ChangedDataType e)
         {
-            if (e != null && e.type == ChangedDataType.cdt.txtFocus_lost && e.Vector == ChangedDataType.dim.areaUnit)
+            if (e != null && e.type == ChangedDataType.cdt.list && e.Vector == ChangedDataType.dim.areaUnit)
             {
                 /*
                  * Send the switch to individual surface units per selection
@@ -574,7 +574,7 @@ namespace PCXModules.ModuleView
             {
                 vdObject.AreaUnit = AreaPanel.AreaUnit;
 
-                double factor = vdObject.AreaUnit == areaUnit.m_squared ? 0.000001 : 1000000;
+                double factor = vdObject.AreaUnit == areaUnit.m2 ? 0.000001 : 1000000;
 
                 vdObject.AreaSize = vdObject.AreaSize * factor;
             }

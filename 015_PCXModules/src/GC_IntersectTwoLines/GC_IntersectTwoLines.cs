@@ -563,7 +563,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.Unit && e.Vector == ChangedDataType.dim.Distance1)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     vdObject.SourceDistanceL1Unit = Src1LDP.DistanceUnit;
                     UpdateView(true);
@@ -590,7 +590,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.Unit && e.Vector == ChangedDataType.dim.Distance1)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     vdObject.SourceDistanceL2Unit = Src2LDP.DistanceUnit;
                     UpdateView(true);

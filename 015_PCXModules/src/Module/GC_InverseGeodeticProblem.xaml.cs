@@ -548,7 +548,7 @@ namespace PCXModules.ModuleView
 
         private void DiffVector_DataChanged(object sender, ChangedDataType e)
         {
-            if (e != null && e.type == ChangedDataType.cdt.Units && e.Vector == ChangedDataType.dim.D)
+            if (e != null && e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
             {
                 this.SetDistance();
             }

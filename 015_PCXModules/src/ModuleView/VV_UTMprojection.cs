@@ -485,7 +485,7 @@ namespace PCXModules.ModuleView
                             this.vdObject.SourceGeoPointObject = this.SrcField.Point;
                             this.SrcField_LongitudeDegChanged();
                         }
-                        else if (e.type == ChangedDataType.cdt.hemLat)
+                        else if (e.type == ChangedDataType.cdt.hem)
                         {
                             GeoCoordinate u = (GeoCoordinate)this.SrcField.Point;
                             this.vdObject.ChangeHemisphere((u.GeoLat < 0));
@@ -499,7 +499,7 @@ namespace PCXModules.ModuleView
                             this.vdObject.SourceUTMDatum = e.NewListItem;
                             redraw = false;
                         }
-                        else if (e.type == ChangedDataType.cdt.hemLat)
+                        else if (e.type == ChangedDataType.cdt.hem)
                         {
                             UTMCoordinate u = (UTMCoordinate)this.SrcField.Point;
                             this.vdObject.ChangeHemisphere(u.Hem.ToUpper().CompareTo("S") == 0);

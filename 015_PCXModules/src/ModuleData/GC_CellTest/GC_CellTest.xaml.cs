@@ -414,7 +414,7 @@ namespace PCXModules.ModuleView
 
         void DstField_DataChanged(object sender, GeneralControls.ChangedDataType e)
         {
-            if (e.type == GeneralControls.ChangedDataType.cdt.DATUM)
+            if (e.type == GeneralControls.ChangedDataType.cdt.datum)
             {
                 CleanResult();
                 UpdateView(true);

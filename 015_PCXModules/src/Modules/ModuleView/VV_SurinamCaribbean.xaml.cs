@@ -469,7 +469,7 @@ namespace PCXModules.ModuleView {
 
         private void from_DataChanged(object sender, ChangedDataType e) {
             if (e != null) {
-                if (e.type == ChangedDataType.cdt.Combo) {
+                if (e.type == ChangedDataType.cdt.datum) {
                     from_SelectedDatumChanged(e.NewListItem);
                 }
                 CleanResult();
@@ -545,7 +545,7 @@ namespace PCXModules.ModuleView {
 
         private void to_DataChanged(object sender, ChangedDataType e) {
             if (e != null) {
-                if (e.type == ChangedDataType.cdt.Combo) {
+                if (e.type == ChangedDataType.cdt.datum) {
                     to_SelectedDatumChanged(e.NewListItem);
                     CleanResult();
                     UpdateView(true);

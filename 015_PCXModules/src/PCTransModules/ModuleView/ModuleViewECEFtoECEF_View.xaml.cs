@@ -389,7 +389,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (!String.IsNullOrEmpty(e.NewListItem) && e.type == ChangedDataType.cdt.list)
+                if (!String.IsNullOrEmpty(e.NewListItem) && e.type == ChangedDataType.cdt.datum)
                 {
                     vdObject.SourceECEFFrame = e.NewListItem;
                 }
@@ -448,7 +448,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if (!String.IsNullOrEmpty(e.NewListItem) && e.type == ChangedDataType.cdt.list)
+                if (!String.IsNullOrEmpty(e.NewListItem) && e.type == ChangedDataType.cdt.datum)
                 {
                     CleanResult();
 

@@ -396,7 +396,7 @@ namespace PCXModules.ModuleView
 
         private void DiffVector_DataChanged(object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.ctDistanceUnit) && (e.Vector == ChangedDataType.dim.Distance))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 SetDistance();
             }
@@ -482,7 +482,7 @@ namespace PCXModules.ModuleView
 
         private void DstField_DataChanged(object sender, ChangedDataType e)
         {
-            if (e.type == ChangedDataType.cdt.PointType)
+            if (e.type == ChangedDataType.cdt.list)
             {
                 CleanResult();
                 UpdateView(true);

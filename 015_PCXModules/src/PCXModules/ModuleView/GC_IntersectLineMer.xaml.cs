@@ -572,7 +572,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.U && e.Vector == ChangedDataType.dim.DiffVector)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     vdObject.SourceDistanceUnit = SrcLDP.DistanceUnit;
                     UpdateView(true);

@@ -390,7 +390,7 @@ namespace PCXModules.ModuleView
             {
                 bool stdOnly = true;
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.Hem && ActionIs.Equals("MagVarUTM"))
+                if (e.type == ChangedDataType.cdt.hem && ActionIs.Equals("MagVarUTM"))
                 {
                     UTMCoordinate uTMCoordinate = (UTMCoordinate)SrcField.Point;
                     vdObject.ChangeHemisphere(uTMCoordinate.Hem.ToUpper().CompareTo("S") == 0);

@@ -62,7 +62,7 @@ namespace PCXModules.ModuleView
         public override void SetDatum(String datumID)
         {
             GeneralControls.ChangedDataType cdt = new GeneralControls.ChangedDataType();
-            cdt.type = GeneralControls.ChangedDataType.cdt.name;
+            cdt.type = GeneralControls.ChangedDataType.cdt.datum;
             cdt.NewListItem = datumID;
             if (SetDatumForPanelX == 1)
                 SrcField_DataChanged(this, cdt);
@@ -400,7 +400,7 @@ namespace PCXModules.ModuleView
                 CleanResult();
                 if (ActionIs.Equals("GeoToGK"))
                 {
-                    if (e.type == GeneralControls.ChangedDataType.cdt.name)
+                    if (e.type == GeneralControls.ChangedDataType.cdt.datum)
                     {
                         vdObject.SourceGeoDatum = e.NewListItem;
                         isPointChanged = false;
@@ -413,13 +413,13 @@ namespace PCXModules.ModuleView
                 }
                 else if (ActionIs.Equals("GKToGeo"))
                 {
-                    if (e.type == GeneralControls.ChangedDataType.cdt.name)
+                    if (e.type == GeneralControls.ChangedDataType.cdt.datum)
                     {
                         vdObject.SourceXYZDatum = e.NewListItem;
                         isPointChanged = false;
                     }
                    
-                    else if (e.type == GeneralControls.ChangedDataType.cdt.coordinate && e.Vector == GeneralControls.ChangedDataType.dim.x)
+                    else if (e.type == GeneralControls.ChangedDataType.cdt.num && e.Vector == GeneralControls.ChangedDataType.dim.xVector)
                     {
                         if (vdObject.zoneCMInfo.ZoneInRechtswert && (SrcField.Point as UTMCoordinate).Eas != 0)
                         {
@@ -451,7 +451,7 @@ namespace PCXModules.ModuleView
 
         void DstField_DataChanged(object sender, GeneralControls.ChangedDataType e)
         {
-            if (e != null && e.type == GeneralControls.ChangedDataType.cdt.name)
+            if (e != null && e.type == GeneralControls.ChangedDataType.cdt.datum)
             {
                 CleanResult();
                 if (ActionIs.Equals("GeoToGK"))

@@ -458,7 +458,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if (e.type == ChangedDataType.cdt.dimchanged && e.Vector == ChangedDataType.dim.distance)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     CleanResult();
                     vdObject.CircleRadiusUnit = CircleRadiusLine.DistanceUnit;
@@ -471,7 +471,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if (e.type == ChangedDataType.cdt.dimchanged && e.Vector == ChangedDataType.dim.distance)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     SetDistance(true);
                     UpdateView(true);
@@ -505,7 +505,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if (e.type == ChangedDataType.cdt.dimchanged && e.Vector == ChangedDataType.dim.distance)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     SetDistance(false);
                     UpdateView(true);

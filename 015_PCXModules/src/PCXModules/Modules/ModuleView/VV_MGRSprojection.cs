@@ -100,7 +100,7 @@ namespace PCXModules.ModuleView
         public override void SetDatum(string datumID)
         {
             ChangedDataType cdt = new ChangedDataType();
-            cdt.type = ChangedDataType.cdt.DATUM;
+            cdt.type = ChangedDataType.cdt.datum;
             cdt.NewListItem = datumID;
 
             if (SetDatumForPanelX == 1)
@@ -550,7 +550,7 @@ namespace PCXModules.ModuleView
             {
                 bool noupdatedownpanelthree = true;
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.DATUM)
+                if (e.type == ChangedDataType.cdt.datum)
                 {
                     vdObject.SourceGeoDatum = e.NewListItem;
                     noupdatedownpanelthree = false;
@@ -560,7 +560,7 @@ namespace PCXModules.ModuleView
                     vdObject.SourceGeoPointObject = SrcGeoField.Point;
                     SrcGeoField_LongitudeDegChanged();
                 }
-                else if (e.type == ChangedDataType.cdt.HEMISPHERE)
+                else if (e.type == ChangedDataType.cdt.hem)
                 {
                     bool zoneSouth = (SrcGeoField.Point as GeoCoordinate).GeoLat < 0.0;
                     double[] dstPoint = new double[4];
@@ -589,12 +589,12 @@ namespace PCXModules.ModuleView
                 bool noupdatedownpanelthree = true;
 
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.DATUM)
+                if (e.type == ChangedDataType.cdt.datum)
                 {
                     vdObject.SourceUTMDatum = e.NewListItem;
                     noupdatedownpanelthree = false;
                 }
-                else if (e.type == ChangedDataType.cdt.HEMISPHERE)
+                else if (e.type == ChangedDataType.cdt.hem)
                 {
                     bool zoneSouth = ((SrcUtmField.Point as UTMCoordinate).Hem.ToUpper()).CompareTo("S") == 0;
                     vdObject.ChangeHemisphere(zoneSouth);

@@ -602,7 +602,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if ((e.type == ChangedDataType.cdt.Parameter) && (e.Vector == ChangedDataType.dim.Distance))
+                if ((e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
                 {
                     CleanResult();
                     vdObject.Circle1RadiusUnit = Circle1RadiusLine.DistanceUnit;
@@ -615,7 +615,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if ((e.type == ChangedDataType.cdt.Parameter) && (e.Vector == ChangedDataType.dim.Distance))
+                if ((e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
                 {
                     CleanResult();
                     vdObject.Circle2RadiusUnit = Circle2RadiusLine.DistanceUnit;

@@ -563,7 +563,7 @@ namespace PCXModules.ModuleView
         // Radius changed
         private void Circle1RadiusLine_DataChanged(Object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.DISTANCE) && (e.Vector == ChangedDataType.dim.Z))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 CleanResult();
                 vdObject.Circle1RadiusUnit = Circle1RadiusLine.DistanceUnit;
@@ -574,7 +574,7 @@ namespace PCXModules.ModuleView
         // Radius changed
         private void Circle2RadiusLine_DataChanged(Object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.DISTANCE) && (e.Vector == ChangedDataType.dim.Z))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 CleanResult();
                 vdObject.Circle2RadiusUnit = Circle2RadiusLine.DistanceUnit;
@@ -585,7 +585,7 @@ namespace PCXModules.ModuleView
         // For the unit changed
         private void AZInfoDstFieldLine1_DataChanged(Object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.DISTANCE) && (e.Vector == ChangedDataType.dim.Z))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 SetDistance_L1();
             }
@@ -607,7 +607,7 @@ namespace PCXModules.ModuleView
         // For the unit changed
         private void AZInfoDstFieldLine2_DataChanged(Object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.DISTANCE) && (e.Vector == ChangedDataType.dim.Z))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 SetDistance_L2();
             }

@@ -337,7 +337,7 @@ namespace PCXModules.ModuleView
 
         private void CircleRadiusLine_DataChanged(object sender, GeneralControls.ChangedDataType e)
         {
-            if ((e != null) && (e.type == GeneralControls.ChangedDataType.cdt.radiousUnit) && (e.Vector == GeneralControls.ChangedDataType.dim.distance))
+            if ((e != null) && (e.type == GeneralControls.ChangedDataType.cdt.ad) && (e.Vector == GeneralControls.ChangedDataType.dim.disUnit))
             {
                 CleanResult();
                 vdObject.CircleRadiusUnit = CircleRadiusLine.DistanceUnit;
@@ -657,7 +657,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if ((e.type == GeneralControls.ChangedDataType.cdt.radiousUnit) && (e.Vector == GeneralControls.ChangedDataType.dim.distance))
+                if ((e.type == GeneralControls.ChangedDataType.cdt.ad) && (e.Vector == GeneralControls.ChangedDataType.dim.disUnit))
                 {
                     vdObject.SourceDistanceL1Unit = SrcLine1LDP.DistanceUnit;
                     UpdateView(true);

@@ -502,7 +502,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.p && e.Vector == ChangedDataType.dim.d) // unit for distance is changed
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit) // unit for distance is changed
                 {
                     vdObject.SourceDistanceUnit = SrcLDP.DistanceUnit;
                     UpdateView(true);
@@ -561,7 +561,7 @@ namespace PCXModules.ModuleView
         /// <param name="e">value null is change of datum, dim refers to cdt values</param>
         private void DstDiffVector_DataChanged(object sender, ChangedDataType e)
         {
-            if (e != null && e.type == ChangedDataType.cdt.p && e.Vector == ChangedDataType.dim.d) // unit for distance is changed
+            if (e != null && e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit) // unit for distance is changed
                 SetDistance();
         }
 

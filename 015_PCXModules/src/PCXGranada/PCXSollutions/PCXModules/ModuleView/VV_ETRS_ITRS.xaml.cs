@@ -487,7 +487,7 @@ namespace PCXModules.ModuleView
 
         private void DstAzDistPanel_ChangeDistanceUnit(object sender, ChangedDataType e)
         {
-            if (e != null && e.type == ChangedDataType.cdt.diff && e.Vector == ChangedDataType.dim.Dist)
+            if (e != null && e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
             {
                 this.SetDistance();
             }

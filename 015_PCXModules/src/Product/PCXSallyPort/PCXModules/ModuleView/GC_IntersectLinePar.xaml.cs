@@ -598,7 +598,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == GeneralControls.ChangedDataType.cdt.distance && e.Vector == GeneralControls.ChangedDataType.dim.Unit)
+                if (e.type == GeneralControls.ChangedDataType.cdt.ad && e.Vector == GeneralControls.ChangedDataType.dim.disUnit)
                 {
                     vdObject.SourceDistanceUnit = SrcLDP.DistanceUnit; // <- pass it so no other computation come in play (like a compute)
                     UpdateView(true);
