@@ -438,7 +438,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)(object)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.SourceDistanceL1Unit = distanceUnit.nm;
+                    vdObject.SourceDistanceL1Unit = distanceUnit.NM;
                 else
                     vdObject.SourceDistanceL1Unit = distanceUnit.m;
 
@@ -502,7 +502,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.Line1DefinitionW2P)
                     {
-                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
+                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
                         feature = new PcxFeature(PcxFeature.SpecialType.point);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, feetLat, loxodrome);
@@ -525,7 +525,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLine1P1) && IsValidPoint(vdObject.SourceLine1P2))
                     {
-                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
+                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
                         feature = new PcxFeature(PcxFeature.SpecialType.point);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, feetLat, loxodrome);
@@ -871,7 +871,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.Line2DefinitionW2P)
                     {
-                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
+                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
                         feature = new PcxFeature(PcxFeature.SpecialType.point);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceLine2P2, feetLat, loxodrome);
@@ -893,7 +893,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLine2P1) && IsValidPoint(vdObject.SourceLine2P2))
                     {
-                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
+                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
                         feature = new PcxFeature(PcxFeature.SpecialType.point);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceLine2P2, feetLat, loxodrome);
@@ -975,7 +975,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)(object)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.SourceDistanceL2Unit = distanceUnit.nm;
+                    vdObject.SourceDistanceL2Unit = distanceUnit.NM;
                 else
                     vdObject.SourceDistanceL2Unit = distanceUnit.m;
 

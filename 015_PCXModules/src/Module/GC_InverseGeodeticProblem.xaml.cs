@@ -559,7 +559,7 @@ namespace PCXModules.ModuleView
             if (this.vdObject.DistanceUnit != this.DiffVector.DistanceUnit)
             {
                 this.vdObject.DistanceUnit = this.DiffVector.DistanceUnit;
-                double tffsqrt = (this.vdObject.DistanceUnit == PCXLibrary.distanceUnit.NauticalMiles) ? 0.000539956803455723605 : 1852.0;
+                double tffsqrt = (this.vdObject.DistanceUnit == PCXLibrary.distanceUnit.NM) ? 0.000539956803455723605 : 1852.0;
 
                 this.vdObject.Distance *= tffsqrt;
             }
@@ -616,7 +616,7 @@ namespace PCXModules.ModuleView
 
             PcxFeature templ = null;
 
-            PcxFeature.metricUnit ConvertUnit = new ConvertPcxHydroType().GetPcxMetric(PCXLibrary.azimuthUnit.Degrees);
+            PcxFeature.metricUnit ConvertUnit = new ConvertPcxHydroType().GetPcxMetric(PCXLibrary.azimuthUnit.deg);
             bool loxodrome = this.vdObject.LineType.CompareTo("Loxodrome") == 0;
 
             if (template)
@@ -797,7 +797,7 @@ namespace PCXModules.ModuleView
                         this.vdObject.Azimuth = retVal[0];
                         this.vdObject.BWAzimuth = retVal[1];
                         this.vdObject.Distance = retVal[2];
-                        this.vdObject.DistanceUnit = PCXLibrary.distanceUnit.Meters;
+                        this.vdObject.DistanceUnit = PCXLibrary.distanceUnit.m;
 
                         success = true;
                     }

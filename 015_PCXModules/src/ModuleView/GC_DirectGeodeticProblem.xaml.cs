@@ -347,9 +347,9 @@ namespace PCXModules.ModuleView
             bool templateYes = true;
             PcxFeature pcxLine = null;
             PcxFeature.metricUnit azimuthUnit = PcxFeature.metricUnit.DEGREE;
-            if (vdObject.srcAzimuthUnit.Equals(PCXLibrary.azimuthUnit.gon)) azimuthUnit = PcxFeature.metricUnit.GON;
+            if (vdObject.srcAzimuthUnit.Equals(PCXLibrary.azimuthUnit.rad)) azimuthUnit = PcxFeature.metricUnit.GON;
             PcxFeature.metricUnit disUnit = PcxFeature.metricUnit.METER;
-            if (vdObject.srcDistanceUnit.Equals(distanceUnit.km)) disUnit = PcxFeature.metricUnit.KM;
+            if (vdObject.srcDistanceUnit.Equals(distanceUnit.NM)) disUnit = PcxFeature.metricUnit.KM;
             bool loxo = vdObject.LineType.CompareTo("Loxodrome") == 0 ? true : false;
             if (template)
             {

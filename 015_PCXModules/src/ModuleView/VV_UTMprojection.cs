@@ -400,7 +400,7 @@ namespace PCXModules.ModuleView
             this.U_TMswitch.SwitchSwitched += new EventHandler(U_TMswitch_SwitchSwitched);
 
             this.UTMProjectionParameters = new BaseProjectionPanel();
-            this.UTMProjectionParameters.TypeOfProjection = BaseProjectionPanel.ProjectionType.utm;
+            this.UTMProjectionParameters.TypeOfProjection = BaseProjectionPanel.ProjectionType.Utm;
             this.UTMProjectionParameters.SetAccurayGeofields(this.UserSettings.GeoCoord, this.UserSettings.Height);
             this.UTMProjectionParameters.SetAccuracyUTM(this.UserSettings.CartCoord);
             this.UTMProjectionParameters.SetAccuracyScaleFactor("4");

@@ -230,9 +230,9 @@ namespace PCXModules
                 {
                     case "SIZE":
                         if (element.Value.CompareTo("deg") == 0)
-                            DV.AzimuthUnit = azimuthUnit.Degree;
+                            DV.AzimuthUnit = azimuthUnit.deg;
                         else
-                            DV.AzimuthUnit = azimuthUnit.Grade;
+                            DV.AzimuthUnit = azimuthUnit.rad;
                         break;
                     case "AZIMUTHAB":
                         DV.Azimuth = Convert.ToDouble(element.Value, System.Globalization.CultureInfo.InvariantCulture);
@@ -249,9 +249,9 @@ namespace PCXModules
                 {
                     case "SIZE":
                         if (element.Value.CompareTo("m") == 0)
-                            DV.DistanceUnit = distanceUnit.Metre;
+                            DV.DistanceUnit = distanceUnit.m;
                         else
-                            DV.DistanceUnit = distanceUnit.Feet;
+                            DV.DistanceUnit = distanceUnit.NM;
                         break;
                     case "DISTANCE":
                         DV.Distance = Convert.ToDouble(element.Value, System.Globalization.CultureInfo.InvariantCulture);
@@ -285,9 +285,9 @@ namespace PCXModules
                 {
                     case "SIZE":
                         if (element.Value.CompareTo("deg") == 0)
-                            DV.DistanceUnit = distanceUnit.Metre;
+                            DV.DistanceUnit = distanceUnit.m;
                         else
-                            DV.DistanceUnit = distanceUnit.Feet;
+                            DV.DistanceUnit = distanceUnit.NM;
                         break;
                     case "R":
                         DV.Distance = Convert.ToDouble(element.Value, System.Globalization.CultureInfo.InvariantCulture);

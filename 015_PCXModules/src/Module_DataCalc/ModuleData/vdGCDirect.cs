@@ -41,10 +41,10 @@ namespace PCXModules.ModuleData
       dstAZDistInfo        = new DOAzDist();
       lineType             = "Geodetic";
 
-      srcAZDistInfo.AzimuthUnit  = azimuthUnit.Degrees;
-      srcAZDistInfo.DistanceUnit = distanceUnit.Meters;
-      dstAZDistInfo.AzimuthUnit  = azimuthUnit.Degrees;
-      dstAZDistInfo.DistanceUnit = distanceUnit.Meters;
+      srcAZDistInfo.AzimuthUnit  = azimuthUnit.deg;
+      srcAZDistInfo.DistanceUnit = distanceUnit.m;
+      dstAZDistInfo.AzimuthUnit  = azimuthUnit.deg;
+      dstAZDistInfo.DistanceUnit = distanceUnit.m;
 
       if (_useSelfies)
         SetSelfies();
@@ -65,7 +65,7 @@ namespace PCXModules.ModuleData
       srcAZDistInfo.AzimuthB  = 180.0000;
 
       srcAZDistInfo.Distance  = 0.0000;
-      if (srcAZDistInfo.DistanceUnit == distanceUnit.Feet)
+      if (srcAZDistInfo.DistanceUnit == distanceUnit.NM)
         srcAZDistInfo.Distance = 0.0000;
       srcAZDistInfo.Difference = 0.0000;
     }

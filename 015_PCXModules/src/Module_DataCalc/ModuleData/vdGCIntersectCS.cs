@@ -74,12 +74,12 @@ namespace PCXModules.ModuleData
             DstCoordinateP2.GeoDatum     = "WGS84;WGS84;World";
 
             SrcCircle1RadiusInfo.Distance = 50000.0000;
-            if (SrcCircle1RadiusInfo.DistanceUnit == distanceUnit.Feet)
+            if (SrcCircle1RadiusInfo.DistanceUnit == distanceUnit.NM)
                 SrcCircle1RadiusInfo.Distance = SrcCircle1RadiusInfo.Distance * 0.0005399568;
             SrcCircle1RadiusInfo.Difference = 0.0000;
 
             SrcCircle2RadiusInfo.Distance = 60000.0000;
-            if (SrcCircle2RadiusInfo.DistanceUnit == distanceUnit.Feet)
+            if (SrcCircle2RadiusInfo.DistanceUnit == distanceUnit.NM)
                 SrcCircle2RadiusInfo.Distance = SrcCircle2RadiusInfo.Distance * 0.0005399568;
             SrcCircle2RadiusInfo.Difference = 0.0000;
         }

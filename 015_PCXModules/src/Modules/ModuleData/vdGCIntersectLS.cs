@@ -77,7 +77,7 @@ namespace PCXModules.ModuleData
             SrcAZDistL1Info.Azimuth = 45.0;
             SrcAZDistL1Info.AzimuthB = 225.0;
             SrcAZDistL1Info.Distance = 18560.0;
-            if (SrcAZDistL1Info.DistanceUnit == distanceUnit.UnitNauticalMile)
+            if (SrcAZDistL1Info.DistanceUnit == distanceUnit.NM)
             {
                 SrcAZDistL1Info.Distance = 10.0215983;
             }
@@ -86,7 +86,7 @@ namespace PCXModules.ModuleData
             SrcAZDistL2Info.Azimuth = 135.0;
             SrcAZDistL2Info.AzimuthB = 315.0;
             SrcAZDistL2Info.Distance = 18560.0;
-            if (SrcAZDistL2Info.DistanceUnit == distanceUnit.UnitNauticalMile)
+            if (SrcAZDistL2Info.DistanceUnit == distanceUnit.NM)
             {
                 SrcAZDistL2Info.Distance = 10.0215983;
             }

@@ -24,8 +24,8 @@ namespace PCXModules.ModuleData
 			AZDistInfo=new DOAzDist();
 			//
             lineType = "Geodetic";
-			AZDistInfo.AzimuthUnit=azimuthUnit.UnitDegree;
-			AZDistInfo.DistanceUnit=distanceUnit.UnitMeter;
+			AZDistInfo.AzimuthUnit=azimuthUnit.deg;
+			AZDistInfo.DistanceUnit=distanceUnit.m;
 			//
 			if(_useSelfies==true)
 			{

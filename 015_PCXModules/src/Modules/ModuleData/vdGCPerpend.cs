@@ -66,7 +66,7 @@ namespace PCXModules.ModuleData
             SrcAZDistInfo.Azimuth = 45.0;
             SrcAZDistInfo.AzimuthB = 0.0;
             SrcAZDistInfo.Distance = 18560.0;
-            if (SrcAZDistInfo.DistanceUnit == distanceUnit.UnitNauticalMile)
+            if (SrcAZDistInfo.DistanceUnit == distanceUnit.NM)
             {
                 SrcAZDistInfo.Distance = 10.0215983;
             }

@@ -249,7 +249,7 @@ namespace PCXModules.ModuleData
             if (_useSelfies == true)
             {
                 SrcCircleRadiusInfo.Distance = 1000.0;
-                if (SrcCircleRadiusInfo.DistanceUnit == PCXLibrary.distanceUnit.UnitNauticalMile)
+                if (SrcCircleRadiusInfo.DistanceUnit == PCXLibrary.distanceUnit.NM)
                 {
                     SrcCircleRadiusInfo.Distance = 0.5399568;
                 }

@@ -38,10 +38,10 @@ namespace PCXModules.ModuleData
 
             LineDef2P = true;
             SrcLine1Type = "Geodetic";
-            SrcAZDistL1Info.AzimuthUnit = azimuthUnit.decimalDegrees;
-            SrcAZDistL1Info.DistanceUnit = distanceUnit.Meters;
+            SrcAZDistL1Info.AzimuthUnit = azimuthUnit.deg;
+            SrcAZDistL1Info.DistanceUnit = distanceUnit.m;
 
-            SrcCircleRadiusInfo.DistanceUnit = distanceUnit.Meters;
+            SrcCircleRadiusInfo.DistanceUnit = distanceUnit.m;
             SrcRadiusType = "Geodetic";
             if (_useSelfies)
             {
@@ -65,7 +65,7 @@ namespace PCXModules.ModuleData
             DstCoordinateP2.GeoDatum = "WGS84;WGS84;World";
 
             SrcAZDistL1Info.Azimuth = 30.90; SrcAZDistL1Info.AzimuthB = 0.0; SrcAZDistL1Info.Distance = 263200;
-            if (SrcAZDistL1Info.DistanceUnit == distanceUnit.Miles) { SrcAZDistL1Info.Distance = 142.1166; }
+            if (SrcAZDistL1Info.DistanceUnit == distanceUnit.NM) { SrcAZDistL1Info.Distance = 142.1166; }
             SrcAZDistL1Info.Difference = 0.0;
         }
 
@@ -238,7 +238,7 @@ namespace PCXModules.ModuleData
             if (_useSelfies)
             {
                 SrcCircleRadiusInfo.Distance = 50000.0;
-                if (SrcCircleRadiusInfo.DistanceUnit == distanceUnit.Miles) { SrcCircleRadiusInfo.Distance = 26.99784; }
+                if (SrcCircleRadiusInfo.DistanceUnit == distanceUnit.NM) { SrcCircleRadiusInfo.Distance = 26.99784; }
                 SrcCircleRadiusInfo.Difference = 0.0;
             }
         }

@@ -28,8 +28,8 @@ namespace PCXModules.ModuleData
             SrcCoordinateMer = new GeoCoordinate();
             DstCoordinate = new GeoCoordinate();
             LineDef2P = true;
-            SrcAZDistInfo.AzimuthUnit = azimuthUnit.decimalDegrees;
-            SrcAZDistInfo.DistanceUnit = distanceUnit.Meters;
+            SrcAZDistInfo.AzimuthUnit = azimuthUnit.deg;
+            SrcAZDistInfo.DistanceUnit = distanceUnit.m;
             SrcLineType = "Geodetic";
             if (_useSelfies)
             {
@@ -50,7 +50,7 @@ namespace PCXModules.ModuleData
             DstCoordinate.GeoDatum = "WGS84;WGS84;World";
 
             SrcAZDistInfo.Azimuth = 45.0; SrcAZDistInfo.AzimuthB = 0.0; SrcAZDistInfo.Distance = 18560;
-            if (SrcAZDistInfo.DistanceUnit == distanceUnit.Miles) { SrcAZDistInfo.Distance = 10.02159830; }
+            if (SrcAZDistInfo.DistanceUnit == distanceUnit.NM) { SrcAZDistInfo.Distance = 10.02159830; }
             SrcAZDistInfo.Difference = 0.0;
         }
 

@@ -11,8 +11,8 @@ namespace PCXModules.ModuleData
         private GeoCoordinate _EurefStation = new GeoCoordinate();
         private DOAzDist _AzDistInfo = new DOAzDist()
         {
-            AzimuthUnit=azimuthUnit.DD,
-            DistanceUnit=distanceUnit.Metre
+            AzimuthUnit=azimuthUnit.deg,
+            DistanceUnit=distanceUnit.m
         };
 
         public vdITRS_ETRS(bool useSelfies)

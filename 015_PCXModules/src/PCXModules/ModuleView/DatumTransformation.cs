@@ -407,7 +407,7 @@ namespace PCXModules.ModuleView
             if (vdObject.DistanceUnit != DiffVector.DistanceUnit)
             {
                 vdObject.DistanceUnit = DiffVector.DistanceUnit;
-                double Conversion = (vdObject.DistanceUnit == distanceUnit.ktm) ? 0.0005399568034557236 : 1852;
+                double Conversion = (vdObject.DistanceUnit == distanceUnit.NM) ? 0.0005399568034557236 : 1852;
                 vdObject.Distance = vdObject.Distance * Conversion;
             }
             UpdateView(true);
@@ -607,7 +607,7 @@ namespace PCXModules.ModuleView
                         vdObject.Azimuth = PAPB[0];
                         vdObject.BAzimuth = PAPB[1];
                         vdObject.Distance = PAPB[2];
-                        vdObject.DistanceUnit = distanceUnit.k;
+                        vdObject.DistanceUnit = distanceUnit.m;
                         vdObject.Difference = PAPB[3];
                         SetDistance();
 

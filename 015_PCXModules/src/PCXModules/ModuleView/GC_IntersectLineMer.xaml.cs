@@ -365,7 +365,7 @@ namespace PCXModules.ModuleView
             {
                 if (((SelectionChangedEventArgs)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
                 {
-                    vdObject.SourceDistanceUnit = distanceUnit.Sea_mile;
+                    vdObject.SourceDistanceUnit = distanceUnit.NM;
                 }
                 else
                 {
@@ -436,7 +436,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.LineDefinitionW2P)
                     {
-                        PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.DD);
+                        PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.deg);
                         result = new PcxFeature(PcxFeature.SpecialType.none);
                         result.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, directionMetric, loxo);
                     }
@@ -456,7 +456,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
-                        PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.DD);
+                        PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.deg);
                         result = new PcxFeature(PcxFeature.SpecialType.none);
                         result.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, directionMetric, loxo);
                     }

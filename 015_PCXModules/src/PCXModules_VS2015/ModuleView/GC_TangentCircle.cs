@@ -486,7 +486,7 @@ namespace PCXModules.ModuleView
                 if (vdObject.TangentLine1DistanceUnit != AZInfoDstFieldP1.DistanceUnit)
                 {
                     vdObject.TangentLine1DistanceUnit = AZInfoDstFieldP1.DistanceUnit;
-                    double factor = vdObject.TangentLine1DistanceUnit == distanceUnit.nm ? 0.0005399568034557236 : 1852.0;
+                    double factor = vdObject.TangentLine1DistanceUnit == distanceUnit.NM ? 0.0005399568034557236 : 1852.0;
                     vdObject.TangentLine1Distance *= factor;
                 }
             }
@@ -495,7 +495,7 @@ namespace PCXModules.ModuleView
                 if (vdObject.TangentLine2DistanceUnit != AZInfoDstFieldP2.DistanceUnit)
                 {
                     vdObject.TangentLine2DistanceUnit = AZInfoDstFieldP2.DistanceUnit;
-                    double factor = vdObject.TangentLine2DistanceUnit == distanceUnit.nm ? 0.0005399568034557236 : 1852.0;
+                    double factor = vdObject.TangentLine2DistanceUnit == distanceUnit.NM ? 0.0005399568034557236 : 1852.0;
                     vdObject.TangentLine2Distance *= factor;
                 }
             }
@@ -665,7 +665,7 @@ namespace PCXModules.ModuleView
             bool isLoxCenter = vdObject.CircleRadiusLineType.CompareTo("Loxodrome") == 0 ? true : false;
 
             ConvertPcxHydroType C = new ConvertPcxHydroType();
-            PcxFeature.metricUnit Pcxazimuth = C.GetPcxMetric(azimuthUnit.dec);
+            PcxFeature.metricUnit Pcxazimuth = C.GetPcxMetric(azimuthUnit.deg);
             PcxFeature.metricUnit PcxdistanceUnit = C.GetPcxMetric(vdObject.CircleRadiusUnit);
 
             if (template)
@@ -863,7 +863,7 @@ namespace PCXModules.ModuleView
                     vdObject.TangentLine1Azimuth = ResultTangent[3];
                     vdObject.TangentLine1BAzimuth = ResultTangent[4];
                     vdObject.TangentLine1Distance = ResultTangent[5];
-                    vdObject.TangentLine1DistanceUnit = distanceUnit.mt;
+                    vdObject.TangentLine1DistanceUnit = distanceUnit.m;
                     SetDistance(true);
 
                     vdObject.TangentLine2Point = ResultTangent.GetRange(6, 3).ToArray();
@@ -871,7 +871,7 @@ namespace PCXModules.ModuleView
                     vdObject.TangentLine2Azimuth = ResultTangent[9];
                     vdObject.TangentLine2BAzimuth = ResultTangent[10];
                     vdObject.TangentLine2Distance = ResultTangent[11];
-                    vdObject.TangentLine2DistanceUnit = distanceUnit.mt;
+                    vdObject.TangentLine2DistanceUnit = distanceUnit.m;
                     SetDistance(false);
 
                     UpdateView(true);

@@ -89,14 +89,14 @@ namespace PCXModules.ModuleData {
 			dstTangentL2P2.GeoDatum = "WGS84;WGS84;World";
 
 			SrcCircle1RadiusInfo.Distance = 1000.0;
-			if (SrcCircle1RadiusInfo.DistanceUnit == distanceUnit.FT) {
+			if (SrcCircle1RadiusInfo.DistanceUnit == distanceUnit.NM) {
 				SrcCircle1RadiusInfo.Distance = 0.53995680000000004;
 			}
 
 			SrcCircle1RadiusInfo.Difference = 0.0;
 
 			SrcCircle2RadiusInfo.Distance = 1000.0;
-			if (SrcCircle2RadiusInfo.DistanceUnit == distanceUnit.FT) {
+			if (SrcCircle2RadiusInfo.DistanceUnit == distanceUnit.NM) {
 				SrcCircle2RadiusInfo.Distance = 0.53995680000000004;
 			}
 

@@ -487,7 +487,7 @@ namespace PCXModules.ModuleView
             }
 
             UTMProjectionParameters = new BaseProjectionPanel();
-            UTMProjectionParameters.TypeOfProjection = BaseProjectionPanel.ProjectionType.UTM;
+            UTMProjectionParameters.TypeOfProjection = BaseProjectionPanel.ProjectionType.Utm;
             UTMProjectionParameters.SetAccurayGeofields(UserSettings.GeoCoord, UserSettings.Height);
             UTMProjectionParameters.SetAccuracyUTM(UserSettings.CartCoord);
             UTMProjectionParameters.SetAccuracyScaleFactor("4");

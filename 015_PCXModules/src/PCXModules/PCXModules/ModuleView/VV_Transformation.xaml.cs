@@ -796,15 +796,15 @@ namespace PCXModules.ModuleView
             switch (ActionIs)
             {
                 case "UTMToTM":
-                    paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.UTM;
+                    paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.Utm;
                     break;
                 case "RDToUTM":
                 case "UTMToRD":
-                    paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.RD;
+                    paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.RDutm;
                     break;
                 case "RDToMerca":
                 case "MercaToRD":
-                    paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.Merca;
+                    paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.RDmercator;
                     break;
                 case "LamToUTM":
                     if (source)
@@ -813,14 +813,14 @@ namespace PCXModules.ModuleView
                     }
                     else
                     {
-                        paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.UTM;
+                        paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.Utm;
                     }
 
                     break;
                 case "UTMToLam":
                     if (source)
                     {
-                        paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.UTM;
+                        paramPanel.TypeOfProjection = BaseProjectionPanel.ProjectionType.Utm;
                     }
                     else
                     {

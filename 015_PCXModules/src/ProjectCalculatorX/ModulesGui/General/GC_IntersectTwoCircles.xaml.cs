@@ -466,7 +466,7 @@ namespace PCXModules.ModuleView
             int circleIsLoxodrome = (vdObject.Circle1RadiusLineType.CompareTo("Loxodrome") == 0) ? 1 : 0;
             bool isLoxodrome = circleIsLoxodrome != 0 ? true : false;
             ConvertPcxHydroType convert = new ConvertPcxHydroType();
-            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.Gon);
+            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.deg);
             PcxFeature.metricUnit CicAMetric = convert.GetPcxMetric(vdObject.Circle1RadiusUnit);
 
             if (template)
@@ -562,7 +562,7 @@ namespace PCXModules.ModuleView
             int circleIsLoxodrome = (vdObject.Circle2RadiusLineType.CompareTo("Loxodrome") == 0) ? 1 : 0;
             bool isLoxodrome = circleIsLoxodrome != 0 ? true : false;
             ConvertPcxHydroType convert = new ConvertPcxHydroType();
-            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.Gon);
+            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.deg);
             PcxFeature.metricUnit CicAMetric = convert.GetPcxMetric(vdObject.Circle2RadiusUnit);
 
             if (template)

@@ -675,7 +675,7 @@ namespace PCXModules.ModuleView
             PcxFeature feature = null;
             bool mOrLox = vdObject.Circle1RadiusLineType.CompareTo("Loxodrome") != 0 ? false : true;
             PCXLibrary.Converters.ConvertPcxHydroType Convert = new PCXLibrary.Converters.ConvertPcxHydroType();
-            PcxFeature.metricUnit circleMetricType = Convert.GetPcxMetric(PCXLibrary.azimuthUnit.DEC);
+            PcxFeature.metricUnit circleMetricType = Convert.GetPcxMetric(PCXLibrary.azimuthUnit.deg);
             PcxFeature.metricUnit circleMetricUnit = Convert.GetPcxMetric(vdObject.Circle1RadiusUnit);
             if (template)
             {
@@ -769,7 +769,7 @@ namespace PCXModules.ModuleView
             PcxFeature feature = null;
             bool mOrLox = vdObject.Circle2RadiusLineType.CompareTo("Loxodrome") != 0 ? false : true;
             PCXLibrary.Converters.ConvertPcxHydroType Convert = new PCXLibrary.Converters.ConvertPcxHydroType();
-            PcxFeature.metricUnit circleMetricType = Convert.GetPcxMetric(PCXLibrary.azimuthUnit.DEC);
+            PcxFeature.metricUnit circleMetricType = Convert.GetPcxMetric(PCXLibrary.azimuthUnit.deg);
             PcxFeature.metricUnit circleMetricUnit = Convert.GetPcxMetric(vdObject.Circle2RadiusUnit);
             if (template)
             {
@@ -985,7 +985,7 @@ namespace PCXModules.ModuleView
                     vdObject.TangentLine1Azimuth = CalculationIs[6];
                     vdObject.TangentLine1BAzimuth = CalculationIs[7];
                     vdObject.TangentLine1Distance = CalculationIs[8];
-                    vdObject.TangentLine1DistanceUnit = PCXLibrary.distanceUnit.M;
+                    vdObject.TangentLine1DistanceUnit = PCXLibrary.distanceUnit.m;
                     SetDistance_L1(false);
 
 
@@ -994,7 +994,7 @@ namespace PCXModules.ModuleView
                     vdObject.TangentLine2Azimuth = CalculationIs[15];
                     vdObject.TangentLine2BAzimuth = CalculationIs[16];
                     vdObject.TangentLine2Distance = CalculationIs[17];
-                    vdObject.TangentLine2DistanceUnit = PCXLibrary.distanceUnit.M;
+                    vdObject.TangentLine2DistanceUnit = PCXLibrary.distanceUnit.m;
                     SetDistance_L2();
                 }
             }

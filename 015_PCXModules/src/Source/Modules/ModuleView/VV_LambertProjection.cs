@@ -374,7 +374,7 @@ namespace PCXModules.ModuleView
             //panel2
             ProjectionParameters = new PCXUserControls.BaseProjectionPanel();
             // fields per projectiontype
-            ProjectionParameters.TypeOfProjection = PCXUserControls.BaseProjectionPanel.ProjectionType.LCC;
+            ProjectionParameters.TypeOfProjection = PCXUserControls.BaseProjectionPanel.ProjectionType.Lambert;
             // update accuracy of fields if settings are changed
             ProjectionParameters.SetAccurayGeofields(UserSettings.GeoCoord, UserSettings.Height);
             ProjectionParameters.SetAccuracyUTM(UserSettings.CartCoord);

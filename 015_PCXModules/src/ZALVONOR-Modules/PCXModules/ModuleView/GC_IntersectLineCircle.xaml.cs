@@ -418,7 +418,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.SourceDistanceL1Unit = distanceUnit.nmi;
+                    vdObject.SourceDistanceL1Unit = distanceUnit.NM;
                 else
                     vdObject.SourceDistanceL1Unit = distanceUnit.m;
 
@@ -441,7 +441,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.CircleRadiusUnit = distanceUnit.nmi;
+                    vdObject.CircleRadiusUnit = distanceUnit.NM;
                 else
                     vdObject.CircleRadiusUnit = distanceUnit.m;
 

@@ -534,9 +534,9 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if ((e as System.Windows.Controls.SelectionChangedEventArgs).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.SourceDistanceUnit = distanceUnit.nautic;
+                    vdObject.SourceDistanceUnit = distanceUnit.NM;
                 else
-                    vdObject.SourceDistanceUnit = distanceUnit.meter;
+                    vdObject.SourceDistanceUnit = distanceUnit.m;
                 UpdateView();
             }
         }
@@ -570,7 +570,7 @@ namespace PCXModules.ModuleView
             if (vdObject.DestinationDistanceUnit != DstDiffVector.DistanceUnit)
             {
                 vdObject.DestinationDistanceUnit = DstDiffVector.DistanceUnit;
-                double factor = vdObject.DestinationDistanceUnit == distanceUnit.nautic ? 1.0 / 1852.0 : 1852.0;
+                double factor = vdObject.DestinationDistanceUnit == distanceUnit.NM ? 1.0 / 1852.0 : 1852.0;
                 vdObject.DestinationDistance *= factor;
             }
             UpdateView(true);
@@ -599,7 +599,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.LineDefinitionW2P)
                     {
-                        PcxFeature.metricUnit pcxMetric = convert.GetPcxMetric(azimuthUnit.dd);
+                        PcxFeature.metricUnit pcxMetric = convert.GetPcxMetric(azimuthUnit.deg);
                         pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
                         pcxFeature.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, pcxMetric, isLox);
                     }
@@ -618,7 +618,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
-                        PcxFeature.metricUnit pcxMetric = convert.GetPcxMetric(azimuthUnit.dd);
+                        PcxFeature.metricUnit pcxMetric = convert.GetPcxMetric(azimuthUnit.deg);
                         pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
                         pcxFeature.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, pcxMetric, isLox);
                     }
@@ -867,7 +867,7 @@ namespace PCXModules.ModuleView
                 vdObject.DestinationAzimuth = rODirResult[3];
                 vdObject.DestinationBWAzimuth = rODirResult[4];
                 vdObject.DestinationDistance = rODirResult[5];
-                vdObject.DestinationDistanceUnit = distanceUnit.meter;
+                vdObject.DestinationDistanceUnit = distanceUnit.m;
                 SetDistance();
             }
             else

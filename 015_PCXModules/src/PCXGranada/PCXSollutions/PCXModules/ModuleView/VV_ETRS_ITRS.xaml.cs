@@ -498,7 +498,7 @@ namespace PCXModules.ModuleView
             if (this.vdObject.DistanceUnit != this.DstAzDistPanel.DistanceUnit)
             {
                 this.vdObject.DistanceUnit = this.DstAzDistPanel.DistanceUnit;
-                double sm = this.vdObject.DistanceUnit == PCXLibrary.distanceUnit.nauticalMile ? 1 / 1852.0 : 1852;
+                double sm = this.vdObject.DistanceUnit == PCXLibrary.distanceUnit.NM ? 1 / 1852.0 : 1852;
                 this.vdObject.Distance = this.vdObject.Distance * sm;
             }
 
@@ -718,7 +718,7 @@ namespace PCXModules.ModuleView
                         double[] AziDis = pTg.GetAzimuthDistance(afA.Axis, afA.Flattening, this.vdObject.SourceGeoPoint, this.vdObject.DestinationGeoPoint, false);
                         this.vdObject.Azimuth = AziDis[0];
                         this.vdObject.Distance = AziDis[2];
-                        this.vdObject.DistanceUnit = PCXLibrary.distanceUnit.meter;
+                        this.vdObject.DistanceUnit = PCXLibrary.distanceUnit.m;
                         this.vdObject.Difference = AziDis[3];
 
                         this.SetDistance();

@@ -449,7 +449,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.LineDefinitionW2P)
                     {
-                        PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.gon); // convert to enum
+                        PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.deg); // convert to enum
                         PF = new PcxFeature(PcxFeature.SpecialType.none);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, thetaUnitOIn, isLoxy);
                     }
@@ -469,7 +469,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
-                        PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.gon); // convert to enum
+                        PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.deg); // convert to enum
                         PF = new PcxFeature(PcxFeature.SpecialType.none);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, thetaUnitOIn, isLoxy);
                     }
