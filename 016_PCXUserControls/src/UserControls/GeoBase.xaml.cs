@@ -103,9 +103,11 @@ namespace PCXUserControls
         {
             accuracyDecSec = 0;
             newmode = 0;
+            int decimalLetters = -1;
 
             foreach (char ch in accuracy.ToUpper().ToArray())
             {
+                if (decimalLetters >= 0 && Char.IsLetter(ch)) decimalLetters++;   // "ddd mm ss.ss": decimals as letters
                 switch (ch)
                 {
                     case 'D':
@@ -117,6 +119,9 @@ namespace PCXUserControls
                     case 'S':
                         newmode = 0;
                         break;
+                    case '.':
+                        decimalLetters = 0;
+                        break;
                     default:
                         if (Char.IsNumber(ch))
                         {
@@ -125,6 +130,7 @@ namespace PCXUserControls
                         break;
                 }
             }
+            if (decimalLetters >= 0) accuracyDecSec = Math.Max(0, decimalLetters - 2 * newmode);
 
             this.nimf = new System.Globalization.NumberFormatInfo()
             {
@@ -223,12 +229,12 @@ namespace PCXUserControls
                         int _geod = (int)Math.Floor(geoval);
                         double _geomod = Math.Abs(Math.Floor((geoval - _geod) * 60));
                         double _geomodsec = Math.Abs((((geoval - _geod) * 60) - _geomod) * 60);
-                        if (_geomodsec > Tolerance(nimf.NumberDecimalDigits))
+                        if (Math.Round(_geomodsec, nimf.NumberDecimalDigits) >= 60)
                         {
                             _geomodsec = 0;
                             _geomod += 1;
                         }
-                        if ((_geomod - Tolerance(nimf.NumberDecimalDigits)) >= 0)
+                        if (_geomod >= 60)
                         {
                             _geomod = 0;
                             _geod += 1;
@@ -390,7 +396,7 @@ namespace PCXUserControls
         public int DmsMode()
         {
             int mode = this.dmsfield % this.DMSModes;
-            mode = (this.DMSModes == 2) ? mode + 1 : mode;
+            mode = (this.DMSModes == 2) ? 2 - mode : mode;
 
             return mode;
         }

@@ -103,13 +103,13 @@ namespace PCXUserControls
             {
                 if (_interval6deg)
                 {
-                    lstTeller = (int)(180 + value + 0) ;
+                    lstTeller = (int)((value + 177) / 6) ;
                 }
                 else
                 {
                     if (value < 0)
                     {
-                        lstTeller = (int)((180 - value) / 3);
+                        lstTeller = (int)((360 + value) / 3);
                     }
                     else
                     {

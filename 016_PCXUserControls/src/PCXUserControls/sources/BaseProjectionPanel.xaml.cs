@@ -167,7 +167,7 @@ namespace PCXUserControls
                             nbFE.SetNum(gnomonic.FalseEasting);
                             nbFN.SetNum(gnomonic.FalseNorthing);
                             _Proj4ProjectionID = gnomonic.Proj4ProjectionID;
-                            string option = _Proj4ProjectionID.ToUpper().CompareTo("GNOMED") == 0 ? ConformalSphere : EqualArea;
+                            string option = _Proj4ProjectionID.ToUpper().CompareTo("GNOM") == 0 ? ConformalSphere : EqualArea;
                             sphere.SetComboxOption(option);
                         }
                         break;

@@ -37,6 +37,7 @@ namespace PCXUserControls
                 Eas = this.Eas,
                 Nor = this.Nor,
                 CM = this.CM,
+                Msl = this.Msl,
                 Hem = this.Hem,
                 UtmDatum = this.UtmDatum,
                 IDnr = this.IDnr,
