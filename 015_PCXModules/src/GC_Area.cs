@@ -574,7 +574,7 @@ namespace PCXModules.ModuleView
             {
                 vdObject.AreaUnit = AreaPanel.AreaUnit;
 
-                double factor = vdObject.AreaUnit == areaUnit.m2 ? 0.000001 : 1000000;
+                double factor = vdObject.AreaUnit != areaUnit.m2 ? 0.000001 : 1000000;
 
                 vdObject.AreaSize = vdObject.AreaSize * factor;
             }
