@@ -137,6 +137,9 @@ namespace PCTrans.Tests
             // line A by azimuth (geodetic), line B by two points (loxodrome): each line keeps its own type
             yield return new object[] { 605, "deg", Feature("I", LineAz("geodetic", 53.0, 4.0, 135.0, 200000.0), LineAB("loxodrome", 52.0, 4.0, 53.0, 5.0)),
                 new[] { 52.621684783271, 4.618990125885 } };
+            // the mirror: line A by two points (loxodrome), line B by azimuth (geodetic)
+            yield return new object[] { 605, "deg", Feature("I", LineAB("loxodrome", 52.0, 4.0, 53.0, 5.0), LineAz("geodetic", 53.0, 4.0, 135.0, 200000.0)),
+                new[] { 52.621684783271, 4.618990125885 } };
             yield return new object[] { 606, "deg", Feature("C", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Circle(52.5, 4.5, 10000.0)),
                 new[] { 52.425152356398, 4.418570281592, 52.578460262230, 4.571859507045 } };
             yield return new object[] { 607, "deg", Feature("C", Circle(52.0, 4.0, 50000.0), Circle(52.0, 4.5, 40000.0)),
@@ -277,7 +280,7 @@ namespace PCTrans.Tests
         #region transformations
 
         private static readonly TransformationParameters.TransformationParameters Tp = new TransformationParameters.TransformationParameters();
-        private const string Etrs = "ETRS89;ETRS89;Europe", Wgs = "WGS84;WGS84;World", Rd08 = "RDNAP;RDNAP 2008;Netherlands", Ed50 = "ED50;ED50;Europe";
+        private const string Etrs = "ETRS89;ETRS89;Europe", Wgs = "WGS84;WGS84;World", Rd08 = "RDNAP;RDNAP 2008;Netherlands", Ed50 = "ED50;ED50;Europe", Bd72 = "BD72;Belgian datum 72;Belgium";
         private static readonly string[] RdParams = { "lat_0,52.15616055555", "lon_0,5.38763888888", "x_0,155000", "y_0,463000", "k,0.9999079" };
 
         /// <summary>A CRS feature as the screens make it from the datum repository (022 CRSPCTrans).</summary>
@@ -344,6 +347,12 @@ namespace PCTrans.Tests
                 new[] { "lat 43.642561781 1e-8", "lon -79.387142870 1e-8" } };
             yield return new object[] { 303, Batch(303, Step(Feature("P", Pt(-85.0, 30.0, 0)), CrsOf(Wgs, "longlat"), CrsOf(Wgs, "stere", "lat_0,-90", "lon_0,0", "k,0.994", "x_0,2000000", "y_0,2000000")), "utm", "m", "Geographic to UPS"),
                 new[] { "eas 2277728.6957 0.001", "nor 2481040.2117 0.001" } };
+            yield return new object[] { 304, Batch(304, Step(Feature("P", PointOf("utm", "<eas>2277728.6957</eas><nor>2481040.2117</nor><hem>S</hem>")), CrsOf(Wgs, "stere", "lat_0,-90", "lon_0,0", "k,0.994", "x_0,2000000", "y_0,2000000"), CrsOf(Wgs, "longlat")), "geo", "deg", "UPS to geographic"),
+                new[] { "lat -85.0 1e-8", "lon 30.0 1e-8" } };
+            // Gauss-Krueger as the screen builds it: GK -> DHDN (same datum), BeTA2007 -> ETRS89; 52N 9E is BeTA node 56 (Xc -1.13" west, Yc 0.11")
+            yield return new object[] { 306, Batch(306, Step(Feature("P", PointOf("gktm", "<eas>3500000</eas><nor>5762750.673788</nor><hem>N</hem>")), CrsOf("DHDN;DHDN;Germany", "tmerc", "lat_0,0", "lon_0,9", "k,1", "x_0,500000", "y_0,0"), CrsOf("DHDN;DHDN;Germany", "longlat"))
+                + Step(null, CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "geo", "deg", "Gauss-Kruger to geographic", "<ZoneInRechts>3</ZoneInRechts>"),
+                new[] { "lat 52.000030555556 1e-9", "lon 9.000313888889 1e-9" } };
             // MGRS: northern UTM, southern UTM (false northing 10 000 km) and southern UPS (false northing 2000 km)
             yield return new object[] { 307, Batch(307, Step(Feature("R", Pt(52.1, 5.2, 0), Mgrs("", 5)) + Feature("S", Pt(-33.8568, 151.2153, 0), Mgrs("", 5)) + Feature("Q", Pt(-85.0, 30.0, 0), Mgrs("", 5)), CrsOf(Wgs, "longlat"), Utm(Wgs, 3))
                 + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "Geographic to MGRS"),
@@ -366,7 +375,13 @@ namespace PCTrans.Tests
             yield return new object[] { 703, Batch(703, Step(Feature("P", Pt(52.5, 4.0, 0)), CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "na", "m", "Tidal reduction levels"),
                 new[] { "LAT18G -1.2 1e-9", "LAT18E 40.8114 1e-9", "LAT18S 42.0114 1e-9" } };
             // WMM2020 stand-in (degrees 1-4 of the real coefficients), synthesised by hand for 52N 5E on 2022-01-01
-            yield return new object[] { 7040, Batch(7040, Step(Feature("P", Pt(52.0, 5.0, 0), "<feature><featuretype><geometric>date</geometric></featuretype><date>2022-01-01T00:00:00Z</date></feature>"), CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation"),
+            string date = "<feature><featuretype><geometric>date</geometric></featuretype><date>2022-01-01T00:00:00Z</date></feature>";
+            yield return new object[] { 7040, Batch(7040, Step(Feature("P", Pt(52.0, 5.0, 0), date), CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation"),
+                new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
+            // the same place as UTM 31N (its cm replaces the CRS's lon_0) and as RD (whose ellipsoidal height of ~43 m must not reach the model, which takes km)
+            yield return new object[] { 7041, Batch(7041, Step(Feature("P", PointOf("utm", "<eas>637294.3659</eas><nor>5762926.8128</nor><cm>3</cm><hem>N</hem>"), date), Utm(Etrs, -81), CrsOf(Wgs, "longlat")), "utm", "m", "Magnetic variation"),
+                new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
+            yield return new object[] { 7042, Batch(7042, Step(Feature("P", PointOf("rdnap", "<X>128410.0925</X><Y>445806.5256</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>"), date), CrsOf(Rd08, "rdnap", RdParams), CrsOf(Wgs, "longlat")), "rdnap", "m", "Magnetic variation"),
                 new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
         }
 
@@ -391,6 +406,57 @@ namespace PCTrans.Tests
                 else
                     Assert.Equal(want[1], got[1]);
             }
+        }
+
+        /// <summary>
+        /// Chart projections (401-408) with the parameters the chart projection screen writes (to_meter = chart scale), Lambert
+        /// Belgium 1972 &lt;-&gt; 2008 (217/218) and the co-ordinate transformations (501, 503-507), as their screens build them;
+        /// expected values from PROJ 9.1 (pyproj, 3D CRSs) with the same parameters, plus the shipped grids interpolated by hand
+        /// (Lambert 72 x/y, hBG geoid, RD 2008 x/y: bilinear between the nodes).
+        /// </summary>
+        public static IEnumerable<object[]> ProjectionJobs()
+        {
+            string mer = CrsOf(Etrs, "mercsl", "lat_0,51.891666667", "lon_0,3.95", "x_0,0.0", "y_0,0.0", "lat_1,52.0", "to_meter,20000", "k_0,1.0", "units,m");
+            string ste = CrsOf(Etrs, "sterea", "lat_0,52.15616055556", "lon_0,5.387638888889", "x_0,155000", "y_0,463000", "to_meter,1000", "k_0,0.9999079", "units,m");
+            string lcc = CrsOf(Etrs, "lcc", "lat_2,52.0", "lat_1,50.0", "lat_0,51.0", "lon_0,3.0", "x_0,500000", "y_0,0", "to_meter,75000", "k_0,1.0", "units,m");
+            string gno = CrsOf(Etrs, "gnom", "lat_0,51.0", "lon_0,3.0", "x_0,0", "y_0,0", "to_meter,1.0", "units,m");
+            string lam72 = CrsOf(Bd72, "lcc", "lat_1,51.16666723333333", "lat_2,49.8333339", "lat_0,90", "lon_0,4.367486666666666", "x_0,150000.013", "y_0,5400088.438");
+            string lam08 = CrsOf(Etrs, "lcc", "lat_2,51.166666666", "lat_1,49.833333333", "lat_0,50.797815", "lon_0,4.3592158333", "x_0,649328", "y_0,665262", "units,m");
+            string rd = CrsOf(Rd08, "rdnap", RdParams), geo = CrsOf(Etrs, "longlat"), wgs = CrsOf(Wgs, "longlat");
+            string[] home = { "lat 52.5 1e-8", "lon 4.5 1e-8" };
+            string mercatorXY = "<X>1.8886454422</X><Y>211.5233247336066</Y><Z>0</Z>", utmXY = "<eas>601821.6030</eas><nor>5817709.5263</nor>";
+            yield return new object[] { 401, "Geographic to Mercator", Step(Feature("P", Pt(52.5, 4.5, 0)), geo, mer), "xyz", "", new[] { "X 1.8886454422 1e-9", "Y 211.5233247336 1e-9" } };
+            yield return new object[] { 402, "Mercator to geographic", Step(Feature("P", PointOf("xyz", mercatorXY)), mer, geo), "geo", "", home };
+            yield return new object[] { 404, "Stereographic to geographic", Step(Feature("P", PointOf("xyz", "<X>94.72630551658563</X><Y>501.62639648796784</Y><Z>0</Z>")), ste, geo), "geo", "", home };
+            yield return new object[] { 405, "Geographic to Lambert", Step(Feature("P", Pt(52.5, 4.5, 0)), geo, lcc), "xyz", "", new[] { "X 8.0250384578 1e-9", "Y 2.2389870920 1e-9" } };
+            yield return new object[] { 406, "Lambert to geographic", Step(Feature("P", PointOf("xyz", "<X>8.025038457840896</X><Y>2.238987091987515</Y><Z>0</Z>")), lcc, geo), "geo", "", home };
+            yield return new object[] { 407, "Geographic to gnomonic", Step(Feature("P", Pt(52.5, 4.5, 0)), geo, gno), "xyz", "", new[] { "X 101687.1023 1e-3", "Y 168073.8352 1e-3" } };
+            yield return new object[] { 408, "Gnomonic to geographic", Step(Feature("P", PointOf("xyz", "<X>101687.10234081889</X><Y>168073.8351772648</Y><Z>0</Z>")), gno, geo), "geo", "", home };
+            // 52.5N 4.5E as UTM 31N given with cm 3 (replaces the CRS's lon_0 9) to a TM with lon_0 5
+            yield return new object[] { 501, "UTM to TM", Step(Feature("P", PointOf("utm", utmXY + "<cm>3</cm><hem>N</hem>")), Utm(Etrs, 9), CrsOf(Etrs, "tmerc", "lat_0,0", "lon_0,5", "k,1", "x_0,200000", "y_0,-5000000")), "utm", "",
+                new[] { "eas 166044.9944 1e-3", "nor 819097.1401 1e-3" } };
+            yield return new object[] { 503, "(U)TM to RD", Step(Feature("P", PointOf("utm", utmXY + "<hem>N</hem>")), Utm(Etrs, 3), rd), "rdnap", "", new[] { "X 94755.6195 1e-3", "Y 501735.9579 1e-3" } };
+            // RD grid node (100000, 450000): pseudo-RD = RD + (-0.0194, -0.0230) before the Mercator (0.2 mm = 1e-8 chart units)
+            yield return new object[] { 504, "RD to Mercator", Step(Feature("P", PointOf("rdnap", "<X>100000</X><Y>450000</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>")), rd, mer), "xyz", "",
+                new[] { "X 2.1827462253 1e-8", "Y 208.9240118279 1e-8" } };
+            yield return new object[] { 505, "Mercator to RD", Step(Feature("P", PointOf("xyz", mercatorXY)), mer, rd), "rdnap", "", new[] { "X 94755.6195 1e-3", "Y 501735.9579 1e-3" } };
+            // Lambert 72 grid node (160000, 160000): (0.103, -0.195) taken off before, and interpolated onto the result after
+            yield return new object[] { 506, "Lambert 1972 to (U)TM", Step(Feature("P", PointOf("xyz", "<X>160000</X><Y>160000</Y><Z>0</Z>")), lam72, Utm(Etrs, 3)), "utm", "<useXYGrid>-1</useXYGrid>",
+                new[] { "eas 606552.9770 1e-3", "nor 5623160.1168 1e-3" } };
+            yield return new object[] { 507, "(U)TM to Lambert 1972", Step(Feature("P", PointOf("utm", "<eas>598551.8702663</eas><nor>5634078.3472744</nor><hem>N</hem>")), Utm(Etrs, 3), lam72), "xyz", "<useXYGrid>1</useXYGrid>",
+                new[] { "X 152200.5887 1e-3", "Y 171066.9479 1e-3" } };
+            // 72 -> 08: grid off, BD72 -> WGS84 -> Lambert 2008, height H + N(hBG) = 50 + 43.4339; 08 -> 72: grid on (its height is left out, see the report)
+            yield return new object[] { 217, "Lambert Belgium 1972 to 2008", Step(Feature("P", PointOf("xyz", "<X>150000</X><Y>165000</Y><Z>50</Z>")), lam72, wgs) + Step(null, wgs, lam08), "xyz", "<useXYGrid>1</useXYGrid>",
+                new[] { "X 650000.1851 1e-3", "Y 665000.6464 1e-3", "Z 93.4339 1e-3" } };
+            yield return new object[] { 218, "Lambert Belgium 2008 to 1972", Step(Feature("P", PointOf("xyz", "<X>650000</X><Y>670000</Y><Z>100</Z>")), lam08, wgs) + Step(null, wgs, lam72), "xyz", "<useXYGrid>1</useXYGrid>",
+                new[] { "X 150000.4098 1e-3", "Y 169999.3955 1e-3" } };
+        }
+
+        [Theory]
+        [MemberData(nameof(ProjectionJobs))]
+        public void ProjectionJobGivesTheKnownValues(int trxCode, string action, string steps, string targetType, string flags, string[] expected)
+        {
+            TransformationJobGivesTheKnownValues(trxCode, Batch(trxCode, steps, targetType, targetType == "geo" ? "deg" : "m", action, flags), expected);
         }
 
         /// <summary>Forward batch and the batch back (its input is the forward result), as the two directions of a module.</summary>

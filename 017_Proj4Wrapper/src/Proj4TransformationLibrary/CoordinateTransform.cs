@@ -430,14 +430,14 @@ namespace Proj4TransformationLibrary
             double k2r = 2 * _r * ScaleFactor();
             double x = k2r * Math.Cos(chi) * Math.Sin(dl) / b;
             double y = k2r * (Math.Sin(chi) * Math.Cos(_chi0) - Math.Cos(chi) * Math.Sin(_chi0) * Math.Cos(dl)) / b;
-            return new double[] { Param("x_0", 0) + x / _toMeter, Param("y_0", 0) + y / _toMeter, g[2] };
+            return new double[] { (Param("x_0", 0) + x) / _toMeter, (Param("y_0", 0) + y) / _toMeter, g[2] };
         }
 
         private double[] ObliqueStereographicInverse(double[] p)
         {
             ObliqueStereographicConstants();
-            double x = (p[0] - Param("x_0", 0)) * _toMeter;
-            double y = (p[1] - Param("y_0", 0)) * _toMeter;
+            double x = p[0] * _toMeter - Param("x_0", 0);
+            double y = p[1] * _toMeter - Param("y_0", 0);
             double rk = _r * ScaleFactor();
             double g = 2 * rk * Math.Tan(Math.PI / 4 - _chi0 / 2);
             double h = 4 * rk * Math.Tan(_chi0) + g;
@@ -497,14 +497,14 @@ namespace Proj4TransformationLibrary
             double rho = RhoFactor() * TFunc(south ? -phi : phi);
             double x = rho * Math.Sin(dl);
             double y = south ? rho * Math.Cos(dl) : -rho * Math.Cos(dl);
-            return new double[] { Param("x_0", 0) + x / _toMeter, Param("y_0", 0) + y / _toMeter, g[2] };
+            return new double[] { (Param("x_0", 0) + x) / _toMeter, (Param("y_0", 0) + y) / _toMeter, g[2] };
         }
 
         private double[] PolarStereographicInverse(double[] p)
         {
             bool south = South();
-            double x = (p[0] - Param("x_0", 0)) * _toMeter;
-            double y = (p[1] - Param("y_0", 0)) * _toMeter;
+            double x = p[0] * _toMeter - Param("x_0", 0);
+            double y = p[1] * _toMeter - Param("y_0", 0);
             double rho = Math.Sqrt(x * x + y * y);
             double t = rho / RhoFactor();
             double phi = Math.PI / 2 - 2 * Math.Atan(t);
@@ -539,15 +539,15 @@ namespace Proj4TransformationLibrary
             double r = _a * ScaleFactor() / cosc;
             double x = r * Math.Cos(phi) * Math.Sin(dl);
             double y = r * (Math.Cos(phi0) * Math.Sin(phi) - Math.Sin(phi0) * Math.Cos(phi) * Math.Cos(dl));
-            return new double[] { Param("x_0", 0) + x / _toMeter, Param("y_0", 0) + y / _toMeter, g[2] };
+            return new double[] { (Param("x_0", 0) + x) / _toMeter, (Param("y_0", 0) + y) / _toMeter, g[2] };
         }
 
         private double[] GnomonicInverse(double[] p)
         {
             double phi0 = Param("lat_0", 0) * Rad;
             double lam0 = Param("lon_0", 0);
-            double x = (p[0] - Param("x_0", 0)) * _toMeter;
-            double y = (p[1] - Param("y_0", 0)) * _toMeter;
+            double x = p[0] * _toMeter - Param("x_0", 0);
+            double y = p[1] * _toMeter - Param("y_0", 0);
             double rho = Math.Sqrt(x * x + y * y);
             if (rho == 0)
             {

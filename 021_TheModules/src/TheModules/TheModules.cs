@@ -1493,6 +1493,7 @@ namespace ModulesCode
                 }
                 else { input = point2; }
                 double[] inputPGeo = proxyP4.Transform(crs, input, MAGlist.ToCRS);
+                inputPGeo[2] = 0.0; // hoogte 0 zoals het scherm (het model rekent in km)
                 string[] WMMCOEF =proxyGS.GetWMMInfo(a.date);
                 if (!String.IsNullOrEmpty(WMMCOEF[0]) && !WMMCOEF[0].Contains("<error>"))
                 {
