@@ -371,6 +371,9 @@ namespace PCTrans.Tests
             // N and H of the EGM96 stand-in (C22/S22 only: N = 2.9548 m at 52N 22.5E); H = h - N whatever the datum does to h
             yield return new object[] { 701, Batch(701, Step(Feature("P", Pt(52.0, 22.5, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Geoid to astronomy"),
                 new[] { "H 97.0452 0.001" } };
+            // back: the 701 result on ETRS89 for 52N 22.5E, 100 m (deflection 0.2866" / 2.1984") to the geodetic point, then to ED50 (PROJ: 52.000632044 22.500833515, h 73.5883)
+            yield return new object[] { 702, Batch(702, Step(Feature("P", Pt(52.000079618039, 22.500991881607, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Astronomy to geoid"),
+                new[] { "lat 52.000632044016 1e-8", "lon 22.500833514541 1e-8", "N -23.4569 0.002", "H 97.0452 0.002" } };
             // LAT2018 stand-in grid node (4E, 52.5N)
             yield return new object[] { 703, Batch(703, Step(Feature("P", Pt(52.5, 4.0, 0)), CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "na", "m", "Tidal reduction levels"),
                 new[] { "LAT18G -1.2 1e-9", "LAT18E 40.8114 1e-9", "LAT18S 42.0114 1e-9" } };
