@@ -430,6 +430,7 @@ namespace PCTrans.Tests
             string mercatorXY = "<X>1.8886454422</X><Y>211.5233247336066</Y><Z>0</Z>", utmXY = "<eas>601821.6030</eas><nor>5817709.5263</nor>";
             yield return new object[] { 401, "Geographic to Mercator", Step(Feature("P", Pt(52.5, 4.5, 0)), geo, mer), "xyz", "", new[] { "X 1.8886454422 1e-9", "Y 211.5233247336 1e-9" } };
             yield return new object[] { 402, "Mercator to geographic", Step(Feature("P", PointOf("xyz", mercatorXY)), mer, geo), "geo", "", home };
+            // x_0/y_0 are metres also under to_meter (as in PROJ)
             yield return new object[] { 404, "Stereographic to geographic", Step(Feature("P", PointOf("xyz", "<X>94.72630551658563</X><Y>501.62639648796784</Y><Z>0</Z>")), ste, geo), "geo", "", home };
             yield return new object[] { 405, "Geographic to Lambert", Step(Feature("P", Pt(52.5, 4.5, 0)), geo, lcc), "xyz", "", new[] { "X 8.0250384578 1e-9", "Y 2.2389870920 1e-9" } };
             yield return new object[] { 406, "Lambert to geographic", Step(Feature("P", PointOf("xyz", "<X>8.025038457840896</X><Y>2.238987091987515</Y><Z>0</Z>")), lcc, geo), "geo", "", home };
@@ -439,7 +440,7 @@ namespace PCTrans.Tests
             yield return new object[] { 501, "UTM to TM", Step(Feature("P", PointOf("utm", utmXY + "<cm>3</cm><hem>N</hem>")), Utm(Etrs, 9), CrsOf(Etrs, "tmerc", "lat_0,0", "lon_0,5", "k,1", "x_0,200000", "y_0,-5000000")), "utm", "",
                 new[] { "eas 166044.9944 1e-3", "nor 819097.1401 1e-3" } };
             yield return new object[] { 503, "(U)TM to RD", Step(Feature("P", PointOf("utm", utmXY + "<hem>N</hem>")), Utm(Etrs, 3), rd), "rdnap", "", new[] { "X 94755.6195 1e-3", "Y 501735.9579 1e-3" } };
-            // RD grid node (100000, 450000): pseudo-RD = RD + (-0.0194, -0.0230) before the Mercator (0.2 mm = 1e-8 chart units)
+            // an action starting with "RD" takes the RD grid first; node (100000, 450000): pseudo-RD = RD + (-0.0194, -0.0230) before the Mercator (0.2 mm = 1e-8 chart units)
             yield return new object[] { 504, "RD to Mercator", Step(Feature("P", PointOf("rdnap", "<X>100000</X><Y>450000</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>")), rd, mer), "xyz", "",
                 new[] { "X 2.1827462253 1e-8", "Y 208.9240118279 1e-8" } };
             yield return new object[] { 505, "Mercator to RD", Step(Feature("P", PointOf("xyz", mercatorXY)), mer, rd), "rdnap", "", new[] { "X 94755.6195 1e-3", "Y 501735.9579 1e-3" } };
@@ -448,7 +449,7 @@ namespace PCTrans.Tests
                 new[] { "eas 606552.9770 1e-3", "nor 5623160.1168 1e-3" } };
             yield return new object[] { 507, "(U)TM to Lambert 1972", Step(Feature("P", PointOf("utm", "<eas>598551.8702663</eas><nor>5634078.3472744</nor><hem>N</hem>")), Utm(Etrs, 3), lam72), "xyz", "<useXYGrid>1</useXYGrid>",
                 new[] { "X 152200.5887 1e-3", "Y 171066.9479 1e-3" } };
-            // 72 -> 08: grid off, BD72 -> WGS84 -> Lambert 2008, height H + N(hBG) = 50 + 43.4339; 08 -> 72: grid on (its height is left out, see the report)
+            // 72 -> 08: grid off, BD72 -> WGS84 -> Lambert 2008, height H + N(hBG) = 50 + 43.4339; 08 -> 72: grid on (its height, BD72 ellipsoidal minus N, is not checked)
             yield return new object[] { 217, "Lambert Belgium 1972 to 2008", Step(Feature("P", PointOf("xyz", "<X>150000</X><Y>165000</Y><Z>50</Z>")), lam72, wgs) + Step(null, wgs, lam08), "xyz", "<useXYGrid>1</useXYGrid>",
                 new[] { "X 650000.1851 1e-3", "Y 665000.6464 1e-3", "Z 93.4339 1e-3" } };
             yield return new object[] { 218, "Lambert Belgium 2008 to 1972", Step(Feature("P", PointOf("xyz", "<X>650000</X><Y>670000</Y><Z>100</Z>")), lam08, wgs) + Step(null, wgs, lam72), "xyz", "<useXYGrid>1</useXYGrid>",
