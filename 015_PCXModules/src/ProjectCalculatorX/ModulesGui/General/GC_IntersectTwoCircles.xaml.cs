@@ -467,7 +467,7 @@ namespace PCXModules.ModuleView
             int circleIsLoxodrome = (vdObject.Circle1RadiusLineType.CompareTo("Loxodrome") == 0) ? 1 : 0;
             bool isLoxodrome = circleIsLoxodrome != 0 ? true : false;
             ConvertPcxHydroType convert = new ConvertPcxHydroType();
-            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.Gon);
+            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.deg);
             PcxFeature.metricUnit CicAMetric = convert.GetPcxMetric(vdObject.Circle1RadiusUnit);
 
             if (template)
@@ -563,7 +563,7 @@ namespace PCXModules.ModuleView
             int circleIsLoxodrome = (vdObject.Circle2RadiusLineType.CompareTo("Loxodrome") == 0) ? 1 : 0;
             bool isLoxodrome = circleIsLoxodrome != 0 ? true : false;
             ConvertPcxHydroType convert = new ConvertPcxHydroType();
-            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.Gon);
+            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.deg);
             PcxFeature.metricUnit CicAMetric = convert.GetPcxMetric(vdObject.Circle2RadiusUnit);
 
             if (template)
@@ -603,7 +603,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if ((e.type == ChangedDataType.cdt.Parameter) && (e.Vector == ChangedDataType.dim.Distance))
+                if ((e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
                 {
                     CleanResult();
                     vdObject.Circle1RadiusUnit = Circle1RadiusLine.DistanceUnit;
@@ -616,7 +616,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if ((e.type == ChangedDataType.cdt.Parameter) && (e.Vector == ChangedDataType.dim.Distance))
+                if ((e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
                 {
                     CleanResult();
                     vdObject.Circle2RadiusUnit = Circle2RadiusLine.DistanceUnit;
