@@ -1243,4 +1243,18 @@ namespace PCXModules.ModuleView
 
            
     }
+
+    /// <summary>
+    /// index names of the point arrays: YX for a geographic point [lon, lat, h], XY for a projected point [E, N, h]
+    /// </summary>
+    public static class PointHelper
+    {
+        public enum YX { east = 0, north = 1 }
+        public enum XY { x = 0 }
+    }
+
+    /// <summary>
+    /// index names of the zone list: zone number, central meridian, easting extension, northing extension
+    /// </summary>
+    public enum ZonePosition { cm = 1, east = 2, heightCM = 3 }
 }

@@ -15,13 +15,11 @@ using GridService;
 using PCTransGeodetic;
 using PCXLibrary;
 using PCXDataLayer;
-using PCXModules.Query;
 using PCXModules.ModuleData;
 using PCXUserControls;
 using PCXFeature;
 using RDNapProjection;
 using PrivoZa;
-using Transformations;
 using TransformationParameters;
 
 using severity = GeneralUserControls.NotificationCentre.NotificationDisplay.severity;

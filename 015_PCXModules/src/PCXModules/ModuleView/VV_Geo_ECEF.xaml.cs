@@ -8,7 +8,6 @@ using PCXUserControls;
 using PCXFeature;
 using GeneralControls;
 using GeneralUserControls.NotificationCentre;
-using GeneralUserControls.DataFileIO;
 using Proj4Transformation;
 namespace PCXModules.ModuleView
 {

@@ -813,7 +813,7 @@ namespace PCXModules.ModuleView
             }
             else if(SelectRDNapModule())
             {
-                NoLogCalculation();
+                NoLogCalculationRDNapProjection();
             }
             else
             {

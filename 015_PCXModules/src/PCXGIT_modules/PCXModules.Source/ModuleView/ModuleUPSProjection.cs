@@ -8,7 +8,6 @@ using PCXFeature;
 using GeneralControls;
 using GeneralUserControls;
 using PCXUserControls;
-using PCXUserControls.MapControl;
 using PCXModules.ModuleData;
 
 namespace PCXModules.ModuleView

@@ -610,7 +610,7 @@ namespace PCXModules.ModuleView
             if (IsValidPoint(vdObject.SourceGeoPoint))
             {
                 PCTransGeodetic.PCTransGeodetic PcTg = new PCTransGeodetic.PCTransGeodetic();
-                int[] ZoneCmCal = PcTg.ZoneCmAtGeoCoordinate(vdObject.SourceGeoPoint, false);
+                int[] ZoneCmCal = PcTg.ZoneCmAtGeoCoordinate(vdObject.SourceGeoPoint, false, 0);
 
                 vdObject.ProjectionParameters.ZoneChanged((double)ZoneCmCal[1]);
                 UTMProjectionParameters.SetProjectionPaneldata(vdObject.ProjectionParameters);
@@ -1073,7 +1073,7 @@ namespace PCXModules.ModuleView
                 string DstDatumUTM = cdRepository.CheckDatumID(vdObject.DestinationUTMDatum);
                 if (IsValidPoint(SRCpoint) && SrcDatum.Length > 0 && DstDatumUTM.Length > 0)
                 {
-                    ZONE = PcTg.ZoneCmAtGeoCoordinate(SRCpoint);
+                    ZONE = PcTg.ZoneCmAtGeoCoordinate(SRCpoint, false, 0);
                     vdObject.SetUpsOrUtMparams(ZONE);
 
                     string[] projParams = new string[0];   // empty array
@@ -1202,7 +1202,7 @@ namespace PCXModules.ModuleView
                         double[] hlpPoint = Check3elementsPoint(SRCpoint);
                         double[] DestinationGeoPoint = P4Trans.Transform(sourceUTM, hlpPoint, SrcCRS);
 
-                        ZONE = PcTg.ZoneCmAtGeoCoordinate(DestinationGeoPoint);
+                        ZONE = PcTg.ZoneCmAtGeoCoordinate(DestinationGeoPoint, false, 0);
                         vdObject.SetUpsOrUtMparams(ZONE);
 
                         string geoCRS = SrcCRS;

@@ -1233,4 +1233,9 @@ namespace PCXModules.ModuleView
 
         #endregion
     }                                       
+
+    /// <summary>
+    /// the proj type of a CRS: geographic or Lambert conformal conic
+    /// </summary>
+    public enum DistinguishDatumsByGeometry { longlat, lcc }
 }

@@ -655,8 +655,8 @@ namespace PCXModules.ModuleView
 
                 if (datumA.Length > 0 && datumB.Length > 0)
                 {
-                    TransformationParameters.TransformationParameters tp = new TransformationParameters.TransformationParameters();
-                    Proj4Transformation.Proj4Transformation proj4Trans = new Proj4Transformation.Proj4Transformation();
+                    global::TransformationParameters.TransformationParameters tp = new global::TransformationParameters.TransformationParameters();
+                    global::Proj4Transformation.Proj4Transformation proj4Trans = new global::Proj4Transformation.Proj4Transformation();
                     GridService.GridService gridservice = new GridService.GridService();
 
                     string[] crsSpec = new string[0];
@@ -714,8 +714,8 @@ namespace PCXModules.ModuleView
                         this.vdObject.DestinationGeoPoint = proj4Trans.Transform(frAhead, XYZ_A, frBtype);
 
                         AxisAndFlattening afA = this.GetAxisFlat(frAhead);
-                        PCTransGeodetic.PCTransGeodetic pTg = new PCTransGeodetic.PCTransGeodetic();
-                        double[] AziDis = pTg.GetAzimuthDistance(afA.Axis, afA.Flattening, this.vdObject.SourceGeoPoint, this.vdObject.DestinationGeoPoint, false);
+                        global::PCTransGeodetic.PCTransGeodetic pTg = new global::PCTransGeodetic.PCTransGeodetic();
+                        double[] AziDis = pTg.GetAzimuthDistance(afA.Axis, afA.Flattening, this.vdObject.SourceGeoPoint, this.vdObject.DestinationGeoPoint, false, false);
                         this.vdObject.Azimuth = AziDis[0];
                         this.vdObject.Distance = AziDis[2];
                         this.vdObject.DistanceUnit = PCXLibrary.distanceUnit.meter;
