@@ -322,7 +322,7 @@ namespace PCXModules.ModuleView
 
 
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = CoordinateType.UTM;
+                DstField.TypeOfCoordinate = CoordinateType.utm;
                 DstField.SetAccuracy(this.UserSettings.CartCoord, this.UserSettings.Height);
                 DstField.EnableHeight = false;
                 DstField.EnableInput = false;
@@ -348,7 +348,7 @@ namespace PCXModules.ModuleView
                 }
 
                 this.SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = CoordinateType.UTM;
+                SrcField.TypeOfCoordinate = CoordinateType.utm;
                 SrcField.SetAccuracy(this.UserSettings.CartCoord, this.UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -742,13 +742,13 @@ namespace PCXModules.ModuleView
                 {
                     if(this.ActionIs.Equals("GeoToUTM"))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.geoUtm);
-                        feature.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.degrees, false); // no length!
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feature.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false); // no length!
                     }
                     else
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.utmGeo);
-                        feature.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.meters, false); // no length!
+                        feature = new PcxFeature(PcxFeature.SpecialType.utm);
+                        feature.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.m, false); // no length!
                     }
                 }
             }
@@ -756,16 +756,16 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(this.vdObject.SourceGeoPoint))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.geoUtm);
-                    feature.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.degrees, false); // no length!
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    feature.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false); // no length!
                 }
             }
             else
             {
                 if (IsValidPoint(this.vdObject.SourceUTMPoint))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.utmGeo);
-                    feature.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.meters, false); // no length!
+                    feature = new PcxFeature(PcxFeature.SpecialType.utm);
+                    feature.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.m, false); // no length!
                 }
             }
             return feature;
@@ -899,16 +899,16 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(this.vdObject.DestinationUTMPoint))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.utmGeo);
-                        feature.CreatePointFeature(this.vdObject.DestinationUTMPoint, PcxFeature.metricUnit.meters, false); // no length!
+                        feature = new PcxFeature(PcxFeature.SpecialType.utm);
+                        feature.CreatePointFeature(this.vdObject.DestinationUTMPoint, PcxFeature.metricUnit.m, false); // no length!
                     }
                 }
                 else
                 {
                     if (IsValidPoint(this.vdObject.DestinationGeoPoint))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.geoUtm);
-                        feature.CreatePointFeature(this.vdObject.DestinationGeoPoint, PcxFeature.metricUnit.degrees, false); // no length!
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feature.CreatePointFeature(this.vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false); // no length!
                     }
                 }
                 return feature;
@@ -1173,10 +1173,10 @@ namespace PCXModules.ModuleView
             private XElement CreateBatchContent(int FilesToCreate = 0)
             {
                 // determin target special
-                PCXFeature.PcxFeature.SpecialType targetType = PCXFeature.PcxFeature.SpecialType.geoUtm;
-                PCXFeature.PcxFeature.metricUnit targetUnit = PCXFeature.PcxFeature.metricUnit.degrees;
-                PCXFeature.PcxFeature sourceCRSfeature = new PcxFeature(PcxFeature.FeatureType.coordinateReferenceSystem, PcxFeature.SpecialType.batchData);
-                PCXFeature.PcxFeature targetCRSfeature = new PcxFeature(PcxFeature.FeatureType.coordinateReferenceSystem, PcxFeature.SpecialType.batchData);
+                PCXFeature.PcxFeature.SpecialType targetType = PCXFeature.PcxFeature.SpecialType.geo;
+                PCXFeature.PcxFeature.metricUnit targetUnit = PCXFeature.PcxFeature.metricUnit.deg;
+                PCXFeature.PcxFeature sourceCRSfeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+                PCXFeature.PcxFeature targetCRSfeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                 bool hasCRSfeature = false;
                 XElement batchdatalist = CreateFeatureSet(IsInputWithFile());
 
@@ -1191,8 +1191,8 @@ namespace PCXModules.ModuleView
                             sourceCRSfeature.CreateCoordinateReferenceSystem("longlat", this.cdRepository.GetDatumString(sourceProjection), "PCTrans");
                             targetCRSfeature.CreateCoordinateReferenceSystem("tmerc", this.cdRepository.GetDatumString(destinationutm), "PCTrans");
                             targetCRSfeature.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS());
-                            targetType = PcxFeature.SpecialType.utmGeo;
-                            targetUnit = PcxFeature.metricUnit.meters;
+                            targetType = PcxFeature.SpecialType.utm;
+                            targetUnit = PcxFeature.metricUnit.m;
                             if (sourceCRSfeature != null && targetCRSfeature != null)
                             {
                                 hasCRSfeature = true;
@@ -1212,8 +1212,8 @@ namespace PCXModules.ModuleView
                             sourceCRSfeature.CreateCoordinateReferenceSystem("tmerc", this.cdRepository.GetDatumString(sourceutm), "PCTrans");
                             sourceCRSfeature.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS());
                             targetCRSfeature.CreateCoordinateReferenceSystem("longlat", this.cdRepository.GetDatumString(destinationgeo), "PCTrans");
-                            targetType = PcxFeature.SpecialType.geoUtm;
-                            targetUnit = PcxFeature.metricUnit.degrees;
+                            targetType = PcxFeature.SpecialType.geo;
+                            targetUnit = PcxFeature.metricUnit.deg;
                             if (sourceCRSfeature != null && targetCRSfeature != null)
                             {
                                 hasCRSfeature = true;

@@ -421,16 +421,16 @@ namespace PCXModules.ModuleView
         // Build point per provided parameters in panel 1
         private PcxFeature BP1_ToFeature(Boolean template)
         {
-            PcxFeature feature = new PcxFeature(PcxFeature.SpecialType.none);
+            PcxFeature feature = new PcxFeature(PcxFeature.SpecialType.na);
             if (template)
             {
               feature.CreatePointFeature(
-                vdObject.SourcePoint, PcxFeature.metricUnit.meter, false);
+                vdObject.SourcePoint, PcxFeature.metricUnit.m, false);
             }
             else if (IsValidPoint(vdObject.SourcePoint))
             {
               feature.CreatePointFeature(
-                 vdObject.SourcePoint, PcxFeature.metricUnit.meter, false);
+                 vdObject.SourcePoint, PcxFeature.metricUnit.m, false);
             }
 
             return feature;
@@ -482,8 +482,8 @@ namespace PCXModules.ModuleView
             PcxFeature feature = null;
             if (IsValidPoint(vdObject.DestinationPoint))
             {
-                feature = new PcxFeature(PcxFeature.SpecialType.none);
-                feature.CreatePointFeature(vdObject.DestinationPoint, PcxFeature.metricUnit.meter, false);
+                feature = new PcxFeature(PcxFeature.SpecialType.na);
+                feature.CreatePointFeature(vdObject.DestinationPoint, PcxFeature.metricUnit.m, false);
             }
             return feature;
         }

@@ -415,7 +415,7 @@ namespace PCXModules.ModuleView {
 
             switch (ActiveDistrict.DistrictDatums.ElementAt(index).DisplayType.ToUpper()) {
                 case ("GEO"):
-                    SourceField.TypeOfCoordinate = CoordinateType.Geo;
+                    SourceField.TypeOfCoordinate = CoordinateType.geo;
                     SourceField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
                     SourceField.SetLonHemisphere("W");
                     SourceField.Point = vdObject.SourceGeoPointObject;
@@ -425,7 +425,7 @@ namespace PCXModules.ModuleView {
                     height = " above ellipsoid";
                     break;
                 case ("UTM"):
-                    SourceField.TypeOfCoordinate = CoordinateType.UTM;
+                    SourceField.TypeOfCoordinate = CoordinateType.utm;
                     SourceField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                     SourceField.EnableHemisphere = false;
                     SourceField.EnableCM = false;
@@ -437,7 +437,7 @@ namespace PCXModules.ModuleView {
                     height = (UseUTMmsl) ? " above Mean Sea Level" : " above ellipsoid";
                     break;
                 case ("RD"):
-                    SourceField.TypeOfCoordinate = CoordinateType.RD;
+                    SourceField.TypeOfCoordinate = CoordinateType.rd;
                     SourceField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                     SourceField.Point = vdObject.SourceXYZPointObject;
                     SourceField.SetPaste((CBXYZPoint != null) ? true : false);
@@ -446,7 +446,7 @@ namespace PCXModules.ModuleView {
                     height = " above Mean Sea Level";
                     break;
                 case ("XYZ"):
-                    SourceField.TypeOfCoordinate = CoordinateType.XYZ;
+                    SourceField.TypeOfCoordinate = CoordinateType.xyz;
                     SourceField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                     SourceField.Point = vdObject.SourceXYZPointObject;
                     SourceField.SetPaste((CBXYZPoint != null) ? true : false);
@@ -494,7 +494,7 @@ namespace PCXModules.ModuleView {
 
             switch (ddf.DisplayType.ToUpper()) {
                 case ("GEO"):
-                    DestinationField.TypeOfCoordinate = CoordinateType.Geo;
+                    DestinationField.TypeOfCoordinate = CoordinateType.geo;
                     DestinationField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
                     DestinationField.SetLonHemisphere("W");
                     DestinationField.Point = vdObject.DestinationGeoPointObject;
@@ -503,7 +503,7 @@ namespace PCXModules.ModuleView {
                     height = " above ellipsoid";
                     break;
                 case ("UTM"):
-                    DestinationField.TypeOfCoordinate = CoordinateType.UTM;
+                    DestinationField.TypeOfCoordinate = CoordinateType.utm;
                     DestinationField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                     DestinationField.EnableHemisphere = false;
                     DestinationField.EnableCM = false;
@@ -514,7 +514,7 @@ namespace PCXModules.ModuleView {
                     height = (UseUTMmsl) ? " above Mean Sea Level" : " above ellipsoid";
                     break;
                 case ("RD"):
-                    DestinationField.TypeOfCoordinate = CoordinateType.RD;
+                    DestinationField.TypeOfCoordinate = CoordinateType.rd;
                     DestinationField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                     DestinationField.Point = vdObject.DestinationXYZPointObject;
                     toPoint = ProjRef.RD;
@@ -522,7 +522,7 @@ namespace PCXModules.ModuleView {
                     height = " above Mean Sea Level";
                     break;
                 case ("XYZ"):
-                    DestinationField.TypeOfCoordinate = CoordinateType.XYZ;
+                    DestinationField.TypeOfCoordinate = CoordinateType.xyz;
                     DestinationField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                     DestinationField.Point = vdObject.DestinationXYZPointObject;
                     toPoint = ProjRef.XYZ;
@@ -656,23 +656,23 @@ namespace PCXModules.ModuleView {
                 switch (fromPoint) {
                     case ProjRef.Geo:
                         if (IsValidPoint(vdObject.SourceGeoPoint)) {
-                            feature = new PcxFeature(PcxFeature.SpecialType.GeoPoint);
-                            feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree);
+                            feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                            feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg);
                         }
                         break;
                     case ProjRef.UTM:
                         if (IsValidPoint(vdObject.SourceUTMPoint)) {
-                            feature = new PcxFeature(PcxFeature.SpecialType.UTM);
+                            feature = new PcxFeature(PcxFeature.SpecialType.utm);
                             double[] pu = vdObject.SourceUTMPoint;
                             pu[2] = vdObject.SourceUTMmsl;
-                            feature.CreatePointFeature(pu, PcxFeature.metricUnit.meter, true);
+                            feature.CreatePointFeature(pu, PcxFeature.metricUnit.m, true);
                         }
                         break;
                     case ProjRef.RD:
                     case ProjRef.XYZ:
                         if (IsValidPoint(vdObject.SourceXYZPoint)) {
-                            feature = new PcxFeature(PcxFeature.SpecialType.XYZ);
-                            feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.meter);
+                            feature = new PcxFeature(PcxFeature.SpecialType.xyz);
+                            feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m);
                         }
                         break;
                     default:
@@ -681,19 +681,19 @@ namespace PCXModules.ModuleView {
             } else  {   //  template True
                 switch (fromPoint) {
                     case ProjRef.Geo:
-                        feature = new PcxFeature(PcxFeature.SpecialType.GeoPoint);
-                        feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg);
                         break;
                     case ProjRef.UTM:
-                        feature = new PcxFeature(PcxFeature.SpecialType.UTM);
+                        feature = new PcxFeature(PcxFeature.SpecialType.utm);
                         double[] pu = vdObject.SourceUTMPoint;
                         pu[2] = vdObject.SourceUTMmsl;
-                        feature.CreatePointFeature(pu, PcxFeature.metricUnit.meter, true);
+                        feature.CreatePointFeature(pu, PcxFeature.metricUnit.m, true);
                         break;
                     case ProjRef.RD:
                     case ProjRef.XYZ:
-                        feature = new PcxFeature(PcxFeature.SpecialType.XYZ);
-                        feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.xyz);
+                        feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m);
                         break;
                     default:
                         break;
@@ -745,23 +745,23 @@ namespace PCXModules.ModuleView {
             switch (toPoint) {
                 case ProjRef.Geo:
                     if (IsValidPoint(vdObject.DestinationGeoPoint)) {
-                        feature = new PcxFeature(PcxFeature.SpecialType.GeoPoint);
-                        feature.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.degree);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feature.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg);
                     }
                     break;
                 case ProjRef.UTM:
                     if (IsValidPoint(vdObject.DestinationUTMPoint)) {
-                        feature = new PcxFeature(PcxFeature.SpecialType.UTM);
+                        feature = new PcxFeature(PcxFeature.SpecialType.utm);
                         double[] pu = vdObject.DestinationUTMPoint;
                         pu[2] = vdObject.DestinationUTMmsl;
-                        feature.CreatePointFeature(pu, PcxFeature.metricUnit.meter, true);
+                        feature.CreatePointFeature(pu, PcxFeature.metricUnit.m, true);
                     }
                     break;
                 case ProjRef.RD:
                 case ProjRef.XYZ:
                     if (IsValidPoint(vdObject.DestinationXYZPoint)) {
-                        feature = new PcxFeature(PcxFeature.SpecialType.XYZ);
-                        feature.CreatePointFeature(vdObject.DestinationXYZPoint, PcxFeature.metricUnit.meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.xyz);
+                        feature.CreatePointFeature(vdObject.DestinationXYZPoint, PcxFeature.metricUnit.m);
                     }
                     break;
                 default:
@@ -1149,8 +1149,8 @@ namespace PCXModules.ModuleView {
         /// </summary>
         /// <param name="FilesToCreate">0: starting new calculation.</param>
         private XElement CreateBatchContent(int FilesToCreate = 0) {
-            PcxFeature.SpecialType tgtType = PcxFeature.SpecialType.GeoPoint;
-            PcxFeature.metricUnit tgtUnit = PcxFeature.metricUnit.degree;
+            PcxFeature.SpecialType tgtType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit tgtUnit = PcxFeature.metricUnit.deg;
 
             bool CrsOk = false;
             List<PcxFeature> crFeatures = new List<PcxFeature>();
@@ -1179,8 +1179,8 @@ namespace PCXModules.ModuleView {
         }
 
         private List<PcxFeature> Featuring(out PcxFeature.SpecialType tgtType, out PcxFeature.metricUnit tgtUnit) {
-            tgtType = PcxFeature.SpecialType.GeoPoint;
-            tgtUnit = PcxFeature.metricUnit.degree;   //  default
+            tgtType = PcxFeature.SpecialType.geo;
+            tgtUnit = PcxFeature.metricUnit.deg;   //  default
             PcxFeature from_Feature = null;
             PcxFeature to_Feature = null;
 
@@ -1188,14 +1188,14 @@ namespace PCXModules.ModuleView {
                 case ProjRef.Geo:
                     string fromDatum = ActiveDistrict.CheckDatumID(vdObject.SourceGeoDatum);
                     if (fromDatum.Length > 0) {
-                        from_Feature = new PcxFeature(PcxFeature.FeatureType.Crs, PcxFeature.SpecialType.CrsGeoGeographics2D);
+                        from_Feature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.geo);
                         from_Feature.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(fromDatum), "PCTrans");
                     }
                     break;
                 case ProjRef.UTM:
                     string utmDatum = ActiveDistrict.CheckDatumID(vdObject.SourceUTMDatum);
                     if (utmDatum.Length > 0) {
-                        from_Feature = new PcxFeature(PcxFeature.FeatureType.Crs, PcxFeature.SpecialType.CrsGeoGeographics2D);
+                        from_Feature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.geo);
                         from_Feature.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(utmDatum), "PCTrans");
                         from_Feature.AddProj4ParamsToCRS(paramsFromDistrict(ActiveDistrict.DistrictName.intName));
                     }
@@ -1204,7 +1204,7 @@ namespace PCXModules.ModuleView {
                 case ProjRef.XYZ:
                     string xyzDatum = ActiveDistrict.CheckDatumID(vdObject.SourceXYZDatum);
                     if (xyzDatum.Length > 0) {
-                        from_Feature = new PcxFeature(PcxFeature.FeatureType.Crs, PcxFeature.SpecialType.CrsGeoGeographics2D);
+                        from_Feature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.geo);
                         string xyzUtm = projectionFromDistrict(ActiveDistrict.DistrictName.intName);
                         from_Feature.CreateCoordinateReferenceSystem(xyzUtm, cdRepository.GetDatumString(xyzDatum), "PCTrans");
                         from_Feature.AddProj4ParamsToCRS(paramsFromDistrict(ActiveDistrict.DistrictName.intName));
@@ -1218,20 +1218,20 @@ namespace PCXModules.ModuleView {
                 case ProjRef.Geo:
                     string toDatumGeo = ActiveDistrict.CheckDatumID(vdObject.DestinationGeoDatum);
                     if (toDatumGeo.Length > 0) {
-                        to_Feature = new PcxFeature(PcxFeature.FeatureType.Crs, PcxFeature.SpecialType.CrsGeoGeographics2D);
+                        to_Feature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.geo);
                         to_Feature.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(toDatumGeo), "PCTrans");
-                        tgtType = PcxFeature.SpecialType.GeoPoint;
-                        tgtUnit = PcxFeature.metricUnit.degree;
+                        tgtType = PcxFeature.SpecialType.geo;
+                        tgtUnit = PcxFeature.metricUnit.deg;
                     }
                     break;
                 case ProjRef.UTM:
                     string toDatumUtm = ActiveDistrict.CheckDatumID(vdObject.DestinationUTMDatum);
                     if (toDatumUtm.Length > 0) {
-                        to_Feature = new PcxFeature(PcxFeature.FeatureType.Crs, PcxFeature.SpecialType.CrsGeoGeographics2D);
+                        to_Feature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.geo);
                         to_Feature.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(toDatumUtm), "PCTrans");
                         to_Feature.AddProj4ParamsToCRS(paramsFromDistrict(ActiveDistrict.DistrictName.intName));
-                        tgtType = PcxFeature.SpecialType.UTM;
-                        tgtUnit = PcxFeature.metricUnit.meter;
+                        tgtType = PcxFeature.SpecialType.utm;
+                        tgtUnit = PcxFeature.metricUnit.m;
                     }
                     break;   
                 case ProjRef.RD:
@@ -1239,11 +1239,11 @@ namespace PCXModules.ModuleView {
                     string toDatum = ActiveDistrict.CheckDatumID(vdObject.DestinationXYZDatum);
                     if (toDatum.Length > 0) {
                         string utm = projectionFromDistrict(ActiveDistrict.DistrictName.intName);
-                        to_Feature = new PcxFeature(PcxFeature.FeatureType.Crs, PcxFeature.SpecialType.CrsGeoGeographics2D);
+                        to_Feature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.geo);
                         to_Feature.CreateCoordinateReferenceSystem(utm, cdRepository.GetDatumString(toDatum), "PCTrans");
                         to_Feature.AddProj4ParamsToCRS(paramsFromDistrict(ActiveDistrict.DistrictName.intName));
-                        tgtType = PcxFeature.SpecialType.XYZ;
-                        tgtUnit = PcxFeature.metricUnit.meter;
+                        tgtType = PcxFeature.SpecialType.xyz;
+                        tgtUnit = PcxFeature.metricUnit.m;
                     }
                     break;
                 default:

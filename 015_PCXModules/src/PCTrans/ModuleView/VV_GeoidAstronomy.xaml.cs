@@ -247,7 +247,7 @@ namespace PCXModules.ModuleView
             PoiPanel.ChangePoi += new EventHandler<SelectionChangedEventArgs>(Poi_SelectionChanged);
 
             SrcField = new Coordinator();
-            SrcField.TypeOfCoordinate = CoordinateType.GEOGRAPHIC;
+            SrcField.TypeOfCoordinate = CoordinateType.geo;
 
             SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
@@ -294,7 +294,7 @@ namespace PCXModules.ModuleView
             DstPanel.SaveToFile += new EventHandler(SetOutputFile);
 
             DstField = new Coordinator();
-            DstField.TypeOfCoordinate = CoordinateType.GEOGRAPHIC;
+            DstField.TypeOfCoordinate = CoordinateType.geo;
             DstField.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstField.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -388,7 +388,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == detemplate)
                 {
-                    src = new PcxFeature(PcxFeature.SpecialType.Source);
+                    src = new PcxFeature(PcxFeature.SpecialType.geo);
                     src.CreatePointFeature(vdObject.SourceGeoPoint,
                                            PcxFeature.metricUnit.deg,
                                            false);
@@ -396,7 +396,7 @@ namespace PCXModules.ModuleView
             }
             else if (IsValidPoint(vdObject.SourceGeoPoint))
             {
-                src = new PcxFeature(PcxFeature.SpecialType.Source);
+                src = new PcxFeature(PcxFeature.SpecialType.geo);
                 src.CreatePointFeature(vdObject.SourceGeoPoint,
                                        PcxFeature.metricUnit.deg,
                                        false);
@@ -458,7 +458,7 @@ namespace PCXModules.ModuleView
             PcxFeature dst = null;
             if (IsValidPoint(vdObject.DestinationGeoPoint))
             {
-                dst = new PcxFeature(PcxFeature.SpecialType.Source);
+                dst = new PcxFeature(PcxFeature.SpecialType.geo);
                 dst.CreatePointFeature(vdObject.DestinationGeoPoint,
                                        PcxFeature.metricUnit.deg,
                                        false);
@@ -733,10 +733,10 @@ namespace PCXModules.ModuleView
         private System.Xml.Linq.XElement CreateBatchContent(int FilesToCreate = 0)
         {
             bool GenerateScript = false;
-            PcxFeature sourceCRS = new PcxFeature(PcxFeature.FeatureType.Crs, PcxFeature.SpecialType.None);
-            PcxFeature destinationCRS = new PcxFeature(PcxFeature.FeatureType.Crs, PcxFeature.SpecialType.None);
+            PcxFeature sourceCRS = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature destinationCRS = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             
-            PcxFeature.SpecialType tt = PcxFeature.SpecialType.Source;
+            PcxFeature.SpecialType tt = PcxFeature.SpecialType.geo;
             PcxFeature.metricUnit tu = PcxFeature.metricUnit.deg;
 
             System.Xml.Linq.XElement geVars = CreateFeatureSet(IsInputWithFile());

@@ -95,7 +95,7 @@ namespace PCXModules.ModuleView
             SrcFieldEpoch.DataChanged += SrcFieldEpoch_DataChanged;
 
             SrcField = new Coordinator();
-            SrcField.TypeOfCoordinate = CoordinateType.ECEFCoordinate;
+            SrcField.TypeOfCoordinate = CoordinateType.ecef;
             SrcField.SetAccuracy("4 decimal digits(x)", "m.xxxx");
             SrcField.EnableHeight = false;
             SrcField.EnableInput = true;
@@ -109,7 +109,7 @@ namespace PCXModules.ModuleView
             DstFieldEpoch.DataChanged += DstFieldEpoch_DataChanged;
 
             DstField = new Coordinator();
-            DstField.TypeOfCoordinate = CoordinateType.ECEFCoordinate;
+            DstField.TypeOfCoordinate = CoordinateType.ecef;
             DstField.SetAccuracy("4 decimal digits(x)", "m.xxxx");
             DstField.EnableHeight = false;
             DstField.EnableInput = false;
@@ -407,7 +407,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == templateRequired)
                 {
-                    storeSource = new PcxFeature(PcxFeature.SpecialType.normal);
+                    storeSource = new PcxFeature(PcxFeature.SpecialType.ecef);
                     storeSource.CreatePointFeature(vdObject.SourceECEFPoint, PcxFeature.metricUnit.m);
                 }
             }
@@ -415,7 +415,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.SourceECEFPoint))
                 {
-                    storeSource = new PcxFeature(PcxFeature.SpecialType.normal);
+                    storeSource = new PcxFeature(PcxFeature.SpecialType.ecef);
                     storeSource.CreatePointFeature(vdObject.SourceECEFPoint, PcxFeature.metricUnit.m);
                 }
             }
@@ -464,7 +464,7 @@ namespace PCXModules.ModuleView
             PcxFeature storeDest = null;
             if (IsValidPoint(vdObject.DestinationECEFPoint))
             {
-                storeDest = new PcxFeature(PcxFeature.SpecialType.normal);
+                storeDest = new PcxFeature(PcxFeature.SpecialType.ecef);
                 storeDest.CreatePointFeature(vdObject.DestinationECEFPoint, PcxFeature.metricUnit.m);
             }
 
@@ -583,11 +583,11 @@ namespace PCXModules.ModuleView
         private XElement CreateBatchContent(int FilesToCreate=0)
         {
             // request source/dest point type
-            PcxFeature.SpecialType st = PcxFeature.SpecialType.normal;
+            PcxFeature.SpecialType st = PcxFeature.SpecialType.ecef;
             PcxFeature.metricUnit um = PcxFeature.metricUnit.m;
 
-            PcxFeature pFaInfo = new PcxFeature(PcxFeature.FeatureType.pointXYZ, PcxFeature.SpecialType.normal);
-            PcxFeature pFbInfo = new PcxFeature(PcxFeature.FeatureType.pointXYZ, PcxFeature.SpecialType.normal);
+            PcxFeature pFaInfo = new PcxFeature(PcxFeature.FeatureType.point, PcxFeature.SpecialType.ecef);
+            PcxFeature pFbInfo = new PcxFeature(PcxFeature.FeatureType.point, PcxFeature.SpecialType.ecef);
 
             bool add = false;
             // init xml container

@@ -304,7 +304,7 @@ namespace PCXModules.ModuleView
                 }
 
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.Geographical;
+                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 SrcField.SetAccuracy(GeoCoordAccuracy, UserSettings.Height);
@@ -317,7 +317,7 @@ namespace PCXModules.ModuleView
                 SrcField.getNewDatum += new EventHandler(bp1_ChangeDatum);
 
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.RD2008;
+                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.rd;
                 DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 DstField.EnableHeight = true;
                 DstField.SetAdditionalHeightText(" above ellipsoid");
@@ -336,7 +336,7 @@ namespace PCXModules.ModuleView
                 }
 
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.RD2008;
+                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.rd;
                 SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 SrcField.EnableHeight = false;
                 SrcField.EnableInput = true;
@@ -347,7 +347,7 @@ namespace PCXModules.ModuleView
                 RDHgtField = new RDHeightPanel();
 
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.Geographical;
+                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 DstField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 DstField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 DstField.SetAccuracy(GeoCoordAccuracy, UserSettings.Height);
@@ -563,13 +563,13 @@ namespace PCXModules.ModuleView
                 {
                     if (ActionIs.Equals("ETRS89ToRD2008"))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.GEOGRAPHIC);
-                        feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree, false);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                     else
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.RDPOINT);
-                        feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.metre, false);
+                        feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                        feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -579,16 +579,16 @@ namespace PCXModules.ModuleView
                 {
                     if (this.IsValidPoint(vdObject.SourceGeoPoint))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.GEOGRAPHIC);
-                        feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree, false);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                 }
                 else
                 {
                     if (this.IsValidPoint(vdObject.SourceRDPoint))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.RDPOINT);
-                        feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.metre, false);
+                        feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                        feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -674,16 +674,16 @@ namespace PCXModules.ModuleView
             {
                 if (this.IsValidPoint(vdObject.DestinationRDPoint))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.RDPOINT);
-                    feature.CreatePointFeature(vdObject.DestinationRDPoint, PcxFeature.metricUnit.metre, false);
+                    feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                    feature.CreatePointFeature(vdObject.DestinationRDPoint, PcxFeature.metricUnit.m, false);
                 }
             }
             else
             {//ActionIs = RD2008ToETRS89
                 if (this.IsValidPoint(vdObject.DestinationGeoPoint))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.GEOGRAPHIC);
-                    feature.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.degree, false);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    feature.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             return feature;
@@ -1083,12 +1083,12 @@ namespace PCXModules.ModuleView
         //creating logfiles. for now only for ETRS89Geogr->RDNap18 && RDNAP18->ETRS89.
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType targetType = PcxFeature.SpecialType.GEOGRAPHIC;
-            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.degree;
+            PcxFeature.SpecialType targetType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.deg;
 
             //CRS
-            PcxFeature CRSSourceFeature = new PcxFeature(PcxFeature.FeatureType.COORDINATEREFERENCESYSTEM, PcxFeature.SpecialType.NODATA);
-            PcxFeature CRSDestinationFeature = new PcxFeature(PcxFeature.FeatureType.COORDINATEREFERENCESYSTEM, PcxFeature.SpecialType.NODATA);
+            PcxFeature CRSSourceFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature CRSDestinationFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             XElement Step1 = null;
             XElement Step2 = null;
@@ -1099,7 +1099,7 @@ namespace PCXModules.ModuleView
             
             if (sourceFeaturesBatch.HasElements)
             {
-                PcxFeature CRSEtrsGeogrFeature = new PcxFeature(PcxFeature.FeatureType.COORDINATEREFERENCESYSTEM, PcxFeature.SpecialType.NODATA);
+                PcxFeature CRSEtrsGeogrFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                 CRSEtrsGeogrFeature.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(etrs89), "PCTrans");
 
                 if (ActionIs.Equals("ETRS89ToRD2008"))
@@ -1109,18 +1109,18 @@ namespace PCXModules.ModuleView
 
                     if (SourceDatumId.Length > 0 && DestinationDatumId.Length > 0)
                     {
-                        CRSSourceFeature = new PcxFeature(PcxFeature.FeatureType.COORDINATEREFERENCESYSTEM, PcxFeature.SpecialType.NODATA);
+                        CRSSourceFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         CRSSourceFeature.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(SourceDatumId), "PCTrans");
 
-                        CRSDestinationFeature = new PcxFeature(PcxFeature.FeatureType.COORDINATEREFERENCESYSTEM, PcxFeature.SpecialType.NODATA);
+                        CRSDestinationFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         CRSDestinationFeature.CreateCoordinateReferenceSystem("rdnap", cdRepository.GetDatumString(DestinationDatumId), "PCTrans");
                         CRSDestinationFeature.AddProj4ParamsToCRS(vdObject.RDProjectionParamsForCRS());
 
                         Step1 = this.CreateStep(CRSSourceFeature, CRSDestinationFeature, sourceFeaturesBatch, FilesToCreate);
                         Step2 = this.CreateStep(CRSSourceFeature, CRSEtrsGeogrFeature, null, FilesToCreate);
 
-                        targetType = PcxFeature.SpecialType.RDPOINT;
-                        targetUnit = PcxFeature.metricUnit.metre;
+                        targetType = PcxFeature.SpecialType.rdnap;
+                        targetUnit = PcxFeature.metricUnit.m;
 
                         UsedDStransform = true;
                     }                    
@@ -1132,18 +1132,18 @@ namespace PCXModules.ModuleView
 
                     if (SourceDatumId.Length > 0 && DestinationDatumId.Length > 0)
                     {   
-                        CRSSourceFeature = new PcxFeature(PcxFeature.FeatureType.COORDINATEREFERENCESYSTEM, PcxFeature.SpecialType.NODATA);
+                        CRSSourceFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         CRSSourceFeature.CreateCoordinateReferenceSystem("rdnap", cdRepository.GetDatumString(SourceDatumId), "PCTrans");
                         CRSSourceFeature.AddProj4ParamsToCRS(vdObject.RDProjectionParamsForCRS());
 
-                        CRSDestinationFeature = new PcxFeature(PcxFeature.FeatureType.COORDINATEREFERENCESYSTEM, PcxFeature.SpecialType.NODATA);
+                        CRSDestinationFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         CRSDestinationFeature.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(DestinationDatumId), "PCTrans");
 
                         Step1 = this.CreateStep(CRSSourceFeature, CRSEtrsGeogrFeature, sourceFeaturesBatch, FilesToCreate);
                         Step2 = this.CreateStep(CRSEtrsGeogrFeature, CRSDestinationFeature, null, FilesToCreate);
 
-                        targetType = PcxFeature.SpecialType.GEOGRAPHIC;
-                        targetUnit = PcxFeature.metricUnit.degree;
+                        targetType = PcxFeature.SpecialType.geo;
+                        targetUnit = PcxFeature.metricUnit.deg;
 
                         UsedDStransform = true;
                     }  

@@ -215,7 +215,7 @@ namespace PCXModules.ModuleView
                 #endregion
 
                 this.SrcField = new PCXUserControls.Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.Geometric;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 this.SrcField.SetLatHemisphere(this.UserSettings.GetLatHemisphere());
                 this.SrcField.SetLonHemisphere(this.UserSettings.GetLonHemisphere());
                 this.SrcField.SetAccuracy(this.UserSettings.GeoCoord, this.UserSettings.Height);
@@ -226,7 +226,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.getNewDatum += new EventHandler(this.bp1_ChangeDatum);
 
                 this.DstField = new PCXUserControls.Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.UPSCartesian;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 this.DstField.SetAccuracy(this.UserSettings.CartCoord, this.UserSettings.Height);
                 this.DstField.EnableHeight = false;
                 this.DstField.EnableInput = false;
@@ -246,7 +246,7 @@ namespace PCXModules.ModuleView
                 #endregion
 
                 this.SrcField = new PCXUserControls.Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.UPSCartesian;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 this.SrcField.SetAccuracy(this.UserSettings.CartCoord, this.UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -256,7 +256,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.getNewDatum += new EventHandler(this.bp1_ChangeDatum);
 
                 this.DstField = new PCXUserControls.Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.Geometric;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 this.DstField.SetLatHemisphere(this.UserSettings.GetLatHemisphere());
                 this.DstField.SetLonHemisphere(this.UserSettings.GetLonHemisphere());
                 this.DstField.SetAccuracy(this.UserSettings.GeoCoord, this.UserSettings.Height);
@@ -425,13 +425,13 @@ namespace PCXModules.ModuleView
                 {
                     if (this.ActionIs.Equals("GeoToUPS"))
                     {
-                        result = new PcxFeature(PcxFeature.SpecialType.Sourcepoint);
-                        result.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.degDecimal);
+                        result = new PcxFeature(PcxFeature.SpecialType.geo);
+                        result.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg);
                     }
                     else
                     {
-                        result = new PcxFeature(PcxFeature.SpecialType.Resultpoint);
-                        result.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.meter);
+                        result = new PcxFeature(PcxFeature.SpecialType.utm);
+                        result.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.m);
                     }
                 }
             }
@@ -441,16 +441,16 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(this.vdObject.SourceGeoPoint))
                     {
-                        result = new PcxFeature(PcxFeature.SpecialType.Sourcepoint);
-                        result.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.degDecimal);
+                        result = new PcxFeature(PcxFeature.SpecialType.geo);
+                        result.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg);
                     }
                 }
                 else
                 {
                     if (IsValidPoint(this.vdObject.SourceUTMPoint))
                     {
-                        result = new PcxFeature(PcxFeature.SpecialType.Resultpoint);
-                        result.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.meter);
+                        result = new PcxFeature(PcxFeature.SpecialType.utm);
+                        result.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.m);
                     }
                 }
             }   
@@ -525,16 +525,16 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(this.vdObject.DestinationUTMPoint))
                 {
-                    result = new PcxFeature(PcxFeature.SpecialType.Resultpoint);
-                    result.CreatePointFeature(this.vdObject.DestinationUTMPoint, PcxFeature.metricUnit.meter);
+                    result = new PcxFeature(PcxFeature.SpecialType.utm);
+                    result.CreatePointFeature(this.vdObject.DestinationUTMPoint, PcxFeature.metricUnit.m);
                 }
             }
             else
             {
                 if (IsValidPoint(this.vdObject.DestinationGeoPoint))
                 {
-                    result = new PcxFeature(PcxFeature.SpecialType.Sourcepoint);
-                    result.CreatePointFeature(this.vdObject.DestinationGeoPoint, PcxFeature.metricUnit.degDecimal);
+                    result = new PcxFeature(PcxFeature.SpecialType.geo);
+                    result.CreatePointFeature(this.vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg);
                 }
             }
             return result;
@@ -750,12 +750,12 @@ namespace PCXModules.ModuleView
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
             //default values
-            PcxFeature.SpecialType sType = PcxFeature.SpecialType.Sourcepoint;
-            PcxFeature.metricUnit mUnit = PcxFeature.metricUnit.degDecimal;
+            PcxFeature.SpecialType sType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit mUnit = PcxFeature.metricUnit.deg;
 
             // get the proj4 strings
-            PcxFeature SelectedCRS = new PcxFeature(PcxFeature.FeatureType.CRS, PcxFeature.SpecialType.PcTrans); ;
-            PcxFeature TargetCRS = new PcxFeature(PcxFeature.FeatureType.CRS, PcxFeature.SpecialType.PcTrans);
+            PcxFeature SelectedCRS = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na); ;
+            PcxFeature TargetCRS = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool execute = false;
             
             XElement innerXML = CreateFeatureSet(this.IsInputWithFile());
@@ -775,8 +775,8 @@ namespace PCXModules.ModuleView
                         TargetCRS.CreateCoordinateReferenceSystem("stere", cdRepository.GetDatumString(DST_id), "PCTrans");
                         TargetCRS.AddProj4ParamsToCRS(this.vdObject.UPSProjectionParamsForCRS(isAboveLatZeroDegrees));
                        
-                        sType = PcxFeature.SpecialType.Resultpoint;
-                        mUnit = PcxFeature.metricUnit.meter;
+                        sType = PcxFeature.SpecialType.utm;
+                        mUnit = PcxFeature.metricUnit.m;
                         if (SelectedCRS != null && TargetCRS != null) { execute = true; }
                     }
                 }
@@ -797,8 +797,8 @@ namespace PCXModules.ModuleView
 
 
                         TargetCRS.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(DST_id), "PCTrans");
-                        sType = PcxFeature.SpecialType.Sourcepoint;
-                        mUnit = PcxFeature.metricUnit.degDecimal;
+                        sType = PcxFeature.SpecialType.geo;
+                        mUnit = PcxFeature.metricUnit.deg;
                         if (SelectedCRS != null && TargetCRS != null) { execute = true; }
                     }
                 }

@@ -225,7 +225,7 @@ namespace PCXModules.ModuleView
             this.PoiPanel.ChangePoi += this.Poi_SelectionChanged;
 
             this.SrcField = new Coordinator();
-            this.SrcField.TypeOfCoordinate = CoordinateType.geographic2D;
+            this.SrcField.TypeOfCoordinate = CoordinateType.geo;
             this.SrcField.SetLatHemisphere(this.UserSettings.GetLatHemisphere());
             this.SrcField.SetLonHemisphere(this.UserSettings.GetLonHemisphere());
             this.SrcField.SetAccuracy(this.UserSettings.GeoCoord, this.UserSettings.Height);
@@ -237,7 +237,7 @@ namespace PCXModules.ModuleView
             this.SrcField.SetPaste(CBGeoPoint == null ? false : true);
 
             this.SrcECEF = new Coordinator();
-            this.SrcECEF.TypeOfCoordinate = CoordinateType.cartesian;
+            this.SrcECEF.TypeOfCoordinate = CoordinateType.xyz;
             this.SrcECEF.SetAccuracy(this.UserSettings.CartCoord, this.UserSettings.Height);
             this.SrcECEF.EnableInput = false;
             this.SrcECEF.DatumFieldVisibility = false;
@@ -285,7 +285,7 @@ namespace PCXModules.ModuleView
             this.vdObject.DestinationEpoch = this.DstFieldEpoch.SelectedEpoch;
 
             this.DstField = new Coordinator();
-            this.DstField.TypeOfCoordinate = CoordinateType.geographic2D;
+            this.DstField.TypeOfCoordinate = CoordinateType.geo;
             this.DstField.SetAccuracy(this.UserSettings.GeoCoord, this.UserSettings.Height);
             this.DstField.EnableHeight = true;
             this.DstField.SetAdditionalHeightText(" above ellipsoid");
@@ -296,7 +296,7 @@ namespace PCXModules.ModuleView
             this.DstField.CBpointAction += this.DstField_CBpointAction;
 
             this.DstECEF = new Coordinator();
-            this.DstECEF.TypeOfCoordinate = CoordinateType.cartesian;
+            this.DstECEF.TypeOfCoordinate = CoordinateType.xyz;
             this.DstECEF.SetAccuracy(this.UserSettings.CartCoord, this.UserSettings.Height);
             this.DstECEF.EnableInput = false;
             this.DstECEF.DatumFieldVisibility = false;
@@ -514,16 +514,16 @@ namespace PCXModules.ModuleView
             {
                 if (template == asTemplate)
                 {
-                    result = new PCXFeature.PcxFeature(PcxFeature.SpecialType.XMLgeoPoint);
-                    result.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.meter, false);
+                    result = new PCXFeature.PcxFeature(PcxFeature.SpecialType.geo);
+                    result.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             else
             {
                 if (this.IsValidPoint(this.vdObject.SourceGeoPoint))
                 {
-                    result = new PCXFeature.PcxFeature(PcxFeature.SpecialType.XMLgeoPoint);
-                    result.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.meter, false);
+                    result = new PCXFeature.PcxFeature(PcxFeature.SpecialType.geo);
+                    result.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
 
@@ -536,8 +536,8 @@ namespace PCXModules.ModuleView
 
             if (this.IsValidPoint(this.vdObject.DestinationGeoPoint))
             {
-                result = new PCXFeature.PcxFeature(PcxFeature.SpecialType.XMLgeoPoint);
-                result.CreatePointFeature(this.vdObject.DestinationGeoPoint, PcxFeature.metricUnit.meter, false);
+                result = new PCXFeature.PcxFeature(PcxFeature.SpecialType.geo);
+                result.CreatePointFeature(this.vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false);
             }
 
             return result;
@@ -756,15 +756,15 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType tT = PcxFeature.SpecialType.XMLgeoPoint;
-            PcxFeature.metricUnit tU = PcxFeature.metricUnit.meter;
+            PcxFeature.SpecialType tT = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit tU = PcxFeature.metricUnit.deg;
 
-            PcxFeature coordSrcGeo = new PcxFeature(PcxFeature.FeatureType.SR_Crd, PcxFeature.SpecialType.XMLectorv3d);
-            PcxFeature coordSrcECEF = new PcxFeature(PcxFeature.FeatureType.SR_Crd, PcxFeature.SpecialType.XMLectorv3d);
-            PcxFeature coordSrcToDst = new PcxFeature(PcxFeature.FeatureType.MR_Crd, PcxFeature.SpecialType.XMLdiff);
-            PcxFeature coordDstECEF = new PcxFeature(PcxFeature.FeatureType.MR_Crd, PcxFeature.SpecialType.XMLdiff);
-            PcxFeature coordDstGeo = new PcxFeature(PcxFeature.FeatureType.SR_Crd, PcxFeature.SpecialType.XMLectorv3d);
-            PcxFeature coordDstToSrc = new PcxFeature(PcxFeature.FeatureType.SR_Crd, PcxFeature.SpecialType.XMLectorv3d);
+            PcxFeature coordSrcGeo = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature coordSrcECEF = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature coordSrcToDst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature coordDstECEF = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature coordDstGeo = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature coordDstToSrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             XElement batchStep1 = null;
             XElement batchStep2 = null;
@@ -795,8 +795,8 @@ namespace PCXModules.ModuleView
                     frDstToSrc = this.vdObject.DestinationFEinverse;
                 }
 
-                tT = PcxFeature.SpecialType.XMLgeoPoint;
-                tU = PcxFeature.metricUnit.meter;
+                tT = PcxFeature.SpecialType.geo;
+                tU = PcxFeature.metricUnit.deg;
                 if (datumIDetrs.Length > 0 && datumIDwgs.Length > 0)
                 {
                     // step 1: A.Geog -> A.ECEF
