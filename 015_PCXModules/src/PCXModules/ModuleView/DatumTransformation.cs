@@ -239,7 +239,7 @@ namespace PCXModules.ModuleView
             PoiPanel.ChangePoi += new System.EventHandler<System.Windows.Controls.SelectionChangedEventArgs>(this.Poi_SelectionChanged);
 
             SrcField = new Coordinator();
-            SrcField.TypeOfCoordinate = CoordinateType.ECEF;
+            SrcField.TypeOfCoordinate = CoordinateType.geo;
             SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());      //User Preference setting!
             SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere()); 
             SrcField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -268,7 +268,7 @@ namespace PCXModules.ModuleView
             DstPanel.ExportPoiFile += new System.EventHandler(this.SetExportPOIfile);
 
             DstField = new Coordinator();
-            DstField.TypeOfCoordinate = CoordinateType.ECEF;
+            DstField.TypeOfCoordinate = CoordinateType.geo;
             DstField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
             DstField.SetAdditionalHeightText(" above ellipsoid");
             DstField.SetLatHemisphere(UserSettings.GetLatHemisphere());
@@ -429,16 +429,16 @@ namespace PCXModules.ModuleView
             {
                 if (template == TF)
                 {
-                    bpFeature = new PcxFeature(PcxFeature.SpecialType.POINT);
-                    bpFeature.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.M);
+                    bpFeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    bpFeature.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.deg);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.SourcePoint))
                 {
-                    bpFeature = new PcxFeature(PcxFeature.SpecialType.POINT);
-                    bpFeature.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.M);
+                    bpFeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    bpFeature.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.deg);
                 }
             }
             return bpFeature;
@@ -502,8 +502,8 @@ namespace PCXModules.ModuleView
             PcxFeature bpFeature = null;
             if (IsValidPoint(vdObject.DestinationPoint))
             {
-                bpFeature = new PcxFeature(PcxFeature.SpecialType.POINT);
-                bpFeature.CreatePointFeature(vdObject.DestinationPoint, PcxFeature.metricUnit.M);
+                bpFeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                bpFeature.CreatePointFeature(vdObject.DestinationPoint, PcxFeature.metricUnit.deg);
             }
             return bpFeature;
         }
@@ -646,10 +646,10 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType geofill = PcxFeature.SpecialType.POINT;
-            PcxFeature.metricUnit MU = PcxFeature.metricUnit.M;
-            PcxFeature targetProjection = new PcxFeature(PcxFeature.FeatureType.TRANSFORMATION, PcxFeature.SpecialType.DELTASIMPLE);
-            PcxFeature sourceProjection = new PcxFeature(PcxFeature.FeatureType.TRANSFORMATION, PcxFeature.SpecialType.DELTASIMPLE);
+            PcxFeature.SpecialType geofill = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit MU = PcxFeature.metricUnit.deg;
+            PcxFeature targetProjection = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature sourceProjection = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             bool TransfoOk = false;
             string srcDatumID = cdRepository.CheckDatumID(vdObject.SourceDatum);

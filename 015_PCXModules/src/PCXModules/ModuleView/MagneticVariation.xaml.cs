@@ -305,49 +305,49 @@ namespace PCXModules.ModuleView
             PcxFeature feature = null;
             if (template == true)
             {
-                if (SrcField.TypeOfCoordinate == CoordinateType.Geo)
+                if (SrcField.TypeOfCoordinate == CoordinateType.geo)
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.Point);
-                    feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degrees, false);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
-                else if (SrcField.TypeOfCoordinate == CoordinateType.UTM)
+                else if (SrcField.TypeOfCoordinate == CoordinateType.utm)
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.UTMPoint);
-                    feature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.meter, false);
+                    feature = new PcxFeature(PcxFeature.SpecialType.utm);
+                    feature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.m, false);
                 }
-                else if (SrcField.TypeOfCoordinate == CoordinateType.RD)
+                else if (SrcField.TypeOfCoordinate == CoordinateType.rd)
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.RDPoint);
-                    feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.meter, false);
+                    feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                    feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.m, false);
                 }
             }
             else
                 if (vdObject.PointOfTime != DateTime.MaxValue)
                 {
-                    if (SrcField.TypeOfCoordinate == CoordinateType.Geo)
+                    if (SrcField.TypeOfCoordinate == CoordinateType.geo)
                     {
                         if (IsValidPoint(vdObject.SourceGeoPoint))
                         {
-                            feature = new PcxFeature(PcxFeature.SpecialType.Point);
-                            feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degrees, false);
+                            feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                            feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                         }
                     }
                     else
-                        if (SrcField.TypeOfCoordinate == CoordinateType.UTM)
+                        if (SrcField.TypeOfCoordinate == CoordinateType.utm)
                         {
                             if (IsValidPoint(vdObject.SourceUTMPoint))
                             {
-                                feature = new PcxFeature(PcxFeature.SpecialType.UTMPoint);
-                                feature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.meter, false);
+                                feature = new PcxFeature(PcxFeature.SpecialType.utm);
+                                feature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.m, false);
                             }
                         }
                         else
-                            if (SrcField.TypeOfCoordinate == CoordinateType.RD)
+                            if (SrcField.TypeOfCoordinate == CoordinateType.rd)
                             {
                                 if (IsValidPoint(vdObject.SourceRDPoint))
                                 {
-                                    feature = new PcxFeature(PcxFeature.SpecialType.RDPoint);
-                                    feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.meter, false);
+                                    feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                                    feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.m, false);
 
                                 }
                             }
@@ -370,7 +370,7 @@ namespace PCXModules.ModuleView
             {
                 featureset.Add(start.Feature());
 
-                target = new PcxFeature(PcxFeature.SpecialType.DateTimePoint);
+                target = new PcxFeature(PcxFeature.SpecialType.na);
                 target.CreateDateFeature(vdObject.PointOfTime);
                 featureset.Add(target.Feature());
             }
@@ -443,7 +443,7 @@ namespace PCXModules.ModuleView
 
         private void SetGeoInput()
         {
-            SrcField.TypeOfCoordinate = CoordinateType.Geo;
+            SrcField.TypeOfCoordinate = CoordinateType.geo;
             SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
             SrcField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -456,7 +456,7 @@ namespace PCXModules.ModuleView
         }
         private void SetUtmInput()
         {
-            SrcField.TypeOfCoordinate = CoordinateType.UTM;
+            SrcField.TypeOfCoordinate = CoordinateType.utm;
             SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
             SrcField.EnableHeight = false;
             SrcField.EnableInput = true;
@@ -477,7 +477,7 @@ namespace PCXModules.ModuleView
         }
         private void SetRDInput()
         {
-            SrcField.TypeOfCoordinate = CoordinateType.RD;
+            SrcField.TypeOfCoordinate = CoordinateType.rd;
             SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
             SrcField.EnableHeight = false;
             SrcField.EnableInput = true;
@@ -811,8 +811,8 @@ namespace PCXModules.ModuleView
 
         private bool GenerateGeoInput(int FilesToCreate, out XElement BatchCode)
         {
-            PcxFeature start = new PcxFeature(PcxFeature.FeatureType.Coordinates, PcxFeature.SpecialType.DateTimePoint);
-            PcxFeature target = new PcxFeature(PcxFeature.FeatureType.Coordinates, PcxFeature.SpecialType.DateTimePoint);
+            PcxFeature start = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature target = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool trxHasValidInput = false;
 
             string epsgSrc = cdRepository.CheckDatumID(vdObject.SourceGeoDatum);
@@ -835,8 +835,8 @@ namespace PCXModules.ModuleView
                 XElement batchflags = new XElement("batchflags");
                 batchflags.Add(new XElement("createFiles", FilesToCreate));
                 batchflags.Add(new XElement("trxCode", Module.Id * 10 + 0));
-                batchflags.Add(new XElement("targetType", PcxFeature.SpecialType.Point));
-                batchflags.Add(new XElement("targetUnit", PcxFeature.metricUnit.degrees));
+                batchflags.Add(new XElement("targetType", PcxFeature.SpecialType.geo));
+                batchflags.Add(new XElement("targetUnit", PcxFeature.metricUnit.deg));
 
                 XElement step = CreateStep(start, target, featureset, FilesToCreate);
                 BatchCode = SetBatchInput(step, null, batchflags, Module.Name, null);
@@ -849,8 +849,8 @@ namespace PCXModules.ModuleView
         }
         private bool GenerateUTMInput(int FilesToCreate, out XElement BatchCode)
         {
-            PcxFeature start = new PcxFeature(PcxFeature.FeatureType.Coordinates, PcxFeature.SpecialType.DateTimePoint);
-            PcxFeature target = new PcxFeature(PcxFeature.FeatureType.Coordinates, PcxFeature.SpecialType.DateTimePoint);
+            PcxFeature start = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature target = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool haveCS = false;
 
             XElement featureset = CreateFeatureSet(IsInputWithFile());
@@ -879,8 +879,8 @@ namespace PCXModules.ModuleView
                 XElement batchflags = new XElement("batchflags");
                 batchflags.Add(new XElement("createFiles", FilesToCreate));
                 batchflags.Add(new XElement("trxCode", Module.Id * 10 + 1));
-                batchflags.Add(new XElement("targetType", PcxFeature.SpecialType.UTMPoint));
-                batchflags.Add(new XElement("targetUnit", PcxFeature.metricUnit.meter));
+                batchflags.Add(new XElement("targetType", PcxFeature.SpecialType.utm));
+                batchflags.Add(new XElement("targetUnit", PcxFeature.metricUnit.m));
 
                 XElement step = CreateStep(start, target, featureset, FilesToCreate);
                 BatchCode = SetBatchInput(step, null, batchflags, Module.Name, null);
@@ -895,8 +895,8 @@ namespace PCXModules.ModuleView
 
         private bool GenerateRDInput(int FilesToCreate, out XElement BatchCode)
         {
-            PcxFeature start = new PcxFeature(PcxFeature.FeatureType.Coordinates, PcxFeature.SpecialType.DateTimePoint);
-            PcxFeature target = new PcxFeature(PcxFeature.FeatureType.Coordinates, PcxFeature.SpecialType.DateTimePoint);
+            PcxFeature start = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature target = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool haveCS = false;
 
             XElement featureset = CreateFeatureSet(IsInputWithFile());
@@ -907,12 +907,12 @@ namespace PCXModules.ModuleView
 
                 if (epsgSrc.Length > 0 && epsgTrg.Length > 0)
                 {
-                    start = new PcxFeature(PcxFeature.FeatureType.Coordinates, PcxFeature.SpecialType.DateTimePoint);
+                    start = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                     start.CreateCoordinateReferenceSystem("rdnap",
                          cdRepository.GetDatumString(epsgSrc), "PCTrans");
                     start.AddProj4ParamsToCRS(vdObject.RDProjectionParamsForCRS());
 
-                    target = new PcxFeature(PcxFeature.FeatureType.Coordinates, PcxFeature.SpecialType.DateTimePoint);
+                    target = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                     target.CreateCoordinateReferenceSystem("longlat",
                         cdRepository.GetDatumString(epsgTrg), "PCTrans");
                     haveCS = true;
@@ -924,8 +924,8 @@ namespace PCXModules.ModuleView
                 XElement batchflags = new XElement("batchflags");
                 batchflags.Add(new XElement("createFiles", FilesToCreate));
                 batchflags.Add(new XElement("trxCode", Module.Id * 10 + 2));
-                batchflags.Add(new XElement("targetType", PcxFeature.SpecialType.RDPoint));
-                batchflags.Add(new XElement("targetUnit", PcxFeature.metricUnit.meter));
+                batchflags.Add(new XElement("targetType", PcxFeature.SpecialType.rdnap));
+                batchflags.Add(new XElement("targetUnit", PcxFeature.metricUnit.m));
 
                 XElement step = CreateStep(start, target, featureset, FilesToCreate);
                 BatchCode = SetBatchInput(step, null, batchflags, Module.Name, null);

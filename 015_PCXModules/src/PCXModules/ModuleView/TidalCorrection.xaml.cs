@@ -205,7 +205,7 @@ namespace PCXModules.ModuleView
             PoiPanel.ChangePOIDB += new EventHandler<System.Windows.Controls.SelectionChangedEventArgs>(Poi_DBSelectionChanged);
             PoiPanel.ChangePoi += new EventHandler<System.Windows.Controls.SelectionChangedEventArgs>(Poi_SelectionChanged);
             SrcField = new Coordinator();
-            SrcField.TypeOfCoordinate = CoordinateType.Geographic;
+            SrcField.TypeOfCoordinate = CoordinateType.geo;
             SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
             SrcField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -343,16 +343,16 @@ namespace PCXModules.ModuleView
             {
                 if (template == type)
                 {
-                    f = new PcxFeature();
-                    f.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.meter, false);
+                    f = new PcxFeature(PcxFeature.SpecialType.geo);
+                    f.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.SourceGeoPoint))
                 {
-                    f = new PcxFeature();
-                    f.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.meter, false);
+                    f = new PcxFeature(PcxFeature.SpecialType.geo);
+                    f.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             return f;
@@ -497,9 +497,9 @@ namespace PCXModules.ModuleView
             if (featureset.HasElements && s_datum.Length > 0)
             {
                 string etrs89cs = "ETRS89;ETRS89;Europe";
-                PcxFeature p1Current = new PcxFeature(PcxFeature.FeatureType.gpState, PcxFeature.SpecialType.currentState);
+                PcxFeature p1Current = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                 p1Current.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(s_datum), "PCTrans");
-                PcxFeature p1etrs = new PcxFeature(PcxFeature.FeatureType.gpState, PcxFeature.SpecialType.currentState);
+                PcxFeature p1etrs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                 p1etrs.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(etrs89cs), "PCTrans");
                 TransformationStep = CreateStep(p1Current, p1etrs, featureset, FilesToCreate);
                 BatchIsReady = true;
@@ -510,7 +510,7 @@ namespace PCXModules.ModuleView
                 BatchFlags.Add(new XElement("createFiles", FilesToCreate));
                 BatchFlags.Add(new XElement("trxCode", Module.Id));
                 BatchFlags.Add(new XElement("targetType", default(PcxFeature.SpecialType)));
-                BatchFlags.Add(new XElement("targetUnit", PcxFeature.metricUnit.meter));
+                BatchFlags.Add(new XElement("targetUnit", PcxFeature.metricUnit.m));
                 return SetBatchInput(TransformationStep, Stage, BatchFlags, Module.Name, jobOption);
             }
             return featureset;

@@ -221,7 +221,7 @@ namespace PCXModules.ModuleView
                     vdObject.SourceGeoDatum = UserSettings.SrcDatum;
 
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.geographical;
+                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 SrcField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -232,7 +232,7 @@ namespace PCXModules.ModuleView
                 SrcField.getNewDatum += new EventHandler(bp1_ChangeDatum);
 
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.cartesian;
+                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 DstField.EnableHeight = false;
                 DstField.EnableInput = false;
@@ -252,7 +252,7 @@ namespace PCXModules.ModuleView
                     vdObject.DestinationGeoDatum = UserSettings.DstDatum;
 
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.cartesian;
+                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 SrcField.EnableHeight = false;
                 SrcField.EnableInput = true;
@@ -265,7 +265,7 @@ namespace PCXModules.ModuleView
                 SrcField.CBpointAction += new EventHandler<CBAttrib>(SrcField_CBXYZpointAction);
 
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.geographical;
+                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 DstField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 DstField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 DstField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -620,13 +620,13 @@ namespace PCXModules.ModuleView
                 {
                     if (ActionIs.Equals("GeoToGK"))
                     {
-                        PF = new PcxFeature(PcxFeature.SpecialType.CommonFeature);
-                        PF.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree, false);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
+                        PF.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                     else
                     {
-                        PF = new PcxFeature(PcxFeature.SpecialType.BucherCustomProjection);
-                        PF.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.meter, false);
+                        PF = new PcxFeature(PcxFeature.SpecialType.gktm);
+                        PF.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -636,16 +636,16 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceGeoPoint))
                     {
-                        PF = new PcxFeature(PcxFeature.SpecialType.CommonFeature);
-                        PF.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree, false);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
+                        PF.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                 }
                 else
                 {
                     if (IsValidPoint(vdObject.SourceXYZPoint))
                     {
-                        PF = new PcxFeature(PcxFeature.SpecialType.BucherCustomProjection);
-                        PF.CreatePointFeature(vdObject.XYZpointWOzone(false), PcxFeature.metricUnit.meter, false);
+                        PF = new PcxFeature(PcxFeature.SpecialType.gktm);
+                        PF.CreatePointFeature(vdObject.XYZpointWOzone(false), PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -655,9 +655,9 @@ namespace PCXModules.ModuleView
         PcxFeature ModSourcePoint_ToFeature(Double[] SrcPoint, PcxFeature.SpecialType type)
         {
             PcxFeature PF = null;
-            PcxFeature.metricUnit unit = PcxFeature.metricUnit.meter;
-            if (type == PcxFeature.SpecialType.CommonFeature)
-                unit = PcxFeature.metricUnit.degree;
+            PcxFeature.metricUnit unit = PcxFeature.metricUnit.m;
+            if (type == PcxFeature.SpecialType.geo)
+                unit = PcxFeature.metricUnit.deg;
                 
             if (IsValidPoint(SrcPoint))
             {
@@ -727,16 +727,16 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.DestinationXYZPoint))
                 {
-                    PF = new PcxFeature(PcxFeature.SpecialType.BucherCustomProjection);
-                    PF.CreatePointFeature(vdObject.XYZpointWOzone(true), PcxFeature.metricUnit.meter, false);
+                    PF = new PcxFeature(PcxFeature.SpecialType.gktm);
+                    PF.CreatePointFeature(vdObject.XYZpointWOzone(true), PcxFeature.metricUnit.m, false);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.DestinationGeoPoint))
                 {
-                    PF = new PcxFeature(PcxFeature.SpecialType.CommonFeature);
-                    PF.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.degree, false);
+                    PF = new PcxFeature(PcxFeature.SpecialType.geo);
+                    PF.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             return PF;
@@ -1040,12 +1040,12 @@ namespace PCXModules.ModuleView
 
         XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType targetType = PcxFeature.SpecialType.CommonFeature;
-            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.degree;
-            PcxFeature PS1 = new PcxFeature(PcxFeature.FeatureType.coordinateReferenceSystem, PcxFeature.SpecialType.CoordinateReferenceSystem);
-            PcxFeature PS2 = new PcxFeature(PcxFeature.FeatureType.coordinateReferenceSystem, PcxFeature.SpecialType.CoordinateReferenceSystem);
-            PcxFeature PS2a = new PcxFeature(PcxFeature.FeatureType.coordinateReferenceSystem, PcxFeature.SpecialType.CoordinateReferenceSystem);
-            PcxFeature PS3 = new PcxFeature(PcxFeature.FeatureType.coordinateReferenceSystem, PcxFeature.SpecialType.CoordinateReferenceSystem);
+            PcxFeature.SpecialType targetType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.deg;
+            PcxFeature PS1 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature PS2 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature PS2a = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature PS3 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             XElement Step1 = null;
             XElement Step2a = null;
@@ -1078,8 +1078,8 @@ namespace PCXModules.ModuleView
                             PS3.AddProj4ParamsToCRS(vdObject.GKProjectionParamsForCRS());
 
                             Step2a = CreateStep(PS2a, PS3, null, FilesToCreate);
-                            targetType = PcxFeature.SpecialType.ProjectedFeature;
-                            targetUnit = PcxFeature.metricUnit.meter;
+                            targetType = PcxFeature.SpecialType.gktm;
+                            targetUnit = PcxFeature.metricUnit.m;
                             all_ok = true;
                         }
                     }
@@ -1101,7 +1101,7 @@ namespace PCXModules.ModuleView
                                 SourcePoint[0] -= (Convert.ToDouble(vdObject.zoneCMInfo.ZoneNumber, CultureInfo.InvariantCulture) * 1000000.0);
 
                             XElement Afeature = new XElement("featureset");
-                            PcxFeature PF = ModSourcePoint_ToFeature(SourcePoint, PcxFeature.SpecialType.BucherCustomProjection);
+                            PcxFeature PF = ModSourcePoint_ToFeature(SourcePoint, PcxFeature.SpecialType.gktm);
                             Afeature.Add(PF.Feature());
                             Step1 = CreateStep(PS1, PS2, Afeature, FilesToCreate);
 
@@ -1109,8 +1109,8 @@ namespace PCXModules.ModuleView
                             PS2a.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(proj4ToDatumName), "PCTrans");
 
                             Step2a = CreateStep(PS3, PS2a, null, FilesToCreate);
-                            targetType = PcxFeature.SpecialType.CommonFeature;
-                            targetUnit = PcxFeature.metricUnit.degree;
+                            targetType = PcxFeature.SpecialType.geo;
+                            targetUnit = PcxFeature.metricUnit.deg;
                             all_ok = true;
                         }
                         #endregion
@@ -1131,8 +1131,8 @@ namespace PCXModules.ModuleView
                             PS2.AddProj4ParamsToCRS(vdObject.GKProjectionParamsForCRS());
 
                             Step1 = CreateStep(PS1, PS2, _sourceFeature, FilesToCreate);
-                            targetType = PcxFeature.SpecialType.ProjectedFeature;
-                            targetUnit = PcxFeature.metricUnit.meter;
+                            targetType = PcxFeature.SpecialType.gktm;
+                            targetUnit = PcxFeature.metricUnit.m;
                             all_ok = true;
                         }
                     }
@@ -1149,8 +1149,8 @@ namespace PCXModules.ModuleView
 
                             PS2.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(proj4ToDatumName), "PCTrans");
                             Step1 = CreateStep(PS1, PS2, _sourceFeature, FilesToCreate);
-                            targetType = PcxFeature.SpecialType.CommonFeature;
-                            targetUnit = PcxFeature.metricUnit.degree;
+                            targetType = PcxFeature.SpecialType.geo;
+                            targetUnit = PcxFeature.metricUnit.deg;
                             all_ok = true;
                         }
                     }

@@ -252,7 +252,7 @@ namespace PCXModules.ModuleView
                 }
                 // configure bp1 to Source Geo Point
                 SrcField = new PCXUserControls.Coordinator();
-                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.Geo;
+                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 SrcField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -263,7 +263,7 @@ namespace PCXModules.ModuleView
                 SrcField.CBpointAction += new System.EventHandler<PCXUserControls.CBAttrib>(SrcGeoField_CBpointAction);
                 // configure bp1 to Source Geo Point B IF FromGeoToXyz and ToMercatoB
                 SrcFieldB = new PCXUserControls.Coordinator();
-                SrcFieldB.TypeOfCoordinate = PCXLibrary.CoordinateType.Geo;
+                SrcFieldB.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 SrcFieldB.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
                 if (ActionIs.Equals("GeoToMer"))
                 {
@@ -277,7 +277,7 @@ namespace PCXModules.ModuleView
                 }
                 // configure bp3 to Destination XYZ Point, FromGeoToXYZ
                 DstField = new PCXUserControls.Coordinator();
-                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.ChartXYZ;
+                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.xyz;
                 DstField.SetAccuracy(UserSettings.MapXY, UserSettings.Height);
                 DstField.EnableHeight = false;
                 DstField.EnableInput = false;
@@ -300,7 +300,7 @@ namespace PCXModules.ModuleView
                 }
                 // configure bp1 to Source XYZ Point
                 SrcField = new PCXUserControls.Coordinator();
-                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.ChartXYZ;
+                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.xyz;
                 SrcField.SetAccuracy(UserSettings.MapXY, UserSettings.Height);
                 SrcField.EnableHeight = false;
                 SrcField.EnableInput = true;
@@ -309,10 +309,10 @@ namespace PCXModules.ModuleView
                 SrcField.CBpointAction += new System.EventHandler<PCXUserControls.CBAttrib>(SrcXYZField_CBpointAction);
                 SrcField.getNewDatum += new System.EventHandler(bp1_ChangeDatum);
                 SrcFieldB = new PCXUserControls.Coordinator();
-                SrcFieldB.TypeOfCoordinate = PCXLibrary.CoordinateType.Geo;
+                SrcFieldB.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 
                 DstField = new PCXUserControls.Coordinator();
-                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.Geo;
+                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 DstField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 DstField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 DstField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -562,7 +562,7 @@ namespace PCXModules.ModuleView
         {
             PcxFeature CRS = new PcxFeature(
                                     PcxFeature.FeatureType.crs,
-                                    PcxFeature.SpecialType.proj);
+                                    PcxFeature.SpecialType.na);
             string CrsDatum = cdRepository.GetDatumString(datum);
             if (geo)
             {
@@ -765,12 +765,12 @@ namespace PCXModules.ModuleView
                     if (fromGeoToxyz)
                     {
                         result = new PcxFeature(PcxFeature.SpecialType.geo);
-                        result.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.geographic, false);
+                        result.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                     else
                     {
                         result = new PcxFeature(PcxFeature.SpecialType.xyz);
-                        result.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.map, false);
+                        result.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -781,7 +781,7 @@ namespace PCXModules.ModuleView
                     if (IsValidPoint(vdObject.SourceGeoPoint))
                     {
                         result = new PcxFeature(PcxFeature.SpecialType.geo);
-                        result.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.geographic, false);
+                        result.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                 }
                 else
@@ -789,7 +789,7 @@ namespace PCXModules.ModuleView
                     if (IsValidPoint(vdObject.SourceXYZPoint))
                     {
                         result = new PcxFeature(PcxFeature.SpecialType.xyz);
-                        result.CreatePointFeature(XY.DisplayToMeter(vdObject.SourceXYZPoint), PcxFeature.metricUnit.map, false);
+                        result.CreatePointFeature(XY.DisplayToMeter(vdObject.SourceXYZPoint), PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -876,7 +876,7 @@ namespace PCXModules.ModuleView
                 if (IsValidPoint(vdObject.DestinationXYZPoint))
                 {
                     result = new PcxFeature(PcxFeature.SpecialType.xyz);
-                    result.CreatePointFeature(XY.DisplayToMeter(vdObject.DestinationXYZPoint), PcxFeature.metricUnit.map, false);
+                    result.CreatePointFeature(XY.DisplayToMeter(vdObject.DestinationXYZPoint), PcxFeature.metricUnit.m, false);
                 }
             }
             else
@@ -884,7 +884,7 @@ namespace PCXModules.ModuleView
                 if (IsValidPoint(vdObject.DestinationGeoPoint))
                 {
                     result = new PcxFeature(PcxFeature.SpecialType.geo);
-                    result.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.geographic, false);
+                    result.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             return result;
@@ -1069,13 +1069,13 @@ namespace PCXModules.ModuleView
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
             PcxFeature.SpecialType targetType = PcxFeature.SpecialType.geo;
-            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.geographic;
+            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.deg;
             PcxFeature discriptionSource = new PcxFeature(
                                     PcxFeature.FeatureType.crs,
-                                    PcxFeature.SpecialType.proj);
+                                    PcxFeature.SpecialType.na);
             PcxFeature discriptionDestination = new PcxFeature(
                                     PcxFeature.FeatureType.crs,
-                                    PcxFeature.SpecialType.proj);
+                                    PcxFeature.SpecialType.na);
             int eapply = 0;
             bool inputAvailable = false;
             XElement FeatureSet = CreateFeatureSet(IsInputWithFile());
@@ -1091,7 +1091,7 @@ namespace PCXModules.ModuleView
                         discriptionDestination = CreateCRSFeature(destinationDatum, false);
                         AddProjectionParametersToCrs(discriptionDestination);
                         targetType = PcxFeature.SpecialType.xyz;
-                        targetUnit = PcxFeature.metricUnit.map;
+                        targetUnit = PcxFeature.metricUnit.m;
                         inputAvailable = true;
                     }
                 }
@@ -1108,7 +1108,7 @@ namespace PCXModules.ModuleView
                         AddProjectionParametersToCrs(discriptionSource);
                         discriptionDestination = CreateCRSFeature(destinationDatum, true);
                         targetType = PcxFeature.SpecialType.geo;
-                        targetUnit = PcxFeature.metricUnit.geographic;
+                        targetUnit = PcxFeature.metricUnit.deg;
                         inputAvailable = true;
                     }
                 }

@@ -397,13 +397,13 @@ namespace PCXModules.ModuleView
                 {
                     if (ActionIs.Equals("GeoToEcef"))
                     {
-                        P1 = new PcxFeature(PcxFeature.SpecialType.ellipsoidGeo);
-                        P1.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree, false);
+                        P1 = new PcxFeature(PcxFeature.SpecialType.geo);
+                        P1.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                     else
                     {
                         P1 = new PcxFeature(PcxFeature.SpecialType.ecef);
-                        P1.CreatePointFeature(vdObject.SourceECEFPoint, PcxFeature.metricUnit.meter, false);
+                        P1.CreatePointFeature(vdObject.SourceECEFPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -413,8 +413,8 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceGeoPoint))
                     {
-                        P1 = new PcxFeature(PcxFeature.SpecialType.ellipsoidGeo);
-                        P1.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree, false);
+                        P1 = new PcxFeature(PcxFeature.SpecialType.geo);
+                        P1.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                 }
                 else
@@ -422,7 +422,7 @@ namespace PCXModules.ModuleView
                     if (IsValidPoint(vdObject.SourceECEFPoint))
                     {
                         P1 = new PcxFeature(PcxFeature.SpecialType.ecef);
-                        P1.CreatePointFeature(vdObject.SourceECEFPoint, PcxFeature.metricUnit.meter, false);
+                        P1.CreatePointFeature(vdObject.SourceECEFPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -486,8 +486,8 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.DestinationGeoPoint))
                 {
-                    P1 = new PcxFeature(PcxFeature.SpecialType.ellipsoidGeo);
-                    P1.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.degree, false);
+                    P1 = new PcxFeature(PcxFeature.SpecialType.geo);
+                    P1.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             else
@@ -495,7 +495,7 @@ namespace PCXModules.ModuleView
                 if (IsValidPoint(vdObject.DestinationECEFPoint))
                 {
                     P1 = new PcxFeature(PcxFeature.SpecialType.ecef);
-                    P1.CreatePointFeature(vdObject.DestinationECEFPoint, PcxFeature.metricUnit.meter, false);
+                    P1.CreatePointFeature(vdObject.DestinationECEFPoint, PcxFeature.metricUnit.m, false);
                 }
             }
             return P1;
@@ -651,11 +651,11 @@ namespace PCXModules.ModuleView
         // called before work or when creating template
         XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType s1 = PcxFeature.SpecialType.ellipsoidGeo;
-            PcxFeature.metricUnit u1 = PcxFeature.metricUnit.degree;
+            PcxFeature.SpecialType s1 = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit u1 = PcxFeature.metricUnit.deg;
 
-            PcxFeature area1 = new PcxFeature(PcxFeature.FeatureType.area, PcxFeature.SpecialType.area);
-            PcxFeature area2 = new PcxFeature(PcxFeature.FeatureType.area, PcxFeature.SpecialType.area);
+            PcxFeature area1 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature area2 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool dontCreateBatchFile = false;
 
             XElement input = CreateFeatureSet(IsInputWithFile());
@@ -674,15 +674,15 @@ namespace PCXModules.ModuleView
                         t1 = "longlat";
                         t2 = "ecef";
                         s1 = PcxFeature.SpecialType.ecef;
-                        u1 = PcxFeature.metricUnit.meter;
+                        u1 = PcxFeature.metricUnit.m;
                         break;
                     case "EcefToGeo":
                         src0 = cdRepository.CheckDatumID(vdObject.SourceECEFDatum);
                         dst0 = cdRepository.CheckDatumID(vdObject.DestinationGeoDatum);
                         t1 = "ecef";
                         t2 = "longlat";
-                        s1 = PcxFeature.SpecialType.ellipsoidGeo;
-                        u1 = PcxFeature.metricUnit.degree;
+                        s1 = PcxFeature.SpecialType.geo;
+                        u1 = PcxFeature.metricUnit.deg;
                         break;
                     case "EcefToEcef":
                         src0 = cdRepository.CheckDatumID(vdObject.SourceECEFDatum);
@@ -690,7 +690,7 @@ namespace PCXModules.ModuleView
                         t1 = "ecef";
                         t2 = "ecef";
                         s1 = PcxFeature.SpecialType.ecef;
-                        u1 = PcxFeature.metricUnit.meter;
+                        u1 = PcxFeature.metricUnit.m;
                         break;
                 }
 
