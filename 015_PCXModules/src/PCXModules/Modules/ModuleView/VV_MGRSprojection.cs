@@ -329,7 +329,7 @@ namespace PCXModules.ModuleView
                 // panel part 1 could be CoordinateField, if yes we use that
 
                 SrcGeoField = new Coordinator();
-                SrcGeoField.TypeOfCoordinate = CoordinateType.GEODETIC_2D;
+                SrcGeoField.TypeOfCoordinate = CoordinateType.geo;
                 SrcGeoField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 SrcGeoField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 SrcGeoField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -353,7 +353,7 @@ namespace PCXModules.ModuleView
                 DstMgrsField.SetPaste(false);
 
                 DstUtmField = new Coordinator();
-                DstUtmField.TypeOfCoordinate = CoordinateType.CARTESIAN;
+                DstUtmField.TypeOfCoordinate = CoordinateType.utm;
                 DstUtmField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 DstUtmField.EnableHeight = false;
                 DstUtmField.EnableInput = false;
@@ -388,7 +388,7 @@ namespace PCXModules.ModuleView
 
                 // panel part 3 result, needs Geodetic Coordinate
                 DstGeoField = new Coordinator();
-                DstGeoField.TypeOfCoordinate = CoordinateType.GEODETIC_2D;
+                DstGeoField.TypeOfCoordinate = CoordinateType.geo;
                 DstGeoField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 DstGeoField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 DstGeoField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -399,7 +399,7 @@ namespace PCXModules.ModuleView
                 DstGeoField.CBpointAction += new EventHandler<CBAttrib>(DstGeoField_CBpointAction);
 
                 DstUtmField = new Coordinator();
-                DstUtmField.TypeOfCoordinate = CoordinateType.CARTESIAN;
+                DstUtmField.TypeOfCoordinate = CoordinateType.utm;
                 DstUtmField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 DstUtmField.EnableHeight = false;
                 DstUtmField.EnableInput = false;
@@ -424,7 +424,7 @@ namespace PCXModules.ModuleView
                 // panel part 1 could be CoordinateField, if yes we use that
 
                 SrcUtmField = new Coordinator();
-                SrcUtmField.TypeOfCoordinate = CoordinateType.CARTESIAN;
+                SrcUtmField.TypeOfCoordinate = CoordinateType.utm;
                 SrcUtmField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 SrcUtmField.EnableHeight = false;
                 SrcUtmField.EnableInput = true;
@@ -448,7 +448,7 @@ namespace PCXModules.ModuleView
                 DstMgrsField.Activate(false);
 
                 DstUtmField = new Coordinator();
-                DstUtmField.TypeOfCoordinate = CoordinateType.CARTESIAN;
+                DstUtmField.TypeOfCoordinate = CoordinateType.utm;
                 DstUtmField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 DstUtmField.EnableHeight = false;
                 DstUtmField.EnableInput = false;
@@ -746,18 +746,18 @@ namespace PCXModules.ModuleView
             {
                 if (ActionIs.Equals("GeoToMGRS"))
                 {
-                    pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.NONE);
-                    pcxPOIfeature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.ANGULAR);
+                    pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    pcxPOIfeature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg);
                 }
                 else if (ActionIs.Equals("MGRSToGeo"))
                 {
-                    pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.MGRS_CODE);
+                    pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.na);
                     pcxPOIfeature.CreateMgrsCode(vdObject.MGRSCodeString, vdObject.MGRSAccuracy);
                 }
                 else if (ActionIs.Equals("UTMToMGRS"))
                 {
-                    pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.UTM_COORD);
-                    pcxPOIfeature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.SI);
+                    pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.utm);
+                    pcxPOIfeature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.m);
                 }
             }
             else
@@ -766,15 +766,15 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceGeoPoint))
                     {
-                        pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.NONE);
-                        pcxPOIfeature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.ANGULAR);
+                        pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        pcxPOIfeature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg);
                     }
                 }
                 else if (ActionIs.Equals("MGRSToGeo"))
                 {
                     if (vdObject.MGRSCodeString.Length > 0)
                     {
-                        pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.MGRS_CODE);
+                        pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.na);
                         pcxPOIfeature.CreateMgrsCode(vdObject.MGRSCodeString, vdObject.MGRSAccuracy);
                     }
                 }
@@ -782,8 +782,8 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceUTMPoint))
                     {
-                        pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.UTM_COORD);
-                        pcxPOIfeature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.SI);
+                        pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.utm);
+                        pcxPOIfeature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.m);
                     }
                 }
             }
@@ -804,14 +804,14 @@ namespace PCXModules.ModuleView
                 if (pcxPOIfeature1 != null)
                 {
                     fSet.Add(pcxPOIfeature1.Feature());
-                    pcxPOIfeature2 = new PcxFeature(PcxFeature.SpecialType.MGRS_CODE);
+                    pcxPOIfeature2 = new PcxFeature(PcxFeature.SpecialType.na);
                     pcxPOIfeature2.CreateMgrsCode(vdObject.MGRSCodeString, vdObject.MGRSAccuracy);
                     fSet .Add(pcxPOIfeature2.Feature());
                 }
             }
             else if (ActionIs.Equals("MGRSToGeo"))
             {
-                pcxPOIfeature1 = new PcxFeature(PcxFeature.SpecialType.MGRS_CODE);
+                pcxPOIfeature1 = new PcxFeature(PcxFeature.SpecialType.na);
                 pcxPOIfeature1.CreateMgrsCode(vdObject.MGRSCodeString, vdObject.MGRSAccuracy);
                 fSet.Add(pcxPOIfeature1.Feature());
             }
@@ -822,7 +822,7 @@ namespace PCXModules.ModuleView
                 {
                     int[] zone = GetZoneParameters(ref srcPoint);
 
-                    pcxPOIfeature1 = new PcxFeature(PcxFeature.SpecialType.MGRS_CODE);
+                    pcxPOIfeature1 = new PcxFeature(PcxFeature.SpecialType.na);
                     pcxPOIfeature1.CreateMgrsCode("", vdObject.MGRSAccuracy, zone);
                     fSet.Add(pcxPOIfeature1.Feature());
 
@@ -908,8 +908,8 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.DestinationGeoPoint))
                 {
-                    pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.NONE);
-                    pcxPOIfeature.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.ANGULAR);
+                    pcxPOIfeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    pcxPOIfeature.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg);
                 }
             }
 
@@ -1251,13 +1251,13 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType ts = PcxFeature.SpecialType.NONE;
-            PcxFeature.metricUnit tu = PcxFeature.metricUnit.ANGULAR;
+            PcxFeature.SpecialType ts = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit tu = PcxFeature.metricUnit.deg;
 
-            PcxFeature pipInput = new PcxFeature(PcxFeature.FeatureType.SCALAR, PcxFeature.SpecialType.MGRS_CODE);
-            PcxFeature projInput = new PcxFeature(PcxFeature.FeatureType.SCALAR, PcxFeature.SpecialType.MGRS_CODE);
-            PcxFeature pip = new PcxFeature(PcxFeature.FeatureType.SCALAR, PcxFeature.SpecialType.MGRS_CODE);
-            PcxFeature pipOutput = new PcxFeature(PcxFeature.FeatureType.SCALAR, PcxFeature.SpecialType.MGRS_CODE);
+            PcxFeature pipInput = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature projInput = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature pip = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature pipOutput = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             XElement newCStep = null;
             XElement newGStep = null;
@@ -1275,8 +1275,8 @@ namespace PCXModules.ModuleView
                         pipInput.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(srcDatum), "PCTrans");
                         projInput.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(dstDatumUtm), "PCTrans");
                         projInput.AddProj4ParamsToCRS(vdObject.ProjectionParamsForCRS(true));
-                        ts = PcxFeature.SpecialType.UTM_COORD;
-                        tu = PcxFeature.metricUnit.SI;
+                        ts = PcxFeature.SpecialType.utm;
+                        tu = PcxFeature.metricUnit.m;
 
                         newCStep = CreateStep(pipInput, projInput, batchdata, FilesToCreate);
                         success = true;
@@ -1299,8 +1299,8 @@ namespace PCXModules.ModuleView
 
                         newGStep = CreateStep(pip, pipOutput, null, FilesToCreate);
 
-                        ts = PcxFeature.SpecialType.UTM_COORD;
-                        tu = PcxFeature.metricUnit.SI;
+                        ts = PcxFeature.SpecialType.utm;
+                        tu = PcxFeature.metricUnit.m;
 
                         success = true;
                     }
@@ -1311,26 +1311,26 @@ namespace PCXModules.ModuleView
                     string dstDatumUtm = cdRepository.CheckDatumID(vdObject.DestinationUTMDatum);
                     if (srcDatumUtm.Length > 0 && dstDatumUtm.Length > 0)
                     {
-                        projInput = new PcxFeature(PcxFeature.FeatureType.SCALAR, PcxFeature.SpecialType.MGRS_CODE);
+                        projInput = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
                         projInput.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(srcDatumUtm), "PCTrans");
                         projInput.AddProj4ParamsToCRS(vdObject.ProjectionParamsForCRS(true));
 
-                        pipInput = new PcxFeature(PcxFeature.FeatureType.SCALAR, PcxFeature.SpecialType.MGRS_CODE);
+                        pipInput = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         pipInput.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(srcDatumUtm), "PCTrans");
                         newCStep = CreateStep(projInput, pipInput, batchdata, FilesToCreate);
 
-                        pip = new PcxFeature(PcxFeature.FeatureType.SCALAR, PcxFeature.SpecialType.MGRS_CODE);
+                        pip = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         pip.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(srcDatumUtm), "PCTrans");
 
-                        pipOutput = new PcxFeature(PcxFeature.FeatureType.SCALAR, PcxFeature.SpecialType.MGRS_CODE);
+                        pipOutput = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         pipOutput.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(dstDatumUtm), "PCTrans");
                         pipOutput.AddProj4ParamsToCRS(vdObject.ProjectionParamsForCRS(true));
 
                         newGStep = CreateStep(pip, pipOutput, null, FilesToCreate);
 
-                        ts = PcxFeature.SpecialType.UTM_COORD;
-                        tu = PcxFeature.metricUnit.SI;
+                        ts = PcxFeature.SpecialType.utm;
+                        tu = PcxFeature.metricUnit.m;
 
                         success = true;
                     }

@@ -350,7 +350,7 @@ namespace PCXModules.ModuleView
                 ActionFeature2 = "utm_POINT";
 
                 this.SrcField = new Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.UTM;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 this.SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -359,7 +359,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.getNewDatum += this.bp1_ChangeDatum;
 
                 this.DstField = new Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.UTM;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 this.DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.DstField.EnableHeight = false;
                 this.DstField.EnableInput = false;
@@ -380,7 +380,7 @@ namespace PCXModules.ModuleView
                 ActionFeature2 = "utm_POINT";
 
                 this.SrcField = new Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.RD;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.rd;
                 this.SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -389,7 +389,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.CBpointAction += new EventHandler<CBAttrib>(this.SrcRDField_CBpointAction);
 
                 this.DstField = new Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.UTM;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 this.DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.DstField.EnableHeight = false;
                 this.DstField.EnableInput = false;
@@ -409,7 +409,7 @@ namespace PCXModules.ModuleView
                 ActionFeature2 = "RDNAP_POINT";
 
                 this.SrcField = new Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.UTM;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 this.SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -418,7 +418,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.getNewDatum += this.bp1_ChangeDatum;
 
                 this.DstField = new Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.RD;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.rd;
                 this.DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.DstField.EnableHeight = false;
                 this.DstField.EnableInput = false;
@@ -437,7 +437,7 @@ namespace PCXModules.ModuleView
                 ActionFeature2 = "xyz_POINT";
 
                 this.SrcField = new Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.RD;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.rd;
                 this.SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -446,7 +446,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.CBpointAction += new EventHandler<CBAttrib>(this.SrcRDField_CBpointAction);
 
                 this.DstField = new Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.XYZ;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.xyz;
                 this.DstField.SetAccuracy(UserSettings.MapXY, UserSettings.Height);
                 this.DstField.EnableHeight = false;
                 this.DstField.EnableInput = false;
@@ -469,7 +469,7 @@ namespace PCXModules.ModuleView
                 ActionFeature2 = "RDNAP_POINT";
 
                 this.SrcField = new Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.XYZ;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.xyz;
                 this.SrcField.SetAccuracy(UserSettings.MapXY, UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -479,7 +479,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.getNewDatum += this.bp1_ChangeDatum;
  
                 this.DstField = new Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.RD;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.rd;
                 this.DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.DstField.EnableHeight = false;
                 this.DstField.EnableInput = false;
@@ -503,7 +503,7 @@ namespace PCXModules.ModuleView
                 ActionFeature2 = "utm_POINT";
 
                 this.SrcField = new Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.XYZ;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.xyz;
                 this.SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.SrcField.EnableHeight = true;
                 this.SrcField.EnableInput = true;
@@ -512,7 +512,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.DatumFieldReadonly = true;
 
                 this.DstField = new Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.UTM;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 this.DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.DstField.EnableHeight = false;
                 this.DstField.EnableInput = false;
@@ -536,7 +536,7 @@ namespace PCXModules.ModuleView
                 ActionFeature2 = "xyz_POINT";
 
                 this.SrcField = new Coordinator();
-                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.UTM;
+                this.SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.utm;
                 this.SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -545,7 +545,7 @@ namespace PCXModules.ModuleView
                 this.SrcField.getNewDatum += this.bp1_ChangeDatum;
 
                 this.DstField = new Coordinator();
-                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.XYZ;
+                this.DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.xyz;
                 this.DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 this.DstField.EnableHeight = true;
                 this.DstField.EnableInput = false;
@@ -872,8 +872,8 @@ namespace PCXModules.ModuleView
 
         private List<PcxFeature> CreateCRSFeature(out PcxFeature.SpecialType tgtType, out PcxFeature.metricUnit tgtUnit, out int useLam72XYgrid)
         {
-            tgtType = PcxFeature.SpecialType.noFeature;
-            tgtUnit = PcxFeature.metricUnit.noUnit;
+            tgtType = PcxFeature.SpecialType.na;
+            tgtUnit = PcxFeature.metricUnit.m;
             useLam72XYgrid = 0;
             PcxFeature crssrc = null;
             PcxFeature crsdst = null;
@@ -886,15 +886,15 @@ namespace PCXModules.ModuleView
                     string DstDatum = cdRepository.CheckDatumID(this.vdObject.DestinationUTMDatum);
                     if (SrcDatum.Length > 0 && DstDatum.Length > 0)
                     {
-                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crssrc.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(SrcDatum), "PCTrans");
                         crssrc.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS(this.vdObject.UTMSrcProjectionParameters));
 
-                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crsdst.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(DstDatum), "PCTrans");
                         crsdst.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS(this.vdObject.UTMDstProjectionParameters));
-                        tgtType = PcxFeature.SpecialType.UTMPosition;
-                        tgtUnit = PcxFeature.metricUnit.Meter;
+                        tgtType = PcxFeature.SpecialType.utm;
+                        tgtUnit = PcxFeature.metricUnit.m;
                     }
 
                     break;
@@ -903,15 +903,15 @@ namespace PCXModules.ModuleView
                     string txtDstDatum = cdRepository.CheckDatumID(this.vdObject.DestinationUTMDatum);
                     if (txtSrcDatum.Length > 0 && txtDstDatum.Length > 0)
                     {
-                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crssrc.CreateCoordinateReferenceSystem("rdnap", cdRepository.GetDatumString(txtSrcDatum), "PCTrans");
                         crssrc.AddProj4ParamsToCRS(this.vdObject.RDProjectionParamsForCRS());
 
-                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crsdst.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(txtDstDatum), "PCTrans");
                         crsdst.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS(this.vdObject.UTMDstProjectionParameters));
-                        tgtType = PcxFeature.SpecialType.UTMPosition;
-                        tgtUnit = PcxFeature.metricUnit.Meter;
+                        tgtType = PcxFeature.SpecialType.utm;
+                        tgtUnit = PcxFeature.metricUnit.m;
                     }
 
                     break;
@@ -920,16 +920,16 @@ namespace PCXModules.ModuleView
                     string Dstdatum = cdRepository.CheckDatumID(this.vdObject.DestinationRDDatum);
                     if (Srcdatum.Length > 0 && Dstdatum.Length > 0)
                     {
-                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crssrc.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(Srcdatum), "PCTrans");
                         crssrc.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS(this.vdObject.UTMSrcProjectionParameters));
 
-                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crsdst.CreateCoordinateReferenceSystem("rdnap", cdRepository.GetDatumString(Dstdatum), "PCTrans");
                         crsdst.AddProj4ParamsToCRS(this.vdObject.RDProjectionParamsForCRS());
 
-                        tgtType = PcxFeature.SpecialType.RDPosition;
-                        tgtUnit = PcxFeature.metricUnit.Meter;
+                        tgtType = PcxFeature.SpecialType.rdnap;
+                        tgtUnit = PcxFeature.metricUnit.m;
                     }
 
                     break;   
@@ -938,16 +938,16 @@ namespace PCXModules.ModuleView
                     string txtdstdatum = cdRepository.CheckDatumID(this.vdObject.DestinationXYZDatum);
                     if (txtSrcdatum.Length > 0 && txtdstdatum.Length > 0)
                     {
-                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crssrc.CreateCoordinateReferenceSystem("rdnap", cdRepository.GetDatumString(txtSrcdatum), "PCTrans");
                         crssrc.AddProj4ParamsToCRS(this.vdObject.RDProjectionParamsForCRS());
 
-                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crsdst.CreateCoordinateReferenceSystem("mercsl", cdRepository.GetDatumString(txtdstdatum), "PCTrans");
                         crsdst.AddProj4ParamsToCRS(this.vdObject.MercatorProjectionParamsForCRS());
 
-                        tgtType = PcxFeature.SpecialType.XYZPosition;
-                        tgtUnit = PcxFeature.metricUnit.Meter;
+                        tgtType = PcxFeature.SpecialType.xyz;
+                        tgtUnit = PcxFeature.metricUnit.m;
                     }
 
                     break;
@@ -956,16 +956,16 @@ namespace PCXModules.ModuleView
                     string txtdstdatumrd = cdRepository.CheckDatumID(this.vdObject.DestinationRDDatum);
                     if (txtSrcdatummerc.Length > 0 && txtdstdatumrd.Length > 0)
                     {
-                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crssrc.CreateCoordinateReferenceSystem("mercsl", cdRepository.GetDatumString(txtSrcdatummerc), "PCTrans");
                         crssrc.AddProj4ParamsToCRS(this.vdObject.MercatorProjectionParamsForCRS());
 
-                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crsdst.CreateCoordinateReferenceSystem("rdnap", cdRepository.GetDatumString(txtdstdatumrd), "PCTrans");
                         crsdst.AddProj4ParamsToCRS(this.vdObject.RDProjectionParamsForCRS());
 
-                        tgtType = PcxFeature.SpecialType.RDPosition;
-                        tgtUnit = PcxFeature.metricUnit.Meter;
+                        tgtType = PcxFeature.SpecialType.rdnap;
+                        tgtUnit = PcxFeature.metricUnit.m;
                     }
 
                     break;
@@ -974,15 +974,15 @@ namespace PCXModules.ModuleView
                     string txtdstdatumUtmlam = cdRepository.CheckDatumID(this.vdObject.DestinationUTMDatum);
                     if (txtSrcdatumlam.Length > 0 && txtdstdatumUtmlam.Length > 0)
                     {
-                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crssrc.CreateCoordinateReferenceSystem("lcc", cdRepository.GetDatumString(txtSrcdatumlam), "PCTrans");
                         crssrc.AddProj4ParamsToCRS(this.vdObject.LambertProjectionParamsForCRS());
 
-                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crsdst.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(txtdstdatumUtmlam), "PCTrans");
                         crsdst.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS(this.vdObject.UTMDstProjectionParameters));
-                        tgtType = PcxFeature.SpecialType.UTMPosition;
-                        tgtUnit = PcxFeature.metricUnit.Meter;
+                        tgtType = PcxFeature.SpecialType.utm;
+                        tgtUnit = PcxFeature.metricUnit.m;
                         useLam72XYgrid = -1; // grid correct from UTM ETRS to XY Lam 72
                     }
 
@@ -992,15 +992,15 @@ namespace PCXModules.ModuleView
                     string txtdstdatumlam = cdRepository.CheckDatumID(this.vdObject.DestinationXYZDatum);
                     if (txtSrcdatumUtm.Length > 0 && txtdstdatumlam.Length > 0)
                     {
-                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crssrc = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crssrc.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(txtSrcdatumUtm), "PCTrans");
                         crssrc.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS(this.vdObject.UTMSrcProjectionParameters));
 
-                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.EPSG);
+                        crsdst = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         crsdst.CreateCoordinateReferenceSystem("lcc", cdRepository.GetDatumString(txtdstdatumlam), "PCTrans");
                         crsdst.AddProj4ParamsToCRS(this.vdObject.LambertProjectionParamsForCRS());
-                        tgtType = PcxFeature.SpecialType.XYZPosition;
-                        tgtUnit = PcxFeature.metricUnit.Meter;
+                        tgtType = PcxFeature.SpecialType.xyz;
+                        tgtUnit = PcxFeature.metricUnit.m;
                         useLam72XYgrid = 1; // grid correct from XY Lam 72 to UTM ETRS
                     }
 
@@ -1293,23 +1293,23 @@ namespace PCXModules.ModuleView
                     case "UTMToTM":
                     case "UTMToRD":
                     case "UTMToLam":
-                        feature = new PcxFeature(PcxFeature.SpecialType.UTMPosition); // PosWithUtmCM
-                        feature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.Meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.utm); // PosWithUtmCM
+                        feature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.m);
                         break;
                     case "RDToUTM":
                     case "RDToMerca":
                         double[] rdpoint = this.vdObject.SourceRDPoint;
                         double[] rdpoint3 = new double[3] { rdpoint[0], rdpoint[1], rdpoint[2] };
-                        feature = new PcxFeature(PcxFeature.SpecialType.RDPosition);
-                        feature.CreatePointFeature(rdpoint3, PcxFeature.metricUnit.Meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                        feature.CreatePointFeature(rdpoint3, PcxFeature.metricUnit.m);
                         break;
                     case "MercaToRD":
-                        feature = new PcxFeature(PcxFeature.SpecialType.XYZPosition);
-                        feature.CreatePointFeature(MXYC.DisplayToMeter(vdObject.SourceXYZPoint), PcxFeature.metricUnit.Meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.xyz);
+                        feature.CreatePointFeature(MXYC.DisplayToMeter(vdObject.SourceXYZPoint), PcxFeature.metricUnit.m);
                         break;
                     case "LamToUTM":
-                        feature = new PcxFeature(PcxFeature.SpecialType.XYZPosition);
-                        feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.Meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.xyz);
+                        feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m);
                         break;
                 }
             }
@@ -1323,8 +1323,8 @@ namespace PCXModules.ModuleView
                     case "UTMToLam":
                         if (IsValidPoint(vdObject.SourceUTMPoint) == true)
                         {
-                            feature = new PcxFeature(PcxFeature.SpecialType.UTMPosition); // PosWithUtmCM
-                            feature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.Meter);
+                            feature = new PcxFeature(PcxFeature.SpecialType.utm); // PosWithUtmCM
+                            feature.CreatePointFeature(vdObject.SourceUTMPoint, PcxFeature.metricUnit.m);
                         }
 
                         break;
@@ -1334,8 +1334,8 @@ namespace PCXModules.ModuleView
                         double[] rdpoint3 = new double[3] { rdpoint[0], rdpoint[1], rdpoint[2] };
                         if (IsValidPoint(rdpoint3) == true)
                         {
-                            feature = new PcxFeature(PcxFeature.SpecialType.RDPosition);
-                            feature.CreatePointFeature(rdpoint3, PcxFeature.metricUnit.Meter);
+                            feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                            feature.CreatePointFeature(rdpoint3, PcxFeature.metricUnit.m);
                         }
 
                         break;
@@ -1343,8 +1343,8 @@ namespace PCXModules.ModuleView
                     case "LamToUTM":
                         if (IsValidPoint(vdObject.SourceXYZPoint) == true)
                         {
-                            feature = new PcxFeature(PcxFeature.SpecialType.XYZPosition);
-                            feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.Meter);
+                            feature = new PcxFeature(PcxFeature.SpecialType.xyz);
+                            feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m);
                         }
 
                         break;
@@ -1377,8 +1377,8 @@ namespace PCXModules.ModuleView
                 case "LamToUTM":
                     if (IsValidPoint(vdObject.DestinationUTMPoint) == true)
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.UTMPosition); // PosWithUtmCM
-                        feature.CreatePointFeature(vdObject.DestinationUTMPoint, PcxFeature.metricUnit.Meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.utm); // PosWithUtmCM
+                        feature.CreatePointFeature(vdObject.DestinationUTMPoint, PcxFeature.metricUnit.m);
                     }
 
                     break;
@@ -1388,8 +1388,8 @@ namespace PCXModules.ModuleView
                     double[] rdpoint3 = new double[3] { rdpoint[0], rdpoint[1], rdpoint[2] };
                     if (IsValidPoint(rdpoint3) == true)
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.RDPosition);
-                        feature.CreatePointFeature(rdpoint3, PcxFeature.metricUnit.Meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                        feature.CreatePointFeature(rdpoint3, PcxFeature.metricUnit.m);
                     }
 
                     break;
@@ -1397,8 +1397,8 @@ namespace PCXModules.ModuleView
                 case "UTMToLam":
                     if (IsValidPoint(vdObject.DestinationXYZPoint) == true)
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.XYZPosition);
-                        feature.CreatePointFeature(vdObject.DestinationXYZPoint, PcxFeature.metricUnit.Meter);
+                        feature = new PcxFeature(PcxFeature.SpecialType.xyz);
+                        feature.CreatePointFeature(vdObject.DestinationXYZPoint, PcxFeature.metricUnit.m);
                     }
 
                     break;
@@ -1811,8 +1811,8 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                tgtType = PcxFeature.SpecialType.noFeature;
-                tgtUnit = PcxFeature.metricUnit.noUnit;
+                tgtType = PcxFeature.SpecialType.na;
+                tgtUnit = PcxFeature.metricUnit.m;
             }
 
             if (okay)

@@ -272,7 +272,7 @@ namespace PCXModules.ModuleView
                     vdObject.SourceGeoDatum = UserSettings.SrcDatum;
                 
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.Geo;
+                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 SrcField.SetAccuracy(GeoCoordAccuracy, idxyz);
@@ -289,7 +289,7 @@ namespace PCXModules.ModuleView
 
                 // result:
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.RD;
+                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.rd;
                 DstField.InUseForRD18 = true;
                 DstField.SetAccuracy(CBrd, idxyz);
                 DstField.EnableHeight = true;
@@ -308,7 +308,7 @@ namespace PCXModules.ModuleView
                     vdObject.DestinationGeoDatum = UserSettings.DstDatum;
 
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.RD;
+                SrcField.TypeOfCoordinate = PCXLibrary.CoordinateType.rd;
                 SrcField.InUseForRD18 = true;
                 SrcField.SetAccuracy(CBrd, idxyz);
                 SrcField.EnableHeight = true;
@@ -323,7 +323,7 @@ namespace PCXModules.ModuleView
 
                 // result
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.Geo;
+                DstField.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
                 DstField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 DstField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 DstField.SetAccuracy(GeoCoordAccuracy, idxyz);
@@ -499,13 +499,13 @@ namespace PCXModules.ModuleView
                 {
                     if (ActionIs.Equals("ETRS89ToRD2018"))
                     {
-                        bp1Feature = new PcxFeature(PcxFeature.SpecialType.GeoPnt);
-                        bp1Feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.D, false);
+                        bp1Feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        bp1Feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                     else
                     {
-                        bp1Feature = new PcxFeature(PcxFeature.SpecialType.RDPnt);
-                        bp1Feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.M, false);
+                        bp1Feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                        bp1Feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -515,16 +515,16 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceGeoPoint))
                     {
-                        bp1Feature = new PcxFeature(PcxFeature.SpecialType.GeoPnt);
-                        bp1Feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.D, false);
+                        bp1Feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        bp1Feature.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                 }
                 else
                 {
                     if (IsValidPoint(vdObject.SourceRDPoint))
                     {
-                        bp1Feature = new PcxFeature(PcxFeature.SpecialType.RDPnt);
-                        bp1Feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.M, false);
+                        bp1Feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                        bp1Feature.CreatePointFeature(vdObject.SourceRDPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -595,16 +595,16 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.DestinationRDPoint))
                 {
-                    bp3Feature = new PcxFeature(PcxFeature.SpecialType.RDPnt);
-                    bp3Feature.CreatePointFeature(vdObject.DestinationRDPoint, PcxFeature.metricUnit.M, false);
+                    bp3Feature = new PcxFeature(PcxFeature.SpecialType.rdnap);
+                    bp3Feature.CreatePointFeature(vdObject.DestinationRDPoint, PcxFeature.metricUnit.m, false);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.DestinationGeoPoint))
                 {
-                    bp3Feature = new PcxFeature(PcxFeature.SpecialType.GeoPnt);
-                    bp3Feature.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.D, false);
+                    bp3Feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    bp3Feature.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             return bp3Feature;
@@ -1022,10 +1022,10 @@ namespace PCXModules.ModuleView
         XElement CreateBatchContent(int FilesToCreate = 0)
         {
 
-            PcxFeature.SpecialType targetType = PcxFeature.SpecialType.GeoPnt;
-            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.D;
-            PcxFeature prefixSource = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Empty);
-            PcxFeature prefixTarget = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Empty);
+            PcxFeature.SpecialType targetType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.deg;
+            PcxFeature prefixSource = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature prefixTarget = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             XElement batchProcedures = null;
             XElement operatorInputfile = null;
@@ -1035,9 +1035,9 @@ namespace PCXModules.ModuleView
             if (bp1Features.HasElements)
             {
                 // fixed CRS for standard RD input/output for RD2018:
-                PcxFeature geoCrs = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Empty);
+                PcxFeature geoCrs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                 geoCrs.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(etrs89), "PCTrans");
-                PcxFeature rdCrs = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Empty);
+                PcxFeature rdCrs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                 rdCrs.CreateCoordinateReferenceSystem("rdnap18V1", cdRepository.GetDatumString("RDNAP18;RDNAP 2018;Netherlands"), "PCTrans");
 
                 if (ActionIs.Equals("ETRS89ToRD2018"))
@@ -1046,15 +1046,15 @@ namespace PCXModules.ModuleView
                     string dstDatumRefID = cdRepository.CheckDatumID("RDNAP18V1;RDNAP 2018V1;Netherlands");
                     if (srcDatumRefID.Length > 0 && dstDatumRefID.Length > 0)
                     {
-                        prefixSource = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Empty);
+                        prefixSource = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         prefixSource.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(srcDatumRefID), "PCTrans");
-                        prefixTarget = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Empty);
+                        prefixTarget = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         prefixTarget.CreateCoordinateReferenceSystem("sterea", cdRepository.GetDatumString(dstDatumRefID), "PCTrans");
                         prefixTarget.AddProj4ParamsToCRS(vdObject.RDProjectionParamsForCRS());
                         batchProcedures = CreateStep(prefixSource, prefixTarget, bp1Features, FilesToCreate);
                         operatorInputfile = CreateStep(rdCrs, geoCrs, null, FilesToCreate);
-                        targetType = PcxFeature.SpecialType.RDPnt;
-                        targetUnit = PcxFeature.metricUnit.M;
+                        targetType = PcxFeature.SpecialType.rdnap;
+                        targetUnit = PcxFeature.metricUnit.m;
                         allOk = true;
                     }
                 }
@@ -1064,15 +1064,15 @@ namespace PCXModules.ModuleView
                     string dstDatumRefID = cdRepository.CheckDatumID(vdObject.DestinationGeoDatum);
                     if (srcDatumRefID.Length > 0 && dstDatumRefID.Length > 0)
                     {
-                        prefixSource = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Empty);
+                        prefixSource = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         prefixSource.CreateCoordinateReferenceSystem("sterea", cdRepository.GetDatumString(srcDatumRefID), "PCTrans");
                         prefixSource.AddProj4ParamsToCRS(vdObject.RDProjectionParamsForCRS());
-                        prefixTarget = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Empty);
+                        prefixTarget = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                         prefixTarget.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(dstDatumRefID), "PCTrans");
                         batchProcedures = CreateStep(prefixSource, prefixTarget, bp1Features, FilesToCreate);
                         operatorInputfile = CreateStep(rdCrs, geoCrs, null, FilesToCreate);
-                        targetType = PcxFeature.SpecialType.GeoPnt;
-                        targetUnit = PcxFeature.metricUnit.D;
+                        targetType = PcxFeature.SpecialType.geo;
+                        targetUnit = PcxFeature.metricUnit.deg;
                         allOk = true;
                     }
                 }

@@ -256,7 +256,7 @@ namespace PCXModules.ModuleView
             {
                 // setting geodetic coordinate input
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = CoordinateType.geodetic;
+                SrcField.TypeOfCoordinate = CoordinateType.geo;
                 SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 SrcField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -273,7 +273,7 @@ namespace PCXModules.ModuleView
 
                 // result: Lambert coordinate
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = CoordinateType.cartesian;
+                DstField.TypeOfCoordinate = CoordinateType.xyz;
                 DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 DstField.EnableHeight = true;
                 DstField.SetAdditionalHeightText(" above Mean Sea Level");
@@ -290,7 +290,7 @@ namespace PCXModules.ModuleView
             {
                 // setting cartesian coordinate input
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = CoordinateType.cartesian;
+                SrcField.TypeOfCoordinate = CoordinateType.xyz;
                 SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 SrcField.EnableHeight = true;
                 SrcField.SetAdditionalHeightText(" above Mean Sea Level");
@@ -305,7 +305,7 @@ namespace PCXModules.ModuleView
 
                 // result: geodetic coordinate
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = CoordinateType.geodetic;
+                DstField.TypeOfCoordinate = CoordinateType.geo;
                 DstField.SetLatHemisphere(UserSettings.GetLatHemisphere());
                 DstField.SetLonHemisphere(UserSettings.GetLonHemisphere());
                 DstField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -342,7 +342,7 @@ namespace PCXModules.ModuleView
                 }
 
                 SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = CoordinateType.cartesian;
+                SrcField.TypeOfCoordinate = CoordinateType.xyz;
                 SrcField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 SrcField.EnableHeight = true;
                 SrcField.SetAdditionalHeightText(" above Mean Sea Level");
@@ -351,7 +351,7 @@ namespace PCXModules.ModuleView
                 SrcField.CBpointAction += new EventHandler<CBAttrib>(SrcField_CBXYZpointAction);
 
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = CoordinateType.cartesian;
+                DstField.TypeOfCoordinate = CoordinateType.xyz;
                 DstField.SetAccuracy(UserSettings.CartCoord, UserSettings.Height);
                 DstField.EnableHeight = true;
                 DstField.SetAdditionalHeightText(" above Mean Sea Level");
@@ -614,13 +614,13 @@ namespace PCXModules.ModuleView
                 {
                     if (ActionIs.Equals("GeoToLamB"))
                     {
-                        feaSrc = new PcxFeature(PcxFeature.SpecialType.WGS84);
-                        feaSrc.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree, false);
+                        feaSrc = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feaSrc.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                     }
                     else
                     {
-                        feaSrc = new PcxFeature(PcxFeature.SpecialType.Lambert);
-                        feaSrc.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.meter, false);
+                        feaSrc = new PcxFeature(PcxFeature.SpecialType.xyz);
+                        feaSrc.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m, false);
                     }
                 }
             }
@@ -628,16 +628,16 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.SourceGeoPoint))
                 {
-                    feaSrc = new PcxFeature(PcxFeature.SpecialType.WGS84);
-                    feaSrc.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.degree, false);
+                    feaSrc = new PcxFeature(PcxFeature.SpecialType.geo);
+                    feaSrc.CreatePointFeature(vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.SourceXYZPoint))
                 {
-                    feaSrc = new PcxFeature(PcxFeature.SpecialType.Lambert);
-                    feaSrc.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.meter, false); 
+                    feaSrc = new PcxFeature(PcxFeature.SpecialType.xyz);
+                    feaSrc.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m, false); 
                 }
             }
             return feaSrc;
@@ -724,16 +724,16 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.DestinationXYZPoint))
                 {
-                    feaDst = new PcxFeature(PcxFeature.SpecialType.Lambert);
-                    feaDst.CreatePointFeature(vdObject.DestinationXYZPoint, PcxFeature.metricUnit.meter, false);
+                    feaDst = new PcxFeature(PcxFeature.SpecialType.xyz);
+                    feaDst.CreatePointFeature(vdObject.DestinationXYZPoint, PcxFeature.metricUnit.m, false);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.DestinationGeoPoint))
                 {
-                    feaDst = new PcxFeature(PcxFeature.SpecialType.WGS84);
-                    feaDst.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.degree, false);
+                    feaDst = new PcxFeature(PcxFeature.SpecialType.geo);
+                    feaDst.CreatePointFeature(vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false);
                 }
             }
 
@@ -1054,14 +1054,14 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType targetType = PcxFeature.SpecialType.WGS84;
-            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.degree;
+            PcxFeature.SpecialType targetType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.deg;
 
-            PcxFeature fea1 = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.DatumFromEPSG);
-            PcxFeature fea2 = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.DatumFromEPSG);
-            PcxFeature fea3 = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.DatumFromEPSG);
-            PcxFeature fea4 = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.DatumFromEPSG);
-            PcxFeature feaWGS84 = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.DatumFromEPSG);
+            PcxFeature fea1 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature fea2 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature fea3 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature fea4 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            PcxFeature feaWGS84 = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             XElement stepResult_GeoLambert = null;
             XElement stepResult_LambertDst = null;
@@ -1091,8 +1091,8 @@ namespace PCXModules.ModuleView
                         stepResult_GeoLambert = CreateStep(fea1, fea2, featureSet, FilesToCreate); // --> stepResult_GeoLambert
                         stepResult_LambertDst = CreateStep(fea1, feaWGS84, featureSet, FilesToCreate); // ---> stepResult_LambertDst - WGS84 Geo
 
-                        targetType = PcxFeature.SpecialType.Lambert;
-                        targetUnit = PcxFeature.metricUnit.meter;
+                        targetType = PcxFeature.SpecialType.xyz;
+                        targetUnit = PcxFeature.metricUnit.m;
                         if (dstCRS.Contains("BD72")) { grid = 1; }//B72 datum, make of result: x=y, y=x and invert sign y (see also xy.dat)
                         bgood = true;
                     }
@@ -1112,8 +1112,8 @@ namespace PCXModules.ModuleView
                         // step2
                         stepResult_LambertDst = CreateStep(fea2, feaWGS84, featureSet, FilesToCreate); // ---> WGS84 Geo
 
-                        targetType = PcxFeature.SpecialType.WGS84;
-                        targetUnit = PcxFeature.metricUnit.degree;
+                        targetType = PcxFeature.SpecialType.geo;
+                        targetUnit = PcxFeature.metricUnit.deg;
                         if (srcCRS.Contains("BD72")) { grid = 1; }//B72 datum, make of result: x=y, y=y and invert sign y (see also xy.dat)
                         bgood = true;
                     }
@@ -1135,8 +1135,8 @@ namespace PCXModules.ModuleView
                         stepResult_GeoLambert = CreateStep(fea1, feaWGS84, featureSet, FilesToCreate); // --> stepResult_GeoLambert - WGS84 Geo
                         stepResult_LambertDst = CreateStep(feaWGS84, fea3, null, FilesToCreate); // ---> stepResult_LambertDst - Lambert
 
-                        targetType = PcxFeature.SpecialType.Lambert; 
-                        targetUnit = PcxFeature.metricUnit.meter; 
+                        targetType = PcxFeature.SpecialType.xyz; 
+                        targetUnit = PcxFeature.metricUnit.m; 
                         grid = 1;               // always b72-08, make of result: x=y, y=y and invert sign y (see also xy.dat)
                         bgood = true;
                     }
@@ -1157,8 +1157,8 @@ namespace PCXModules.ModuleView
                         stepResult_GeoLambert = CreateStep(fea1, feaWGS84, featureSet, FilesToCreate); // --> stepResult_GeoLambert - WGS84 Geo
                         stepResult_LambertDst = CreateStep(feaWGS84, fea3, null, FilesToCreate); // ---> stepResult_LambertDst - Lambert
 
-                        targetType = PcxFeature.SpecialType.Lambert; 
-                        targetUnit = PcxFeature.metricUnit.meter; 
+                        targetType = PcxFeature.SpecialType.xyz; 
+                        targetUnit = PcxFeature.metricUnit.m; 
                         grid = 1;               // always 08-b72, make of result: x=y, y=y and invert sign y (see also xy.dat)
                         bgood = true;
                     }
