@@ -280,7 +280,7 @@ namespace PCXModules.ModuleView
             bp1.AddPanelElement(SrcField);
 
             //second panel
-            bp2 = new BasePanel2();
+            bp2 = new BasePanel2(null);
 
             DstPanel = new MenuPanel(Pois, AllowStore);
             DstPanel.AddUpdateDB();

@@ -567,7 +567,7 @@ namespace PCXModules.ModuleView
             this.bp1.AddPanelElement(this.SrcField);
             #endregion
             #region panel 2
-            this.bp2 = new BasePanel2();
+            this.bp2 = new BasePanel2(null);
 
             this.TransformationParametersSrc = this.GetTransformationParams(true);
             if (this.TransformationParametersDst != null)
