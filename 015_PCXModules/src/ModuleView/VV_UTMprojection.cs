@@ -1096,6 +1096,8 @@ namespace PCXModules.ModuleView
                 }
                 else if (this.ActionIs.Equals("UTMToGeo") && this.IsValidPoint(srcpoint))
                 {
+                    // adapt the hemisphere (as the batch does): the flag is no height
+                    if (srcpoint[3] == 1.0) { srcpoint[3] = 0.0; }
                     string sourceutm = this.cdRepository.CheckDatumID(vdObject.SourceUTMDatum);
                     string destinationgeo = this.cdRepository.CheckDatumID(vdObject.DestinationGeoDatum);
                     if (sourceutm.Length > 0 && destinationgeo.Length > 0)
