@@ -400,7 +400,7 @@ namespace PCXModules.ModuleView
             this.U_TMswitch.SwitchSwitched += new EventHandler(U_TMswitch_SwitchSwitched);
 
             this.UTMProjectionParameters = new BaseProjectionPanel();
-            this.UTMProjectionParameters.TypeOfProjection = BaseProjectionPanel.ProjectionType.utm;
+            this.UTMProjectionParameters.TypeOfProjection = BaseProjectionPanel.ProjectionType.Utm;
             this.UTMProjectionParameters.SetAccurayGeofields(this.UserSettings.GeoCoord, this.UserSettings.Height);
             this.UTMProjectionParameters.SetAccuracyUTM(this.UserSettings.CartCoord);
             this.UTMProjectionParameters.SetAccuracyScaleFactor("4");
@@ -485,7 +485,7 @@ namespace PCXModules.ModuleView
                             this.vdObject.SourceGeoPointObject = this.SrcField.Point;
                             this.SrcField_LongitudeDegChanged();
                         }
-                        else if (e.type == ChangedDataType.cdt.hemLat)
+                        else if (e.type == ChangedDataType.cdt.hem)
                         {
                             GeoCoordinate u = (GeoCoordinate)this.SrcField.Point;
                             this.vdObject.ChangeHemisphere((u.GeoLat < 0));
@@ -499,7 +499,7 @@ namespace PCXModules.ModuleView
                             this.vdObject.SourceUTMDatum = e.NewListItem;
                             redraw = false;
                         }
-                        else if (e.type == ChangedDataType.cdt.hemLat)
+                        else if (e.type == ChangedDataType.cdt.hem)
                         {
                             UTMCoordinate u = (UTMCoordinate)this.SrcField.Point;
                             this.vdObject.ChangeHemisphere(u.Hem.ToUpper().CompareTo("S") == 0);

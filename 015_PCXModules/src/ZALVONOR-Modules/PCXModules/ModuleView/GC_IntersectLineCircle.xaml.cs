@@ -337,7 +337,7 @@ namespace PCXModules.ModuleView
 
         private void CircleRadiusLine_DataChanged(object sender, GeneralControls.ChangedDataType e)
         {
-            if ((e != null) && (e.type == GeneralControls.ChangedDataType.cdt.radiousUnit) && (e.Vector == GeneralControls.ChangedDataType.dim.distance))
+            if ((e != null) && (e.type == GeneralControls.ChangedDataType.cdt.ad) && (e.Vector == GeneralControls.ChangedDataType.dim.disUnit))
             {
                 CleanResult();
                 vdObject.CircleRadiusUnit = CircleRadiusLine.DistanceUnit;
@@ -418,7 +418,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.SourceDistanceL1Unit = distanceUnit.nmi;
+                    vdObject.SourceDistanceL1Unit = distanceUnit.NM;
                 else
                     vdObject.SourceDistanceL1Unit = distanceUnit.m;
 
@@ -441,7 +441,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.CircleRadiusUnit = distanceUnit.nmi;
+                    vdObject.CircleRadiusUnit = distanceUnit.NM;
                 else
                     vdObject.CircleRadiusUnit = distanceUnit.m;
 
@@ -657,7 +657,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if ((e.type == GeneralControls.ChangedDataType.cdt.radiousUnit) && (e.Vector == GeneralControls.ChangedDataType.dim.distance))
+                if ((e.type == GeneralControls.ChangedDataType.cdt.ad) && (e.Vector == GeneralControls.ChangedDataType.dim.disUnit))
                 {
                     vdObject.SourceDistanceL1Unit = SrcLine1LDP.DistanceUnit;
                     UpdateView(true);

@@ -6,8 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using GeneralUserControls;
-using GeneralProcedures;
-using PCXLogon;
 
 namespace PCXUserControls
 {
@@ -164,7 +162,7 @@ namespace PCXUserControls
             if (DataChanged != null)
             {
                 GeneralControls.ChangedDataType cd = new GeneralControls.ChangedDataType();
-                cd.type = GeneralControls.ChangedDataType.cdt.hashalgorithm;
+                cd.type = GeneralControls.ChangedDataType.cdt.list;
                 SelectionChangedEventArgs args = e as SelectionChangedEventArgs;
                 if (args.AddedItems.Count > 0) { cd.NewListItem = args.AddedItems[0].ToString(); }
                 DataChanged(sender, cd);
