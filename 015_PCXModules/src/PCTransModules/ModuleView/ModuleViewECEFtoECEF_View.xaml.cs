@@ -238,7 +238,7 @@ namespace PCXModules.ModuleView
             ViewDataObject = vdObject;
         }
 
-        public override DataFormat GetIODataFormat()
+        public override PCXLibrary.DataFormat GetIODataFormat()
         {
             return UserSettings.IO_format;
         }

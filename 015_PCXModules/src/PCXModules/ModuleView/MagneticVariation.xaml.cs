@@ -172,7 +172,7 @@ namespace PCXModules.ModuleView
             UpdateParams();
             ViewDataObject = vdObject;
         }
-        public override DataFormat GetIODataFormat()
+        public override PCXLibrary.DataFormat GetIODataFormat()
         {
             return UserSettings.IO_format;
         }

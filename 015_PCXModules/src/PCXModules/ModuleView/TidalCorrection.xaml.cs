@@ -36,7 +36,7 @@ namespace PCXModules.ModuleView
 
         public event EventHandler ChangeDatum;
 
-        public TidalCorrection(ModuleData.vdTidalReduction VD, module moduleInfo, PCXDataLayer.InfraProcessing pdl, Defaults userPrefs, DatumLibrary CDRepository, POI.KnownDBHandler PoiDBs, GeoCoordinate CBGeoPoint)
+        public TidalCorrection(ModuleData.vdTidalReduction VD, module moduleInfo, PCXDataLayer.InfraProcessing pdl, Defaults userPrefs, DatumLibrary CDRepository, PCXLibrary.POI.KnownDBHandler PoiDBs, GeoCoordinate CBGeoPoint)
         {
             InitializeComponent();
 

@@ -79,7 +79,7 @@ namespace PCXModules.ModuleView
         {
             try
             {
-                PCXFeature.batchResult BR = new PCXFeature.batchResult(batchResult);
+                PCXModules.ModuleView.batchResult BR = new PCXModules.ModuleView.batchResult(batchResult);
                 if (!BR.IsError())
                 {
                     if (BR.IsFeature())

@@ -1,6 +1,7 @@
 using FeatureXML.Entiteiten;
 using GeneralControls;
 using GeneralUserControls;
+using NotificationCentre = GeneralUserControls.NotificationCentre;
 using PCXFeature;
 using PCXUserControls;
 using System.Collections.Generic;

@@ -81,7 +81,7 @@ namespace PCXModules.ModuleView
         {
             try
             {
-                PCXModules.batchResult outcome = new PCXModules.batchResult(batchResult);
+                PCXModules.ModuleView.batchResult outcome = new PCXModules.ModuleView.batchResult(batchResult);
                 if (!outcome.IsError())
                 {
                     if (outcome.IsFeature())

@@ -6,6 +6,7 @@ using System.Windows;
 using FeatureXML.Entiteiten;
 using GeneralControls;
 using GeneralUserControls;
+using NotificationCentre = GeneralUserControls.NotificationCentre;
 using PCXFeature;
 using PCXLibrary;
 using PCXLibrary.POI;
@@ -194,12 +195,12 @@ namespace PCXModules.ModuleView
             ViewDataObject = vdObject;
         }
 
-        public override DataFormat GetIODataFormat()
+        public override PCXLibrary.DataFormat GetIODataFormat()
         {
             return UserSettings.IO_format;
         }
 
-        public override void SetIODataFormat(DataFormat DF)
+        public override void SetIODataFormat(PCXLibrary.DataFormat DF)
         {
             UserSettings.IO_format = DF;
         }

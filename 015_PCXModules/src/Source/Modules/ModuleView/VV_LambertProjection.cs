@@ -1,5 +1,6 @@
 using GeneralControls;
 using GeneralUserControls;
+using NotificationCentre = GeneralUserControls.NotificationCentre;
 using PCXFeature;
 using PCXLibrary;
 using PCXLibrary.POI;
@@ -176,12 +177,12 @@ namespace PCXModules.ModuleView
             ViewDataObject = vdObject;
         }
 
-        public override DataFormat GetIODataFormat()
+        public override PCXLibrary.DataFormat GetIODataFormat()
         {
             return UserSettings.IO_format;
         }
 
-        public override void SetIODataFormat(DataFormat DF)
+        public override void SetIODataFormat(PCXLibrary.DataFormat DF)
         {
             UserSettings.IO_format = DF;
         }
