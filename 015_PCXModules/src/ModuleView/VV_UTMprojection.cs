@@ -322,7 +322,7 @@ namespace PCXModules.ModuleView
 
 
                 DstField = new Coordinator();
-                DstField.TypeOfCoordinate = CoordinateType.UTM;
+                DstField.TypeOfCoordinate = CoordinateType.utm;
                 DstField.SetAccuracy(this.UserSettings.CartCoord, this.UserSettings.Height);
                 DstField.EnableHeight = false;
                 DstField.EnableInput = false;
@@ -348,7 +348,7 @@ namespace PCXModules.ModuleView
                 }
 
                 this.SrcField = new Coordinator();
-                SrcField.TypeOfCoordinate = CoordinateType.UTM;
+                SrcField.TypeOfCoordinate = CoordinateType.utm;
                 SrcField.SetAccuracy(this.UserSettings.CartCoord, this.UserSettings.Height);
                 this.SrcField.EnableHeight = false;
                 this.SrcField.EnableInput = true;
@@ -742,13 +742,13 @@ namespace PCXModules.ModuleView
                 {
                     if(this.ActionIs.Equals("GeoToUTM"))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.geoUtm);
-                        feature.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.degrees, false); // no length!
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feature.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false); // no length!
                     }
                     else
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.utmGeo);
-                        feature.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.meters, false); // no length!
+                        feature = new PcxFeature(PcxFeature.SpecialType.utm);
+                        feature.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.m, false); // no length!
                     }
                 }
             }
@@ -756,16 +756,16 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(this.vdObject.SourceGeoPoint))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.geoUtm);
-                    feature.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.degrees, false); // no length!
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    feature.CreatePointFeature(this.vdObject.SourceGeoPoint, PcxFeature.metricUnit.deg, false); // no length!
                 }
             }
             else
             {
                 if (IsValidPoint(this.vdObject.SourceUTMPoint))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.utmGeo);
-                    feature.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.meters, false); // no length!
+                    feature = new PcxFeature(PcxFeature.SpecialType.utm);
+                    feature.CreatePointFeature(this.vdObject.SourceUTMPoint, PcxFeature.metricUnit.m, false); // no length!
                 }
             }
             return feature;
@@ -899,16 +899,16 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(this.vdObject.DestinationUTMPoint))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.utmGeo);
-                        feature.CreatePointFeature(this.vdObject.DestinationUTMPoint, PcxFeature.metricUnit.meters, false); // no length!
+                        feature = new PcxFeature(PcxFeature.SpecialType.utm);
+                        feature.CreatePointFeature(this.vdObject.DestinationUTMPoint, PcxFeature.metricUnit.m, false); // no length!
                     }
                 }
                 else
                 {
                     if (IsValidPoint(this.vdObject.DestinationGeoPoint))
                     {
-                        feature = new PcxFeature(PcxFeature.SpecialType.geoUtm);
-                        feature.CreatePointFeature(this.vdObject.DestinationGeoPoint, PcxFeature.metricUnit.degrees, false); // no length!
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                        feature.CreatePointFeature(this.vdObject.DestinationGeoPoint, PcxFeature.metricUnit.deg, false); // no length!
                     }
                 }
                 return feature;
@@ -1096,6 +1096,8 @@ namespace PCXModules.ModuleView
                 }
                 else if (this.ActionIs.Equals("UTMToGeo") && this.IsValidPoint(srcpoint))
                 {
+                    // adapt the hemisphere (as the batch does): the flag is no height
+                    if (srcpoint[3] == 1.0) { srcpoint[3] = 0.0; }
                     string sourceutm = this.cdRepository.CheckDatumID(vdObject.SourceUTMDatum);
                     string destinationgeo = this.cdRepository.CheckDatumID(vdObject.DestinationGeoDatum);
                     if (sourceutm.Length > 0 && destinationgeo.Length > 0)
@@ -1173,10 +1175,10 @@ namespace PCXModules.ModuleView
             private XElement CreateBatchContent(int FilesToCreate = 0)
             {
                 // determin target special
-                PCXFeature.PcxFeature.SpecialType targetType = PCXFeature.PcxFeature.SpecialType.geoUtm;
-                PCXFeature.PcxFeature.metricUnit targetUnit = PCXFeature.PcxFeature.metricUnit.degrees;
-                PCXFeature.PcxFeature sourceCRSfeature = new PcxFeature(PcxFeature.FeatureType.coordinateReferenceSystem, PcxFeature.SpecialType.batchData);
-                PCXFeature.PcxFeature targetCRSfeature = new PcxFeature(PcxFeature.FeatureType.coordinateReferenceSystem, PcxFeature.SpecialType.batchData);
+                PCXFeature.PcxFeature.SpecialType targetType = PCXFeature.PcxFeature.SpecialType.geo;
+                PCXFeature.PcxFeature.metricUnit targetUnit = PCXFeature.PcxFeature.metricUnit.deg;
+                PCXFeature.PcxFeature sourceCRSfeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+                PCXFeature.PcxFeature targetCRSfeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
                 bool hasCRSfeature = false;
                 XElement batchdatalist = CreateFeatureSet(IsInputWithFile());
 
@@ -1191,8 +1193,8 @@ namespace PCXModules.ModuleView
                             sourceCRSfeature.CreateCoordinateReferenceSystem("longlat", this.cdRepository.GetDatumString(sourceProjection), "PCTrans");
                             targetCRSfeature.CreateCoordinateReferenceSystem("tmerc", this.cdRepository.GetDatumString(destinationutm), "PCTrans");
                             targetCRSfeature.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS());
-                            targetType = PcxFeature.SpecialType.utmGeo;
-                            targetUnit = PcxFeature.metricUnit.meters;
+                            targetType = PcxFeature.SpecialType.utm;
+                            targetUnit = PcxFeature.metricUnit.m;
                             if (sourceCRSfeature != null && targetCRSfeature != null)
                             {
                                 hasCRSfeature = true;
@@ -1212,8 +1214,8 @@ namespace PCXModules.ModuleView
                             sourceCRSfeature.CreateCoordinateReferenceSystem("tmerc", this.cdRepository.GetDatumString(sourceutm), "PCTrans");
                             sourceCRSfeature.AddProj4ParamsToCRS(this.vdObject.UTMProjectionParamsForCRS());
                             targetCRSfeature.CreateCoordinateReferenceSystem("longlat", this.cdRepository.GetDatumString(destinationgeo), "PCTrans");
-                            targetType = PcxFeature.SpecialType.geoUtm;
-                            targetUnit = PcxFeature.metricUnit.degrees;
+                            targetType = PcxFeature.SpecialType.geo;
+                            targetUnit = PcxFeature.metricUnit.deg;
                             if (sourceCRSfeature != null && targetCRSfeature != null)
                             {
                                 hasCRSfeature = true;
@@ -1243,4 +1245,18 @@ namespace PCXModules.ModuleView
 
            
     }
+
+    /// <summary>
+    /// index names of the point arrays: YX for a geographic point [lon, lat, h], XY for a projected point [E, N, h]
+    /// </summary>
+    public static class PointHelper
+    {
+        public enum YX { east = 0, north = 1 }
+        public enum XY { x = 0 }
+    }
+
+    /// <summary>
+    /// index names of the zone list: zone number, central meridian, easting extension, northing extension
+    /// </summary>
+    public enum ZonePosition { cm = 1, east = 2, heightCM = 3 }
 }
