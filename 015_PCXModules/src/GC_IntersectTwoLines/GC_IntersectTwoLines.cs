@@ -9,7 +9,6 @@ namespace PCXModules.ModuleView
     using System.Xml.Linq;
     using System.Windows.Controls.Primitives;
 
-    using PCXModules.DataControls;
     using PCXModules.ModuleData;
 
     using TransformationParameters;

@@ -88,7 +88,7 @@ namespace PCXModules.ModuleView
             this.cdRepository = CDRepository;
             this.KnownPOIDB = PoiDBs;
             this.Module = moduleInfo;
-            this.ActionIs = this.Module.Acronym(PCXLibrary.module.TypeReturn.Action);
+            this.ActionIs = this.Module.Acronym(0);
 
             //initializing the screen will be done afterwards
             this.InitializeScreen(CBPoint);

@@ -54,7 +54,7 @@ namespace PCXModules.ModuleView
             cdRepository = CDRepository;
             KnownPOIDB = PoiDBs;
             Module = moduleInfo;
-            ActionIs = Module.Acronym(ModuleKeys.Environment.Calculator);
+            ActionIs = Module.Acronym(0);
 
             InitializeScreen(CBPoint);
             this.Loaded += GC_DirectGeodeticProblem_Loaded;

@@ -680,6 +680,15 @@ namespace PCXFeature
             km2
         }
 
+        /// <summary>
+        /// LineType names the kind of line between two points, as the line-type panels show it.
+        /// </summary>
+        public enum LineType
+        {
+            Geodetic,
+            Loxodrome
+        }
+
         #endregion
     }
 

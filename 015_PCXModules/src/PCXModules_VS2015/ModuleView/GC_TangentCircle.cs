@@ -73,7 +73,7 @@ namespace PCXModules.ModuleView
             KnownPOIDB = PoiDBs;
 
             Module = moduleInfo;
-            ActionIs = Module.Acronym((int)ChoosenOption.Action);
+            ActionIs = Module.Acronym(0);
 
             InitializeScreen(CBPoint);
             Loaded += new System.Windows.RoutedEventHandler(GC_TangentCircle_Loaded);
@@ -519,7 +519,7 @@ namespace PCXModules.ModuleView
             if (e.AddedItems.Count > 0)
             {
                 string poiID = e.AddedItems[0].ToString();
-                FeatureDBControl POI = KnownPOIDB.GetFeature(poiID, PoiInput1Store);
+                PoiFeature POI = KnownPOIDB.GetFeature(poiID, PoiInput1Store);
                 FeatureControl Feature = new FeatureControl(POI.FeatureGeo, UserSettings, -1);
 
                 vdObject.OriginCoordinateObject = Feature.Point();
@@ -629,7 +629,7 @@ namespace PCXModules.ModuleView
             if (e.AddedItems.Count > 0)
             {
                 string poiID = e.AddedItems[0].ToString();
-                FeatureDBControl POI = KnownPOIDB.GetFeature(poiID, PoiInput2Store);
+                PoiFeature POI = KnownPOIDB.GetFeature(poiID, PoiInput2Store);
                 FeatureControl Feature = new FeatureControl(POI.FeatureGeo, UserSettings, -1);
 
                 vdObject.CircleCentrePointObject = Feature.PointA();

@@ -16,7 +16,6 @@ using PCXDataLayer;
 
 using PCXUserControls;
 
-using pcxBase = PCXModules.ModuleData.PCTransBase;
 using PCXModules.ModuleData;
 
 using myGeodTrans = PCTransGeodetic.PCTransGeodetic;
