@@ -816,7 +816,7 @@ namespace PCXModules.ModuleView
                         {
                             coo = pCGeo.IntersectLineAz(axFlat.Axis, axFlat.Flattening, vdObject.GetSourceLine2PointsInOneArray(),
                                                             vdObject.SourceL1Azimuth, false, vdObject.SourceDistanceL1,
-                                                            vdObject.SourceDistanceL1Unit.ToString(), vdObject.SourceLine1P1, false, isLoxoL1, isLoxoL2);
+                                                            vdObject.SourceDistanceL1Unit.ToString(), vdObject.SourceLine1P1, false, isLoxoL2, isLoxoL1);
                         }
                     }
 
