@@ -273,7 +273,7 @@ namespace PCXModules.ModuleView
             PoiPanel.ChangePoi += Poi_SelectionChanged;
 
             SrcField = new Coordinator();
-            SrcField.TypeOfCoordinate = CoordinateType.Geographic;
+            SrcField.TypeOfCoordinate = CoordinateType.geo;
             SrcField.EnableIDnr = false;
             SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());

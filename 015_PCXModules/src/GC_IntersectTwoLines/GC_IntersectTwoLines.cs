@@ -321,7 +321,7 @@ namespace PCXModules.ModuleView
             DstPanel.SaveToFile += new EventHandler(SetOutputFile);
 
             DstFieldPoint = new Coordinator();
-            DstFieldPoint.TypeOfCoordinate = CoordinateType.point;
+            DstFieldPoint.TypeOfCoordinate = CoordinateType.geo;
             DstFieldPoint.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPoint.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPoint.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);

@@ -341,7 +341,7 @@ namespace PCXModules.ModuleView
             this.PoiPanel.ChangePoi += this.Poi_SelectionChanged;
 
             this.SrcFieldP1 = new PCXUserControls.Coordinator();
-            this.SrcFieldP1.TypeOfCoordinate = PCXLibrary.CoordinateType.LatLon;
+            this.SrcFieldP1.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             this.SrcFieldP1.SetLatHemisphere(this.UserSettings.GetLatHemisphere());
             this.SrcFieldP1.SetLonHemisphere(this.UserSettings.GetLonHemisphere());
             this.SrcFieldP1.SetAccuracy(this.UserSettings.GeoCoord, this.UserSettings.Height);
@@ -367,7 +367,7 @@ namespace PCXModules.ModuleView
             this.PoiPanel2.ChangePoi += this.Poi2_SelectionChanged;
 
             this.SrcFieldP2 = new PCXUserControls.Coordinator();
-            this.SrcFieldP2.TypeOfCoordinate = PCXLibrary.CoordinateType.LatLon;
+            this.SrcFieldP2.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             this.SrcFieldP2.SetLatHemisphere(this.UserSettings.GetLatHemisphere());
             this.SrcFieldP2.SetLonHemisphere(this.UserSettings.GetLonHemisphere());
             this.SrcFieldP2.SetAccuracy(this.UserSettings.GeoCoord, this.UserSettings.Height);

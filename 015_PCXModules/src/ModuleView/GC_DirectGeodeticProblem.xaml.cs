@@ -184,7 +184,7 @@ namespace PCXModules.ModuleView
             PoiPanel.ChangePoi += new EventHandler<System.Windows.Controls.SelectionChangedEventArgs>(Poi_SelectionChanged);
 
             SrcField = new Coordinator();
-            SrcField.TypeOfCoordinate = CoordinateType.Geographic;
+            SrcField.TypeOfCoordinate = CoordinateType.geo;
             SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
             SrcField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -221,7 +221,7 @@ namespace PCXModules.ModuleView
             DstPanel.SaveToFile += new EventHandler(SetOutputFile);
 
             DstField = new Coordinator();
-            DstField.TypeOfCoordinate = CoordinateType.Geographic;
+            DstField.TypeOfCoordinate = CoordinateType.geo;
             DstField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
             DstField.SetAdditionalHeightText(" above ellipsoid");
             DstField.SetLatHemisphere(UserSettings.GetLatHemisphere());

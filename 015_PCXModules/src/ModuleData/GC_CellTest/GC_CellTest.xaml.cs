@@ -206,7 +206,7 @@ namespace PCXModules.ModuleView
             PoiPanel.ChangePoi += Poi_SelectionChanged; ;
 
             SrcField = new Coordinator();
-            SrcField.TypeOfCoordinate = CoordinateType.CartLatLon;
+            SrcField.TypeOfCoordinate = CoordinateType.geo;
             SrcField.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcField.SetLonHemisphere(UserSettings.GetLonHemisphere());
             SrcField.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);

@@ -249,7 +249,7 @@ namespace PCXModules.ModuleView
             #region panel2
 
             SrcMeridian = new Coordinator();
-            SrcMeridian.TypeOfCoordinate = CoordinateType.Projection;
+            SrcMeridian.TypeOfCoordinate = CoordinateType.geo;
             SrcMeridian.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcMeridian.SetLonHemisphere(UserSettings.GetLonHemisphere());
             SrcMeridian.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -274,7 +274,7 @@ namespace PCXModules.ModuleView
             DstPanel.SaveToFile += SetOutputFile;
 
             DstFieldPoint = new Coordinator();
-            DstFieldPoint.TypeOfCoordinate = CoordinateType.Projection;
+            DstFieldPoint.TypeOfCoordinate = CoordinateType.geo;
             DstFieldPoint.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPoint.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPoint.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);

@@ -241,7 +241,7 @@ namespace PCXModules.ModuleView
             PoiPanel1.ChangePoi += Poi_SelectionChanged;
 
             Circle1CentreCoordinate = new Coordinator();
-            Circle1CentreCoordinate.TypeOfCoordinate = CoordinateType.Projection;
+            Circle1CentreCoordinate.TypeOfCoordinate = CoordinateType.geo;
             Circle1CentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             Circle1CentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             Circle1CentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -281,7 +281,7 @@ namespace PCXModules.ModuleView
             PoiPanel2.ChangePoi += Poi2_SelectionChanged;
 
             Circle2CentreCoordinate = new Coordinator();
-            Circle2CentreCoordinate.TypeOfCoordinate = CoordinateType.Projection;
+            Circle2CentreCoordinate.TypeOfCoordinate = CoordinateType.geo;
             Circle2CentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             Circle2CentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             Circle2CentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -316,7 +316,7 @@ namespace PCXModules.ModuleView
             DstPanel.SaveToFile += SetOutputFile;
 
             DstFieldPointP1 = new Coordinator();
-            DstFieldPointP1.TypeOfCoordinate = CoordinateType.Projection;
+            DstFieldPointP1.TypeOfCoordinate = CoordinateType.geo;
             DstFieldPointP1.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPointP1.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPointP1.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -325,7 +325,7 @@ namespace PCXModules.ModuleView
             DstFieldPointP1.DatumFieldReadonly = true;
 
             DstFieldPointP2 = new Coordinator();
-            DstFieldPointP2.TypeOfCoordinate = CoordinateType.Projection;
+            DstFieldPointP2.TypeOfCoordinate = CoordinateType.geo;
             DstFieldPointP2.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPointP2.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPointP2.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);

@@ -305,7 +305,7 @@ namespace PCXModules.ModuleView
 
             // Coordinator & Height
             Circle1CentreCoordinate = new Coordinator();
-            Circle1CentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            Circle1CentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             Circle1CentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             Circle1CentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             Circle1CentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -356,7 +356,7 @@ namespace PCXModules.ModuleView
 
             // Coordinator & Height
             Circle2CentreCoordinate = new Coordinator();
-            Circle2CentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            Circle2CentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             Circle2CentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             Circle2CentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             Circle2CentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -397,7 +397,7 @@ namespace PCXModules.ModuleView
 
             // Coordinator & Height
             DstFieldL1P1 = new Coordinator();
-            DstFieldL1P1.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            DstFieldL1P1.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldL1P1.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldL1P1.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldL1P1.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -406,7 +406,7 @@ namespace PCXModules.ModuleView
             DstFieldL1P1.DatumFieldReadonly = true;
 
             DstFieldL1P2 = new Coordinator();
-            DstFieldL1P2.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            DstFieldL1P2.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldL1P2.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldL1P2.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldL1P2.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -423,7 +423,7 @@ namespace PCXModules.ModuleView
             AZInfoDstFieldLine1.EnableDistance(true, true);
 
             DstFieldL2P1 = new Coordinator();
-            DstFieldL2P1.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            DstFieldL2P1.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldL2P1.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldL2P1.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldL2P1.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -432,7 +432,7 @@ namespace PCXModules.ModuleView
             DstFieldL2P1.DatumFieldReadonly = true;
 
             DstFieldL2P2 = new Coordinator();
-            DstFieldL2P2.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            DstFieldL2P2.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldL2P2.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldL2P2.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldL2P2.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);

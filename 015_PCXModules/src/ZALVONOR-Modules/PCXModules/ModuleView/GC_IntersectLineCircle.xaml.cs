@@ -264,7 +264,7 @@ namespace PCXModules.ModuleView
             PoiPanel2.ChangePoi += new EventHandler<SelectionChangedEventArgs>(Poi2_SelectionChanged);
 
             CircleCentreCoordinate = new Coordinator();
-            CircleCentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.Position;
+            CircleCentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             CircleCentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             CircleCentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             CircleCentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -298,7 +298,7 @@ namespace PCXModules.ModuleView
             DstPanel.SaveToFile += SetOutputFile;
 
             DstFieldPointP1 = new Coordinator();
-            DstFieldPointP1.TypeOfCoordinate = PCXLibrary.CoordinateType.Position;
+            DstFieldPointP1.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldPointP1.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPointP1.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPointP1.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -307,7 +307,7 @@ namespace PCXModules.ModuleView
             DstFieldPointP1.DatumFieldReadonly = true;
 
             DstFieldPointP2 = new Coordinator();
-            DstFieldPointP2.TypeOfCoordinate = PCXLibrary.CoordinateType.Position;
+            DstFieldPointP2.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldPointP2.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPointP2.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPointP2.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);

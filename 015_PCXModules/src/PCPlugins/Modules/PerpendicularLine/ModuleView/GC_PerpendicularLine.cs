@@ -285,7 +285,7 @@ namespace PCXModules.ModuleView
             PoiPanel2.ChangePoi += Poi2_SelectionChanged;
             // source point off the line
             SrcFieldAP = new Coordinator();
-            SrcFieldAP.TypeOfCoordinate = CoordinateType.cartesian; // default plotted worldwide
+            SrcFieldAP.TypeOfCoordinate = CoordinateType.geo; // default plotted worldwide
             SrcFieldAP.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcFieldAP.SetLonHemisphere(UserSettings.GetLonHemisphere());
             SrcFieldAP.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -310,7 +310,7 @@ namespace PCXModules.ModuleView
             DstPanel.StorePOI += DstPanel_StorePOI;
             // destination result line 2, cartesian, plotted worldwide
             DstFieldLP2 = new Coordinator();
-            DstFieldLP2.TypeOfCoordinate = CoordinateType.cartesian;
+            DstFieldLP2.TypeOfCoordinate = CoordinateType.geo;
             DstFieldLP2.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldLP2.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldLP2.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);

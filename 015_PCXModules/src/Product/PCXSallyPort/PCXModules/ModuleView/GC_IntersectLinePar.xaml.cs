@@ -270,7 +270,7 @@ namespace PCXModules.ModuleView
             // BP2 --
 
             SrcParallel = new PCXUserControls.Coordinator();
-            SrcParallel.TypeOfCoordinate = PCXLibrary.CoordinateType.Projected;
+            SrcParallel.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
 
             SrcParallel.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcParallel.SetLonHemisphere(UserSettings.GetLonHemisphere());
@@ -300,7 +300,7 @@ namespace PCXModules.ModuleView
 
 
             DstFieldPoint = new Coordinator(); 
-            DstFieldPoint.TypeOfCoordinate = PCXLibrary.CoordinateType.Projected;
+            DstFieldPoint.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
 
             DstFieldPoint.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPoint.SetLonHemisphere(UserSettings.GetLonHemisphere());
