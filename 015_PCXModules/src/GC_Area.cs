@@ -597,7 +597,7 @@ namespace PCXModules.ModuleView
         /// </summary>
         PcxFeature BP1_ToFeature()
         {
-            var point = new PcxFeature(PcxFeature.SpecialType.no);
+            var point = new PcxFeature(PcxFeature.SpecialType.geo);
 
             point.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.deg, false);
 
@@ -614,11 +614,11 @@ namespace PCXModules.ModuleView
             /*
                  *  Create feature
                  */
-            var point = new PcxFeature(PcxFeature.FeatureType.identified, PcxFeature.SpecialType.no);
+            var point = new PcxFeature(PcxFeature.FeatureType.point, PcxFeature.SpecialType.geo);
 
             point.CreatePointFeature(Point, PcxFeature.metricUnit.deg, false);
 
-            var line = new PcxFeature(PcxFeature.SpecialType.lindef);
+            var line = new PcxFeature(PcxFeature.SpecialType.definition);
 
             line.CreateLineDefinition(lox);
 
@@ -677,7 +677,7 @@ namespace PCXModules.ModuleView
 
                 var point = BP1_ToFeature();
 
-                var line = new PcxFeature(PcxFeature.SpecialType.lindef);
+                var line = new PcxFeature(PcxFeature.SpecialType.definition);
 
                 line.CreateLineDefinition(false);
 
@@ -813,12 +813,12 @@ namespace PCXModules.ModuleView
 
         XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType reqTargetType = PcxFeature.SpecialType.lindef;
+            PcxFeature.SpecialType reqTargetType = PcxFeature.SpecialType.geo;
 
-            PcxFeature.metricUnit reqTargetUnit = PcxFeature.metricUnit.m_sq;
+            PcxFeature.metricUnit reqTargetUnit = PcxFeature.metricUnit.km2;
 
             PcxFeature ReqTargetCoordsys = new PcxFeature(
-                PcxFeature.FeatureType.regular, PcxFeature.SpecialType.lindef);
+                PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             XElement FS = null;
 

@@ -503,7 +503,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, feetLat, loxodrome);
                     }
                     else
@@ -511,7 +511,7 @@ namespace PCXModules.ModuleView
                         PcxFeature.metricUnit feetAz = conv.GetPcxMetric(vdObject.SourceL1AzimuthUnit);
                         PcxFeature.metricUnit feetDistance = conv.GetPcxMetric(vdObject.SourceDistanceL1Unit);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceL1Azimuth, Double.NaN, feetAz,
                                                   vdObject.SourceDistanceL1, feetDistance, loxodrome);
                     }
@@ -526,7 +526,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, feetLat, loxodrome);
                     }
                 }
@@ -539,7 +539,7 @@ namespace PCXModules.ModuleView
                         PcxFeature.metricUnit feetAz = conv.GetPcxMetric(vdObject.SourceL1AzimuthUnit);
                         PcxFeature.metricUnit feetDistance = conv.GetPcxMetric(vdObject.SourceDistanceL1Unit);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceL1Azimuth, Double.NaN, feetAz,
                                                   vdObject.SourceDistanceL1, feetDistance, loxodrome);
                     }
@@ -639,8 +639,8 @@ namespace PCXModules.ModuleView
             PcxFeature feature = null;
             if (IsValidPoint(vdObject.DestinationCoordinate))
             {
-                feature = new PcxFeature(PcxFeature.SpecialType.point);
-                feature.CreatePointFeature(vdObject.DestinationCoordinate, PcxFeature.metricUnit.dms);
+                feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                feature.CreatePointFeature(vdObject.DestinationCoordinate, PcxFeature.metricUnit.deg);
             }
             return feature;
         }
@@ -872,7 +872,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceLine2P2, feetLat, loxodrome);
                     }
                     else
@@ -880,7 +880,7 @@ namespace PCXModules.ModuleView
                         PcxFeature.metricUnit feetAz = conv.GetPcxMetric(vdObject.SourceL2AzimuthUnit);
                         PcxFeature.metricUnit feetDistance = conv.GetPcxMetric(vdObject.SourceDistanceL2Unit);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceL2Azimuth, Double.NaN, feetAz,
                                                                           vdObject.SourceDistanceL2, feetDistance, loxodrome);
                     }
@@ -894,7 +894,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceLine2P2, feetLat, loxodrome);
                     }
                 }
@@ -907,7 +907,7 @@ namespace PCXModules.ModuleView
                         PcxFeature.metricUnit feetAz = conv.GetPcxMetric(vdObject.SourceL2AzimuthUnit);
                         PcxFeature.metricUnit feetDistance = conv.GetPcxMetric(vdObject.SourceDistanceL2Unit);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceL2Azimuth, Double.NaN, feetAz,
                                                                           vdObject.SourceDistanceL2, feetDistance, loxodrome);
                     }
@@ -1021,10 +1021,10 @@ namespace PCXModules.ModuleView
        
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType special = PcxFeature.SpecialType.point;
-            PcxFeature.metricUnit specialFeature = PcxFeature.metricUnit.dms;
+            PcxFeature.SpecialType special = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit specialFeature = PcxFeature.metricUnit.deg;
 
-            PcxFeature crsFeature = new PcxFeature(PcxFeature.FeatureType.Map, PcxFeature.SpecialType.crs);
+            PcxFeature crsFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             bool transformationExist = false;
 

@@ -624,7 +624,7 @@ namespace PCXModules.ModuleView
                 if (template == read)
                 {
                     //simple template
-                    templ = new PcxFeature(PcxFeature.SpecialType.Default);
+                    templ = new PcxFeature(PcxFeature.SpecialType.geo);
                     templ.CreateLineFeature(this.vdObject.SourcePointP1, this.vdObject.SourcePointP2, ConvertUnit, loxodrome);
                 }
             }
@@ -632,7 +632,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(this.vdObject.SourcePointP1) && IsValidPoint(this.vdObject.SourcePointP2))
                 {
-                    templ = new PcxFeature(PcxFeature.SpecialType.Default);
+                    templ = new PcxFeature(PcxFeature.SpecialType.geo);
                     templ.CreateLineFeature(this.vdObject.SourcePointP1, this.vdObject.SourcePointP2, ConvertUnit, loxodrome);
                 }
             }
@@ -817,10 +817,10 @@ namespace PCXModules.ModuleView
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
             //----------------------target
-            PcxFeature.SpecialType specType = PcxFeature.SpecialType.Default;
-            PcxFeature.metricUnit specUnit = PcxFeature.metricUnit.Meter;
+            PcxFeature.SpecialType specType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit specUnit = PcxFeature.metricUnit.m;
 
-            PcxFeature targ = new PcxFeature(PcxFeature.FeatureType.mixedFeature, PcxFeature.SpecialType.OverhedLine);
+            PcxFeature targ = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             bool validCRS = false;
             string RegisteredCRSID = this.cdRepository.CheckDatumID(this.vdObject.SourceDatum);

@@ -346,22 +346,22 @@ namespace PCXModules.ModuleView
         {
             bool templateYes = true;
             PcxFeature pcxLine = null;
-            PcxFeature.metricUnit azimuthUnit = PcxFeature.metricUnit.DEGREE;
-            if (vdObject.srcAzimuthUnit.Equals(PCXLibrary.azimuthUnit.gon)) azimuthUnit = PcxFeature.metricUnit.GON;
-            PcxFeature.metricUnit disUnit = PcxFeature.metricUnit.METER;
-            if (vdObject.srcDistanceUnit.Equals(distanceUnit.km)) disUnit = PcxFeature.metricUnit.KM;
+            PcxFeature.metricUnit azimuthUnit = PcxFeature.metricUnit.deg;
+            if (vdObject.srcAzimuthUnit.Equals(PCXLibrary.azimuthUnit.rad)) azimuthUnit = PcxFeature.metricUnit.rad;
+            PcxFeature.metricUnit disUnit = PcxFeature.metricUnit.m;
+            if (vdObject.srcDistanceUnit.Equals(distanceUnit.NM)) disUnit = PcxFeature.metricUnit.NM;
             bool loxo = vdObject.LineType.CompareTo("Loxodrome") == 0 ? true : false;
             if (template)
             {
                 if (template == templateYes)
                 {
-                    pcxLine = new PcxFeature(PcxFeature.SpecialType.Active);
+                    pcxLine = new PcxFeature(PcxFeature.SpecialType.geo);
                     pcxLine.CreateLineFeature(vdObject.SourcePoint, vdObject.srcAzimuth, double.NaN, azimuthUnit, vdObject.srcDistance, disUnit, loxo, template);
                 }
             }
             else if (IsValidPoint(vdObject.SourcePoint) && !double.IsNaN(vdObject.srcAzimuth) && !double.IsNaN(vdObject.srcDistance))
             {
-                pcxLine = new PcxFeature(PcxFeature.SpecialType.Active);
+                pcxLine = new PcxFeature(PcxFeature.SpecialType.geo);
                 pcxLine.CreateLineFeature(vdObject.SourcePoint, vdObject.srcAzimuth, double.NaN, azimuthUnit, vdObject.srcDistance, disUnit, loxo, template);
             }
             return pcxLine;
@@ -410,8 +410,8 @@ namespace PCXModules.ModuleView
             PcxFeature pcxPoint = null;
             if (IsValidPoint(vdObject.DestinationPoint))
             {
-                pcxPoint = new PcxFeature(PcxFeature.SpecialType.Active);
-                pcxPoint.CreatePointFeature(vdObject.DestinationPoint, PcxFeature.metricUnit.DEGREE, false);
+                pcxPoint = new PcxFeature(PcxFeature.SpecialType.geo);
+                pcxPoint.CreatePointFeature(vdObject.DestinationPoint, PcxFeature.metricUnit.deg, false);
             }
             return pcxPoint;
         }
@@ -526,11 +526,11 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType SpecialType = PcxFeature.SpecialType.Active;
-            PcxFeature.metricUnit distUnit = PcxFeature.metricUnit.DEGREE;
+            PcxFeature.SpecialType SpecialType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit distUnit = PcxFeature.metricUnit.deg;
 
             //feature set including proper crs
-            PcxFeature pcxCrs = new PcxFeature(PcxFeature.FeatureType.Batch, PcxFeature.SpecialType.BtchUsingFile);
+            PcxFeature pcxCrs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool isOk = false;
             string DatumID = cdRepository.CheckDatumID(vdObject.SourceDatum);
             XElement featureSet = CreateFeatureSet(IsInputWithFile());

@@ -392,14 +392,14 @@ namespace PCXModules.ModuleView
             {
                 if (template == TEMPLATE)
                 {
-                    P = new PcxFeature(PcxFeature.SpecialType.NONE); 
-                    P.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.CEL, false);
+                    P = new PcxFeature(PcxFeature.SpecialType.geo); 
+                    P.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.deg, false);
                 }
             }
             else if (IsValidPoint(vdObject.SourcePoint))
             {
-                P = new PcxFeature(PcxFeature.SpecialType.NONE);
-                P.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.CEL, false);
+                P = new PcxFeature(PcxFeature.SpecialType.geo);
+                P.CreatePointFeature(vdObject.SourcePoint, PcxFeature.metricUnit.deg, false);
             }
             return P;
         }
@@ -518,7 +518,7 @@ namespace PCXModules.ModuleView
 
         XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature TF = new PcxFeature(PcxFeature.FeatureType.Processpath, PcxFeature.SpecialType.CELLTEST_PROCESS);
+            PcxFeature TF = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             string SrcDatum = cdRepository.CheckDatumID(vdObject.SourceDatum);
             XElement Features = CreateFeatureSet(IsInputWithFile());

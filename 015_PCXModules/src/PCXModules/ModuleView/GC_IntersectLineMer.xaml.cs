@@ -437,14 +437,14 @@ namespace PCXModules.ModuleView
                     if (vdObject.LineDefinitionW2P)
                     {
                         PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.DD);
-                        result = new PcxFeature(PcxFeature.SpecialType.none);
+                        result = new PcxFeature(PcxFeature.SpecialType.geo);
                         result.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, directionMetric, loxo);
                     }
                     else
                     {
                         PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(vdObject.SourceAzimuthUnit);
                         PcxFeature.metricUnit distanceMetric = convertPcxHydro.GetPcxMetric(vdObject.SourceDistanceUnit);
-                        result = new PcxFeature(PcxFeature.SpecialType.none);
+                        result = new PcxFeature(PcxFeature.SpecialType.geo);
                         result.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceAzimuth, double.NaN, directionMetric,
                             vdObject.SourceDistance, distanceMetric, loxo, false);
                     }
@@ -457,7 +457,7 @@ namespace PCXModules.ModuleView
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
                         PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.DD);
-                        result = new PcxFeature(PcxFeature.SpecialType.none);
+                        result = new PcxFeature(PcxFeature.SpecialType.geo);
                         result.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, directionMetric, loxo);
                     }
                 }
@@ -467,7 +467,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(vdObject.SourceAzimuthUnit);
                         PcxFeature.metricUnit distanceMetric = convertPcxHydro.GetPcxMetric(vdObject.SourceDistanceUnit);
-                        result = new PcxFeature(PcxFeature.SpecialType.none);
+                        result = new PcxFeature(PcxFeature.SpecialType.geo);
                         result.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceAzimuth, double.NaN, directionMetric,
                             vdObject.SourceDistance, distanceMetric, loxo, false);
                     }
@@ -497,16 +497,16 @@ namespace PCXModules.ModuleView
             {
                 if (template == IsTemplate)
                 {
-                    result = new PcxFeature(PcxFeature.SpecialType.none);
-                    result.CreatePointFeature(vdObject.Meridian, PcxFeature.metricUnit.none, false);
+                    result = new PcxFeature(PcxFeature.SpecialType.geo);
+                    result.CreatePointFeature(vdObject.Meridian, PcxFeature.metricUnit.deg, false);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.Meridian))
                 {
-                    result = new PcxFeature(PcxFeature.SpecialType.none);
-                    result.CreatePointFeature(vdObject.Meridian, PcxFeature.metricUnit.none, false);
+                    result = new PcxFeature(PcxFeature.SpecialType.geo);
+                    result.CreatePointFeature(vdObject.Meridian, PcxFeature.metricUnit.deg, false);
                 }
             }
             return result;
@@ -545,8 +545,8 @@ namespace PCXModules.ModuleView
             PcxFeature result = null;
             if (IsValidPoint(vdObject.DestinationCoordinate))
             {
-                result = new PcxFeature(PcxFeature.SpecialType.none);
-                result.CreatePointFeature(vdObject.DestinationCoordinate, PcxFeature.metricUnit.none, false);
+                result = new PcxFeature(PcxFeature.SpecialType.geo);
+                result.CreatePointFeature(vdObject.DestinationCoordinate, PcxFeature.metricUnit.deg, false);
             }
             return result;
         }
@@ -716,9 +716,9 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType target = PcxFeature.SpecialType.none;
-            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.none;
-            PcxFeature specialcrs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.batch);
+            PcxFeature.SpecialType target = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit targetUnit = PcxFeature.metricUnit.deg;
+            PcxFeature specialcrs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool createCRS = false;
             string datumID = cdRepository.CheckDatumID(vdObject.SourceDatum);
             XElement inputset = CreateFeatureSet(IsInputWithFile());

@@ -554,16 +554,16 @@ namespace PCXModules.ModuleView
             {
                 if (template == CreateTestPoint)
                 {
-                    POINT = new PcxFeature(PcxFeature.SpecialType.VesselPosition);
-                    POINT.CreatePointFeature(vdObject.OriginCoordinate, PcxFeature.metricUnit.Meter, false);
+                    POINT = new PcxFeature(PcxFeature.SpecialType.geo);
+                    POINT.CreatePointFeature(vdObject.OriginCoordinate, PcxFeature.metricUnit.deg, false);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.OriginCoordinate))
                 {
-                    POINT = new PcxFeature(PcxFeature.SpecialType.VesselPosition);
-                    POINT.CreatePointFeature(vdObject.OriginCoordinate, PcxFeature.metricUnit.Meter, false);
+                    POINT = new PcxFeature(PcxFeature.SpecialType.geo);
+                    POINT.CreatePointFeature(vdObject.OriginCoordinate, PcxFeature.metricUnit.deg, false);
                 }
             }
             return POINT;
@@ -672,7 +672,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == CreateTestCircle)
                 {
-                    CIRCLE = new PcxFeature(PcxFeature.SpecialType.VesselPosition);
+                    CIRCLE = new PcxFeature(PcxFeature.SpecialType.geo);
                     CIRCLE.CreateCircle(vdObject.CircleCentrePoint, Pcxazimuth, vdObject.CircleRadius, PcxdistanceUnit, isLoxCenter);
                 }
             }
@@ -680,7 +680,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.CircleCentrePoint) && !double.IsNaN(vdObject.CircleRadius))
                 {
-                    CIRCLE = new PcxFeature(PcxFeature.SpecialType.VesselPosition);
+                    CIRCLE = new PcxFeature(PcxFeature.SpecialType.geo);
                     CIRCLE.CreateCircle(vdObject.CircleCentrePoint, Pcxazimuth, vdObject.CircleRadius, PcxdistanceUnit, isLoxCenter);
                 }
             }
@@ -703,7 +703,7 @@ namespace PCXModules.ModuleView
             {
                 bool isLoxLine = vdObject.TangentLineType.CompareTo("Loxodrome") == 0 ? true : false;
 
-                PcxFeature LineType = new PcxFeature(PcxFeature.SpecialType.LineDefinition);
+                PcxFeature LineType = new PcxFeature(PcxFeature.SpecialType.definition);
                 LineType.CreateLineDefinition(isLoxLine);
 
                 FeatureSet.Add(POINT.Feature());
@@ -885,12 +885,12 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType pcxTarget = PcxFeature.SpecialType.VesselPosition;
-            PcxFeature.metricUnit pcxUnit = PcxFeature.metricUnit.Meter;
+            PcxFeature.SpecialType pcxTarget = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit pcxUnit = PcxFeature.metricUnit.deg;
 
             PcxFeature coordinateReferenceSystem = new PcxFeature(
-                PcxFeature.FeatureType.CoordinateReferenceSystem,
-                PcxFeature.SpecialType.PCXCalc);
+                PcxFeature.FeatureType.crs,
+                PcxFeature.SpecialType.na);
 
             bool isCRSelected = false;
             string datumID = cdRepository.CheckDatumID(vdObject.SourceDatum);

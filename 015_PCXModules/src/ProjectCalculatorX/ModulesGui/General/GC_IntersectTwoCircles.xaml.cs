@@ -160,7 +160,7 @@ namespace PCXModules.ModuleView
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", NotificationCentre.NotificationDisplay.severity.error);
+                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -473,7 +473,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == sw)
                 {
-                    Feature1 = new PcxFeature(PcxFeature.SpecialType.none);
+                    Feature1 = new PcxFeature(PcxFeature.SpecialType.geo);
                     Feature1.CreateCircle(vdObject.Circle1CentrePoint, HAMetric, vdObject.Circle1Radius, CicAMetric, isLoxodrome);
                 }
             }
@@ -481,7 +481,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.Circle1CentrePoint) && !Double.IsNaN(vdObject.Circle1Radius))
                 {
-                    Feature1 = new PcxFeature(PcxFeature.SpecialType.none);
+                    Feature1 = new PcxFeature(PcxFeature.SpecialType.geo);
                     Feature1.CreateCircle(vdObject.Circle1CentrePoint, HAMetric, vdObject.Circle1Radius, CicAMetric, isLoxodrome);
                 }
             }
@@ -569,7 +569,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == sw)
                 {
-                    Feature1 = new PcxFeature(PcxFeature.SpecialType.none);
+                    Feature1 = new PcxFeature(PcxFeature.SpecialType.geo);
                     Feature1.CreateCircle(vdObject.Circle2CentrePoint, HAMetric, vdObject.Circle2Radius, CicAMetric, isLoxodrome);
                 }
             }
@@ -577,7 +577,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.Circle2CentrePoint) && !Double.IsNaN(vdObject.Circle2Radius))
                 {
-                    Feature1 = new PcxFeature(PcxFeature.SpecialType.none);
+                    Feature1 = new PcxFeature(PcxFeature.SpecialType.geo);
                     Feature1.CreateCircle(vdObject.Circle2CentrePoint, HAMetric, vdObject.Circle2Radius, CicAMetric, isLoxodrome);
                 }
             }
@@ -797,9 +797,9 @@ namespace PCXModules.ModuleView
 
         XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType theSpecial = PcxFeature.SpecialType.none;
-            PcxFeature.metricUnit theMetric = PcxFeature.metricUnit.meter;
-            PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Parameter);
+            PcxFeature.SpecialType theSpecial = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit theMetric = PcxFeature.metricUnit.deg;
+            PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool sw = false;
 
             string datumID = cdRepository.CheckDatumID(vdObject.SourceDatum);

@@ -681,7 +681,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == templateIs)
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.None);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.Circle1CentrePoint, circleMetricType, vdObject.Circle1Radius, circleMetricUnit, mOrLox);
                 }
             }
@@ -689,7 +689,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.Circle1CentrePoint) && !Double.IsNaN(vdObject.Circle1Radius))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.None);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.Circle1CentrePoint, circleMetricType, vdObject.Circle1Radius, circleMetricUnit, mOrLox);
                 }
             }
@@ -775,7 +775,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == templateIs)
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.None);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.Circle2CentrePoint, circleMetricType, vdObject.Circle2Radius, circleMetricUnit, mOrLox);
                 }
             }
@@ -783,7 +783,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.Circle2CentrePoint) && !Double.IsNaN(vdObject.Circle2Radius))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.None);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.Circle2CentrePoint, circleMetricType, vdObject.Circle2Radius, circleMetricUnit, mOrLox);
                 }
             }
@@ -806,7 +806,7 @@ namespace PCXModules.ModuleView
             if ((feature1 != null) && (feature2 != null))
             {
                 bool mOrLox = vdObject.TangentLineType.CompareTo("Loxodrome") != 0 ? false : true;
-                PcxFeature linedef = new PcxFeature(PcxFeature.SpecialType.Linedef);
+                PcxFeature linedef = new PcxFeature(PcxFeature.SpecialType.definition);
                 linedef.CreateLineDefinition(mOrLox);
                 schema.Add(feature1.Feature());
                 schema.Add(feature2.Feature());
@@ -1006,11 +1006,11 @@ namespace PCXModules.ModuleView
 
         private System.Xml.Linq.XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType SpecialIs = PcxFeature.SpecialType.None;
-            PcxFeature.metricUnit UnitIs = PcxFeature.metricUnit.M;
+            PcxFeature.SpecialType SpecialIs = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit UnitIs = PcxFeature.metricUnit.deg;
 
             // we need a CRS block for any input
-            PcxFeature Reference = new PcxFeature(PcxFeature.FeatureType.Trx, PcxFeature.SpecialType.TrxCode);
+            PcxFeature Reference = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool isCRSSet = false;
             string ISO_DatumID = cdRepository.CheckDatumID(vdObject.SourceDatum);
             XElement OriginalFeature = CreateFeatureSet(IsInputWithFile()); // otherwise StartCompute with template-values when no input point

@@ -508,14 +508,14 @@ namespace PCXModules.ModuleView
                     if (vdObject.Line1DefinitionW2P)
                     {
                         PcxFeature.metricUnit mu = converters.GetPcxMetric(azimuthUnit.deg);
-                        feature = new PcxFeature(PcxFeature.SpecialType.TEMPLATE);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, mu, isLoxodrome);
                     }
                     else
                     {
                         PcxFeature.metricUnit au = converters.GetPcxMetric(vdObject.SourceL1AzimuthUnit);
                         PcxFeature.metricUnit du = converters.GetPcxMetric(vdObject.SourceDistanceL1Unit);
-                        feature = new PcxFeature(PcxFeature.SpecialType.TEMPLATE);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceL1Azimuth, Double.NaN, au, vdObject.SourceDistanceL1, du, isLoxodrome, false);
                     }
                 }
@@ -527,7 +527,7 @@ namespace PCXModules.ModuleView
                     if (IsValidPoint(vdObject.SourceLine1P1) && IsValidPoint(vdObject.SourceLine1P2))
                     {
                         PcxFeature.metricUnit mu = converters.GetPcxMetric(azimuthUnit.deg);
-                        feature = new PcxFeature(PcxFeature.SpecialType.TEMPLATE);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, mu, isLoxodrome);
                     }
                 }
@@ -537,7 +537,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit au = converters.GetPcxMetric(vdObject.SourceL1AzimuthUnit);
                         PcxFeature.metricUnit du = converters.GetPcxMetric(vdObject.SourceDistanceL1Unit);
-                        feature = new PcxFeature(PcxFeature.SpecialType.TEMPLATE);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceL1Azimuth, Double.NaN, au, vdObject.SourceDistanceL1, du, isLoxodrome, false);
                     }
                 }
@@ -616,7 +616,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == createTemplate)
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.TEMPLATE);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.CircleCentrePoint, mu, vdObject.CircleRadius, du, isLoxodrome);
                 }
             }
@@ -624,7 +624,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.CircleCentrePoint) && !Double.IsNaN(vdObject.CircleRadius))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.TEMPLATE);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.CircleCentrePoint, mu, vdObject.CircleRadius, du, isLoxodrome);
                 }
             }
@@ -825,10 +825,10 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType dp = PcxFeature.SpecialType.TEMPLATE;
+            PcxFeature.SpecialType dp = PcxFeature.SpecialType.geo;
             PcxFeature.metricUnit du = PcxFeature.metricUnit.deg;
 
-            PcxFeature dfCRS = new PcxFeature(PcxFeature.FeatureType.DEF, PcxFeature.SpecialType.INPUT);
+            PcxFeature dfCRS = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool HasCRS = false;
             string partialDatumCode = cdRepository.CheckDatumID(vdObject.SourceDatum);
             XElement featureSet = CreateFeatureSet(IsInputWithFile());

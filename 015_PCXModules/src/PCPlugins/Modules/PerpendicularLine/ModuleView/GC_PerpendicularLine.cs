@@ -600,14 +600,14 @@ namespace PCXModules.ModuleView
                     if (vdObject.LineDefinitionW2P)
                     {
                         PcxFeature.metricUnit pcxMetric = convert.GetPcxMetric(azimuthUnit.dd);
-                        pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
+                        pcxFeature = new PcxFeature(PcxFeature.SpecialType.geo);
                         pcxFeature.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, pcxMetric, isLox);
                     }
                     else
                     {
                         PcxFeature.metricUnit pcxAziMetric = convert.GetPcxMetric(vdObject.SourceAzimuthUnit);
                         PcxFeature.metricUnit pcxDisMetric = convert.GetPcxMetric(vdObject.SourceDistanceUnit);
-                        pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
+                        pcxFeature = new PcxFeature(PcxFeature.SpecialType.geo);
                         pcxFeature.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceAzimuth, 0, pcxAziMetric, vdObject.SourceDistance, pcxDisMetric, isLox, template);
                     }
                 }
@@ -619,7 +619,7 @@ namespace PCXModules.ModuleView
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
                         PcxFeature.metricUnit pcxMetric = convert.GetPcxMetric(azimuthUnit.dd);
-                        pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
+                        pcxFeature = new PcxFeature(PcxFeature.SpecialType.geo);
                         pcxFeature.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, pcxMetric, isLox);
                     }
                 }
@@ -627,7 +627,7 @@ namespace PCXModules.ModuleView
                 {
                     PcxFeature.metricUnit pcxAziMetric = convert.GetPcxMetric(vdObject.SourceAzimuthUnit);
                     PcxFeature.metricUnit pcxDisMetric = convert.GetPcxMetric(vdObject.SourceDistanceUnit);
-                    pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
+                    pcxFeature = new PcxFeature(PcxFeature.SpecialType.geo);
                     pcxFeature.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceAzimuth, 0, pcxAziMetric, vdObject.SourceDistance, pcxDisMetric, isLox, template);
                 }
             }
@@ -641,7 +641,7 @@ namespace PCXModules.ModuleView
             PcxFeature line1 = BP1_ToFeature(template);
             PcxFeature line2 = BP2_ToFeature(template);
             var isLox = (vdObject.DestinationLineType.CompareTo("Loxodrome") == 0) ? true : false;
-            PcxFeature lineDefinition = new PcxFeature(PcxFeature.SpecialType.template);
+            PcxFeature lineDefinition = new PcxFeature(PcxFeature.SpecialType.definition);
             lineDefinition.CreateLineDefinition(isLox);
             if (line1 != null && line2 != null)
             {
@@ -722,16 +722,16 @@ namespace PCXModules.ModuleView
             {
                 if (template == doTemplate)
                 {
-                    pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
-                    pcxFeature.CreatePointFeature(vdObject.DestinationLineP1, PcxFeature.metricUnit.eTRS89);
+                    pcxFeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    pcxFeature.CreatePointFeature(vdObject.DestinationLineP1, PcxFeature.metricUnit.deg);
                 }
             }
             else
             {
                 if (IsValidPoint(vdObject.DestinationLineP1))
                 {
-                    pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
-                    pcxFeature.CreatePointFeature(vdObject.DestinationLineP1, PcxFeature.metricUnit.eTRS89);
+                    pcxFeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                    pcxFeature.CreatePointFeature(vdObject.DestinationLineP1, PcxFeature.metricUnit.deg);
                 }
             }
 
@@ -743,8 +743,8 @@ namespace PCXModules.ModuleView
             PcxFeature pcxFeature = null;
             if (IsValidPoint(vdObject.DestinationLineP2))
             {
-                pcxFeature = new PcxFeature(PcxFeature.SpecialType.normal);
-                pcxFeature.CreatePointFeature(vdObject.DestinationLineP2, PcxFeature.metricUnit.eTRS89);
+                pcxFeature = new PcxFeature(PcxFeature.SpecialType.geo);
+                pcxFeature.CreatePointFeature(vdObject.DestinationLineP2, PcxFeature.metricUnit.deg);
             }
 
             return pcxFeature;
@@ -876,9 +876,9 @@ namespace PCXModules.ModuleView
 
         private XElement CreateBatchContent( int FilesToCreate = 0)
         {
-            var PCXspecialType = PcxFeature.SpecialType.normal;
-            var PCXmetric = PcxFeature.metricUnit.eTRS89;
-            var pcxCRS = new PcxFeature(PcxFeature.FeatureType.all, PcxFeature.SpecialType.actionStep);
+            var PCXspecialType = PcxFeature.SpecialType.geo;
+            var PCXmetric = PcxFeature.metricUnit.deg;
+            var pcxCRS = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             var PCCRSisAdded = false;
             string szFullSrcDatumString = cdRepository.CheckDatumID(vdObject.SourceDatum);
 

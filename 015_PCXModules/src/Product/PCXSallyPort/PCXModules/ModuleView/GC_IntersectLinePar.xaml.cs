@@ -449,14 +449,14 @@ namespace PCXModules.ModuleView
                     if (vdObject.LineDefinitionW2P)
                     {
                         PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.gon); // convert to enum
-                        PF = new PcxFeature(PcxFeature.SpecialType.none);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, thetaUnitOIn, isLoxy);
                     }
                     else
                     {
                         PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(vdObject.SourceAzimuthUnit); // convert to enum
                         PcxFeature.metricUnit distanceUnitIn = CH.GetPcxMetric(vdObject.SourceDistanceUnit); // convert to enum
-                        PF = new PcxFeature(PcxFeature.SpecialType.none);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceAzimuth, double.NaN,
                                 thetaUnitOIn, vdObject.SourceDistance, distanceUnitIn, isLoxy);
                     }
@@ -469,7 +469,7 @@ namespace PCXModules.ModuleView
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
                         PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.gon); // convert to enum
-                        PF = new PcxFeature(PcxFeature.SpecialType.none);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, thetaUnitOIn, isLoxy);
                     }
                 }
@@ -479,7 +479,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(vdObject.SourceAzimuthUnit); // convert to enum
                         PcxFeature.metricUnit distanceUnitIn = CH.GetPcxMetric(vdObject.SourceDistanceUnit); // convert to enum
-                        PF = new PcxFeature(PcxFeature.SpecialType.none);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceAzimuth, double.NaN,
                                 thetaUnitOIn, vdObject.SourceDistance, distanceUnitIn, isLoxy);
                     }
@@ -514,13 +514,13 @@ namespace PCXModules.ModuleView
             {
                 if (template == templ)
                 {
-                    PF = new PcxFeature(PcxFeature.SpecialType.none);
+                    PF = new PcxFeature(PcxFeature.SpecialType.geo);
                     PF.CreatePointFeature(vdObject.Parallel, new PcxFeature.metricUnit()); // no geodetic check, pass metres on 
                 }                
             }
             else if (IsValidPoint(vdObject.Parallel))
             {
-                PF = new PcxFeature(PcxFeature.SpecialType.none);
+                PF = new PcxFeature(PcxFeature.SpecialType.geo);
                 PF.CreatePointFeature(vdObject.Parallel, new PcxFeature.metricUnit()); // no geodetic check, pass metres on 
             }
             return PF;
@@ -563,8 +563,8 @@ namespace PCXModules.ModuleView
             PcxFeature PF = null;
             if (IsValidPoint(vdObject.DestinationCoordinate))
             {
-                PF = new PcxFeature(PcxFeature.SpecialType.none);
-                PF.CreatePointFeature(vdObject.DestinationCoordinate);
+                PF = new PcxFeature(PcxFeature.SpecialType.geo);
+                PF.CreatePointFeature(vdObject.DestinationCoordinate, PcxFeature.metricUnit.deg);
             }
             return PF;
         }
@@ -740,10 +740,10 @@ namespace PCXModules.ModuleView
         //
         private XElement CreateBatchContent(int FilesToCreate=0) // without file containing Id
         {
-            PcxFeature.SpecialType specialInOut = PcxFeature.SpecialType.none;
+            PcxFeature.SpecialType specialInOut = PcxFeature.SpecialType.geo;
             PcxFeature.metricUnit thetaUnitOOut = new PcxFeature.metricUnit();
 
-            PcxFeature theTransferOperation = new PcxFeature(PcxFeature.FeatureType.Line, PcxFeature.SpecialType.PlaneCoordinate);
+            PcxFeature theTransferOperation = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
 
             bool hasMore = false;
