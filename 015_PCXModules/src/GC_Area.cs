@@ -151,29 +151,29 @@ namespace PCXModules.ModuleView
                         
                         UpdateView(true);
                         
-                        notify("Batch", "", output, NotificationDisplay.severity.notice);
+                        notify("Batch", "", output, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BR.IsBatchFile())
                         {
-                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.notice);
+                            notify("Batch", BR.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
 
                         if (BR.IsFeatureFile())
                         {
-                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.notice);
+                            notify("Batch", BR.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationDisplay.severity.warning);
+                    notify("Batch", BR.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", NotificationDisplay.severity.warning);
+                notify("Batch", ex.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -358,7 +358,7 @@ namespace PCXModules.ModuleView
         /// <param name="e"></param>
         void AreaPanel_DataChanged(object sender, ChangedDataType e)
         {
-            if (e != null && e.type == ChangedDataType.cdt.txtFocus_lost && e.Vector == ChangedDataType.dim.areaUnit)
+            if (e != null && e.type == ChangedDataType.cdt.list && e.Vector == ChangedDataType.dim.areaUnit)
             {
                 /*
                  * Send the switch to individual surface units per selection
@@ -423,7 +423,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Area", " ", "No proper input value", NotificationDisplay.severity.warning);
+                notify("Area", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -439,7 +439,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Area", " ", "No proper input value", NotificationDisplay.severity.warning);
+                notify("Area", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -554,7 +554,7 @@ namespace PCXModules.ModuleView
 
         void DiffVector_DataChanged(object sender, ChangedDataType e)
         {
-            if (e != null && e.type == ChangedDataType.cdt.txtFocus_lost && e.Vector == ChangedDataType.dim.areaUnit)
+            if (e != null && e.type == ChangedDataType.cdt.list && e.Vector == ChangedDataType.dim.areaUnit)
             {
                 /*
                  * Send the switch to individual surface units per selection
@@ -574,7 +574,7 @@ namespace PCXModules.ModuleView
             {
                 vdObject.AreaUnit = AreaPanel.AreaUnit;
 
-                double factor = vdObject.AreaUnit == areaUnit.m_squared ? 0.000001 : 1000000;
+                double factor = vdObject.AreaUnit != areaUnit.m2 ? 0.000001 : 1000000;
 
                 vdObject.AreaSize = vdObject.AreaSize * factor;
             }

@@ -153,14 +153,14 @@ namespace PCXModules.ModuleView
                             action = "Batch process done.";
 
                         UpdateView(true);
-                        notify("Batch", "", action, NotificationDisplay.severity.info);
+                        notify("Batch", "", action, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         if (result.IsFeatureFile())
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                     }
                 }
                 else
@@ -437,7 +437,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)(object)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.SourceDistanceL1Unit = distanceUnit.nm;
+                    vdObject.SourceDistanceL1Unit = distanceUnit.NM;
                 else
                     vdObject.SourceDistanceL1Unit = distanceUnit.m;
 
@@ -501,7 +501,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.Line1DefinitionW2P)
                     {
-                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
+                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
                         feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, feetLat, loxodrome);
@@ -524,7 +524,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLine1P1) && IsValidPoint(vdObject.SourceLine1P2))
                     {
-                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
+                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
                         feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, feetLat, loxodrome);
@@ -562,7 +562,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.Unit && e.Vector == ChangedDataType.dim.Distance1)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     vdObject.SourceDistanceL1Unit = Src1LDP.DistanceUnit;
                     UpdateView(true);
@@ -589,7 +589,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.Unit && e.Vector == ChangedDataType.dim.Distance1)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     vdObject.SourceDistanceL2Unit = Src2LDP.DistanceUnit;
                     UpdateView(true);
@@ -870,7 +870,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.Line2DefinitionW2P)
                     {
-                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
+                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
                         feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceLine2P2, feetLat, loxodrome);
@@ -892,7 +892,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLine2P1) && IsValidPoint(vdObject.SourceLine2P2))
                     {
-                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.dms);
+                        PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
                         feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceLine2P2, feetLat, loxodrome);
@@ -974,7 +974,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)(object)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.SourceDistanceL2Unit = distanceUnit.nm;
+                    vdObject.SourceDistanceL2Unit = distanceUnit.NM;
                 else
                     vdObject.SourceDistanceL2Unit = distanceUnit.m;
 

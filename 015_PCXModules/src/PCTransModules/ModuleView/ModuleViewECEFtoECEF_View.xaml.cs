@@ -206,17 +206,17 @@ namespace PCXModules.ModuleView
 
                         UpdateView(dstOnly:true);
 
-                        notify("Batch", "", msg, NotificationDisplay.severity.info);
+                        notify("Batch", "", msg, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (myresult.IsBatchFile())
                         {
-                            notify("Batch", myresult.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", myresult.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (myresult.IsFeatureFile())
                         {
-                            notify("Batch", myresult.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", myresult.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
@@ -389,7 +389,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (!String.IsNullOrEmpty(e.NewListItem) && e.type == ChangedDataType.cdt.list)
+                if (!String.IsNullOrEmpty(e.NewListItem) && e.type == ChangedDataType.cdt.datum)
                 {
                     vdObject.SourceECEFFrame = e.NewListItem;
                 }
@@ -448,7 +448,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if (!String.IsNullOrEmpty(e.NewListItem) && e.type == ChangedDataType.cdt.list)
+                if (!String.IsNullOrEmpty(e.NewListItem) && e.type == ChangedDataType.cdt.datum)
                 {
                     CleanResult();
 

@@ -143,28 +143,28 @@ namespace PCXModules.ModuleView
                             message = "Batch process done.";
                         }
                         UpdateView(true);
-                        notify("Batch", "", message, NotificationDisplay.severity.Informational);
+                        notify("Batch", "", message, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.Informational);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (result.IsFeatureFile())
                         {
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.Informational);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.Critical);
+                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch(Exception err)
             {
-                notify("Batch", err.Message, "Batch result", NotificationDisplay.severity.Critical);
+                notify("Batch", err.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -325,7 +325,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -340,7 +340,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -396,7 +396,7 @@ namespace PCXModules.ModuleView
 
         private void DiffVector_DataChanged(object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.ctDistanceUnit) && (e.Vector == ChangedDataType.dim.Distance))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 SetDistance();
             }
@@ -407,7 +407,7 @@ namespace PCXModules.ModuleView
             if (vdObject.DistanceUnit != DiffVector.DistanceUnit)
             {
                 vdObject.DistanceUnit = DiffVector.DistanceUnit;
-                double Conversion = (vdObject.DistanceUnit == distanceUnit.ktm) ? 0.0005399568034557236 : 1852;
+                double Conversion = (vdObject.DistanceUnit == distanceUnit.NM) ? 0.0005399568034557236 : 1852;
                 vdObject.Distance = vdObject.Distance * Conversion;
             }
             UpdateView(true);
@@ -455,7 +455,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper ouput value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper ouput value", NotificationDisplay.severity.error);
             }
         }
 
@@ -470,7 +470,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper ouput value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper ouput value", NotificationDisplay.severity.error);
             }
         }
 
@@ -482,7 +482,7 @@ namespace PCXModules.ModuleView
 
         private void DstField_DataChanged(object sender, ChangedDataType e)
         {
-            if (e.type == ChangedDataType.cdt.PointType)
+            if (e.type == ChangedDataType.cdt.list)
             {
                 CleanResult();
                 UpdateView(true);
@@ -607,7 +607,7 @@ namespace PCXModules.ModuleView
                         vdObject.Azimuth = PAPB[0];
                         vdObject.BAzimuth = PAPB[1];
                         vdObject.Distance = PAPB[2];
-                        vdObject.DistanceUnit = distanceUnit.k;
+                        vdObject.DistanceUnit = distanceUnit.m;
                         vdObject.Difference = PAPB[3];
                         SetDistance();
 
@@ -629,7 +629,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.Critical);
+                notify("Datum Transformation", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

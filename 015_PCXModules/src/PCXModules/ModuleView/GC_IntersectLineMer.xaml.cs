@@ -116,29 +116,29 @@ namespace PCXModules.ModuleView
                         }
 
                         UpdateView(true);
-                        notify("Batch", "", message, NotificationDisplay.severity.info);
+                        notify("Batch", "", message, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
 
                         if (result.IsFeatureFile())
                         {
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.info);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.critical);
+                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception Er)
             {
-                notify("Batch", Er.Message, "Batch result", NotificationDisplay.severity.critical);
+                notify("Batch", Er.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -318,7 +318,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -332,7 +332,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 
@@ -365,7 +365,7 @@ namespace PCXModules.ModuleView
             {
                 if (((SelectionChangedEventArgs)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
                 {
-                    vdObject.SourceDistanceUnit = distanceUnit.Sea_mile;
+                    vdObject.SourceDistanceUnit = distanceUnit.NM;
                 }
                 else
                 {
@@ -436,7 +436,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.LineDefinitionW2P)
                     {
-                        PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.DD);
+                        PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.deg);
                         result = new PcxFeature(PcxFeature.SpecialType.geo);
                         result.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, directionMetric, loxo);
                     }
@@ -456,7 +456,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
-                        PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.DD);
+                        PcxFeature.metricUnit directionMetric = convertPcxHydro.GetPcxMetric(azimuthUnit.deg);
                         result = new PcxFeature(PcxFeature.SpecialType.geo);
                         result.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, directionMetric, loxo);
                     }
@@ -522,7 +522,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper output value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper output value", NotificationDisplay.severity.error);
             }
         }
 
@@ -536,7 +536,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper output value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper output value", NotificationDisplay.severity.error);
             }
         }
 
@@ -572,7 +572,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.U && e.Vector == ChangedDataType.dim.DiffVector)
+                if (e.type == ChangedDataType.cdt.ad && e.Vector == ChangedDataType.dim.disUnit)
                 {
                     vdObject.SourceDistanceUnit = SrcLDP.DistanceUnit;
                     UpdateView(true);
@@ -710,7 +710,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.critical);
+                notify("Intersection Line Meridian", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

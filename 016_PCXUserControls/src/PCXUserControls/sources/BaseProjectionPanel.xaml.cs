@@ -167,7 +167,7 @@ namespace PCXUserControls
                             nbFE.SetNum(gnomonic.FalseEasting);
                             nbFN.SetNum(gnomonic.FalseNorthing);
                             _Proj4ProjectionID = gnomonic.Proj4ProjectionID;
-                            string option = _Proj4ProjectionID.ToUpper().CompareTo("GNOMED") == 0 ? ConformalSphere : EqualArea;
+                            string option = _Proj4ProjectionID.ToUpper().CompareTo("GNOM") == 0 ? ConformalSphere : EqualArea;
                             sphere.SetComboxOption(option);
                         }
                         break;
@@ -376,7 +376,7 @@ namespace PCXUserControls
             if (DataChanged != null)
             {
                 ChangedDataType changed = new ChangedDataType();
-                changed.type = ChangedDataType.cdt.listitem;
+                changed.type = ChangedDataType.cdt.list;
                 changed.NewListItem = sphere.GetComboxOption();
                 DataChanged(this, changed);
             }
@@ -388,11 +388,11 @@ namespace PCXUserControls
             {
                 if (((GeoBase)sender).Type == GeoBase.GeoBaseType.latitude)
                 {
-                    e.Vector = ChangedDataType.dim.latitude;
+                    e.Vector = ChangedDataType.dim.yVector;
                 }
                 else
                 {
-                    e.Vector = ChangedDataType.dim.longitude;
+                    e.Vector = ChangedDataType.dim.xVector;
                 }
             }
             if (DataChanged != null)

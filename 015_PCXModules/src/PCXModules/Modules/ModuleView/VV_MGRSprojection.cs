@@ -100,7 +100,7 @@ namespace PCXModules.ModuleView
         public override void SetDatum(string datumID)
         {
             ChangedDataType cdt = new ChangedDataType();
-            cdt.type = ChangedDataType.cdt.DATUM;
+            cdt.type = ChangedDataType.cdt.datum;
             cdt.NewListItem = datumID;
 
             if (SetDatumForPanelX == 1)
@@ -211,28 +211,28 @@ namespace PCXModules.ModuleView
                         }
 
                         UpdateView(true);   // only change the destination
-                        notify("Batch", "", message, NotificationDisplay.severity.INFO);
+                        notify("Batch", "", message, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (result.IsBatchFile())
                         {
-                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.INFO);
+                            notify("Batch", result.BatchFile(), "create file", NotificationDisplay.severity.information);
                         }
                         if (result.IsFeatureFile())
                         {
-                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.INFO);
+                            notify("Batch", result.FeatureFile(), "create file", NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.CRITICAL);
+                    notify("Batch", result.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
                 }
             }
             catch (Exception e)
             {
-                notify("Batch", e.Message, "Batch result", NotificationDisplay.severity.CRITICAL);
+                notify("Batch", e.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -487,7 +487,7 @@ namespace PCXModules.ModuleView
             }
 
             UTMProjectionParameters = new BaseProjectionPanel();
-            UTMProjectionParameters.TypeOfProjection = BaseProjectionPanel.ProjectionType.UTM;
+            UTMProjectionParameters.TypeOfProjection = BaseProjectionPanel.ProjectionType.Utm;
             UTMProjectionParameters.SetAccurayGeofields(UserSettings.GeoCoord, UserSettings.Height);
             UTMProjectionParameters.SetAccuracyUTM(UserSettings.CartCoord);
             UTMProjectionParameters.SetAccuracyScaleFactor("4");
@@ -550,7 +550,7 @@ namespace PCXModules.ModuleView
             {
                 bool noupdatedownpanelthree = true;
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.DATUM)
+                if (e.type == ChangedDataType.cdt.datum)
                 {
                     vdObject.SourceGeoDatum = e.NewListItem;
                     noupdatedownpanelthree = false;
@@ -560,7 +560,7 @@ namespace PCXModules.ModuleView
                     vdObject.SourceGeoPointObject = SrcGeoField.Point;
                     SrcGeoField_LongitudeDegChanged();
                 }
-                else if (e.type == ChangedDataType.cdt.HEMISPHERE)
+                else if (e.type == ChangedDataType.cdt.hem)
                 {
                     bool zoneSouth = (SrcGeoField.Point as GeoCoordinate).GeoLat < 0.0;
                     double[] dstPoint = new double[4];
@@ -589,12 +589,12 @@ namespace PCXModules.ModuleView
                 bool noupdatedownpanelthree = true;
 
                 CleanResult();
-                if (e.type == ChangedDataType.cdt.DATUM)
+                if (e.type == ChangedDataType.cdt.datum)
                 {
                     vdObject.SourceUTMDatum = e.NewListItem;
                     noupdatedownpanelthree = false;
                 }
-                else if (e.type == ChangedDataType.cdt.HEMISPHERE)
+                else if (e.type == ChangedDataType.cdt.hem)
                 {
                     bool zoneSouth = ((SrcUtmField.Point as UTMCoordinate).Hem.ToUpper()).CompareTo("S") == 0;
                     vdObject.ChangeHemisphere(zoneSouth);
@@ -659,7 +659,7 @@ namespace PCXModules.ModuleView
             if (pcxPOIfeature != null)
                 StoreFeatureToDB(pcxPOIfeature, poiDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
@@ -672,7 +672,7 @@ namespace PCXModules.ModuleView
             if (pcxPOIfeature != null)
                 UpdateFeature(pcxPOIfeature, poiDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -860,7 +860,7 @@ namespace PCXModules.ModuleView
             if (pcxPOIfeature != null)
                 StoreFeatureToDB(pcxPOIfeature, poiDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("MGRSprojection", " ", "No proper output value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper output value", NotificationDisplay.severity.error);
         }
 
         private void DstPanel_UpdatePOI(object sender, EventArgs e)
@@ -873,7 +873,7 @@ namespace PCXModules.ModuleView
             if (pcxPOIfeature != null)
                 UpdateFeature(pcxPOIfeature, poiDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             else
-                notify("MGRSprojection", " ", "No proper output value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper output value", NotificationDisplay.severity.error);
         }
 
         private void DstMgrsField_CBCopyPaste(object sender, CBAttrib e)
@@ -1245,7 +1245,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.CRITICAL);
+                notify("MGRSprojection", " ", "No proper input value", NotificationDisplay.severity.error);
             }
         }
 

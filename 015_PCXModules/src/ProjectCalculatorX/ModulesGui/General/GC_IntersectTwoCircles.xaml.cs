@@ -143,14 +143,14 @@ namespace PCXModules.ModuleView
                         }
                         
                         UpdateView(true);
-                        notify("Batch", "", actionLogMessage, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                        notify("Batch", "", actionLogMessage, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (Result.IsBatchFile())
-                            notify("Batch", Result.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                            notify("Batch", Result.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         if (Result.IsFeatureFile())
-                            notify("Batch", Result.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.info);
+                            notify("Batch", Result.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                 }
                 else
@@ -466,7 +466,7 @@ namespace PCXModules.ModuleView
             int circleIsLoxodrome = (vdObject.Circle1RadiusLineType.CompareTo("Loxodrome") == 0) ? 1 : 0;
             bool isLoxodrome = circleIsLoxodrome != 0 ? true : false;
             ConvertPcxHydroType convert = new ConvertPcxHydroType();
-            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.Gon);
+            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.deg);
             PcxFeature.metricUnit CicAMetric = convert.GetPcxMetric(vdObject.Circle1RadiusUnit);
 
             if (template)
@@ -562,7 +562,7 @@ namespace PCXModules.ModuleView
             int circleIsLoxodrome = (vdObject.Circle2RadiusLineType.CompareTo("Loxodrome") == 0) ? 1 : 0;
             bool isLoxodrome = circleIsLoxodrome != 0 ? true : false;
             ConvertPcxHydroType convert = new ConvertPcxHydroType();
-            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.Gon);
+            PcxFeature.metricUnit HAMetric = convert.GetPcxMetric(azimuthUnit.deg);
             PcxFeature.metricUnit CicAMetric = convert.GetPcxMetric(vdObject.Circle2RadiusUnit);
 
             if (template)
@@ -602,7 +602,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if ((e.type == ChangedDataType.cdt.Parameter) && (e.Vector == ChangedDataType.dim.Distance))
+                if ((e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
                 {
                     CleanResult();
                     vdObject.Circle1RadiusUnit = Circle1RadiusLine.DistanceUnit;
@@ -615,7 +615,7 @@ namespace PCXModules.ModuleView
         {
             if (e != null)
             {
-                if ((e.type == ChangedDataType.cdt.Parameter) && (e.Vector == ChangedDataType.dim.Distance))
+                if ((e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
                 {
                     CleanResult();
                     vdObject.Circle2RadiusUnit = Circle2RadiusLine.DistanceUnit;

@@ -190,30 +190,30 @@ namespace PCXModules.ModuleView
                         }
 
                         UpdateView(true);
-                        notify("Batch", "", msg, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.INFORMATION);
+                        notify("Batch", "", msg, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         // log file to user in event queue
                         if (jsonResult.IsBatchFile())
                         {
-                            notify("Batch", jsonResult.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.INFORMATION);
+                            notify("Batch", jsonResult.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                         // log file to user in event queue
                         if (jsonResult.IsFeatureFile())
                         {
-                            notify("Batch", jsonResult.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.INFORMATION);
+                            notify("Batch", jsonResult.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", jsonResult.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                    notify("Batch", jsonResult.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
         #endregion
@@ -505,7 +505,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -520,7 +520,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -563,7 +563,7 @@ namespace PCXModules.ModuleView
         // Radius changed
         private void Circle1RadiusLine_DataChanged(Object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.DISTANCE) && (e.Vector == ChangedDataType.dim.Z))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 CleanResult();
                 vdObject.Circle1RadiusUnit = Circle1RadiusLine.DistanceUnit;
@@ -574,7 +574,7 @@ namespace PCXModules.ModuleView
         // Radius changed
         private void Circle2RadiusLine_DataChanged(Object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.DISTANCE) && (e.Vector == ChangedDataType.dim.Z))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 CleanResult();
                 vdObject.Circle2RadiusUnit = Circle2RadiusLine.DistanceUnit;
@@ -585,7 +585,7 @@ namespace PCXModules.ModuleView
         // For the unit changed
         private void AZInfoDstFieldLine1_DataChanged(Object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.DISTANCE) && (e.Vector == ChangedDataType.dim.Z))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 SetDistance_L1();
             }
@@ -607,7 +607,7 @@ namespace PCXModules.ModuleView
         // For the unit changed
         private void AZInfoDstFieldLine2_DataChanged(Object sender, ChangedDataType e)
         {
-            if ((e != null) && (e.type == ChangedDataType.cdt.DISTANCE) && (e.Vector == ChangedDataType.dim.Z))
+            if ((e != null) && (e.type == ChangedDataType.cdt.ad) && (e.Vector == ChangedDataType.dim.disUnit))
             {
                 SetDistance_L2();
             }
@@ -675,7 +675,7 @@ namespace PCXModules.ModuleView
             PcxFeature feature = null;
             bool mOrLox = vdObject.Circle1RadiusLineType.CompareTo("Loxodrome") != 0 ? false : true;
             PCXLibrary.Converters.ConvertPcxHydroType Convert = new PCXLibrary.Converters.ConvertPcxHydroType();
-            PcxFeature.metricUnit circleMetricType = Convert.GetPcxMetric(PCXLibrary.azimuthUnit.DEC);
+            PcxFeature.metricUnit circleMetricType = Convert.GetPcxMetric(PCXLibrary.azimuthUnit.deg);
             PcxFeature.metricUnit circleMetricUnit = Convert.GetPcxMetric(vdObject.Circle1RadiusUnit);
             if (template)
             {
@@ -710,7 +710,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -725,7 +725,7 @@ namespace PCXModules.ModuleView
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -769,7 +769,7 @@ namespace PCXModules.ModuleView
             PcxFeature feature = null;
             bool mOrLox = vdObject.Circle2RadiusLineType.CompareTo("Loxodrome") != 0 ? false : true;
             PCXLibrary.Converters.ConvertPcxHydroType Convert = new PCXLibrary.Converters.ConvertPcxHydroType();
-            PcxFeature.metricUnit circleMetricType = Convert.GetPcxMetric(PCXLibrary.azimuthUnit.DEC);
+            PcxFeature.metricUnit circleMetricType = Convert.GetPcxMetric(PCXLibrary.azimuthUnit.deg);
             PcxFeature.metricUnit circleMetricUnit = Convert.GetPcxMetric(vdObject.Circle2RadiusUnit);
             if (template)
             {
@@ -985,7 +985,7 @@ namespace PCXModules.ModuleView
                     vdObject.TangentLine1Azimuth = CalculationIs[6];
                     vdObject.TangentLine1BAzimuth = CalculationIs[7];
                     vdObject.TangentLine1Distance = CalculationIs[8];
-                    vdObject.TangentLine1DistanceUnit = PCXLibrary.distanceUnit.M;
+                    vdObject.TangentLine1DistanceUnit = PCXLibrary.distanceUnit.m;
                     SetDistance_L1(false);
 
 
@@ -994,13 +994,13 @@ namespace PCXModules.ModuleView
                     vdObject.TangentLine2Azimuth = CalculationIs[15];
                     vdObject.TangentLine2BAzimuth = CalculationIs[16];
                     vdObject.TangentLine2Distance = CalculationIs[17];
-                    vdObject.TangentLine2DistanceUnit = PCXLibrary.distanceUnit.M;
+                    vdObject.TangentLine2DistanceUnit = PCXLibrary.distanceUnit.m;
                     SetDistance_L2();
                 }
             }
             else
             {
-                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.WARNING);
+                notify("Tangent Two Circles", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 

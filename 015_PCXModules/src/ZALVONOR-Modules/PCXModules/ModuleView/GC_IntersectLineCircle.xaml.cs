@@ -132,24 +132,24 @@ namespace PCXModules.ModuleView
 
                         UpdateView(true);
 
-                        notify("Batch", "", msgSessionFile, NotificationDisplay.severity.Info);
+                        notify("Batch", "", msgSessionFile, NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (BatchResult.IsBatchFile())
-                            notify("Batch", BatchResult.BatchFile(), "create file", NotificationDisplay.severity.Info);
+                            notify("Batch", BatchResult.BatchFile(), "create file", NotificationDisplay.severity.information);
 
                         if (BatchResult.IsFeatureFile())
-                            notify("Batch", BatchResult.FeatureFile(), "create file", NotificationDisplay.severity.Info);
+                            notify("Batch", BatchResult.FeatureFile(), "create file", NotificationDisplay.severity.information);
                     }
                 }
                 else
-                    notify("Batch", BatchResult.BatchError(), "Error in Batch", NotificationDisplay.severity.Error);
+                    notify("Batch", BatchResult.BatchError(), "Error in Batch", NotificationDisplay.severity.error);
 
             }
             catch (Exception eParser)
             {
-                notify("Batch", eParser.Message, "Batch result", NotificationDisplay.severity.Error);
+                notify("Batch", eParser.Message, "Batch result", NotificationDisplay.severity.error);
             }
         }
 
@@ -337,7 +337,7 @@ namespace PCXModules.ModuleView
 
         private void CircleRadiusLine_DataChanged(object sender, GeneralControls.ChangedDataType e)
         {
-            if ((e != null) && (e.type == GeneralControls.ChangedDataType.cdt.radiousUnit) && (e.Vector == GeneralControls.ChangedDataType.dim.distance))
+            if ((e != null) && (e.type == GeneralControls.ChangedDataType.cdt.ad) && (e.Vector == GeneralControls.ChangedDataType.dim.disUnit))
             {
                 CleanResult();
                 vdObject.CircleRadiusUnit = CircleRadiusLine.DistanceUnit;
@@ -373,7 +373,7 @@ namespace PCXModules.ModuleView
             if (POI2EnterHere != null)
                 StoreFeatureToDB(POI2EnterHere, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_UpdatePOI(object sender, EventArgs e)
@@ -384,7 +384,7 @@ namespace PCXModules.ModuleView
             if (POI2UpdateHere != null)
                 UpdateFeature(POI2UpdateHere, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -418,7 +418,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.SourceDistanceL1Unit = distanceUnit.nmi;
+                    vdObject.SourceDistanceL1Unit = distanceUnit.NM;
                 else
                     vdObject.SourceDistanceL1Unit = distanceUnit.m;
 
@@ -441,7 +441,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 if (((SelectionChangedEventArgs)e).AddedItems[0].ToString().ToUpper().Trim().CompareTo("NM") == 0)
-                    vdObject.CircleRadiusUnit = distanceUnit.nmi;
+                    vdObject.CircleRadiusUnit = distanceUnit.NM;
                 else
                     vdObject.CircleRadiusUnit = distanceUnit.m;
 
@@ -553,7 +553,7 @@ namespace PCXModules.ModuleView
             if (POI2EnterHere != null)
                 StoreFeatureToDB(POI2EnterHere, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput2Store);
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel2_UpdatePOI(object sender, EventArgs e)
@@ -564,7 +564,7 @@ namespace PCXModules.ModuleView
             if (POI2UpdateHere != null)
                 UpdateFeature(POI2UpdateHere, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput2Store);
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private void SrcPanel2_FilterPOI(object sender, EventArgs e)
@@ -657,7 +657,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if ((e.type == GeneralControls.ChangedDataType.cdt.radiousUnit) && (e.Vector == GeneralControls.ChangedDataType.dim.distance))
+                if ((e.type == GeneralControls.ChangedDataType.cdt.ad) && (e.Vector == GeneralControls.ChangedDataType.dim.disUnit))
                 {
                     vdObject.SourceDistanceL1Unit = SrcLine1LDP.DistanceUnit;
                     UpdateView(true);
@@ -820,7 +820,7 @@ namespace PCXModules.ModuleView
                 UpdateView(true);
             }
             else
-                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.Error);
+                notify("Intersection Line Circle", " ", "No proper input value", NotificationDisplay.severity.error);
         }
 
         private XElement CreateBatchContent(int FilesToCreate = 0)

@@ -135,28 +135,28 @@ namespace PCXModules.ModuleView
                         else
                             strMess = "Batch process done.";
                         UpdateView(true);
-                        notify("Batch", "", strMess, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.notice);
+                        notify("Batch", "", strMess, GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                     }
                     else
                     {
                         if (br.IsBatchFile())
                         {
-                            notify("Batch", br.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.notice);
+                            notify("Batch", br.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
 
                         if (br.IsFeatureFile())
                         {
-                            notify("Batch", br.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.notice);
+                            notify("Batch", br.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
 
-                    notify("Batch", br.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                    notify("Batch", br.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -348,7 +348,7 @@ namespace PCXModules.ModuleView
                 StoreFeatureToDB(PF, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             }
             else
-                notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
         /// <summary>
         /// register as FROM to Specific POI collection store
@@ -364,7 +364,7 @@ namespace PCXModules.ModuleView
                 UpdateFeature(PF, vdObject.SourceDatum, Module.Name, PoiSourceOpt1, UserSettings.User, PoiInput1Store);
             }
             else
-                notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
@@ -448,7 +448,7 @@ namespace PCXModules.ModuleView
                 {
                     if (vdObject.LineDefinitionW2P)
                     {
-                        PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.gon); // convert to enum
+                        PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.deg); // convert to enum
                         PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, thetaUnitOIn, isLoxy);
                     }
@@ -468,7 +468,7 @@ namespace PCXModules.ModuleView
                 {
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
-                        PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.gon); // convert to enum
+                        PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.deg); // convert to enum
                         PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, thetaUnitOIn, isLoxy);
                     }
@@ -538,7 +538,7 @@ namespace PCXModules.ModuleView
                 StoreFeatureToDB(PF, vdObject.SourceDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store); // here PoiSource1Opt is equal to PoiSource 2 Opt to prevent lon/lat in inconvenient DBs                               
             }
             else
-                notify("Intersection Line Parallel", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Intersection Line Parallel", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
         // 
         // register as FROM to Specific Destination POI collection store
@@ -552,7 +552,7 @@ namespace PCXModules.ModuleView
                 UpdateFeature(PF, vdObject.SourceDatum, Module.Name, PoiSourceOpt2, UserSettings.User, PoiInput1Store);
             }
             else
-                notify("Intersection Line Parallel", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+                notify("Intersection Line Parallel", " ", "No proper output value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         //
@@ -597,7 +597,7 @@ namespace PCXModules.ModuleView
             if (e != null)
             {
                 CleanResult();
-                if (e.type == GeneralControls.ChangedDataType.cdt.distance && e.Vector == GeneralControls.ChangedDataType.dim.Unit)
+                if (e.type == GeneralControls.ChangedDataType.cdt.ad && e.Vector == GeneralControls.ChangedDataType.dim.disUnit)
                 {
                     vdObject.SourceDistanceUnit = SrcLDP.DistanceUnit; // <- pass it so no other computation come in play (like a compute)
                     UpdateView(true);
@@ -732,7 +732,7 @@ namespace PCXModules.ModuleView
                 UpdateView(true);
             }
             else
-               notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.warning);
+               notify("Intersection Line Parallel", " ", "No proper input value", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
         }
 
         //
