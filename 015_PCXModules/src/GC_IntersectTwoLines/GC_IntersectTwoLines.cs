@@ -751,7 +751,7 @@ namespace PCXModules.ModuleView
 
             if (pCTransDatumID.Length > 0)
             {
-                TransformationParameters.TransformationParameters tPs = new TransformationParameters.TransformationParameters();
+                global::TransformationParameters.TransformationParameters tPs = new global::TransformationParameters.TransformationParameters();
 
                 string[] unUsed = new string[] { };
                 string CRS = tPs.CRSPCTrans(pCTransDatumID, "longlat", unUsed);
@@ -761,7 +761,7 @@ namespace PCXModules.ModuleView
 
                 if (axFlat.AxisIsOK && axFlat.FlatIsOK)
                 {
-                    PCTransGeodetic.PCTransGeodetic pCGeo = new PCTransGeodetic.PCTransGeodetic();
+                    global::PCTransGeodetic.PCTransGeodetic pCGeo = new global::PCTransGeodetic.PCTransGeodetic();
 
 
                     int lineType1;

@@ -161,7 +161,7 @@ namespace PCXModules.ModuleView
         {
             try
             {
-                PCXFeature.batchResult BR = new PCXFeature.batchResult(batchResult);
+                PCXModules.ModuleView.batchResult BR = new PCXModules.ModuleView.batchResult(batchResult);
 
                 if (!BR.IsError())
                 {
@@ -240,7 +240,7 @@ namespace PCXModules.ModuleView
         /// Is called from BasePCXScreen.
         /// </summary>
         /// <returns>The file format used.</returns>
-        public override DataFormat GetIODataFormat()
+        public override PCXLibrary.DataFormat GetIODataFormat()
         {
             return this.UserSettings.IO_format;
         }
@@ -251,7 +251,7 @@ namespace PCXModules.ModuleView
         /// Is called from BasePCXScreen.
         /// </summary>
         /// <param name="DF">The format to be used.</param>
-        public override void SetIODataFormat(DataFormat DF)
+        public override void SetIODataFormat(PCXLibrary.DataFormat DF)
         {
             this.UserSettings.IO_format = DF;
         }

@@ -134,9 +134,9 @@ namespace PCXModules.ModuleView
             ViewDataObject = vdObject;
         }
 
-        public override DataFormat GetIODataFormat() { return UserSettings.IO_format; }
+        public override PCXLibrary.DataFormat GetIODataFormat() { return UserSettings.IO_format; }
 
-        public override void SetIODataFormat(DataFormat DF) { UserSettings.IO_format = DF; }
+        public override void SetIODataFormat(PCXLibrary.DataFormat DF) { UserSettings.IO_format = DF; }
 
         public override void GetModuleInputSchema(bool template) { InputSchema = CreateFeatureSet(template).ToString(); }
 

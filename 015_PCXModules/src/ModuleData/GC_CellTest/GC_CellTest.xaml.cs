@@ -150,7 +150,7 @@ namespace PCXModules.ModuleView
             return UserSettings.IO_format;
         }
 
-        public override void SetIODataFormat(DataFormat DF)
+        public override void SetIODataFormat(PCXLibrary.DataFormat DF)
         {
             UserSettings.IO_format = DF;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GeneralControls;
 using GeneralUserControls;
+using NotificationCentre = GeneralUserControls.NotificationCentre;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -57,7 +58,7 @@ namespace PCXModules.ModuleView
         public event EventHandler ChangeDatum;
 
         public GC_IntersectTwoCircles(vdGCIntersectCS VD, module moduleInfo, PCXDataLayer.InfraProcessing pdl,
-                           Defaults userPrefs, DatumLibrary CDRepository, POI.KnownDBHandler PoiDBs, GeoCoordinate CBPoint)
+                           Defaults userPrefs, DatumLibrary CDRepository, PCXLibrary.POI.KnownDBHandler PoiDBs, GeoCoordinate CBPoint)
         {
             this.InitializeComponent();
 
@@ -170,12 +171,12 @@ namespace PCXModules.ModuleView
             ViewDataObject = vdObject;
         }
 
-        public override DataFormat GetIODataFormat()
+        public override PCXLibrary.DataFormat GetIODataFormat()
         {
             return UserSettings.IO_format;
         }
 
-        public override void SetIODataFormat(DataFormat DF)
+        public override void SetIODataFormat(PCXLibrary.DataFormat DF)
         {
             UserSettings.IO_format = DF;
         }
