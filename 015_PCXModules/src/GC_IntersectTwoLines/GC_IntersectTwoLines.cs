@@ -9,7 +9,6 @@ namespace PCXModules.ModuleView
     using System.Xml.Linq;
     using System.Windows.Controls.Primitives;
 
-    using PCXModules.DataControls;
     using PCXModules.ModuleData;
 
     using TransformationParameters;
@@ -322,7 +321,7 @@ namespace PCXModules.ModuleView
             DstPanel.SaveToFile += new EventHandler(SetOutputFile);
 
             DstFieldPoint = new Coordinator();
-            DstFieldPoint.TypeOfCoordinate = CoordinateType.point;
+            DstFieldPoint.TypeOfCoordinate = CoordinateType.geo;
             DstFieldPoint.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPoint.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPoint.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -504,7 +503,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, feetLat, loxodrome);
                     }
                     else
@@ -512,7 +511,7 @@ namespace PCXModules.ModuleView
                         PcxFeature.metricUnit feetAz = conv.GetPcxMetric(vdObject.SourceL1AzimuthUnit);
                         PcxFeature.metricUnit feetDistance = conv.GetPcxMetric(vdObject.SourceDistanceL1Unit);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceL1Azimuth, Double.NaN, feetAz,
                                                   vdObject.SourceDistanceL1, feetDistance, loxodrome);
                     }
@@ -527,7 +526,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceLine1P2, feetLat, loxodrome);
                     }
                 }
@@ -540,7 +539,7 @@ namespace PCXModules.ModuleView
                         PcxFeature.metricUnit feetAz = conv.GetPcxMetric(vdObject.SourceL1AzimuthUnit);
                         PcxFeature.metricUnit feetDistance = conv.GetPcxMetric(vdObject.SourceDistanceL1Unit);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine1P1, vdObject.SourceL1Azimuth, Double.NaN, feetAz,
                                                   vdObject.SourceDistanceL1, feetDistance, loxodrome);
                     }
@@ -640,8 +639,8 @@ namespace PCXModules.ModuleView
             PcxFeature feature = null;
             if (IsValidPoint(vdObject.DestinationCoordinate))
             {
-                feature = new PcxFeature(PcxFeature.SpecialType.point);
-                feature.CreatePointFeature(vdObject.DestinationCoordinate, PcxFeature.metricUnit.dms);
+                feature = new PcxFeature(PcxFeature.SpecialType.geo);
+                feature.CreatePointFeature(vdObject.DestinationCoordinate, PcxFeature.metricUnit.deg);
             }
             return feature;
         }
@@ -817,7 +816,7 @@ namespace PCXModules.ModuleView
                         {
                             coo = pCGeo.IntersectLineAz(axFlat.Axis, axFlat.Flattening, vdObject.GetSourceLine2PointsInOneArray(),
                                                             vdObject.SourceL1Azimuth, false, vdObject.SourceDistanceL1,
-                                                            vdObject.SourceDistanceL1Unit.ToString(), vdObject.SourceLine1P1, false, isLoxoL1, isLoxoL2);
+                                                            vdObject.SourceDistanceL1Unit.ToString(), vdObject.SourceLine1P1, false, isLoxoL2, isLoxoL1);
                         }
                     }
 
@@ -873,7 +872,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceLine2P2, feetLat, loxodrome);
                     }
                     else
@@ -881,7 +880,7 @@ namespace PCXModules.ModuleView
                         PcxFeature.metricUnit feetAz = conv.GetPcxMetric(vdObject.SourceL2AzimuthUnit);
                         PcxFeature.metricUnit feetDistance = conv.GetPcxMetric(vdObject.SourceDistanceL2Unit);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceL2Azimuth, Double.NaN, feetAz,
                                                                           vdObject.SourceDistanceL2, feetDistance, loxodrome);
                     }
@@ -895,7 +894,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit feetLat = conv.GetPcxMetric(azimuthUnit.deg);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceLine2P2, feetLat, loxodrome);
                     }
                 }
@@ -908,7 +907,7 @@ namespace PCXModules.ModuleView
                         PcxFeature.metricUnit feetAz = conv.GetPcxMetric(vdObject.SourceL2AzimuthUnit);
                         PcxFeature.metricUnit feetDistance = conv.GetPcxMetric(vdObject.SourceDistanceL2Unit);
 
-                        feature = new PcxFeature(PcxFeature.SpecialType.point);
+                        feature = new PcxFeature(PcxFeature.SpecialType.geo);
                         feature.CreateLineFeature(vdObject.SourceLine2P1, vdObject.SourceL2Azimuth, Double.NaN, feetAz,
                                                                           vdObject.SourceDistanceL2, feetDistance, loxodrome);
                     }
@@ -1022,10 +1021,10 @@ namespace PCXModules.ModuleView
        
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType special = PcxFeature.SpecialType.point;
-            PcxFeature.metricUnit specialFeature = PcxFeature.metricUnit.dms;
+            PcxFeature.SpecialType special = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit specialFeature = PcxFeature.metricUnit.deg;
 
-            PcxFeature crsFeature = new PcxFeature(PcxFeature.FeatureType.Map, PcxFeature.SpecialType.crs);
+            PcxFeature crsFeature = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             bool transformationExist = false;
 

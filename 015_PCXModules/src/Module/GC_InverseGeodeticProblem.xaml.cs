@@ -88,7 +88,7 @@ namespace PCXModules.ModuleView
             this.cdRepository = CDRepository;
             this.KnownPOIDB = PoiDBs;
             this.Module = moduleInfo;
-            this.ActionIs = this.Module.Acronym(PCXLibrary.module.TypeReturn.Action);
+            this.ActionIs = this.Module.Acronym(0);
 
             //initializing the screen will be done afterwards
             this.InitializeScreen(CBPoint);
@@ -341,7 +341,7 @@ namespace PCXModules.ModuleView
             this.PoiPanel.ChangePoi += this.Poi_SelectionChanged;
 
             this.SrcFieldP1 = new PCXUserControls.Coordinator();
-            this.SrcFieldP1.TypeOfCoordinate = PCXLibrary.CoordinateType.LatLon;
+            this.SrcFieldP1.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             this.SrcFieldP1.SetLatHemisphere(this.UserSettings.GetLatHemisphere());
             this.SrcFieldP1.SetLonHemisphere(this.UserSettings.GetLonHemisphere());
             this.SrcFieldP1.SetAccuracy(this.UserSettings.GeoCoord, this.UserSettings.Height);
@@ -367,7 +367,7 @@ namespace PCXModules.ModuleView
             this.PoiPanel2.ChangePoi += this.Poi2_SelectionChanged;
 
             this.SrcFieldP2 = new PCXUserControls.Coordinator();
-            this.SrcFieldP2.TypeOfCoordinate = PCXLibrary.CoordinateType.LatLon;
+            this.SrcFieldP2.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             this.SrcFieldP2.SetLatHemisphere(this.UserSettings.GetLatHemisphere());
             this.SrcFieldP2.SetLonHemisphere(this.UserSettings.GetLonHemisphere());
             this.SrcFieldP2.SetAccuracy(this.UserSettings.GeoCoord, this.UserSettings.Height);
@@ -624,7 +624,7 @@ namespace PCXModules.ModuleView
                 if (template == read)
                 {
                     //simple template
-                    templ = new PcxFeature(PcxFeature.SpecialType.Default);
+                    templ = new PcxFeature(PcxFeature.SpecialType.geo);
                     templ.CreateLineFeature(this.vdObject.SourcePointP1, this.vdObject.SourcePointP2, ConvertUnit, loxodrome);
                 }
             }
@@ -632,7 +632,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(this.vdObject.SourcePointP1) && IsValidPoint(this.vdObject.SourcePointP2))
                 {
-                    templ = new PcxFeature(PcxFeature.SpecialType.Default);
+                    templ = new PcxFeature(PcxFeature.SpecialType.geo);
                     templ.CreateLineFeature(this.vdObject.SourcePointP1, this.vdObject.SourcePointP2, ConvertUnit, loxodrome);
                 }
             }
@@ -817,10 +817,10 @@ namespace PCXModules.ModuleView
         private XElement CreateBatchContent(int FilesToCreate = 0)
         {
             //----------------------target
-            PcxFeature.SpecialType specType = PcxFeature.SpecialType.Default;
-            PcxFeature.metricUnit specUnit = PcxFeature.metricUnit.Meter;
+            PcxFeature.SpecialType specType = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit specUnit = PcxFeature.metricUnit.m;
 
-            PcxFeature targ = new PcxFeature(PcxFeature.FeatureType.mixedFeature, PcxFeature.SpecialType.OverhedLine);
+            PcxFeature targ = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
             bool validCRS = false;
             string RegisteredCRSID = this.cdRepository.CheckDatumID(this.vdObject.SourceDatum);

@@ -161,7 +161,7 @@ namespace PCXModules.ModuleView
             }
             catch (Exception ex)
             {
-                notify("Batch", ex.Message, "Batch result", NotificationCentre.NotificationDisplay.severity.error);
+                notify("Batch", ex.Message, "Batch result", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
             }
         }
 
@@ -242,7 +242,7 @@ namespace PCXModules.ModuleView
             PoiPanel1.ChangePoi += Poi_SelectionChanged;
 
             Circle1CentreCoordinate = new Coordinator();
-            Circle1CentreCoordinate.TypeOfCoordinate = CoordinateType.Projection;
+            Circle1CentreCoordinate.TypeOfCoordinate = CoordinateType.geo;
             Circle1CentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             Circle1CentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             Circle1CentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -282,7 +282,7 @@ namespace PCXModules.ModuleView
             PoiPanel2.ChangePoi += Poi2_SelectionChanged;
 
             Circle2CentreCoordinate = new Coordinator();
-            Circle2CentreCoordinate.TypeOfCoordinate = CoordinateType.Projection;
+            Circle2CentreCoordinate.TypeOfCoordinate = CoordinateType.geo;
             Circle2CentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             Circle2CentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             Circle2CentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -317,7 +317,7 @@ namespace PCXModules.ModuleView
             DstPanel.SaveToFile += SetOutputFile;
 
             DstFieldPointP1 = new Coordinator();
-            DstFieldPointP1.TypeOfCoordinate = CoordinateType.Projection;
+            DstFieldPointP1.TypeOfCoordinate = CoordinateType.geo;
             DstFieldPointP1.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPointP1.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPointP1.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -326,7 +326,7 @@ namespace PCXModules.ModuleView
             DstFieldPointP1.DatumFieldReadonly = true;
 
             DstFieldPointP2 = new Coordinator();
-            DstFieldPointP2.TypeOfCoordinate = CoordinateType.Projection;
+            DstFieldPointP2.TypeOfCoordinate = CoordinateType.geo;
             DstFieldPointP2.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPointP2.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldPointP2.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -474,7 +474,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == sw)
                 {
-                    Feature1 = new PcxFeature(PcxFeature.SpecialType.none);
+                    Feature1 = new PcxFeature(PcxFeature.SpecialType.geo);
                     Feature1.CreateCircle(vdObject.Circle1CentrePoint, HAMetric, vdObject.Circle1Radius, CicAMetric, isLoxodrome);
                 }
             }
@@ -482,7 +482,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.Circle1CentrePoint) && !Double.IsNaN(vdObject.Circle1Radius))
                 {
-                    Feature1 = new PcxFeature(PcxFeature.SpecialType.none);
+                    Feature1 = new PcxFeature(PcxFeature.SpecialType.geo);
                     Feature1.CreateCircle(vdObject.Circle1CentrePoint, HAMetric, vdObject.Circle1Radius, CicAMetric, isLoxodrome);
                 }
             }
@@ -570,7 +570,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == sw)
                 {
-                    Feature1 = new PcxFeature(PcxFeature.SpecialType.none);
+                    Feature1 = new PcxFeature(PcxFeature.SpecialType.geo);
                     Feature1.CreateCircle(vdObject.Circle2CentrePoint, HAMetric, vdObject.Circle2Radius, CicAMetric, isLoxodrome);
                 }
             }
@@ -578,7 +578,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.Circle2CentrePoint) && !Double.IsNaN(vdObject.Circle2Radius))
                 {
-                    Feature1 = new PcxFeature(PcxFeature.SpecialType.none);
+                    Feature1 = new PcxFeature(PcxFeature.SpecialType.geo);
                     Feature1.CreateCircle(vdObject.Circle2CentrePoint, HAMetric, vdObject.Circle2Radius, CicAMetric, isLoxodrome);
                 }
             }
@@ -798,9 +798,9 @@ namespace PCXModules.ModuleView
 
         XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType theSpecial = PcxFeature.SpecialType.none;
-            PcxFeature.metricUnit theMetric = PcxFeature.metricUnit.meter;
-            PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.CoordinateReferenceSystem, PcxFeature.SpecialType.Parameter);
+            PcxFeature.SpecialType theSpecial = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit theMetric = PcxFeature.metricUnit.deg;
+            PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool sw = false;
 
             string datumID = cdRepository.CheckDatumID(vdObject.SourceDatum);

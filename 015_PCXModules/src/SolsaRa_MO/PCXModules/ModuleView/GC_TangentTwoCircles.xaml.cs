@@ -305,7 +305,7 @@ namespace PCXModules.ModuleView
 
             // Coordinator & Height
             Circle1CentreCoordinate = new Coordinator();
-            Circle1CentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            Circle1CentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             Circle1CentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             Circle1CentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             Circle1CentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -356,7 +356,7 @@ namespace PCXModules.ModuleView
 
             // Coordinator & Height
             Circle2CentreCoordinate = new Coordinator();
-            Circle2CentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            Circle2CentreCoordinate.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             Circle2CentreCoordinate.SetLatHemisphere(UserSettings.GetLatHemisphere());
             Circle2CentreCoordinate.SetLonHemisphere(UserSettings.GetLonHemisphere());
             Circle2CentreCoordinate.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -397,7 +397,7 @@ namespace PCXModules.ModuleView
 
             // Coordinator & Height
             DstFieldL1P1 = new Coordinator();
-            DstFieldL1P1.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            DstFieldL1P1.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldL1P1.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldL1P1.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldL1P1.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -406,7 +406,7 @@ namespace PCXModules.ModuleView
             DstFieldL1P1.DatumFieldReadonly = true;
 
             DstFieldL1P2 = new Coordinator();
-            DstFieldL1P2.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            DstFieldL1P2.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldL1P2.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldL1P2.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldL1P2.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -423,7 +423,7 @@ namespace PCXModules.ModuleView
             AZInfoDstFieldLine1.EnableDistance(true, true);
 
             DstFieldL2P1 = new Coordinator();
-            DstFieldL2P1.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            DstFieldL2P1.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldL2P1.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldL2P1.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldL2P1.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -432,7 +432,7 @@ namespace PCXModules.ModuleView
             DstFieldL2P1.DatumFieldReadonly = true;
 
             DstFieldL2P2 = new Coordinator();
-            DstFieldL2P2.TypeOfCoordinate = PCXLibrary.CoordinateType.GEO;
+            DstFieldL2P2.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
             DstFieldL2P2.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldL2P2.SetLonHemisphere(UserSettings.GetLonHemisphere());
             DstFieldL2P2.SetAccuracy(UserSettings.GeoCoord, UserSettings.Height);
@@ -681,7 +681,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == templateIs)
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.None);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.Circle1CentrePoint, circleMetricType, vdObject.Circle1Radius, circleMetricUnit, mOrLox);
                 }
             }
@@ -689,7 +689,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.Circle1CentrePoint) && !Double.IsNaN(vdObject.Circle1Radius))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.None);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.Circle1CentrePoint, circleMetricType, vdObject.Circle1Radius, circleMetricUnit, mOrLox);
                 }
             }
@@ -775,7 +775,7 @@ namespace PCXModules.ModuleView
             {
                 if (template == templateIs)
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.None);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.Circle2CentrePoint, circleMetricType, vdObject.Circle2Radius, circleMetricUnit, mOrLox);
                 }
             }
@@ -783,7 +783,7 @@ namespace PCXModules.ModuleView
             {
                 if (IsValidPoint(vdObject.Circle2CentrePoint) && !Double.IsNaN(vdObject.Circle2Radius))
                 {
-                    feature = new PcxFeature(PcxFeature.SpecialType.None);
+                    feature = new PcxFeature(PcxFeature.SpecialType.geo);
                     feature.CreateCircle(vdObject.Circle2CentrePoint, circleMetricType, vdObject.Circle2Radius, circleMetricUnit, mOrLox);
                 }
             }
@@ -806,7 +806,7 @@ namespace PCXModules.ModuleView
             if ((feature1 != null) && (feature2 != null))
             {
                 bool mOrLox = vdObject.TangentLineType.CompareTo("Loxodrome") != 0 ? false : true;
-                PcxFeature linedef = new PcxFeature(PcxFeature.SpecialType.Linedef);
+                PcxFeature linedef = new PcxFeature(PcxFeature.SpecialType.definition);
                 linedef.CreateLineDefinition(mOrLox);
                 schema.Add(feature1.Feature());
                 schema.Add(feature2.Feature());
@@ -1006,11 +1006,11 @@ namespace PCXModules.ModuleView
 
         private System.Xml.Linq.XElement CreateBatchContent(int FilesToCreate = 0)
         {
-            PcxFeature.SpecialType SpecialIs = PcxFeature.SpecialType.None;
-            PcxFeature.metricUnit UnitIs = PcxFeature.metricUnit.M;
+            PcxFeature.SpecialType SpecialIs = PcxFeature.SpecialType.geo;
+            PcxFeature.metricUnit UnitIs = PcxFeature.metricUnit.deg;
 
             // we need a CRS block for any input
-            PcxFeature Reference = new PcxFeature(PcxFeature.FeatureType.Trx, PcxFeature.SpecialType.TrxCode);
+            PcxFeature Reference = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             bool isCRSSet = false;
             string ISO_DatumID = cdRepository.CheckDatumID(vdObject.SourceDatum);
             XElement OriginalFeature = CreateFeatureSet(IsInputWithFile()); // otherwise StartCompute with template-values when no input point

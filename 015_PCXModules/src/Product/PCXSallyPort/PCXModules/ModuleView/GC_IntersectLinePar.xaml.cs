@@ -16,7 +16,6 @@ using PCXDataLayer;
 
 using PCXUserControls;
 
-using pcxBase = PCXModules.ModuleData.PCTransBase;
 using PCXModules.ModuleData;
 
 using myGeodTrans = PCTransGeodetic.PCTransGeodetic;
@@ -271,7 +270,7 @@ namespace PCXModules.ModuleView
             // BP2 --
 
             SrcParallel = new PCXUserControls.Coordinator();
-            SrcParallel.TypeOfCoordinate = PCXLibrary.CoordinateType.Projected;
+            SrcParallel.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
 
             SrcParallel.SetLatHemisphere(UserSettings.GetLatHemisphere());
             SrcParallel.SetLonHemisphere(UserSettings.GetLonHemisphere());
@@ -301,7 +300,7 @@ namespace PCXModules.ModuleView
 
 
             DstFieldPoint = new Coordinator(); 
-            DstFieldPoint.TypeOfCoordinate = PCXLibrary.CoordinateType.Projected;
+            DstFieldPoint.TypeOfCoordinate = PCXLibrary.CoordinateType.geo;
 
             DstFieldPoint.SetLatHemisphere(UserSettings.GetLatHemisphere());
             DstFieldPoint.SetLonHemisphere(UserSettings.GetLonHemisphere());
@@ -450,14 +449,14 @@ namespace PCXModules.ModuleView
                     if (vdObject.LineDefinitionW2P)
                     {
                         PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.deg); // convert to enum
-                        PF = new PcxFeature(PcxFeature.SpecialType.none);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, thetaUnitOIn, isLoxy);
                     }
                     else
                     {
                         PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(vdObject.SourceAzimuthUnit); // convert to enum
                         PcxFeature.metricUnit distanceUnitIn = CH.GetPcxMetric(vdObject.SourceDistanceUnit); // convert to enum
-                        PF = new PcxFeature(PcxFeature.SpecialType.none);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceAzimuth, double.NaN,
                                 thetaUnitOIn, vdObject.SourceDistance, distanceUnitIn, isLoxy);
                     }
@@ -470,7 +469,7 @@ namespace PCXModules.ModuleView
                     if (IsValidPoint(vdObject.SourceLineP1) && IsValidPoint(vdObject.SourceLineP2))
                     {
                         PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(azimuthUnit.deg); // convert to enum
-                        PF = new PcxFeature(PcxFeature.SpecialType.none);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceLineP2, thetaUnitOIn, isLoxy);
                     }
                 }
@@ -480,7 +479,7 @@ namespace PCXModules.ModuleView
                     {
                         PcxFeature.metricUnit thetaUnitOIn = CH.GetPcxMetric(vdObject.SourceAzimuthUnit); // convert to enum
                         PcxFeature.metricUnit distanceUnitIn = CH.GetPcxMetric(vdObject.SourceDistanceUnit); // convert to enum
-                        PF = new PcxFeature(PcxFeature.SpecialType.none);
+                        PF = new PcxFeature(PcxFeature.SpecialType.geo);
                         PF.CreateLineFeature(vdObject.SourceLineP1, vdObject.SourceAzimuth, double.NaN,
                                 thetaUnitOIn, vdObject.SourceDistance, distanceUnitIn, isLoxy);
                     }
@@ -515,13 +514,13 @@ namespace PCXModules.ModuleView
             {
                 if (template == templ)
                 {
-                    PF = new PcxFeature(PcxFeature.SpecialType.none);
+                    PF = new PcxFeature(PcxFeature.SpecialType.geo);
                     PF.CreatePointFeature(vdObject.Parallel, new PcxFeature.metricUnit()); // no geodetic check, pass metres on 
                 }                
             }
             else if (IsValidPoint(vdObject.Parallel))
             {
-                PF = new PcxFeature(PcxFeature.SpecialType.none);
+                PF = new PcxFeature(PcxFeature.SpecialType.geo);
                 PF.CreatePointFeature(vdObject.Parallel, new PcxFeature.metricUnit()); // no geodetic check, pass metres on 
             }
             return PF;
@@ -564,8 +563,8 @@ namespace PCXModules.ModuleView
             PcxFeature PF = null;
             if (IsValidPoint(vdObject.DestinationCoordinate))
             {
-                PF = new PcxFeature(PcxFeature.SpecialType.none);
-                PF.CreatePointFeature(vdObject.DestinationCoordinate);
+                PF = new PcxFeature(PcxFeature.SpecialType.geo);
+                PF.CreatePointFeature(vdObject.DestinationCoordinate, PcxFeature.metricUnit.deg);
             }
             return PF;
         }
@@ -741,10 +740,10 @@ namespace PCXModules.ModuleView
         //
         private XElement CreateBatchContent(int FilesToCreate=0) // without file containing Id
         {
-            PcxFeature.SpecialType specialInOut = PcxFeature.SpecialType.none;
+            PcxFeature.SpecialType specialInOut = PcxFeature.SpecialType.geo;
             PcxFeature.metricUnit thetaUnitOOut = new PcxFeature.metricUnit();
 
-            PcxFeature theTransferOperation = new PcxFeature(PcxFeature.FeatureType.Line, PcxFeature.SpecialType.PlaneCoordinate);
+            PcxFeature theTransferOperation = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
 
 
             bool hasMore = false;
