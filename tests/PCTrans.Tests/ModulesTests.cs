@@ -172,6 +172,25 @@ namespace PCTrans.Tests
             Assert.Equal(5867475.193, double.Parse(written[2], CultureInfo.InvariantCulture), 2);
         }
 
+        /// <summary>
+        /// Gauss-Krüger screen with the zone in the Rechtswert: Synchronize puts the zone before the easting, and the point the screen
+        /// stores (XYZpointWOzone) has it taken off again, also for two-digit zones (0..119 on the zone panel).
+        /// </summary>
+        [Theory]
+        [InlineData(2, 2599574.534)]
+        [InlineData(12, 12599574.534)]
+        public void GaussKruegerZoneInRechtswert(int zone, double rechtswert)
+        {
+            vdGKprojection vd = new vdGKprojection(false);
+            vd.zoneCMInfo = new ZoneCMDO { ZoneNumber = zone, CentralMeridian = 3.0 * zone, ZoneInRechtswert = true, FalseEasting = 500000.0, ScaleFactor = 1.0 };
+            vd.SourceXYZPoint = new[] { 599574.534, 5930873.54, 0.0 };
+
+            vd.Synchronize();
+
+            Assert.Equal(rechtswert, vd.SourceXYZPoint[0], 6);
+            Assert.Equal(599574.534, vd.XYZpointWOzone(false)[0], 6);
+        }
+
         /// <summary>The chart screen's paper units (the display unit chosen in the settings): metres to display and back, and a distance.</summary>
         [Theory]
         [InlineData("m.xxxx", 1.0)]

@@ -311,7 +311,7 @@ namespace PCXModules.ModuleData {
 			}
 
 			if (str[0].Length > 6) {
-				recht = System.Convert.ToDouble(str[0].Substring(1)+"."+dec,  System.Globalization.CultureInfo.InvariantCulture);
+				recht = System.Convert.ToDouble(str[0].Substring(str[0].Length - 6)+"."+dec,  System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return recht;
