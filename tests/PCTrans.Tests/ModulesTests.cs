@@ -16,7 +16,8 @@ namespace PCTrans.Tests
 {
     /// <summary>
     /// 015 beneath the screens: the view-data (vd*) classes feeding a screen's batch and taking its result back,
-    /// and batchResult reading each shape BatchProcessControl returns (a computed feature, created files, an error).
+    /// batchResult reading each shape BatchProcessControl returns (a computed feature, a file batch, created files, an error),
+    /// and the screens' own rules in their helpers (Gauss-Krüger Rechtswert, chart display units).
     /// </summary>
     public class ModulesTests : IDisposable
     {
