@@ -16,7 +16,8 @@ namespace PCTrans.Tests
 {
     /// <summary>
     /// 015 beneath the screens: the view-data (vd*) classes feeding a screen's batch and taking its result back,
-    /// and batchResult reading each shape BatchProcessControl returns (a computed feature, created files, an error).
+    /// batchResult reading each shape BatchProcessControl returns (a computed feature, a file batch, created files, an error),
+    /// and the screens' own rules in their helpers (Gauss-Krüger Rechtswert, chart display units).
     /// </summary>
     public class ModulesTests : IDisposable
     {
@@ -170,6 +171,25 @@ namespace PCTrans.Tests
             string[] written = File.ReadAllText(output).Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal(585998.526, double.Parse(written[1], CultureInfo.InvariantCulture), 2);
             Assert.Equal(5867475.193, double.Parse(written[2], CultureInfo.InvariantCulture), 2);
+        }
+
+        /// <summary>
+        /// Gauss-Krüger screen with the zone in the Rechtswert: Synchronize puts the zone before the easting, and the point the screen
+        /// stores (XYZpointWOzone) has it taken off again, also for two-digit zones (0..119 on the zone panel).
+        /// </summary>
+        [Theory]
+        [InlineData(2, 2599574.534)]
+        [InlineData(12, 12599574.534)]
+        public void GaussKruegerZoneInRechtswert(int zone, double rechtswert)
+        {
+            vdGKprojection vd = new vdGKprojection(false);
+            vd.zoneCMInfo = new ZoneCMDO { ZoneNumber = zone, CentralMeridian = 3.0 * zone, ZoneInRechtswert = true, FalseEasting = 500000.0, ScaleFactor = 1.0 };
+            vd.SourceXYZPoint = new[] { 599574.534, 5930873.54, 0.0 };
+
+            vd.Synchronize();
+
+            Assert.Equal(rechtswert, vd.SourceXYZPoint[0], 6);
+            Assert.Equal(599574.534, vd.XYZpointWOzone(false)[0], 6);
         }
 
         /// <summary>The chart screen's paper units (the display unit chosen in the settings): metres to display and back, and a distance.</summary>
