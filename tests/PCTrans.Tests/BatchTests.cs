@@ -189,6 +189,8 @@ namespace PCTrans.Tests
         [InlineData("# nr lat lon h\r\n1 52.1 5.2 43.125\r\n2 52.2 5.3 1.5\r\n3 52.3 5.4 -2.25", "match", "3", "3", "")]
         // LF-only lines keep their last character (the non-matching line is reported whole)
         [InlineData("1 52.1 5.2 43.125\n2 52.1 abc 4.5\n", "mismatch", "2", "1", "2 52.1 abc 4.5\n")]
+        // whole degrees match through the fallback without decimals
+        [InlineData("1 52 5 43.125\r\n2 52.2 5.3 1.5", "match", "2", "2", "")]
         public void CheckOfAFlatFileCountsTheLinesThatMatch(string content, string status, string read, string matched, string notMatched)
         {
             XElement dc = Check("in.txt", content, RegexGeo, FeatureXML.DataCheck.DataFormat.flatfile);

@@ -33,7 +33,7 @@ namespace FeatureXML
 
                 var regxTemp = regexString.Replace(patern, replace);
                 theMatch = Regex.Match(theLine, regxTemp);
-                matched = ((theMatch.Groups.Count == nrMatchGroups) ? true : false); //exact, same as input
+                matched = ((theMatch.Groups.Count == nrMatchGroups + 1) ? true : false); //exact, same as input
             }
         }
     }
