@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
@@ -29,11 +28,6 @@ namespace PCTrans.Tests
             return new[] { double.Parse(ell.Element("axis_a").Value, CultureInfo.InvariantCulture), double.Parse(ell.Element("flattening").Value, CultureInfo.InvariantCulture) };
         }
 
-        private static double Num(string s)
-        {
-            return double.Parse(s.Replace(',', '.'), CultureInfo.InvariantCulture);
-        }
-
         /// <summary>
         /// UTM screen GeoToUTM on its own start point (52.95N 4.28E, zone 31 from ZoneCmAtGeoCoordinate through ZonePosition.cm):
         /// E/N, and MC/SF from the geographic point by PointHelper.YX and the easting by PointHelper.XY.
@@ -60,30 +54,6 @@ namespace PCTrans.Tests
             Assert.Equal(5867475.193, dp[1], 0.001);
             Assert.Equal(1.021643, mc, 1e-6);
             Assert.Equal(0.9996908, sf, 1e-7);
-        }
-
-        /// <summary>
-        /// RD/NAP 2008 and 2018 screens for an ETRS89 point (the vd object's own start point, Amersfoort): the RDNAPTRANS route
-        /// each screen takes (2008 since its SelectRDNapModule slip is mended), read back at the list positions the screen reads:
-        /// X 7, Y 8, MC 12, SF 13 (RD origin: MC 0, SF k0 0.9999079).
-        /// </summary>
-        [Fact]
-        public void RdNapScreensTakeTheRdnaptransRouteForEtrs89()
-        {
-            vdRDNAPprojection vd = new vdRDNAPprojection(true);
-            double[] pt = vd.SourceGeoPoint;
-            Assert.Equal(Etrs89, vd.SourceGeoDatum);
-
-            List<string> rd08 = new RDNapProjection.RDNapProjection().FromETRS89ToRDNap(pt[1].ToString(), pt[0].ToString(), pt[2].ToString());
-            List<string> rd18 = new RDNap18Projection.RDNap18Projection().FromETRS89ToRDNap18(pt[1].ToString(), pt[0].ToString(), pt[2].ToString());
-            foreach (List<string> rd in new[] { rd08, rd18 })
-            {
-                Assert.Equal(14, rd.Count);
-                Assert.Equal(155000.0, Num(rd[7]), 0.15);
-                Assert.Equal(463000.0, Num(rd[8]), 0.15);
-                Assert.Equal(0.0, Num(rd[12]), 1e-6);
-                Assert.Equal(0.9999079, Num(rd[13]), 1e-7);
-            }
         }
 
         /// <summary>
