@@ -370,12 +370,15 @@ namespace PCTrans.Tests
                 new[] { "X 196105.283 0.001", "Y 557057.739 0.001" } };
             yield return new object[] { 502, Batch(502, Step(Feature("P", PointOf("rdnap", "<X>155000</X><Y>463000</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>")), CrsOf(Rd08, "rdnap", RdParams), Utm(Etrs, 3)), "utm", "m", "RD to (U)TM"),
                 new[] { "eas 663303.928 0.001", "nor 5780984.300 0.001" } };
-            // N and H of the EGM96 stand-in (C22/S22 only: N = 2.9548 m at 52N 22.5E); H = h - N whatever the datum does to h
-            yield return new object[] { 701, Batch(701, Step(Feature("P", Pt(52.0, 22.5, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Geoid to astronomy"),
-                new[] { "H 97.0452 0.001" } };
-            // back: the 701 result on ETRS89 for 52N 22.5E, 100 m (deflection 0.2866" / 2.1984") to the geodetic point, then to ED50 (PROJ: 52.000632044 22.500833515, h 73.5883)
-            yield return new object[] { 702, Batch(702, Step(Feature("P", Pt(52.000079618039, 22.500991881607, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Astronomy to geoid"),
-                new[] { "lat 52.000632044016 1e-8", "lon 22.500833514541 1e-8", "N -23.4569 0.002", "H 97.0452 0.002" } };
+            // RD/NAP 2018 outside the NAP grid (Paris): no NAP, and the EGM96 geoid stands in for the height of the datum step ("pog")
+            yield return new object[] { 230, Batch(230, Step(Feature("P", Pt(48.85, 2.35, 100.0)), CrsOf(Etrs, "longlat"), CrsOf("RDNAP18V1;RDNAP 2018V1;Netherlands", "sterea", RdParams)), "rdnap", "m", "ETRS89 to RDNAP2018"),
+                new[] { "NAPHeight NaN 0", "remark pog 0" } };
+            // N and H of the shipped EGM96 stand-in (degree 4, summed by hand: N = 57.1757 m at the ED50 point of 52.37N 4.89E); H = h - N whatever the datum does to h
+            yield return new object[] { 701, Batch(701, Step(Feature("P", Pt(52.37, 4.89, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Geoid to astronomy"),
+                new[] { "H 42.8243 0.001" } };
+            // back: the 701 result on ETRS89 for 52.37N 4.89E, 100 m (deflection 1.6218" / 1.2743") to the geodetic point, then to ED50 (Helmert by hand: 52.370782233 4.891324667, h 60.0913)
+            yield return new object[] { 702, Batch(702, Step(Feature("P", Pt(52.370450497656, 4.890579737467, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Astronomy to geoid"),
+                new[] { "lat 52.370782232643 1e-8", "lon 4.891324666966 1e-8", "N 17.2671 0.002", "H 42.8243 0.002" } };
             // LAT2018 stand-in grid node (4E, 52.5N)
             yield return new object[] { 703, Batch(703, Step(Feature("P", Pt(52.5, 4.0, 0)), CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "na", "m", "Tidal reduction levels"),
                 new[] { "LAT18G -1.2 1e-9", "LAT18E 40.8114 1e-9", "LAT18S 42.0114 1e-9" } };
@@ -388,13 +391,16 @@ namespace PCTrans.Tests
                 new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
             yield return new object[] { 7042, Batch(7042, Step(Feature("P", PointOf("rdnap", "<X>128410.0925</X><Y>445806.5256</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>"), date), CrsOf(Rd08, "rdnap", RdParams), CrsOf(Wgs, "longlat")), "rdnap", "m", "Magnetic variation"),
                 new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
+            // on today's date, with which the screen opens (vdMagneticVariation), the shipped WMM2025 stand-in is the model (until 2030)
+            string today = date.Replace("2022-01-01", DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+            yield return new object[] { 7040, Batch(7040, Step(Feature("P", Pt(52.0, 5.0, 0), today), CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation"),
+                new[] { "definition WMM2025 0" } };
         }
 
         [Theory]
         [MemberData(nameof(TransformationJobs))]
         public void TransformationJobGivesTheKnownValues(int trxCode, string batch, string[] expected)
         {
-            GridServiceTests.WriteEgm96();
             XElement output = XElement.Parse(Run(batch)).Element("output");
 
             string[] names = expected.Select(e => e.Split(' ')[0]).Distinct().ToArray();

@@ -1,7 +1,4 @@
 using System;
-using System.Globalization;
-using System.IO;
-using System.Text;
 using GridService;
 using Xunit;
 
@@ -146,12 +143,12 @@ namespace PCTrans.Tests
         [Fact]
         public void EGM96UndulationAndItsFourNeighbours()
         {
-            WriteEgm96();
-            // only C22/S22 of EGM96 left in the disturbing potential: N = GM/(g r) (a/r)^2 P22 (C22 cos2l + S22 sin2l) - 0.53
-            double[] n = gs.GetEGM96Coef(new[] { 22.5, 52.0, 0 });
-            Assert.Equal(new[] { 2.9548, 2.9549, 2.9547, 2.9554, 2.9542 }, Round(n, 4));
+            // the shipped stand-in (EGM96 to degree 4, less the normal field's even zonals to degree 10), summed by hand:
+            // N = GM/(g r) sum (a/r)^n Pnm (dCnm cos ml + Snm sin ml) - 0.53
+            double[] n = gs.GetEGM96Coef(new[] { 4.89, 52.37, 0 });
+            Assert.Equal(new[] { 57.1768, 57.1775, 57.1760, 57.1771, 57.1764 }, Round(n, 4));
             Assert.True(gs.LoadGrid("EGM96"));
-            Assert.Equal(29.6517, gs.GetEGM96GL(new double[] { 0, 0, 0 })[0], 4);
+            Assert.Equal(10.0196, gs.GetEGM96GL(new double[] { 0, 0, 0 })[0], 4);
         }
 
         [Fact]
@@ -169,44 +166,6 @@ namespace PCTrans.Tests
         private static double[] Round(double[] values, int digits)
         {
             return Array.ConvertAll(values, v => Math.Round(v, digits));
-        }
-
-        private static readonly object egmLock = new object();
-        private static bool egmWritten;
-
-        /// <summary>
-        /// EGM96 needs all 65341 coefficients (too large to ship): write a file in the same place and format whose
-        /// even zonals cancel the normal field that EGMmatrix adds, with EGM96's C22 and S22 as the only anomaly.
-        /// </summary>
-        internal static void WriteEgm96()
-        {
-            lock (egmLock)
-            {
-                if (egmWritten)
-                    return;
-                string path = Path.Combine(AppContext.BaseDirectory, "Grids", "EGM96.xml");
-                double[] zonals = { 1.08262982131E-3, -2.37091120053E-6, 6.08346498882E-9, -1.42681087920E-11, 1.21439275882E-14 };
-                int[] zonalIndex = { 4, 11, 22, 37, 56 };
-                double[] divisor = { Math.Sqrt(5), 3, Math.Sqrt(13), Math.Sqrt(17), Math.Sqrt(21) };
-                StringBuilder sb = new StringBuilder("<matrix><info><metric><nrpoints>65341</nrpoints></metric></info><vois>\n");
-                for (int index = 1; index <= 65341; index++)
-                {
-                    string c = "<C/>", s = "<S/>";
-                    int z = Array.IndexOf(zonalIndex, index);
-                    if (z >= 0)
-                        c = "<C>" + (-zonals[z] / divisor[z]).ToString("R", CultureInfo.InvariantCulture) + "</C>";
-                    if (index == 6)
-                    {
-                        c = "<C>2.43914352398E-06</C>";
-                        s = "<S>-1.40016683654E-06</S>";
-                    }
-                    sb.Append("<voi><index>").Append(index).Append("</index><coefficient><T1/><T2/></coefficient><potential>")
-                      .Append(c).Append(s).Append("<EC/><ES/></potential></voi>\n");
-                }
-                sb.Append("</vois></matrix>");
-                File.WriteAllText(path, sb.ToString());
-                egmWritten = true;
-            }
         }
     }
 }
