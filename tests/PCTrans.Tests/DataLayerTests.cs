@@ -114,7 +114,7 @@ namespace PCTrans.Tests
             InfraProcessing store = NewStore();
             XElement datums = store.CollectRepository("pctrans");
             Assert.Equal("datums", datums.Name.LocalName);
-            Assert.Equal(16, datums.Elements().Count());
+            Assert.Equal(22, datums.Elements().Count());
             Assert.Contains(datums.Elements(), d => d.Element("name").Value == "WGS84");
 
             XElement projections = store.CollectRepository("Proj4");

@@ -52,7 +52,7 @@ namespace PCTrans.Tests
         public void RepositoryListsEveryRealizationAndTheProj4AndEurefFiles()
         {
             string[] datums = _tp.PCTransDatumParameters();
-            Assert.Equal(16, datums.Length);
+            Assert.Equal(22, datums.Length);
             Assert.Contains(datums, d => d.Contains("<acronym>St. Maarten</acronym>") && d.Contains("Antilles Windwards"));
 
             XElement rd = _tp.Proj4TransformParameters().Select(XElement.Parse).Single(p => p.Element("Proj4EpsgCode").Value == "28992");

@@ -192,6 +192,69 @@ namespace PCTrans.Tests
             Assert.Equal(599574.534, vd.XYZpointWOzone(false)[0], 6);
         }
 
+        /// <summary>
+        /// The datums as ModulePanel hands them to the Gauss-Krüger and Lambert screens for a new user (ReposView "All": every
+        /// datum of the shipped repository as it is) beside one section of the datum sections a new data store gets (011).
+        /// </summary>
+        private DatumLibrary ScreenDatums(string section)
+        {
+            PCXDataLayer.InfraProcessing pdl = new PCXDataLayer.InfraProcessing(dir, 20210630);
+            pdl.Initialize("admin", "adminpw", dir, 20210630);
+            DatumsRepository all = new DatumsRepository(pdl.CollectRepository("pctrans"), "pctrans");
+            return new DatumLibrary(new Repository(all), new Repository(all, new Administration(pdl, null, 20210630).PCXSettings.DatumSectionList, section));
+        }
+
+        /// <summary>
+        /// Gauss-Krüger screen (ModulePanel.DoGKProjection, the "Germany" section), GeoToGK to BeTA2007 (305) as
+        /// VV_GKprojection.CreateBatchContent builds it: to ETRS89, the BeTA2007 grid, RAU-7-01 (DHDN) to zone 3. The point is the
+        /// BeTA stand-in's node 52N 9E on DHDN (as BatchTests' 306), on the central meridian: 3500000, 5762750.674 (Bessel).
+        /// </summary>
+        [Fact]
+        public void GaussKruegerScreenWithBeta2007FromTheGermanySection()
+        {
+            DatumLibrary datums = ScreenDatums("Germany");
+            Assert.Equal(new[] { "BeTA2007", "DHDN 1995", "DHDN 2001", "KS42" }, datums.getUserRepos().DatumDisplayNames());
+            vdGKprojection vd = new vdGKprojection(true);
+            vd.SourceGeoPoint = new[] { 9.000313888889, 52.000030555556, 0.0 };
+            vd.DestinationXYZDatum = "BeTA2007";
+            vd.zoneCMInfo = new ZoneCMDO { ZoneNumber = 3, CentralMeridian = 9.0, ZoneInRechtswert = true, FalseEasting = 500000.0, ScaleFactor = 1.0 };
+
+            string to = datums.CheckDatumID(vd.DestinationXYZDatum);
+            Func<string, string, string> crs = (type, datum) =>
+            {
+                PcxFeature f = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+                f.CreateCoordinateReferenceSystem(type, datums.GetDatumString(datum), "PCTrans");
+                if (type == "tmerc")
+                    f.AddProj4ParamsToCRS(vd.GKProjectionParamsForCRS());
+                return new XElement("PCXFeature", f.Feature()).ToString();
+            };
+            PcxFeature point = new PcxFeature(PcxFeature.SpecialType.geo);
+            point.CreatePointFeature(vd.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
+            string steps = BatchTests.Step(BatchTests.Feature("FTX_1", point.Feature().ToString()), crs("longlat", datums.CheckDatumID(vd.SourceGeoDatum)), crs("longlat", "ETRS89;ETRS89;Europe"), "Module")
+                           + BatchTests.Step(null, crs("longlat", "RAU-7-01;DHDN;Germany (FRG)"), crs("tmerc", to));
+
+            batchResult result = new batchResult(Run(BatchTests.Batch(305, steps, "gktm", "m", "Module", "<ZoneInRechts>3</ZoneInRechts>")));
+
+            Assert.Equal("RAU-7-01;DHDN;Germany (FRG)", to);
+            Assert.False(result.IsError(), result.BatchError());
+            XElement feature = result.featureSet().Single().Elements("feature").First();
+            double[] gk = new Point(result.pointA(feature), result.special(feature)).PointInArray();
+            Assert.Equal(3500000.0, gk[0], 0.001);
+            Assert.Equal(5762750.674, gk[1], 0.001);
+        }
+
+        /// <summary>
+        /// Lambert screen for a new user (ModulePanel.DoLambertProjection: the "Belgium" section as the library's user repository):
+        /// SelectLambertDatums for GeoToLamB/LamBToGeo takes its geographic datums with "LAM" in the name.
+        /// </summary>
+        [Fact]
+        public void LambertScreenDatumsForANewUser()
+        {
+            Repository repo = ScreenDatums("Belgium").getUserRepos();
+
+            Assert.Equal(new[] { "Belgian Lambert 1972", "Belgian Lambert 2008" }, repo.DatumNamesGeoType().Where(node => node.ToUpper().Contains("LAM")));
+        }
+
         /// <summary>The chart screen's paper units (the display unit chosen in the settings): metres to display and back, and a distance.</summary>
         [Theory]
         [InlineData("m.xxxx", 1.0)]
