@@ -142,14 +142,13 @@ namespace PCTrans.Tests
                 new[] { 52.621684783271, 4.618990125885 } };
             yield return new object[] { 606, "deg", Feature("C", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Circle(52.5, 4.5, 10000.0)),
                 new[] { 52.425152356398, 4.418570281592, 52.578460262230, 4.571859507045 } };
-            yield return new object[] { 607, "deg", Feature("C", Circle(52.0, 4.0, 50000.0), Circle(52.0, 4.5, 40000.0)),
-                new[] { 52.357732234024, 4.442348962246, 51.642467379750, 4.439307530926 } };
             yield return new object[] { 608, "deg", Feature("T", Pt(52.0, 4.0), Circle(52.5, 4.5, 10000.0), DefLine("geodetic")),
                 new[] { 52.534929497052, 4.364271415417, 22.530769310874, 202.818866394629, 64508.669453,
                         52.441524669985, 4.611741479370, 40.154550442018, 220.638062196860, 64508.669453 } };
-            // first outer tangent: perpendicular to both radii, at 10000 m and 5000 m from the centres
+            // both outer tangents: perpendicular to both radii, at 10000 m and 5000 m from the centres
             yield return new object[] { 609, "deg", Feature("T", Circle(52.0, 4.0, 10000.0), Circle(52.5, 4.5, 5000.0), DefLine("geodetic")),
-                new[] { 52.052430054478, 3.881668703414, 52.526479232350, 4.440498473102, 35.641823106425, 216.083924569909, 65087.434185 } };
+                new[] { 52.052430054478, 3.881668703414, 52.526479232350, 4.440498473102, 35.641823106425, 216.083924569909, 65087.434185,
+                        51.959196253393, 4.129676365176, 52.479342140334, 4.565368772718, 27.052374927434, 207.396733433602, 65087.411189 } };
             yield return new object[] { 610, "deg", Feature("P", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Pt(52.5, 0.0)),
                 new[] { 52.5, 4.493250277857 } };
             yield return new object[] { 611, "deg", Feature("P", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Pt(0.0, 4.5)),
@@ -171,6 +170,42 @@ namespace PCTrans.Tests
             for (int i = 0; i < expected.Length; i++)
             {
                 Assert.Equal(expected[i], values[i], expected[i] > 1000.0 ? 0.1 : 1e-5);
+            }
+        }
+
+        /// <summary>608 along a rhumb line: the azimuth and distance given with each tangent point are the rhumb line's from the start point.</summary>
+        [Fact]
+        public void TangentAlongARhumbLineGivesTheRhumbCourse()
+        {
+            string features = Feature("T", Pt(52.0, 4.0), Circle(52.5, 4.5, 10000.0), DefLine("loxodrome"));
+
+            XElement output = XElement.Parse(Run(Batch(608, Step(features, Crs())))).Element("output");
+
+            List<XElement> points = output.Descendants("coordinate").ToList(), courses = output.Descendants("AzimuthDistance").ToList();
+            for (int i = 0; i < 2; i++)
+            {
+                double[] rhumb = new PCTransGeodetic.PCTransGeodetic().GetAzimuthDistance(6378137.0, 298.257222101, new[] { 4.0, 52.0, 0 },
+                                                                                         new[] { D(points[i], "lon"), D(points[i], "lat"), 0 }, false, true);
+                Assert.Equal(rhumb[0], D(courses[i], "azimuthAB"), 1e-8);
+                Assert.Equal(rhumb[2], D(courses[i], "distance"), 1e-3);
+            }
+        }
+
+        /// <summary>607: the points found lie on both circles to the millimetre (1e-8 degrees), with geodesic and with rhumb-line radii.</summary>
+        [Theory]
+        [InlineData("geodetic", 52.357732234024, 4.442348962246, 51.642467379750, 4.439307530926)]
+        [InlineData("loxodrome", 52.357732124722, 4.442347323753, 51.642467492673, 4.439305958943)]
+        public void TwoCirclesMeetOnBothCircles(string radius, double lat1, double lon1, double lat2, double lon2)
+        {
+            string features = Feature("C", Circle(52.0, 4.0, 50000.0).Replace("geodetic", radius), Circle(52.0, 4.5, 40000.0).Replace("geodetic", radius));
+
+            List<XElement> points = XElement.Parse(Run(Batch(607, Step(features, Crs())))).Element("output").Descendants("coordinate").ToList();
+
+            double[] found = { D(points[0], "lat"), D(points[0], "lon"), D(points[1], "lat"), D(points[1], "lon") };
+            double[] expected = { lat1, lon1, lat2, lon2 };
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(expected[i], found[i], 1e-8);
             }
         }
 

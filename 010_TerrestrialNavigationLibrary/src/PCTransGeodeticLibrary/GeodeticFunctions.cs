@@ -1238,8 +1238,8 @@ namespace PCTransGeodeticLibrary
 
                     Xb = new PCTransGeodeticLibrary.PLC.GeoPoint(Xb1[1], Xb1[0], 0, true);
                     Xb.datumconstants = Circle2.CentrePoint().datumconstants;
-                } while (count1++ < 100 && (Math.Abs(Xa1[0] - Xb1[0]) > 0.0000001
-                                           && Math.Abs(Xa1[1] + Xb1[1]) > 0.0000001));
+                } while (count1++ < 100 && (Math.Abs(Xa1[0] - Xb1[0]) > 0.0000000001
+                                           || Math.Abs(Xa1[1] - Xb1[1]) > 0.0000000001));
                 if (u == 0)
                 {
                     schit[0] = Xb.X;
@@ -1804,14 +1804,14 @@ namespace PCTransGeodeticLibrary
             result[2] = result2[0];
             result[3] = result2[1];
 
-            double hulp = azi1 - AB, AN = AB - hulp;
+            double hulp = azi1 - AB2, AN = AB2 - hulp;
             PCTransGeodeticLibrary.PLC.GeoLine Cir1 = new PCTransGeodeticLibrary.PLC.GeoLine(Circle1.CentrePoint().Copy(), AN, Circle1.Radius(), true);
             double[] result3 = Cir1.DirectGeodeticProblem(true);
 
             result[7] = result3[0];
             result[8] = result3[1];
 
-            double hulp1 = azi2 - AB2, AN1 = AB2 - hulp1;
+            double hulp1 = azi2 - AB, AN1 = AB - hulp1;
             PCTransGeodeticLibrary.PLC.GeoLine Cir2 = new PCTransGeodeticLibrary.PLC.GeoLine(Circle2.CentrePoint().Copy(), AN1, Circle2.Radius(), true);
             double[] result4 = Cir2.DirectGeodeticProblem(true);
 
@@ -2030,7 +2030,7 @@ namespace PCTransGeodeticLibrary
             if (LT)
                 geolijn.TypeOfLine = PCTransGeodeticLibrary.PLC.GeoLine.LineType.loxodrome;
 
-            return geolijn.AzimuthDistance(true);
+            return geolijn.AzimuthDistance(true, LT);
         }
     }
 }
