@@ -142,6 +142,9 @@ namespace PCTrans.Tests
                 new[] { 52.621684783271, 4.618990125885 } };
             yield return new object[] { 606, "deg", Feature("C", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Circle(52.5, 4.5, 10000.0)),
                 new[] { 52.425152356398, 4.418570281592, 52.578460262230, 4.571859507045 } };
+            // a line that misses the circle: no point
+            yield return new object[] { 606, "deg", Feature("C", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Circle(52.5, 6.0, 10000.0)),
+                new[] { double.NaN, double.NaN, double.NaN, double.NaN } };
             yield return new object[] { 608, "deg", Feature("T", Pt(52.0, 4.0), Circle(52.5, 4.5, 10000.0), DefLine("geodetic")),
                 new[] { 52.534929497052, 4.364271415417, 22.530769310874, 202.818866394629, 64508.669453,
                         52.441524669985, 4.611741479370, 40.154550442018, 220.638062196860, 64508.669453 } };

@@ -618,6 +618,10 @@ namespace ModulesCode
                 }
                 if (intercIC.Length >= 6)
                 {
+                    if (Double.IsNaN(intercIC[0]))
+                    {
+                        intercIC[1] = intercIC[3] = intercIC[4] = Double.NaN;
+                    }
                     double[] intersectionIC1 = new double[3];
                     intersectionIC1[0] = intercIC[0];
                     intersectionIC1[1] = intercIC[1];
