@@ -376,7 +376,7 @@ namespace PCTrans.Tests
                 new[] { "lat 52.155172301 1e-8", "lon 5.387203509 1e-8" } };
             // Curacao, Zanderij (Surinam TM without the 500 km false easting), Lambert 1972 (BD72)
             yield return new object[] { 208, Batch(208, Step(Feature("P", Pt(5.8, -55.2, 0.0)), CrsOf(Wgs, "longlat"), CrsOf("ZAN;ZANDERIJ;Suriname", "tmerc", "lat_0,0", "lon_0,-55.68333333333333", "k,0.9996", "x_0,500000", "y_0,0")), "utm", "m", "Surinam"),
-                new[] { "eas 53660.903 0.001", "nor 641475.320 0.001" } };
+                new[] { "eas 53660.903 0.001", "nor 641475.320 0.001", "hem N 0" } };
             yield return new object[] { 215, Batch(215, Step(Feature("P", Pt(50.8, 4.4, 100)), CrsOf(Etrs, "longlat"), CrsOf("BD72;Belgian datum 72;Belgium", "lcc", "lat_1,51.16666723333333", "lat_2,49.8333339", "lat_0,90", "lon_0,4.367486666666666", "x_0,150000.013", "y_0,5400088.438"))
                 + Step(null, CrsOf(Etrs, "longlat"), CrsOf("BD72;Belgian datum 72;Belgium", "longlat")), "xyz", "m", "Geographic - Lambert Belgium"),
                 new[] { "X 152202.884 0.005", "Y 165505.135 0.005" } };
@@ -386,20 +386,26 @@ namespace PCTrans.Tests
             yield return new object[] { 302, Batch(302, Step(Feature("P", PointOf("utm", "<eas>630084</eas><nor>4833438</nor><hem>N</hem>")), Utm(Wgs, -81), CrsOf(Wgs, "longlat")), "geo", "deg", "(U)TM to geographic"),
                 new[] { "lat 43.642561781 1e-8", "lon -79.387142870 1e-8" } };
             yield return new object[] { 303, Batch(303, Step(Feature("P", Pt(-85.0, 30.0, 0)), CrsOf(Wgs, "longlat"), CrsOf(Wgs, "stere", "lat_0,-90", "lon_0,0", "k,0.994", "x_0,2000000", "y_0,2000000")), "utm", "m", "Geographic to UPS"),
-                new[] { "eas 2277728.6957 0.001", "nor 2481040.2117 0.001" } };
+                new[] { "eas 2277728.6957 0.001", "nor 2481040.2117 0.001", "hem S 0" } };
             yield return new object[] { 304, Batch(304, Step(Feature("P", PointOf("utm", "<eas>2277728.6957</eas><nor>2481040.2117</nor><hem>S</hem>")), CrsOf(Wgs, "stere", "lat_0,-90", "lon_0,0", "k,0.994", "x_0,2000000", "y_0,2000000"), CrsOf(Wgs, "longlat")), "geo", "deg", "UPS to geographic"),
                 new[] { "lat -85.0 1e-8", "lon 30.0 1e-8" } };
             // Gauss-Krueger as the screen builds it: GK -> DHDN (same datum), BeTA2007 -> ETRS89; 52N 9E is BeTA node 56 (Xc -1.13" west, Yc 0.11")
             yield return new object[] { 306, Batch(306, Step(Feature("P", PointOf("gktm", "<eas>3500000</eas><nor>5762750.673788</nor><hem>N</hem>")), CrsOf("DHDN;DHDN;Germany", "tmerc", "lat_0,0", "lon_0,9", "k,1", "x_0,500000", "y_0,0"), CrsOf("DHDN;DHDN;Germany", "longlat"))
                 + Step(null, CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "geo", "deg", "Gauss-Kruger to geographic", "<ZoneInRechts>3</ZoneInRechts>"),
                 new[] { "lat 52.000030555556 1e-9", "lon 9.000313888889 1e-9" } };
-            // MGRS: northern UTM, southern UTM (false northing 10 000 km) and southern UPS (false northing 2000 km)
+            // MGRS: northern UTM, southern UTM (false northing 10 000 km) and southern UPS (false northing 2000 km), each with its hemisphere
             yield return new object[] { 307, Batch(307, Step(Feature("R", Pt(52.1, 5.2, 0), Mgrs("", 5)) + Feature("S", Pt(-33.8568, 151.2153, 0), Mgrs("", 5)) + Feature("Q", Pt(-85.0, 30.0, 0), Mgrs("", 5)), CrsOf(Wgs, "longlat"), Utm(Wgs, 3))
                 + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "Geographic to MGRS"),
-                new[] { "code 31UFT5068574444 0", "eas 650685.3780 0.001", "nor 5774443.8683 0.001", "code 56HLH3490152289 0", "eas 334900.5697 0.001", "nor 6252288.7529 0.001",
-                        "code BCS7772981040 0", "eas 2277728.6957 0.001", "nor 2481040.2117 0.001" } };
-            yield return new object[] { 308, Batch(308, Step(Feature("P", Mgrs("31UFT4302574389", 5)), CrsOf(Wgs, "longlat"), Utm(Wgs, 3)) + Step(null, Utm(Wgs, 3), CrsOf(Wgs, "longlat")), "geo", "deg", "MGRS to UTM and geographic"),
-                new[] { "lat 52.101540328 1e-8", "lon 5.088218328 1e-8", "eas 643025 0.001", "nor 5774389 0.001" } };
+                new[] { "code 31UFT5068574444 0", "eas 650685.3780 0.001", "nor 5774443.8683 0.001", "hem N 0", "code 56HLH3490152289 0", "eas 334900.5697 0.001", "nor 6252288.7529 0.001", "hem S 0",
+                        "code BCS7772981040 0", "eas 2277728.6957 0.001", "nor 2481040.2117 0.001", "hem S 0" } };
+            // back from the three kinds; a code CheckMGRSStringInput rejects (first, and after a valid one) gives no point
+            string mgrsIn = Feature("X", Mgrs("31ufT43025", 5)) + Feature("P", Mgrs("31UFT4302574389", 5)) + Feature("Y", Mgrs("31U-FT43025", 5)) + Feature("S", Mgrs("21HUB7341468472", 5)) +
+                            Feature("A", Mgrs("58CEU4000000000", 5)) + Feature("Q", Mgrs("BCS7772981040", 5));
+            yield return new object[] { 308, Batch(308, Step(mgrsIn, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)) + Step(null, Utm(Wgs, 3), CrsOf(Wgs, "longlat")), "geo", "deg", "MGRS to UTM and geographic"),
+                new[] { "lat 52.101540328 1e-8", "lon 5.088218328 1e-8", "eas 643025 0.001", "nor 5774389 0.001", "hem N 0",
+                        "lat -34.617813531 1e-8", "lon -58.380781358 1e-8", "eas 373414 0.001", "nor 6168472 0.001", "hem S 0",
+                        "lat -78.367580366 1e-8", "lon 166.777328289 1e-8", "eas 540000 0.001", "nor 1300000 0.001", "hem S 0",
+                        "lat -85.000000280 1e-8", "lon 30.000038101 1e-8", "eas 2277729 0.001", "nor 2481040 0.001", "hem S 0" } };
             yield return new object[] { 309, Batch(309, Step(Feature("P", PointOf("utm", "<eas>643025</eas><nor>5774389</nor><hem>N</hem>"), Mgrs("", 5, "<zoneparams><zone>31</zone><CM>3</CM><hem>0</hem><zp4>0</zp4></zoneparams>")), Utm(Wgs, 3), CrsOf(Wgs, "longlat"))
                 + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "UTM to MGRS"),
                 new[] { "code 31UFT4302574389 0" } };
@@ -407,7 +413,7 @@ namespace PCTrans.Tests
             yield return new object[] { 403, Batch(403, Step(Feature("P", Pt(53.0, 6.0, 0)), CrsOf(Rd08, "longlat"), CrsOf(Rd08, "sterea", RdParams)), "xyz", "m", "Geographic to stereographic"),
                 new[] { "X 196105.283 0.001", "Y 557057.739 0.001" } };
             yield return new object[] { 502, Batch(502, Step(Feature("P", PointOf("rdnap", "<X>155000</X><Y>463000</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>")), CrsOf(Rd08, "rdnap", RdParams), Utm(Etrs, 3)), "utm", "m", "RD to (U)TM"),
-                new[] { "eas 663303.928 0.001", "nor 5780984.300 0.001" } };
+                new[] { "eas 663303.928 0.001", "nor 5780984.300 0.001", "hem N 0" } };
             // N and H of the EGM96 stand-in (C22/S22 only: N = 2.9548 m at 52N 22.5E); H = h - N whatever the datum does to h
             yield return new object[] { 701, Batch(701, Step(Feature("P", Pt(52.0, 22.5, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Geoid to astronomy"),
                 new[] { "H 97.0452 0.001" } };

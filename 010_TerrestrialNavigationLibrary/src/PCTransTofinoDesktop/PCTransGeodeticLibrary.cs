@@ -694,12 +694,6 @@ namespace PCTransGeodeticLibrary
                 }
             }
 
-            //Outline the 2 Poles of Portable converter
-            if ((Letter1 == 0) || (Letter1 == 1))
-            {
-                Nor = -Nor;
-            }
-
             this.Eas = Eas;
             this.Nor = Nor;
         }

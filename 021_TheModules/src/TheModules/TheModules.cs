@@ -1113,6 +1113,11 @@ namespace ModulesCode
                     outputPoint = proxyGS.GetLamBelXYZ(outputPoint, 1);
                 }
                 PcxFeature ptF = new PcxFeature(sType);
+                if (sType == PcxFeature.SpecialType.utm && !useWGS84)
+                {   // [E, N, hemisphere]: south where the target has the 10,000 km false northing or the south pole
+                    XElement toCRS = XElement.Parse(CPlist.ToCRS_S1);
+                    outputPoint[2] = toCRS.Descendants("y_0").Any(y => (double)y >= 10000000.0) || toCRS.Descendants("lat_0").Any(l => (double)l == -90.0) ? 1.0 : 0.0;
+                }
                 ptF.CreatePointFeature(outputPoint, mUnit, useWGS84);
                 modul.Add(CreateFeatureSet(a.trxID, ptF, a.remark, null));
             }
@@ -1582,6 +1587,7 @@ namespace ModulesCode
                     string changedCRSstr = MGlist.ChangeToUpsOrNot(zoneInfoP, 2);
                     double[] neededP =proxyP4.Transform(MGlist.FromCRS_S1.ToString(),inputP, changedCRSstr);
                     string MgrsCodeM =proxyPG.MGRSEncode(a.Precision, zoneInfoP, inputP, neededP, MGlist.ellipsname);
+                    neededP[2] = zoneInfoP[2];
                     //Featuremaken(droppen in List als Feature)
                     featureMGRScode = new PcxFeature(PcxFeature.SpecialType.na);
                     featureMGRScode.CreateMgrsCode(MgrsCodeM, a.Precision);
@@ -1606,14 +1612,19 @@ namespace ModulesCode
                         ptToBe[0] = backoutP2[2];
                         ptToBe[1] = backoutP2[3];
                         ptToBe[2] = 0.0;
-                        backoutP2[5] = outputBP[5];
+                        backoutP2[5] = inPo[1];
                         string changedCRSP2 = MGlist.ChangeToUpsOrNotM(backoutP2, 3);
                         double[] neededP2 =proxyP4.Transform(changedCRSP2, ptToBe, MGlist.ToCRS_S2.ToString());
                         //Featuremaken (droppen in list als Feature)
                         featureMGRScode = new PcxFeature(PcxFeature.SpecialType.geo);
                         featureMGRScode.CreatePointFeature(neededP2, PcxFeature.metricUnit.deg);
                         featureGeopoint = new PcxFeature(PcxFeature.SpecialType.utm);
+                        ptToBe[2] = inPo[1] < 0 ? 1.0 : 0.0;
                         featureGeopoint.CreatePointFeature(ptToBe, PcxFeature.metricUnit.m);
+                    }
+                    else
+                    {
+                        continue;
                     }
                 }
                 else if (InfoOfBatch.ActionCode == 309)
@@ -1637,6 +1648,7 @@ namespace ModulesCode
                     string correctP2 = MGlist.ChangeToUpsOrNot(resu, 4);
                     double[] neededP =proxyP4.Transform(MGlist.FromCRS_S2.ToString(), ptW, correctP2);
                     string MGRiToUro =proxyPG.MGRSEncode(a.Precision, resu, ptW, neededP, MGlist.ellipsname);
+                    neededP[2] = resu[2];
                     //Featuremaken (droppen in list als Feature)
                     featureMGRScode = new PcxFeature(PcxFeature.SpecialType.na);
                     featureMGRScode.CreateMgrsCode(MGRiToUro, a.Precision);
