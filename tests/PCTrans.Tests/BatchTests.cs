@@ -393,6 +393,9 @@ namespace PCTrans.Tests
             yield return new object[] { 306, Batch(306, Step(Feature("P", PointOf("gktm", "<eas>3500000</eas><nor>5762750.673788</nor><hem>N</hem>")), CrsOf("DHDN;DHDN;Germany", "tmerc", "lat_0,0", "lon_0,9", "k,1", "x_0,500000", "y_0,0"), CrsOf("DHDN;DHDN;Germany", "longlat"))
                 + Step(null, CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "geo", "deg", "Gauss-Kruger to geographic", "<ZoneInRechts>3</ZoneInRechts>"),
                 new[] { "lat 52.000030555556 1e-9", "lon 9.000313888889 1e-9" } };
+            // without BeTA2007 (3060) the zone comes off the Rechtswert too: inverse TM on Bessel 1841 (Krüger series)
+            yield return new object[] { 3060, Batch(3060, Step(Feature("P", PointOf("gktm", "<eas>3428000</eas><nor>5541000</nor><hem>N</hem>")), CrsOf("DHDN;DHDN;Germany", "tmerc", "lat_0,0", "lon_0,9", "k,1", "x_0,500000", "y_0,0"), CrsOf("DHDN;DHDN;Germany", "longlat")),
+                "geo", "deg", "Gauss-Kruger to geographic", "<ZoneInRechts>3</ZoneInRechts>"), new[] { "lat 50.002130739 1e-8", "lon 7.995580729 1e-8" } };
             // MGRS: northern UTM, southern UTM (false northing 10 000 km) and southern UPS (false northing 2000 km), each with its hemisphere
             yield return new object[] { 307, Batch(307, Step(Feature("R", Pt(52.1, 5.2, 0), Mgrs("", 5)) + Feature("S", Pt(-33.8568, 151.2153, 0), Mgrs("", 5)) + Feature("Q", Pt(-85.0, 30.0, 0), Mgrs("", 5)), CrsOf(Wgs, "longlat"), Utm(Wgs, 3))
                 + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "Geographic to MGRS"),

@@ -1398,6 +1398,10 @@ namespace ModulesCode
                 else
                 {
                     double[] beforeGKin = a.point.PointInArray();
+                    if (InfoOfBatch.ActionCode == 3060 && InfoOfBatch.zoneInRechtswert > -1 && beforeGKin[0] > 1000000.0)
+                    {
+                        beforeGKin[0] = beforeGKin[0] - InfoOfBatch.zoneInRechtswert * 1000000.0;
+                    }
                     if (a.point.type == "gktm")
                     {
                         if (beforeGKin.Length == 4)
