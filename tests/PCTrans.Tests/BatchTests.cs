@@ -420,8 +420,8 @@ namespace PCTrans.Tests
             // N and H of the EGM96 stand-in (C22/S22 only: N = 2.9548 m at 52N 22.5E); H = h - N whatever the datum does to h
             yield return new object[] { 701, Batch(701, Step(Feature("P", Pt(52.0, 22.5, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Geoid to astronomy"),
                 new[] { "H 97.0452 0.001" } };
-            // back: the 701 result on ETRS89 for 52N 22.5E, 100 m (deflection 0.2866" / 2.1984") to the geodetic point, then to ED50 (PROJ: 52.000632044 22.500833515, h 73.5883)
-            yield return new object[] { 702, Batch(702, Step(Feature("P", Pt(52.000079618039, 22.500991881607, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Astronomy to geoid"),
+            // back: the 701 result on ETRS89 for 52N 22.5E, 100 m (deflection 0.2866" / 1.3535") to the geodetic point, then to ED50 (PROJ: 52.000632044 22.500833515, h 73.5883)
+            yield return new object[] { 702, Batch(702, Step(Feature("P", Pt(52.000079618039, 22.500610663293, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Astronomy to geoid"),
                 new[] { "lat 52.000632044016 1e-8", "lon 22.500833514541 1e-8", "N -23.4569 0.002", "H 97.0452 0.002" } };
             // LAT2018 stand-in grid node (4E, 52.5N)
             yield return new object[] { 703, Batch(703, Step(Feature("P", Pt(52.5, 4.0, 0)), CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "na", "m", "Tidal reduction levels"),
@@ -510,6 +510,31 @@ namespace PCTrans.Tests
         public void ProjectionJobGivesTheKnownValues(int trxCode, string action, string steps, string targetType, string flags, string[] expected)
         {
             TransformationJobGivesTheKnownValues(trxCode, Batch(trxCode, steps, targetType, targetType == "geo" ? "deg" : "m", action, flags), expected);
+        }
+
+        /// <summary>
+        /// 701/702 with whichever EGM96 file is in place: the deflections are the slopes of the geoid between the samples GridService
+        /// takes around the point (3" south/north, 3"/cos(lat) west/east; mean earth radius, 1 %), and 702 takes the astronomic point
+        /// of 701 back to the point, also south and west.
+        /// </summary>
+        [Theory]
+        [InlineData(52.37, 4.89)]
+        [InlineData(-33.9, -58.4)]
+        public void GeoidAstronomyDeflectionsAndBack(double lat, double lon)
+        {
+            GridServiceTests.WriteEgm96();
+            string etrs = CrsOf(Etrs, "longlat");
+
+            XElement astro = XElement.Parse(Run(Batch(701, Step(Feature("P", Pt(lat, lon, 0)), etrs, etrs), "geo", "deg", "Geoid to astronomy"))).Element("output");
+            XElement back = XElement.Parse(Run(Batch(702, Step(Feature("P", Pt(D(astro, "lat"), D(astro, "lon"), 0)), etrs, etrs), "geo", "deg", "Astronomy to geoid"))).Element("output");
+
+            double[] n = new GridService.GridService().GetEGM96Coef(new[] { lon, lat, 0 });
+            double arc = 6371000.0 * 6.0 / 3600.0 * Math.PI / 180.0, seconds = 180.0 / Math.PI * 3600.0;
+            double xi = -(n[2] - n[1]) / arc * seconds, eta = -(n[4] - n[3]) / arc * seconds;
+            Assert.Equal(xi, D(astro, "latitude"), Math.Abs(xi) * 0.01);
+            Assert.Equal(eta, D(astro, "longitude"), Math.Abs(eta) * 0.01);
+            Assert.Equal(lat, D(back, "lat"), 1e-8);
+            Assert.Equal(lon, D(back, "lon"), 1e-8);
         }
 
         /// <summary>Forward batch and the batch back (its input is the forward result), as the two directions of a module.</summary>

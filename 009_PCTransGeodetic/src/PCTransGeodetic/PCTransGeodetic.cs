@@ -587,7 +587,7 @@ namespace PCTransGeodetic
                     double ellips = flat * (2.0 - flat);
                     double N = axis * (1.0 - ellips) / Math.Pow(1.0 - (ellips * Math.Sin(lab) * Math.Sin(lab)), 1.5);
                     double deropat = -dh / (dphiRad * N);
-                    double deroplo = -dl / (dlambdaRad * N * Math.Cos(lab));
+                    double deroplo = -dl / (dlambdaRad * N);
                     double laB, deroresult;
                     if (inverse)
                     {

@@ -1266,7 +1266,7 @@ namespace ModulesCode
                     #region convertToEllipsoid
                     double[] inputGeoPoint = a.GeoPoint.PointInArray();
                     double interV = 1000, delLam = 1000, iLat = inputGeoPoint[0], iLon = inputGeoPoint[1],
-                        iZ = inputGeoPoint[2], tLam = Math.Abs(inputGeoPoint[0]), tPhi=Math.Abs(inputGeoPoint[1]);
+                        iZ = inputGeoPoint[2], tLam = inputGeoPoint[0], tPhi=inputGeoPoint[1];
                     double[] initCo = new double[3];
                     int j = 0;
                     Boolean stop = false;
@@ -1301,8 +1301,8 @@ namespace ModulesCode
                         daList.Add(Co[4]);
                         NDlist =proxyPG.Astronomic(ASTRlist.axis, ASTRlist.flat, 6.0, 6.0, daList.ToArray(), false);
                         //4 test y stoppen
-                        double intx = Math.Abs(NDlist[4]) - tLam;
-                        double inty = Math.Abs(NDlist[5]) - tPhi;
+                        double intx = NDlist[4] - tLam;
+                        double inty = NDlist[5] - tPhi;
                         if (Math.Abs(intx) < interV && Math.Abs(inty) < delLam)
                         {       
                             interV = Math.Abs(intx);

@@ -617,8 +617,8 @@ namespace PCXModules.ModuleView
 
                                 double  ellipsoidH = ptIn[2];
 
-                                double absLatIn = Math.Abs(ptIn[0]);
-                                double absLonIn = Math.Abs(ptIn[1]);
+                                double absLatIn = ptIn[0];
+                                double absLonIn = ptIn[1];
 
                                 double[] tryPt = new double[3];
 
@@ -662,8 +662,8 @@ namespace PCXModules.ModuleView
 
                                     tryOut = geoEdit.Astronomic(aaf.Axis, aaf.Flattening, 6, 6, tryAIn.ToArray(), false);
 
-                                    double deltaLng = Math.Abs(tryOut[4]) - absLatIn;
-                                    double deltaLat = Math.Abs(tryOut[5]) - absLonIn;
+                                    double deltaLng = tryOut[4] - absLatIn;
+                                    double deltaLat = tryOut[5] - absLonIn;
 
                                     if (Math.Abs(deltaLng) >= dLontest || Math.Abs(deltaLat) >= dLattest) interupt = true;
                                     else
