@@ -537,6 +537,18 @@ namespace PCTrans.Tests
             Assert.Equal(lon, D(back, "lon"), 1e-8);
         }
 
+        /// <summary>7040 on a date outside every magnetic model: GetWMMInfo's error comes back as the batch's error, as the screen reads it.</summary>
+        [Fact]
+        public void MagneticVariationOutsideEveryModelGivesAnError()
+        {
+            string date = "<feature><featuretype><geometric>date</geometric></featuretype><date>2050-01-01T00:00:00Z</date></feature>";
+
+            var result = new PCXModules.ModuleView.batchResult(Run(Batch(7040, Step(Feature("P", Pt(52.0, 5.0, 0), date), CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation")));
+
+            Assert.True(result.IsError());
+            Assert.StartsWith("No data found", result.BatchError());
+        }
+
         /// <summary>Forward batch and the batch back (its input is the forward result), as the two directions of a module.</summary>
         public static IEnumerable<object[]> RoundTrips()
         {

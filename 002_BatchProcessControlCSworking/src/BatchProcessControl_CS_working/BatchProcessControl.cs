@@ -378,6 +378,8 @@ namespace BatchProcessControl
             String createOut = string.Empty;
             TheModules tm = new TheModules(InfoOfBatch, InfoOfData);
             XElement moduleOut = tm.DoModule();
+            if (moduleOut != null && moduleOut.Name.ToString().CompareTo("error") == 0)
+                return moduleOut.ToString();
 
             createOut = Merge(moduleOut, BatchInput).ToString();
 

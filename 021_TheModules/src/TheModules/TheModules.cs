@@ -1527,6 +1527,10 @@ namespace ModulesCode
 
                     }
                 }
+                else
+                {
+                    return XElement.Parse(WMMCOEF[0]);
+                }
                 #endregion MagVar
             }
             return (featuresMVD);
