@@ -549,6 +549,27 @@ namespace PCTrans.Tests
             Assert.StartsWith("No data found", result.BatchError());
         }
 
+        /// <summary>302 on a Dutch Windows (nl-NL, decimal comma): the central meridian 5.5 given with the point reaches the CRS as 5.5 (Krüger series).</summary>
+        [Fact]
+        public void UtmWithItsCentralMeridianOnADutchWindows()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
+            try
+            {
+                string point = PointOf("utm", "<eas>480000</eas><nor>5800000</nor><cm>5.5</cm><hem>N</hem>");
+
+                XElement output = XElement.Parse(Run(Batch(302, Step(Feature("P", point), Utm(Wgs, 9), CrsOf(Wgs, "longlat")), "geo", "deg", "(U)TM to geographic"))).Element("output");
+
+                Assert.Equal(52.349928557, D(output, "lat"), 1e-8);
+                Assert.Equal(5.206374165, D(output, "lon"), 1e-8);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         /// <summary>Forward batch and the batch back (its input is the forward result), as the two directions of a module.</summary>
         public static IEnumerable<object[]> RoundTrips()
         {

@@ -1553,7 +1553,7 @@ namespace ModulesCode
                     firstPart = firstPart.Remove(firstPart.Length - 1);
                 }
             }
-            return (firstPart + CM.ToString() + endPart);
+            return (firstPart + CM.ToString(System.Globalization.CultureInfo.InvariantCulture) + endPart);
         }
 
         private string AdjustUtmHem(string InputSRC, double Hem)
