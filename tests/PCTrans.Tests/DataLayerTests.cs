@@ -183,6 +183,16 @@ namespace PCTrans.Tests
             Assert.Equal(expected, XElement.Parse(new Digest(algorithm).FileHash(data, false)).Element(algorithm).Value);
         }
 
+        /// <summary>"All" on the hashing panel: every algorithm's hash of the file.</summary>
+        [Fact]
+        public void DigestAllGivesEveryHash()
+        {
+            Uri data = new Uri(WriteFile("data.txt", "abc"));
+            XElement all = XElement.Parse(new Digest("All").FileHash(data, false));
+            Assert.Equal(new[] { "MD5", "SHA1", "SHA256", "SHA384", "SHA512" }, all.Elements().Select(e => e.Name.LocalName));
+            Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", all.Element("SHA1").Value);
+        }
+
         [Fact]
         public void DigestHashFileRoundTrip()
         {

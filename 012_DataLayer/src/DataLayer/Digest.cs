@@ -16,7 +16,7 @@ namespace PCXDataLayer
         /// <summary>
         /// Enumerated value for the algorithms to be used
         /// </summary>
-        public enum HashAlgorithm { MD5, SHA1, SHA256, SHA384, SHA512, NN }
+        public enum HashAlgorithm { MD5, SHA1, SHA256, SHA384, SHA512, NN, ALL }
 
         /// <summary>
         /// The algorithm currently in use
@@ -71,6 +71,10 @@ namespace PCXDataLayer
 
                 case ("NN"):
                     _InUse = HashAlgorithm.NN;
+                    break;
+
+                case ("ALL"):
+                    _InUse = HashAlgorithm.ALL;
                     break;
             }
         }
