@@ -142,14 +142,16 @@ namespace PCTrans.Tests
                 new[] { 52.621684783271, 4.618990125885 } };
             yield return new object[] { 606, "deg", Feature("C", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Circle(52.5, 4.5, 10000.0)),
                 new[] { 52.425152356398, 4.418570281592, 52.578460262230, 4.571859507045 } };
-            yield return new object[] { 607, "deg", Feature("C", Circle(52.0, 4.0, 50000.0), Circle(52.0, 4.5, 40000.0)),
-                new[] { 52.357732234024, 4.442348962246, 51.642467379750, 4.439307530926 } };
+            // a line that misses the circle: no point
+            yield return new object[] { 606, "deg", Feature("C", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Circle(52.5, 6.0, 10000.0)),
+                new[] { double.NaN, double.NaN, double.NaN, double.NaN } };
             yield return new object[] { 608, "deg", Feature("T", Pt(52.0, 4.0), Circle(52.5, 4.5, 10000.0), DefLine("geodetic")),
                 new[] { 52.534929497052, 4.364271415417, 22.530769310874, 202.818866394629, 64508.669453,
                         52.441524669985, 4.611741479370, 40.154550442018, 220.638062196860, 64508.669453 } };
-            // first outer tangent: perpendicular to both radii, at 10000 m and 5000 m from the centres
+            // both outer tangents: perpendicular to both radii, at 10000 m and 5000 m from the centres
             yield return new object[] { 609, "deg", Feature("T", Circle(52.0, 4.0, 10000.0), Circle(52.5, 4.5, 5000.0), DefLine("geodetic")),
-                new[] { 52.052430054478, 3.881668703414, 52.526479232350, 4.440498473102, 35.641823106425, 216.083924569909, 65087.434185 } };
+                new[] { 52.052430054478, 3.881668703414, 52.526479232350, 4.440498473102, 35.641823106425, 216.083924569909, 65087.434185,
+                        51.959196253393, 4.129676365176, 52.479342140334, 4.565368772718, 27.052374927434, 207.396733433602, 65087.411189 } };
             yield return new object[] { 610, "deg", Feature("P", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Pt(52.5, 0.0)),
                 new[] { 52.5, 4.493250277857 } };
             yield return new object[] { 611, "deg", Feature("P", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Pt(0.0, 4.5)),
@@ -171,6 +173,42 @@ namespace PCTrans.Tests
             for (int i = 0; i < expected.Length; i++)
             {
                 Assert.Equal(expected[i], values[i], expected[i] > 1000.0 ? 0.1 : 1e-5);
+            }
+        }
+
+        /// <summary>608 along a rhumb line: the azimuth and distance given with each tangent point are the rhumb line's from the start point.</summary>
+        [Fact]
+        public void TangentAlongARhumbLineGivesTheRhumbCourse()
+        {
+            string features = Feature("T", Pt(52.0, 4.0), Circle(52.5, 4.5, 10000.0), DefLine("loxodrome"));
+
+            XElement output = XElement.Parse(Run(Batch(608, Step(features, Crs())))).Element("output");
+
+            List<XElement> points = output.Descendants("coordinate").ToList(), courses = output.Descendants("AzimuthDistance").ToList();
+            for (int i = 0; i < 2; i++)
+            {
+                double[] rhumb = new PCTransGeodetic.PCTransGeodetic().GetAzimuthDistance(6378137.0, 298.257222101, new[] { 4.0, 52.0, 0 },
+                                                                                         new[] { D(points[i], "lon"), D(points[i], "lat"), 0 }, false, true);
+                Assert.Equal(rhumb[0], D(courses[i], "azimuthAB"), 1e-8);
+                Assert.Equal(rhumb[2], D(courses[i], "distance"), 1e-3);
+            }
+        }
+
+        /// <summary>607: the points found lie on both circles to the millimetre (1e-8 degrees), with geodesic and with rhumb-line radii.</summary>
+        [Theory]
+        [InlineData("geodetic", 52.357732234024, 4.442348962246, 51.642467379750, 4.439307530926)]
+        [InlineData("loxodrome", 52.357732124722, 4.442347323753, 51.642467492673, 4.439305958943)]
+        public void TwoCirclesMeetOnBothCircles(string radius, double lat1, double lon1, double lat2, double lon2)
+        {
+            string features = Feature("C", Circle(52.0, 4.0, 50000.0).Replace("geodetic", radius), Circle(52.0, 4.5, 40000.0).Replace("geodetic", radius));
+
+            List<XElement> points = XElement.Parse(Run(Batch(607, Step(features, Crs())))).Element("output").Descendants("coordinate").ToList();
+
+            double[] found = { D(points[0], "lat"), D(points[0], "lon"), D(points[1], "lat"), D(points[1], "lon") };
+            double[] expected = { lat1, lon1, lat2, lon2 };
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(expected[i], found[i], 1e-8);
             }
         }
 
@@ -338,7 +376,7 @@ namespace PCTrans.Tests
                 new[] { "lat 52.155172301 1e-8", "lon 5.387203509 1e-8" } };
             // Curacao, Zanderij (Surinam TM without the 500 km false easting), Lambert 1972 (BD72)
             yield return new object[] { 208, Batch(208, Step(Feature("P", Pt(5.8, -55.2, 0.0)), CrsOf(Wgs, "longlat"), CrsOf("ZAN;ZANDERIJ;Suriname", "tmerc", "lat_0,0", "lon_0,-55.68333333333333", "k,0.9996", "x_0,500000", "y_0,0")), "utm", "m", "Surinam"),
-                new[] { "eas 53660.903 0.001", "nor 641475.320 0.001" } };
+                new[] { "eas 53660.903 0.001", "nor 641475.320 0.001", "hem N 0" } };
             yield return new object[] { 215, Batch(215, Step(Feature("P", Pt(50.8, 4.4, 100)), CrsOf(Etrs, "longlat"), CrsOf("BD72;Belgian datum 72;Belgium", "lcc", "lat_1,51.16666723333333", "lat_2,49.8333339", "lat_0,90", "lon_0,4.367486666666666", "x_0,150000.013", "y_0,5400088.438"))
                 + Step(null, CrsOf(Etrs, "longlat"), CrsOf("BD72;Belgian datum 72;Belgium", "longlat")), "xyz", "m", "Geographic - Lambert Belgium"),
                 new[] { "X 152202.884 0.005", "Y 165505.135 0.005" } };
@@ -348,20 +386,29 @@ namespace PCTrans.Tests
             yield return new object[] { 302, Batch(302, Step(Feature("P", PointOf("utm", "<eas>630084</eas><nor>4833438</nor><hem>N</hem>")), Utm(Wgs, -81), CrsOf(Wgs, "longlat")), "geo", "deg", "(U)TM to geographic"),
                 new[] { "lat 43.642561781 1e-8", "lon -79.387142870 1e-8" } };
             yield return new object[] { 303, Batch(303, Step(Feature("P", Pt(-85.0, 30.0, 0)), CrsOf(Wgs, "longlat"), CrsOf(Wgs, "stere", "lat_0,-90", "lon_0,0", "k,0.994", "x_0,2000000", "y_0,2000000")), "utm", "m", "Geographic to UPS"),
-                new[] { "eas 2277728.6957 0.001", "nor 2481040.2117 0.001" } };
+                new[] { "eas 2277728.6957 0.001", "nor 2481040.2117 0.001", "hem S 0" } };
             yield return new object[] { 304, Batch(304, Step(Feature("P", PointOf("utm", "<eas>2277728.6957</eas><nor>2481040.2117</nor><hem>S</hem>")), CrsOf(Wgs, "stere", "lat_0,-90", "lon_0,0", "k,0.994", "x_0,2000000", "y_0,2000000"), CrsOf(Wgs, "longlat")), "geo", "deg", "UPS to geographic"),
                 new[] { "lat -85.0 1e-8", "lon 30.0 1e-8" } };
             // Gauss-Krueger as the screen builds it: GK -> DHDN (same datum), BeTA2007 -> ETRS89; 52N 9E is BeTA node 56 (Xc -1.13" west, Yc 0.11")
             yield return new object[] { 306, Batch(306, Step(Feature("P", PointOf("gktm", "<eas>3500000</eas><nor>5762750.673788</nor><hem>N</hem>")), CrsOf("DHDN;DHDN;Germany", "tmerc", "lat_0,0", "lon_0,9", "k,1", "x_0,500000", "y_0,0"), CrsOf("DHDN;DHDN;Germany", "longlat"))
                 + Step(null, CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "geo", "deg", "Gauss-Kruger to geographic", "<ZoneInRechts>3</ZoneInRechts>"),
                 new[] { "lat 52.000030555556 1e-9", "lon 9.000313888889 1e-9" } };
-            // MGRS: northern UTM, southern UTM (false northing 10 000 km) and southern UPS (false northing 2000 km)
+            // without BeTA2007 (3060) the zone comes off the Rechtswert too: inverse TM on Bessel 1841 (Krüger series)
+            yield return new object[] { 3060, Batch(3060, Step(Feature("P", PointOf("gktm", "<eas>3428000</eas><nor>5541000</nor><hem>N</hem>")), CrsOf("DHDN;DHDN;Germany", "tmerc", "lat_0,0", "lon_0,9", "k,1", "x_0,500000", "y_0,0"), CrsOf("DHDN;DHDN;Germany", "longlat")),
+                "geo", "deg", "Gauss-Kruger to geographic", "<ZoneInRechts>3</ZoneInRechts>"), new[] { "lat 50.002130739 1e-8", "lon 7.995580729 1e-8" } };
+            // MGRS: northern UTM, southern UTM (false northing 10 000 km) and southern UPS (false northing 2000 km), each with its hemisphere
             yield return new object[] { 307, Batch(307, Step(Feature("R", Pt(52.1, 5.2, 0), Mgrs("", 5)) + Feature("S", Pt(-33.8568, 151.2153, 0), Mgrs("", 5)) + Feature("Q", Pt(-85.0, 30.0, 0), Mgrs("", 5)), CrsOf(Wgs, "longlat"), Utm(Wgs, 3))
                 + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "Geographic to MGRS"),
-                new[] { "code 31UFT5068574444 0", "eas 650685.3780 0.001", "nor 5774443.8683 0.001", "code 56HLH3490152289 0", "eas 334900.5697 0.001", "nor 6252288.7529 0.001",
-                        "code BCS7772981040 0", "eas 2277728.6957 0.001", "nor 2481040.2117 0.001" } };
-            yield return new object[] { 308, Batch(308, Step(Feature("P", Mgrs("31UFT4302574389", 5)), CrsOf(Wgs, "longlat"), Utm(Wgs, 3)) + Step(null, Utm(Wgs, 3), CrsOf(Wgs, "longlat")), "geo", "deg", "MGRS to UTM and geographic"),
-                new[] { "lat 52.101540328 1e-8", "lon 5.088218328 1e-8", "eas 643025 0.001", "nor 5774389 0.001" } };
+                new[] { "code 31UFT5068574444 0", "eas 650685.3780 0.001", "nor 5774443.8683 0.001", "hem N 0", "code 56HLH3490152289 0", "eas 334900.5697 0.001", "nor 6252288.7529 0.001", "hem S 0",
+                        "code BCS7772981040 0", "eas 2277728.6957 0.001", "nor 2481040.2117 0.001", "hem S 0" } };
+            // back from the three kinds; a code CheckMGRSStringInput rejects (first, and after a valid one) gives no point
+            string mgrsIn = Feature("X", Mgrs("31ufT43025", 5)) + Feature("P", Mgrs("31UFT4302574389", 5)) + Feature("Y", Mgrs("31U-FT43025", 5)) + Feature("S", Mgrs("21HUB7341468472", 5)) +
+                            Feature("A", Mgrs("58CEU4000000000", 5)) + Feature("Q", Mgrs("BCS7772981040", 5));
+            yield return new object[] { 308, Batch(308, Step(mgrsIn, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)) + Step(null, Utm(Wgs, 3), CrsOf(Wgs, "longlat")), "geo", "deg", "MGRS to UTM and geographic"),
+                new[] { "lat 52.101540328 1e-8", "lon 5.088218328 1e-8", "eas 643025 0.001", "nor 5774389 0.001", "hem N 0",
+                        "lat -34.617813531 1e-8", "lon -58.380781358 1e-8", "eas 373414 0.001", "nor 6168472 0.001", "hem S 0",
+                        "lat -78.367580366 1e-8", "lon 166.777328289 1e-8", "eas 540000 0.001", "nor 1300000 0.001", "hem S 0",
+                        "lat -85.000000280 1e-8", "lon 30.000038101 1e-8", "eas 2277729 0.001", "nor 2481040 0.001", "hem S 0" } };
             yield return new object[] { 309, Batch(309, Step(Feature("P", PointOf("utm", "<eas>643025</eas><nor>5774389</nor><hem>N</hem>"), Mgrs("", 5, "<zoneparams><zone>31</zone><CM>3</CM><hem>0</hem><zp4>0</zp4></zoneparams>")), Utm(Wgs, 3), CrsOf(Wgs, "longlat"))
                 + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "UTM to MGRS"),
                 new[] { "code 31UFT4302574389 0" } };
@@ -369,15 +416,15 @@ namespace PCTrans.Tests
             yield return new object[] { 403, Batch(403, Step(Feature("P", Pt(53.0, 6.0, 0)), CrsOf(Rd08, "longlat"), CrsOf(Rd08, "sterea", RdParams)), "xyz", "m", "Geographic to stereographic"),
                 new[] { "X 196105.283 0.001", "Y 557057.739 0.001" } };
             yield return new object[] { 502, Batch(502, Step(Feature("P", PointOf("rdnap", "<X>155000</X><Y>463000</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>")), CrsOf(Rd08, "rdnap", RdParams), Utm(Etrs, 3)), "utm", "m", "RD to (U)TM"),
-                new[] { "eas 663303.928 0.001", "nor 5780984.300 0.001" } };
+                new[] { "eas 663303.928 0.001", "nor 5780984.300 0.001", "hem N 0" } };
             // RD/NAP 2018 outside the NAP grid (Paris): no NAP, and the EGM96 geoid stands in for the height of the datum step ("pog")
             yield return new object[] { 230, Batch(230, Step(Feature("P", Pt(48.85, 2.35, 100.0)), CrsOf(Etrs, "longlat"), CrsOf("RDNAP18V1;RDNAP 2018V1;Netherlands", "sterea", RdParams)), "rdnap", "m", "ETRS89 to RDNAP2018"),
                 new[] { "NAPHeight NaN 0", "remark pog 0" } };
             // N and H of the shipped EGM96 stand-in (degree 4, summed by hand: N = 57.1757 m at the ED50 point of 52.37N 4.89E); H = h - N whatever the datum does to h
             yield return new object[] { 701, Batch(701, Step(Feature("P", Pt(52.37, 4.89, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Geoid to astronomy"),
                 new[] { "H 42.8243 0.001" } };
-            // back: the 701 result on ETRS89 for 52.37N 4.89E, 100 m (deflection 1.6218" / 1.2743") to the geodetic point, then to ED50 (Helmert by hand: 52.370782233 4.891324667, h 60.0913)
-            yield return new object[] { 702, Batch(702, Step(Feature("P", Pt(52.370450497656, 4.890579737467, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Astronomy to geoid"),
+            // back: the 701 result on ETRS89 for 52.37N 4.89E, 100 m (deflection 1.6219" / 0.7783") to the geodetic point, then to ED50 (Helmert by hand: 52.370782233 4.891324667, h 60.0913)
+            yield return new object[] { 702, Batch(702, Step(Feature("P", Pt(52.370450497656, 4.890353964463, 100.0)), CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Astronomy to geoid"),
                 new[] { "lat 52.370782232643 1e-8", "lon 4.891324666966 1e-8", "N 17.2671 0.002", "H 42.8243 0.002" } };
             // LAT2018 stand-in grid node (4E, 52.5N)
             yield return new object[] { 703, Batch(703, Step(Feature("P", Pt(52.5, 4.0, 0)), CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "na", "m", "Tidal reduction levels"),
@@ -469,6 +516,63 @@ namespace PCTrans.Tests
         public void ProjectionJobGivesTheKnownValues(int trxCode, string action, string steps, string targetType, string flags, string[] expected)
         {
             TransformationJobGivesTheKnownValues(trxCode, Batch(trxCode, steps, targetType, targetType == "geo" ? "deg" : "m", action, flags), expected);
+        }
+
+        /// <summary>
+        /// 701/702 with the shipped EGM96 stand-in: the deflections are the slopes of the geoid between the samples GridService
+        /// takes around the point (3" south/north, 3"/cos(lat) west/east; mean earth radius, 1 %), and 702 takes the astronomic point
+        /// of 701 back to the point, also south and west.
+        /// </summary>
+        [Theory]
+        [InlineData(52.37, 4.89)]
+        [InlineData(-33.9, -58.4)]
+        public void GeoidAstronomyDeflectionsAndBack(double lat, double lon)
+        {
+            string etrs = CrsOf(Etrs, "longlat");
+
+            XElement astro = XElement.Parse(Run(Batch(701, Step(Feature("P", Pt(lat, lon, 0)), etrs, etrs), "geo", "deg", "Geoid to astronomy"))).Element("output");
+            XElement back = XElement.Parse(Run(Batch(702, Step(Feature("P", Pt(D(astro, "lat"), D(astro, "lon"), 0)), etrs, etrs), "geo", "deg", "Astronomy to geoid"))).Element("output");
+
+            double[] n = new GridService.GridService().GetEGM96Coef(new[] { lon, lat, 0 });
+            double arc = 6371000.0 * 6.0 / 3600.0 * Math.PI / 180.0, seconds = 180.0 / Math.PI * 3600.0;
+            double xi = -(n[2] - n[1]) / arc * seconds, eta = -(n[4] - n[3]) / arc * seconds;
+            Assert.Equal(xi, D(astro, "latitude"), Math.Abs(xi) * 0.01);
+            Assert.Equal(eta, D(astro, "longitude"), Math.Abs(eta) * 0.01);
+            Assert.Equal(lat, D(back, "lat"), 1e-8);
+            Assert.Equal(lon, D(back, "lon"), 1e-8);
+        }
+
+        /// <summary>7040 on a date outside every magnetic model: GetWMMInfo's error comes back as the batch's error, as the screen reads it.</summary>
+        [Fact]
+        public void MagneticVariationOutsideEveryModelGivesAnError()
+        {
+            string date = "<feature><featuretype><geometric>date</geometric></featuretype><date>2050-01-01T00:00:00Z</date></feature>";
+
+            var result = new PCXModules.ModuleView.batchResult(Run(Batch(7040, Step(Feature("P", Pt(52.0, 5.0, 0), date), CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation")));
+
+            Assert.True(result.IsError());
+            Assert.StartsWith("No data found", result.BatchError());
+        }
+
+        /// <summary>302 on a Dutch Windows (nl-NL, decimal comma): the central meridian 5.5 given with the point reaches the CRS as 5.5 (Krüger series).</summary>
+        [Fact]
+        public void UtmWithItsCentralMeridianOnADutchWindows()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
+            try
+            {
+                string point = PointOf("utm", "<eas>480000</eas><nor>5800000</nor><cm>5.5</cm><hem>N</hem>");
+
+                XElement output = XElement.Parse(Run(Batch(302, Step(Feature("P", point), Utm(Wgs, 9), CrsOf(Wgs, "longlat")), "geo", "deg", "(U)TM to geographic"))).Element("output");
+
+                Assert.Equal(52.349928557, D(output, "lat"), 1e-8);
+                Assert.Equal(5.206374165, D(output, "lon"), 1e-8);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         /// <summary>Forward batch and the batch back (its input is the forward result), as the two directions of a module.</summary>

@@ -618,6 +618,10 @@ namespace ModulesCode
                 }
                 if (intercIC.Length >= 6)
                 {
+                    if (Double.IsNaN(intercIC[0]))
+                    {
+                        intercIC[1] = intercIC[3] = intercIC[4] = Double.NaN;
+                    }
                     double[] intersectionIC1 = new double[3];
                     intersectionIC1[0] = intercIC[0];
                     intersectionIC1[1] = intercIC[1];
@@ -1109,6 +1113,11 @@ namespace ModulesCode
                     outputPoint = proxyGS.GetLamBelXYZ(outputPoint, 1);
                 }
                 PcxFeature ptF = new PcxFeature(sType);
+                if (sType == PcxFeature.SpecialType.utm && !useWGS84)
+                {   // [E, N, hemisphere]: south where the target has the 10,000 km false northing or the south pole
+                    XElement toCRS = XElement.Parse(CPlist.ToCRS_S1);
+                    outputPoint[2] = toCRS.Descendants("y_0").Any(y => (double)y >= 10000000.0) || toCRS.Descendants("lat_0").Any(l => (double)l == -90.0) ? 1.0 : 0.0;
+                }
                 ptF.CreatePointFeature(outputPoint, mUnit, useWGS84);
                 modul.Add(CreateFeatureSet(a.trxID, ptF, a.remark, null));
             }
@@ -1257,7 +1266,7 @@ namespace ModulesCode
                     #region convertToEllipsoid
                     double[] inputGeoPoint = a.GeoPoint.PointInArray();
                     double interV = 1000, delLam = 1000, iLat = inputGeoPoint[0], iLon = inputGeoPoint[1],
-                        iZ = inputGeoPoint[2], tLam = Math.Abs(inputGeoPoint[0]), tPhi=Math.Abs(inputGeoPoint[1]);
+                        iZ = inputGeoPoint[2], tLam = inputGeoPoint[0], tPhi=inputGeoPoint[1];
                     double[] initCo = new double[3];
                     int j = 0;
                     Boolean stop = false;
@@ -1292,8 +1301,8 @@ namespace ModulesCode
                         daList.Add(Co[4]);
                         NDlist =proxyPG.Astronomic(ASTRlist.axis, ASTRlist.flat, 6.0, 6.0, daList.ToArray(), false);
                         //4 test y stoppen
-                        double intx = Math.Abs(NDlist[4]) - tLam;
-                        double inty = Math.Abs(NDlist[5]) - tPhi;
+                        double intx = NDlist[4] - tLam;
+                        double inty = NDlist[5] - tPhi;
                         if (Math.Abs(intx) < interV && Math.Abs(inty) < delLam)
                         {       
                             interV = Math.Abs(intx);
@@ -1389,6 +1398,10 @@ namespace ModulesCode
                 else
                 {
                     double[] beforeGKin = a.point.PointInArray();
+                    if (InfoOfBatch.ActionCode == 3060 && InfoOfBatch.zoneInRechtswert > -1 && beforeGKin[0] > 1000000.0)
+                    {
+                        beforeGKin[0] = beforeGKin[0] - InfoOfBatch.zoneInRechtswert * 1000000.0;
+                    }
                     if (a.point.type == "gktm")
                     {
                         if (beforeGKin.Length == 4)
@@ -1514,6 +1527,10 @@ namespace ModulesCode
 
                     }
                 }
+                else
+                {
+                    return XElement.Parse(WMMCOEF[0]);
+                }
                 #endregion MagVar
             }
             return (featuresMVD);
@@ -1536,7 +1553,7 @@ namespace ModulesCode
                     firstPart = firstPart.Remove(firstPart.Length - 1);
                 }
             }
-            return (firstPart + CM.ToString() + endPart);
+            return (firstPart + CM.ToString(System.Globalization.CultureInfo.InvariantCulture) + endPart);
         }
 
         private string AdjustUtmHem(string InputSRC, double Hem)
@@ -1578,6 +1595,7 @@ namespace ModulesCode
                     string changedCRSstr = MGlist.ChangeToUpsOrNot(zoneInfoP, 2);
                     double[] neededP =proxyP4.Transform(MGlist.FromCRS_S1.ToString(),inputP, changedCRSstr);
                     string MgrsCodeM =proxyPG.MGRSEncode(a.Precision, zoneInfoP, inputP, neededP, MGlist.ellipsname);
+                    neededP[2] = zoneInfoP[2];
                     //Featuremaken(droppen in List als Feature)
                     featureMGRScode = new PcxFeature(PcxFeature.SpecialType.na);
                     featureMGRScode.CreateMgrsCode(MgrsCodeM, a.Precision);
@@ -1602,14 +1620,19 @@ namespace ModulesCode
                         ptToBe[0] = backoutP2[2];
                         ptToBe[1] = backoutP2[3];
                         ptToBe[2] = 0.0;
-                        backoutP2[5] = outputBP[5];
+                        backoutP2[5] = inPo[1];
                         string changedCRSP2 = MGlist.ChangeToUpsOrNotM(backoutP2, 3);
                         double[] neededP2 =proxyP4.Transform(changedCRSP2, ptToBe, MGlist.ToCRS_S2.ToString());
                         //Featuremaken (droppen in list als Feature)
                         featureMGRScode = new PcxFeature(PcxFeature.SpecialType.geo);
                         featureMGRScode.CreatePointFeature(neededP2, PcxFeature.metricUnit.deg);
                         featureGeopoint = new PcxFeature(PcxFeature.SpecialType.utm);
+                        ptToBe[2] = inPo[1] < 0 ? 1.0 : 0.0;
                         featureGeopoint.CreatePointFeature(ptToBe, PcxFeature.metricUnit.m);
+                    }
+                    else
+                    {
+                        continue;
                     }
                 }
                 else if (InfoOfBatch.ActionCode == 309)
@@ -1633,6 +1656,7 @@ namespace ModulesCode
                     string correctP2 = MGlist.ChangeToUpsOrNot(resu, 4);
                     double[] neededP =proxyP4.Transform(MGlist.FromCRS_S2.ToString(), ptW, correctP2);
                     string MGRiToUro =proxyPG.MGRSEncode(a.Precision, resu, ptW, neededP, MGlist.ellipsname);
+                    neededP[2] = resu[2];
                     //Featuremaken (droppen in list als Feature)
                     featureMGRScode = new PcxFeature(PcxFeature.SpecialType.na);
                     featureMGRScode.CreateMgrsCode(MGRiToUro, a.Precision);
