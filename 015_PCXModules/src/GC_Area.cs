@@ -646,7 +646,7 @@ namespace PCXModules.ModuleView
 
             for (int i = 0; i < Points.Count; i = i + 3)
             {
-                double[] thisPoint = Points.GetRange(i, 3).ToArray();
+                double[] thisPoint = { Points[i + 1], Points[i], Points[i + 2] };
 
                 bool lineEnd = thisPoint[2] == 10 ? true : false;
 

@@ -126,6 +126,79 @@ namespace PCTrans.Tests
             Assert.Equal(hem, shown.Hem);
         }
 
+        /// <summary>The datum of the repository (022), as cdRepository.GetDatumString hands it to CreateCoordinateReferenceSystem.</summary>
+        private static PcxFeature Crs(string proj, string datumId, XElement proj4Params = null)
+        {
+            PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            crs.CreateCoordinateReferenceSystem(proj, XElement.Parse(new TransformationParameters.TransformationParameters().CRSPCTrans(datumId, "longlat", new string[0])).Element("datum").ToString(), "PCTrans");
+            if (proj4Params != null)
+                crs.AddProj4ParamsToCRS(proj4Params);
+            return crs;
+        }
+
+        private static XElement FirstResultFeature(string result)
+        {
+            batchResult br = new batchResult(result);
+            Assert.False(br.IsError(), br.BatchError());
+            return br.featureSet().Single().Elements("feature").First();
+        }
+
+        /// <summary>
+        /// Area screen, logged (601): GC_Area.BP2_Feature turns AreaPointsToArray's [lat, lon, leg] into a [lon, lat, 0] point and the
+        /// leg's line definition per corner; the area read back as SetBatchResult does. The box 52-53N 4-5E with geodetic legs on GRS80
+        /// is 7556.566 km2 (Karney; the swapped polygon gave 12272.295).
+        /// </summary>
+        [Fact]
+        public void AreaScreenLoggedGivesTheBox()
+        {
+            vdGCArea vd = new vdGCArea(false);
+            vd.LineType = "Geodetic";
+            foreach (double[] corner in new[] { new[] { 4.0, 52, 0 }, new[] { 5.0, 52, 0 }, new[] { 5.0, 53, 0 }, new[] { 4.0, 53, 0 } })
+            {
+                vd.SourcePoint = corner;
+                vd.AddPoint();
+            }
+            double[] points = vd.AreaPointsToArray();
+            string features = string.Empty;
+            for (int i = 0; i < points.Length; i += 3)
+            {
+                PcxFeature point = new PcxFeature(PcxFeature.FeatureType.point, PcxFeature.SpecialType.geo);
+                point.CreatePointFeature(new[] { points[i + 1], points[i], 0 }, PcxFeature.metricUnit.deg, false);
+                PcxFeature line = new PcxFeature(PcxFeature.SpecialType.definition);
+                line.CreateLineDefinition(points[i + 2] == 10);
+                features += BatchTests.Feature("FTX_" + i, point.Feature().ToString(), line.Feature().ToString());
+            }
+            PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            crs.CreateCoordinateReferenceSystem("longlat", Grs80, "PCTrans");
+
+            string result = Run(BatchTests.Batch(601, BatchTests.Step(features, new XElement("PCXFeature", crs.Feature()).ToString(), null, "Module"), "geo", "km2", "Module"));
+
+            vd.AreaSize = Convert.ToDouble(new batchResult(result).AreaSize(FirstResultFeature(result)), CultureInfo.InvariantCulture);
+            Assert.Equal(7556.566, vd.AreaSize, 3);
+        }
+
+        /// <summary>
+        /// Gauss-Krüger screen GeoToGK, logged without BeTA2007 (trxCode 3050, ZoneInRechts = zone): the batch puts the zone before the
+        /// easting, and SetBatchResult shows it as it comes. DHDN 9.2E 50.5N in zone 3: 3514188.152, 5595909.267 (EPSG:31467, Krüger series on Bessel).
+        /// </summary>
+        [Fact]
+        public void GaussKruegerLoggedShowsTheZoneOnce()
+        {
+            vdGKprojection vd = new vdGKprojection(false);
+            vd.zoneCMInfo = new ZoneCMDO { ZoneNumber = 3, CentralMeridian = 9.0, ZoneInRechtswert = true, FalseEasting = 500000.0, ScaleFactor = 1.0 };
+            vd.SourceGeoPoint = new[] { 9.2, 50.5, 0.0 };
+            PcxFeature point = new PcxFeature(PcxFeature.SpecialType.geo);
+            point.CreatePointFeature(vd.SourceGeoPoint, PcxFeature.metricUnit.deg, false);
+            string step = BatchTests.Step(BatchTests.Feature("FTX_1", point.Feature().ToString()), new XElement("PCXFeature", Crs("longlat", "DHDN;DHDN;Germany").Feature()).ToString(),
+                new XElement("PCXFeature", Crs("tmerc", "DHDN;DHDN;Germany", vd.GKProjectionParamsForCRS()).Feature()).ToString(), "Module");
+
+            XElement feature = FirstResultFeature(Run(BatchTests.Batch(3050, step, "gktm", "m", "Module", "<ZoneInRechts>" + vd.zoneCMInfo.ZoneNumber + "</ZoneInRechts>")));
+            vd.DestinationXYZPoint = new Point(feature.Element("pointa"), "gktm").PointInArray();
+
+            Assert.Equal(3514188.152, vd.DestinationXYZPoint[0], 3);
+            Assert.Equal(5595909.267, vd.DestinationXYZPoint[1], 3);
+        }
+
         /// <summary>"Create batch + feature file" (option 4): the result names both files and holds no feature.</summary>
         [Fact]
         public void BatchResultOfCreatedFiles()

@@ -103,8 +103,6 @@ namespace PCXModules.ModuleView
                                         }
                                         else
                                         {
-                                            if (vdObject.zoneCMInfo.ZoneInRechtswert)
-                                                Coordinates[0] += Convert.ToDouble(vdObject.zoneCMInfo.ZoneNumber, CultureInfo.InvariantCulture) * 1000000;
                                             vdObject.DestinationXYZPoint = Coordinates;
                                         }
                                         counter++;
@@ -1050,6 +1048,7 @@ namespace PCXModules.ModuleView
             XElement Step1 = null;
             XElement Step2a = null;
             Boolean all_ok = false;
+            Int32 trxCode = Module.Id;
 
             XElement _sourceFeature = CreateFeatureSet(IsInputWithFile());
             if (_sourceFeature.HasElements)
@@ -1064,7 +1063,7 @@ namespace PCXModules.ModuleView
                 {
                     if (ActionIs.Equals("GeoToGK"))
                     {
-                        Module.Id = 305;
+                        trxCode = 305;
                         proj4FromDatumName = cdRepository.CheckDatumID(vdObject.SourceGeoDatum);
                         proj4ToDatumName = cdRepository.CheckDatumID(vdObject.DestinationXYZDatum);
                         if ((proj4FromDatumName.Length > 0) && (proj4ToDatumName.Length > 0))
@@ -1089,7 +1088,7 @@ namespace PCXModules.ModuleView
                         Double[] SourcePoint = vdObject.SourceXYZPoint;
                         proj4FromDatumName = cdRepository.CheckDatumID(vdObject.SourceXYZDatum);
                         proj4ToDatumName = cdRepository.CheckDatumID(vdObject.DestinationGeoDatum);
-                        Module.Id = 306;
+                        trxCode = 306;
                         if ((proj4FromDatumName.Length > 0) && (proj4ToDatumName.Length > 0))
                         {
                             PS1.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(proj4FromDatumName), "PCTrans");
@@ -1122,7 +1121,7 @@ namespace PCXModules.ModuleView
                     {
                         proj4FromDatumName = cdRepository.CheckDatumID(vdObject.SourceGeoDatum);
                         proj4ToDatumName = cdRepository.CheckDatumID(vdObject.DestinationXYZDatum);
-                        Module.Id = 3050;
+                        trxCode = 3050;
                         if ((proj4FromDatumName.Length > 0) && (proj4ToDatumName.Length > 0))
                         {
                             PS1.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(proj4FromDatumName), "PCTrans");
@@ -1140,7 +1139,7 @@ namespace PCXModules.ModuleView
                     {
                         proj4FromDatumName = cdRepository.CheckDatumID(vdObject.SourceXYZDatum);
                         proj4ToDatumName = cdRepository.CheckDatumID(vdObject.DestinationGeoDatum);
-                        Module.Id = 3060;
+                        trxCode = 3060;
                         if ((proj4FromDatumName.Length > 0) && (proj4ToDatumName.Length > 0))
                         {
                             PS1.CreateCoordinateReferenceSystem("tmerc", cdRepository.GetDatumString(proj4FromDatumName), "PCTrans");
@@ -1164,7 +1163,7 @@ namespace PCXModules.ModuleView
 
                 XElement _batchFlags = new XElement("batchflags");
                 _batchFlags.Add(new XElement("createFiles", FilesToCreate));
-                _batchFlags.Add(new XElement("trxCode", Module.Id));
+                _batchFlags.Add(new XElement("trxCode", trxCode));
                 _batchFlags.Add(new XElement("targetType", targetType));
                 _batchFlags.Add(new XElement("targetUnit", targetUnit));
                 _batchFlags.Add(new XElement("ZoneInRechts", zoneInRechts));
