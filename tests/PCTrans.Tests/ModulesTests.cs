@@ -136,13 +136,6 @@ namespace PCTrans.Tests
             return crs;
         }
 
-        private static XElement FirstResultFeature(string result)
-        {
-            batchResult br = new batchResult(result);
-            Assert.False(br.IsError(), br.BatchError());
-            return br.featureSet().Single().Elements("feature").First();
-        }
-
         /// <summary>
         /// Area screen, logged (601): GC_Area.BP2_Feature turns AreaPointsToArray's [lat, lon, leg] into a [lon, lat, 0] point and the
         /// leg's line definition per corner; the area read back as SetBatchResult does. The box 52-53N 4-5E with geodetic legs on GRS80
@@ -171,9 +164,9 @@ namespace PCTrans.Tests
             PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
             crs.CreateCoordinateReferenceSystem("longlat", Grs80, "PCTrans");
 
-            string result = Run(BatchTests.Batch(601, BatchTests.Step(features, new XElement("PCXFeature", crs.Feature()).ToString(), null, "Module"), "geo", "km2", "Module"));
+            batchResult result = new batchResult(Run(BatchTests.Batch(601, BatchTests.Step(features, new XElement("PCXFeature", crs.Feature()).ToString(), null, "Module"), "geo", "km2", "Module")));
 
-            vd.AreaSize = Convert.ToDouble(new batchResult(result).AreaSize(FirstResultFeature(result)), CultureInfo.InvariantCulture);
+            vd.AreaSize = Convert.ToDouble(result.AreaSize(result.featureSet().Single().Elements("feature").First()), CultureInfo.InvariantCulture);
             Assert.Equal(7556.566, vd.AreaSize, 3);
         }
 
@@ -192,11 +185,103 @@ namespace PCTrans.Tests
             string step = BatchTests.Step(BatchTests.Feature("FTX_1", point.Feature().ToString()), new XElement("PCXFeature", Crs("longlat", "DHDN;DHDN;Germany").Feature()).ToString(),
                 new XElement("PCXFeature", Crs("tmerc", "DHDN;DHDN;Germany", vd.GKProjectionParamsForCRS()).Feature()).ToString(), "Module");
 
-            XElement feature = FirstResultFeature(Run(BatchTests.Batch(3050, step, "gktm", "m", "Module", "<ZoneInRechts>" + vd.zoneCMInfo.ZoneNumber + "</ZoneInRechts>")));
-            vd.DestinationXYZPoint = new Point(feature.Element("pointa"), "gktm").PointInArray();
+            batchResult result = new batchResult(Run(BatchTests.Batch(3050, step, "gktm", "m", "Module", "<ZoneInRechts>" + vd.zoneCMInfo.ZoneNumber + "</ZoneInRechts>")));
+            XElement feature = result.featureSet().Single().Elements("feature").First();
+            vd.DestinationXYZPoint = new Point(result.pointA(feature), result.special(feature)).PointInArray();
 
             Assert.Equal(3514188.152, vd.DestinationXYZPoint[0], 3);
             Assert.Equal(5595909.267, vd.DestinationXYZPoint[1], 3);
+        }
+
+        /// <summary>
+        /// Tangents to two circles, logged (609): per tangent the result holds two points and an azimuth/distance feature (which has no
+        /// specialize); SetBatchResult reads a point only where there is one, and takes the distance as the metres it is.
+        /// First outer tangent of 10 km round 52N 4E and 5 km round 52.5N 4.5E on GRS80 (Karney, as BatchTests).
+        /// </summary>
+        [Fact]
+        public void TangentTwoCirclesLoggedResultBackInViewData()
+        {
+            vdGCTangentTwoCircles vd = new vdGCTangentTwoCircles(false);
+            vd.Circle1CentrePoint = new[] { 4.0, 52.0, 0 };
+            vd.Circle1Radius = 10000.0;
+            vd.Circle2CentrePoint = new[] { 4.5, 52.5, 0 };
+            vd.Circle2Radius = 5000.0;
+            vd.TangentLine1DistanceUnit = distanceUnit.NM;
+            PcxFeature circle1 = new PcxFeature(PcxFeature.SpecialType.geo);
+            circle1.CreateCircle(vd.Circle1CentrePoint, PcxFeature.metricUnit.deg, vd.Circle1Radius, PcxFeature.metricUnit.m, false);
+            PcxFeature circle2 = new PcxFeature(PcxFeature.SpecialType.geo);
+            circle2.CreateCircle(vd.Circle2CentrePoint, PcxFeature.metricUnit.deg, vd.Circle2Radius, PcxFeature.metricUnit.m, false);
+            PcxFeature linedef = new PcxFeature(PcxFeature.SpecialType.definition);
+            linedef.CreateLineDefinition(false);
+            PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
+            crs.CreateCoordinateReferenceSystem("longlat", Grs80, "PCTrans");
+
+            string result = Run(BatchTests.Batch(609, BatchTests.Step(BatchTests.Feature("FTX_1", circle1.Feature().ToString(), circle2.Feature().ToString(), linedef.Feature().ToString()), new XElement("PCXFeature", crs.Feature()).ToString(), null, "Module"), "geo", "deg", "Module"));
+
+            batchResult br = new batchResult(result);
+            XElement[] tangent1 = br.featureSet().Single().Elements("feature").Take(3).ToArray();
+            double[][] points = tangent1.Select(f => br.pointA(f) == null ? null : new Point(br.pointA(f), br.special(f)).PointInArray()).ToArray();
+            vd.TangentLine1P1 = points[0];
+            vd.TangentLine1P2 = points[1];
+            Assert.Null(points[2]);
+            AziDis aziDis = new AziDis(br.AziDis(tangent1[2]));
+            vd.TangentLine1Distance = aziDis.distance;
+            vd.TangentLine1DistanceUnit = distanceUnit.m;
+
+            Assert.Equal(new[] { 3.881668703, 52.052430054 }, vd.TangentLine1P1.Take(2).Select(v => Math.Round(v, 9)));
+            Assert.Equal(new[] { 4.440498473, 52.526479232 }, vd.TangentLine1P2.Take(2).Select(v => Math.Round(v, 9)));
+            Assert.Equal("m", aziDis.distUnit);
+            Assert.Equal(65087.434, vd.TangentLine1Distance, 3);
+        }
+
+        /// <summary>
+        /// Co-ordinate transformation screen, Mercator to RD (505) with real input: the chart point in the display unit (mm.xx) goes to
+        /// the batch in metres (DisplayToMeter), as the template does. 52.37N 4.90E on the screen's default Mercator (true scale at 51N,
+        /// 3E, 1:1000) is (133375.588, 4309144.362) mm by the ellipsoidal Mercator formulas; it comes out at that point's RD (about 121819, 487014).
+        /// </summary>
+        [Fact]
+        public void TransformationScreenMercatorToRdTakesDisplayUnits()
+        {
+            vdTransformation vd = new vdTransformation(true);
+            vd.SourceXYZPoint = new[] { 133375.588, 4309144.362, 0.0 };
+            PcxFeature point = new PcxFeature(PcxFeature.SpecialType.xyz);
+            point.CreatePointFeature(new PCXModules.Converter.MapXYConverter("mm.xx").DisplayToMeter(vd.SourceXYZPoint), PcxFeature.metricUnit.m);
+
+            batchResult result = new batchResult(Run(ScreenBatch(505, Crs("mercsl", vd.SourceXYZDatum, vd.MercatorProjectionParamsForCRS()),
+                Crs("rdnap", vd.DestinationRDDatum, vd.RDProjectionParamsForCRS()), point, "rdnap", "m")));
+            XElement feature = result.featureSet().Single().Elements("feature").First();
+            vd.DestinationRDPoint = new Point(result.pointA(feature), result.special(feature)).PointInArray();
+
+            TransformationParameters.TransformationParameters tp = new TransformationParameters.TransformationParameters();
+            double[] rd = new Proj4Transformation.Proj4Transformation().Transform(tp.CRSPCTrans(vd.SourceXYZDatum, "longlat", new string[0]), new[] { 4.90, 52.37, 0.0 },
+                tp.CRSPCTrans(vd.DestinationRDDatum, "rdnap", vd.RDProjectionParamsForCRS_sa()));
+            Assert.Equal(rd[0], vd.DestinationRDPoint[0], 0.01);
+            Assert.Equal(rd[1], vd.DestinationRDPoint[1], 0.01);
+        }
+
+        /// <summary>
+        /// A southern UTM result read back (003 Point gives hemisphere S as -1): VV_Transformation maps it onto the vd's 1 = S as the UTM
+        /// and UPS screens do; vdMGRSprojection takes every non-zero value as S.
+        /// </summary>
+        [Fact]
+        public void SouthernUtmResultShowsS()
+        {
+            PcxFeature south = new PcxFeature(PcxFeature.SpecialType.utm);
+            south.CreatePointFeature(new[] { 259583.222, 6245888.046, 1.0 }, PcxFeature.metricUnit.m);
+            batchResult result = new batchResult("<PCTransAction><output><PCXFeatures><PCXModule name=\"Module\">" + BatchTests.Feature("FTX_1", south.Feature().ToString()) +
+                                                 "</PCXModule></PCXFeatures></output></PCTransAction>");
+            XElement feature = result.featureSet().Single().Elements("feature").First();
+            double[] dp = new Point(result.pointA(feature), result.special(feature)).PointInArray();
+            Assert.Equal(-1.0, dp[2]);
+
+            vdMGRSprojection mgrs = new vdMGRSprojection(true);
+            mgrs.DestinationUTMPoint = dp;
+            dp[2] = dp[2] < 0 ? 1.0 : 0.0;
+            vdTransformation transformation = new vdTransformation(true);
+            transformation.DestinationUTMPoint = dp;
+
+            Assert.Equal("S", ((UTMCoordinate)transformation.DestinationUTMPointObject).Hem);
+            Assert.Equal("S", ((UTMCoordinate)mgrs.DestinationUTMPointObject).Hem);
         }
 
         /// <summary>"Create batch + feature file" (option 4): the result names both files and holds no feature.</summary>

@@ -182,6 +182,8 @@ namespace PCXModules.ModuleView
                                         vdObject.Azimuth = AD.azimuthAB;
                                         vdObject.Distance = AD.distance;
                                         vdObject.BWAzimuth = AD.azimuthBA;
+                                        vdObject.DistanceUnit = PCXLibrary.distanceUnit.m;
+                                        SetDistance();
                                     }
 
                                     i += 1;

@@ -134,6 +134,8 @@ namespace PCXModules.ModuleView
                                         vdObject.TangentLine1Azimuth = AD.azimuthAB;
                                         vdObject.TangentLine1BAzimuth = AD.azimuthBA;
                                         vdObject.TangentLine1Distance = AD.distance;
+                                        vdObject.TangentLine1DistanceUnit = distanceUnit.m;
+                                        SetDistance(true);
                                         index++;
                                     }
                                     else if (index == 2)
@@ -147,6 +149,8 @@ namespace PCXModules.ModuleView
                                         vdObject.TangentLine2Azimuth = AD.azimuthAB;
                                         vdObject.TangentLine2BAzimuth = AD.azimuthBA;
                                         vdObject.TangentLine2Distance = AD.distance;
+                                        vdObject.TangentLine2DistanceUnit = distanceUnit.m;
+                                        SetDistance(false);
                                     }
                                 }
                             }

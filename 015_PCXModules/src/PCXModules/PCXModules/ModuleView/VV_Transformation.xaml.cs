@@ -160,7 +160,9 @@ namespace PCXModules.ModuleView
 
                                         if (ActionIs.Equals("UTMToTM") || ActionIs.Equals("RDToUTM") || ActionIs.Equals("LamToUTM"))
                                         {
-                                            this.vdObject.DestinationUTMPoint = P.PointInArray(); ;
+                                            double[] dp = P.PointInArray();
+                                            dp[2] = dp[2] < 0 ? 1.0 : 0.0;
+                                            this.vdObject.DestinationUTMPoint = dp;
                                         }
                                         else if (ActionIs.Equals("UTMToRD") || ActionIs.Equals("MercaToRD"))
                                         {
@@ -1344,7 +1346,7 @@ namespace PCXModules.ModuleView
                         if (IsValidPoint(vdObject.SourceXYZPoint) == true)
                         {
                             feature = new PcxFeature(PcxFeature.SpecialType.xyz);
-                            feature.CreatePointFeature(vdObject.SourceXYZPoint, PcxFeature.metricUnit.m);
+                            feature.CreatePointFeature(strHash == "MercaToRD" ? MXYC.DisplayToMeter(vdObject.SourceXYZPoint) : vdObject.SourceXYZPoint, PcxFeature.metricUnit.m);
                         }
 
                         break;

@@ -143,8 +143,7 @@ namespace PCXModules.ModuleView
                                 int feCount = 0;
                                 foreach (XElement f in ss)
                                 {
-                                    FeatureXML.Entiteiten.Point xmlP = new FeatureXML.Entiteiten.Point(jsonResult.pointA(f), jsonResult.special(f));
-                                    double[] p = xmlP.PointInArray();
+                                    double[] p = jsonResult.pointA(f) == null ? null : new FeatureXML.Entiteiten.Point(jsonResult.pointA(f), jsonResult.special(f)).PointInArray();
                                     if (feCount == 0)
                                     {
                                         vdObject.TangentLine1P1 = p;
@@ -161,6 +160,8 @@ namespace PCXModules.ModuleView
                                         vdObject.TangentLine1Azimuth = aziDis.azimuthAB;
                                         vdObject.TangentLine1BAzimuth = aziDis.azimuthBA;
                                         vdObject.TangentLine1Distance = aziDis.distance;
+                                        vdObject.TangentLine1DistanceUnit = PCXLibrary.distanceUnit.m;
+                                        SetDistance_L1(false);
                                         feCount++;
                                     }
                                     else if (feCount == 3)
@@ -179,6 +180,8 @@ namespace PCXModules.ModuleView
                                         vdObject.TangentLine2Azimuth = aziDis.azimuthAB;
                                         vdObject.TangentLine2BAzimuth = aziDis.azimuthBA;
                                         vdObject.TangentLine2Distance = aziDis.distance;
+                                        vdObject.TangentLine2DistanceUnit = PCXLibrary.distanceUnit.m;
+                                        SetDistance_L2();
                                     }
                                 }
                             }

@@ -136,6 +136,8 @@ namespace PCXModules.ModuleView
                                         vdObject.DestinationAzimuth = aziDis.azimuthAB;
                                         vdObject.DestinationBWAzimuth = aziDis.azimuthBA;
                                         vdObject.DestinationDistance = aziDis.distance;
+                                        vdObject.DestinationDistanceUnit = distanceUnit.m;
+                                        SetDistance();
                                     }
                             }
                             str = "Action Logged in session file.";
