@@ -24,6 +24,7 @@ namespace GeneralUserControls
         public void SetMenuOptions(List<MainOption> options)
         {
             this.lstbxSub.ItemsSource = null;
+            this.lstbxMain.ItemsSource = null;
             this.lstbxMain.ItemsSource = options;
         }
 

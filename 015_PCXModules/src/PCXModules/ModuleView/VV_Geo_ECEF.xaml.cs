@@ -39,7 +39,7 @@ namespace PCXModules.ModuleView
                                 DatumLibrary CDRepository,
                                 PCXLibrary.POI.KnownDBHandler PoiDBs,
                                 GeoCoordinate CBGeoPoint,
-                                XYZCoordinate CBXYZPoint)
+                                ECEFCoordinate CBXYZPoint)
         {
             InitializeComponent();
             vdObject = VD;
@@ -158,7 +158,7 @@ namespace PCXModules.ModuleView
             bp3.RenderPanel(FileWithInputData, FileForOutputData);
         }
 
-        private void InitializeScreen(GeoCoordinate CBGeoPoint, XYZCoordinate CBXYZPoint)
+        private void InitializeScreen(GeoCoordinate CBGeoPoint, ECEFCoordinate CBXYZPoint)
         {
             FileWithInputData = null;
             FileForOutputData = null;

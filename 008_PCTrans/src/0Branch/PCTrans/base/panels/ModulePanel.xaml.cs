@@ -263,17 +263,18 @@ namespace PCTrans.Base
             
             FillDatumObjects();
             PreferencesAndMenuitems();
+            Preferences ActivePreferences = Looser.IsManager ? AllSettings.PCXSettings.GetPreferences() : AllSettings.UserSettings.GetPreferences();
 
             MenuOptionsControl.SetMenuOptions(MenuItems);
-            UserModules = CreateUserSpecificModuleList(AllSettings.UserSettings.ActiveModules.TheKnownModules);
+            UserModules = CreateUserSpecificModuleList(ActivePreferences.ActiveModules.TheKnownModules);
             PreferencePage.ModulesInUse = UserModules;
 
             // start home page
-            LastUsedDatumGBFilter = AllSettings.UserSettings.PreferenceSet.DatumPageCat;
+            LastUsedDatumGBFilter = ActivePreferences.PreferenceSet.DatumPageCat;
             DatumPage = CreateHorizontalDatumViewPage();
             _allControls[1] = DatumPage;
 
-            if (AllSettings.UserSettings.PreferenceSet.PoiDBFileName.Length > 0) PoiDBPage.AddStore(AllSettings.UserSettings.PreferenceSet.PoiDBFileName, AllSettings.UserSettings.PreferenceSet.User);
+            if (ActivePreferences.PreferenceSet.PoiDBFileName.Length > 0) PoiDBPage.AddStore(ActivePreferences.PreferenceSet.PoiDBFileName, ActivePreferences.PreferenceSet.User);
             PoiDBPage.SetPrefs(Preferences);
 
             // for Settings.PreferencePage
@@ -293,7 +294,6 @@ namespace PCTrans.Base
                     MenuOptionsControl.SelectMenuItem(newApp.Cat.name, newApp.Name);
                 }
             }
-            Preferences ActivePreferences = Looser.IsManager ? AllSettings.PCXSettings.GetPreferences() : AllSettings.UserSettings.GetPreferences();
             PreferencePage.SetFields(BitView, ActivePreferences, PCXRepository, AllSettings.pcxDL.InfraHomeDirectory.LocalPath);        
         }
 
@@ -475,7 +475,7 @@ namespace PCTrans.Base
                 FileExplorerSet FE = e as FileExplorerSet;                
 
                 BrowserCalledBySettingsPage = false;
-                if (FE.Tag != null) FileIODataFormat = FE.Tag.ToString();
+                FileIODataFormat = (FE.Tag != null) ? FE.Tag.ToString() : string.Empty;
                 if (FileIODataFormat.CompareTo("set.0") == 0 ||    
                     FileIODataFormat.CompareTo("set.1") == 0 )  BrowserCalledBySettingsPage = true;
                 else                                   
@@ -886,7 +886,7 @@ namespace PCTrans.Base
                 }
             }
 
-            VV_Geo_ECEF vvGeoGeo = new VV_Geo_ECEF(vdd, ActiveApp.ActiveModule, AllSettings.pcxDL, Preferences, DatumDictionary, poiDBHandler, LastGeoCB, LastXyzCB);
+            VV_Geo_ECEF vvGeoGeo = new VV_Geo_ECEF(vdd, ActiveApp.ActiveModule, AllSettings.pcxDL, Preferences, DatumDictionary, poiDBHandler, LastGeoCB, LastECEFCB);
 
             vvGeoGeo.ChangeDatum += new EventHandler(ViewDatumPage);
             vvGeoGeo.PoiDBEvent += ViewPLCPage;
@@ -1650,7 +1650,7 @@ namespace PCTrans.Base
             if (IsFileForInput(ff))        // in case of batch processing, files to open should reside in same directory
             {
                 if (DataFile == null)   LastUsedInDataDirectory = string.IsNullOrEmpty(LastUsedInDataDirectory) ? AllSettings.UserSettings.PreferenceSet.FileDataDirectory : LastUsedInDataDirectory;
-                else                    if (DataFile.IsUnc)     LastUsedInDataDirectory = DataFile.LocalPath.Remove(DataFile.LocalPath.LastIndexOf("\\")); else LastUsedInDataDirectory = Path.GetDirectoryName(DataFile.AbsolutePath);
+                else                    if (DataFile.IsUnc)     LastUsedInDataDirectory = DataFile.LocalPath.Remove(DataFile.LocalPath.LastIndexOf("\\")); else LastUsedInDataDirectory = Path.GetDirectoryName(DataFile.LocalPath);
                 Check = true;
             }
             else
@@ -1658,7 +1658,7 @@ namespace PCTrans.Base
                 if (ff.CompareTo("out") == 0 || ff.CompareTo("exp") == 0)
                 {
                     if (DataFile == null)   LastUsedOutDataDirectory= string.IsNullOrEmpty(LastUsedOutDataDirectory)? AllSettings.UserSettings.PreferenceSet.FileDataDirectory : LastUsedOutDataDirectory; 
-                    else                    if (DataFile.IsUnc) LastUsedOutDataDirectory = DataFile.LocalPath.Remove(DataFile.LocalPath.LastIndexOf("\\")); else LastUsedOutDataDirectory = Path.GetDirectoryName(DataFile.AbsolutePath);
+                    else                    if (DataFile.IsUnc) LastUsedOutDataDirectory = DataFile.LocalPath.Remove(DataFile.LocalPath.LastIndexOf("\\")); else LastUsedOutDataDirectory = Path.GetDirectoryName(DataFile.LocalPath);
                     Check = true;
                 }
             }            
