@@ -459,8 +459,23 @@ namespace PCTrans.Tests
 
             Assert.Equal(count, found.Count);
             Assert.Equal(found, db.SetGeometryQuery("geo_POINT", ""));
+            // released to the module, whose refresh names the store
+            Assert.Equal(found, db.SetGeometryQuery("geo_POINT", "mypoi"));
             Assert.Equal(new[] { "Channel", "Harbour" }, db.AllProjects("").OrderBy(p => p));
             Assert.Equal(new[] { "ann", "bob" }, db.AllOriginators("").OrderBy(p => p));
+        }
+
+        [Fact]
+        public void Poi_SameDescriptionTwiceInTheDefaultProject_KeepsTheStoreReadable()
+        {
+            KnownDBHandler db = NewStore(out _, out _);
+            PoiAction store = new PoiAction(PoiAction.ActionType.create);
+            db.DoAction(store, NewPoi("Tower", "T1", "_blank_", "bob", "manually"), "");
+            db.DoAction(store, NewPoi("Tower", "T2", "_blank_", "bob", "manually"), "");
+
+            Assert.True(db.DBStores().Single().IsValid());
+            Assert.Equal(new[] { "Tower", "Tower" }, db.getAllIds("mypoi"));
+            Assert.Equal(new[] { "Tower" }, db.SetGeometryQuery("geo_POINT", "mypoi"));
         }
 
         [Fact]

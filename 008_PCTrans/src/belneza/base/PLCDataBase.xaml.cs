@@ -481,7 +481,8 @@ namespace PCTrans.Base
 						if (MessageBox.Show(string.Format("POI with same description allready exists\n\n Override POI: {0}",
 																  poiTC.FeatureMeta.description), "Duplicate", MessageBoxButton.YesNo) == MessageBoxResult.Yes) {
 							PoiAction Action = new PoiAction(PoiAction.ActionType.update);
-							KnownStore.DoAction(Action, poiTC, "");
+							poiFeatureInControl.id = KnownStore.GetFeature(KnownStore.getAllIds("").Find(d => d.ToUpper().CompareTo(poiTC.FeatureMeta.description.ToUpper()) == 0), "").FeatureMeta.id;
+							KnownStore.DoAction(Action, UpdateFeatureInfo(), "");
 							POIUpdated = true;
 							this.Close();
 						}

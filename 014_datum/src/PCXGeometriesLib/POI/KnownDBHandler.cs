@@ -93,16 +93,14 @@ namespace PCXLibrary.POI
         }
 
         /// <summary>
-        /// The entries of the given geometry type: in a named store out of all its entries,
-        /// with store "" out of the current selection of the active store
+        /// The entries of the given geometry type out of the current selection of the store
+        /// (all its entries, or those of the last filter)
         /// </summary>
         public List<string> SetGeometryQuery(string pcxType, string store)
         {
             KnownPLC plc = GetContent(store);
             if (plc == null)
                 return new List<string>();
-            if (!string.IsNullOrEmpty(store))
-                plc.GeometryFilter(pcxType);
             plc.GeometryFilterOnSelection(pcxType);
             return plc.GetSelectedKeys();
         }

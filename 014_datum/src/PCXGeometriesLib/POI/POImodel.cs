@@ -142,7 +142,7 @@ namespace PCXLibrary.POI
 
             _selectedItems = new Dictionary<string, string>();
             foreach (PoiFeature node in filterdItems)
-                _selectedItems.Add(node.FeatureMeta.description, node.FeatureMeta.id);
+                _selectedItems[node.FeatureMeta.description] = node.FeatureMeta.id;
         }
 
         public void PoiMultiFilter(List<QueryModel> qms)
@@ -157,7 +157,7 @@ namespace PCXLibrary.POI
                 selection = FilterPoi(selection, qm);
             }
             foreach (PoiFeature node in selection)
-                _selectedItems.Add(node.FeatureMeta.description, node.FeatureMeta.id);
+                _selectedItems[node.FeatureMeta.description] = node.FeatureMeta.id;
 
 
 
