@@ -109,6 +109,7 @@ namespace PCTrans.Tests
             Administration adm = new Administration(pdl, null, Version);
 
             adm.AddUser("bob", "bobpw");
+            adm.AddUser("", "x");       // a second click with the fields emptied: the store refuses it
 
             Assert.Contains("bob", adm.UsersList());
             Assert.True(adm.UserPreferences("bob"));

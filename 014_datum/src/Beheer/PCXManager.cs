@@ -81,7 +81,8 @@ namespace PCXLibrary
 
         public void AddUser(InfraProcessing pcxDL, string username, string password)
         {
-            this.RegisteredUsers = pcxDL.AdministrateUser(username, password);
+            List<string> users = pcxDL.AdministrateUser(username, password);
+            if (users.Count > 0) this.RegisteredUsers = users;
         }
 
         public bool SaveStatus(InfraProcessing pcxDL, bool NewStatus)
