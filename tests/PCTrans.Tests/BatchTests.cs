@@ -118,7 +118,7 @@ namespace PCTrans.Tests
 
         /// <summary>
         /// Geodetic computations (601-611) on GRS80; expected values from an independent geodesic/rhumb-line solution
-        /// (Karney), in the order lat, lon, azimuthAB, azimuthBA, distance, area of the result.
+        /// (Karney), in the order lat, lon, azimuthAB, azimuthBA, distance, area of the result; every result distance is in metres.
         /// </summary>
         public static IEnumerable<object[]> GeodeticJobs()
         {
@@ -132,6 +132,9 @@ namespace PCTrans.Tests
                 new[] { 31.393533462179, 211.393533462179, 130360.326965 } };
             yield return new object[] { 604, "deg", Feature("N", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), Pt(52.5, 5.0), DefLine("geodetic")),
                 new[] { 52.638211763362, 4.631948973198, 121.499374633, 301.791639755, 29313.866272 } };
+            // the line by azimuth and a distance in NM: the nearest approach comes in metres (Vincenty, GRS80)
+            yield return new object[] { 604, "deg", Feature("N", LineAz("geodetic", 52.0, 3.0, 40.0, 135.0).Replace("<size>m</size>", "<size>NM</size>"), Pt(53.5, 3.5), DefLine("geodetic")),
+                new[] { 53.019249536, 4.430047050, 311.134744990, 130.389435338, 81942.278 } };
             yield return new object[] { 605, "deg", Feature("I", LineAB("geodetic", 52.0, 4.0, 53.0, 5.0), LineAB("geodetic", 53.0, 4.0, 52.0, 5.0)),
                 new[] { 52.506750008441, 4.5 } };
             // line A by azimuth (geodetic), line B by two points (loxodrome): each line keeps its own type
@@ -166,7 +169,9 @@ namespace PCTrans.Tests
         {
             string result = Run(Batch(trxCode, Step(features, Crs()), "geo", targetUnit));
 
-            double[] values = XElement.Parse(result).Element("output").Descendants()
+            XElement output = XElement.Parse(result).Element("output");
+            Assert.All(output.Descendants("Distance"), d => Assert.Equal("m", d.Element("size").Value));
+            double[] values = output.Descendants()
                                       .Where(e => ResultValues.Contains(e.Name.LocalName))
                                       .Select(e => double.Parse(e.Value, CultureInfo.InvariantCulture)).ToArray();
             Assert.True(values.Length >= expected.Length, result);
@@ -401,14 +406,16 @@ namespace PCTrans.Tests
                 + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "Geographic to MGRS"),
                 new[] { "code 31UFT5068574444 0", "eas 650685.3780 0.001", "nor 5774443.8683 0.001", "hem N 0", "code 56HLH3490152289 0", "eas 334900.5697 0.001", "nor 6252288.7529 0.001", "hem S 0",
                         "code BCS7772981040 0", "eas 2277728.6957 0.001", "nor 2481040.2117 0.001", "hem S 0" } };
-            // back from the three kinds; a code CheckMGRSStringInput rejects (first, and after a valid one) gives no point
+            // back from the three kinds (and band N, 0-8 deg N, north); a code CheckMGRSStringInput rejects (first, and after a valid one) gives no point
             string mgrsIn = Feature("X", Mgrs("31ufT43025", 5)) + Feature("P", Mgrs("31UFT4302574389", 5)) + Feature("Y", Mgrs("31U-FT43025", 5)) + Feature("S", Mgrs("21HUB7341468472", 5)) +
-                            Feature("A", Mgrs("58CEU4000000000", 5)) + Feature("Q", Mgrs("BCS7772981040", 5));
+                            Feature("A", Mgrs("58CEU4000000000", 5)) + Feature("Q", Mgrs("BCS7772981040", 5)) + Feature("N", Mgrs("31NGE2205642397", 5)) + Feature("M", Mgrs("18NWP0000073242", 5));
             yield return new object[] { 308, Batch(308, Step(mgrsIn, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)) + Step(null, Utm(Wgs, 3), CrsOf(Wgs, "longlat")), "geo", "deg", "MGRS to UTM and geographic"),
                 new[] { "lat 52.101540328 1e-8", "lon 5.088218328 1e-8", "eas 643025 0.001", "nor 5774389 0.001", "hem N 0",
                         "lat -34.617813531 1e-8", "lon -58.380781358 1e-8", "eas 373414 0.001", "nor 6168472 0.001", "hem S 0",
                         "lat -78.367580366 1e-8", "lon 166.777328289 1e-8", "eas 540000 0.001", "nor 1300000 0.001", "hem S 0",
-                        "lat -85.000000280 1e-8", "lon 30.000038101 1e-8", "eas 2277729 0.001", "nor 2481040 0.001", "hem S 0" } };
+                        "lat -85.000000280 1e-8", "lon 30.000038101 1e-8", "eas 2277729 0.001", "nor 2481040 0.001", "hem S 0",
+                        "lat 3.999992568 1e-8", "lon 4.999996534 1e-8", "eas 722056 0.001", "nor 442397 0.001", "hem N 0",
+                        "lat 7.899993459 1e-8", "lon -75.0 1e-8", "eas 500000 0.001", "nor 873242 0.001", "hem N 0" } };
             yield return new object[] { 309, Batch(309, Step(Feature("P", PointOf("utm", "<eas>643025</eas><nor>5774389</nor><hem>N</hem>"), Mgrs("", 5, "<zoneparams><zone>31</zone><CM>3</CM><hem>0</hem><zp4>0</zp4></zoneparams>")), Utm(Wgs, 3), CrsOf(Wgs, "longlat"))
                 + Step(null, CrsOf(Wgs, "longlat"), Utm(Wgs, 3)), "utm", "m", "UTM to MGRS"),
                 new[] { "code 31UFT4302574389 0" } };
@@ -658,26 +665,54 @@ namespace PCTrans.Tests
             Assert.Equal(lines[0].Substring(1), lines[500].Substring(3));
         }
 
+        /// <summary>inputInformation of an XML-file batch (BaseScreen.DoBatching): the features in in.xml, the schema of the module's template.</summary>
+        private string XmlFile(string features, string template, string input = "in.xml", string output = "out.xml")
+        {
+            if (features != null)
+                File.WriteAllText(Path.Combine(dir, input), "<PCXFeatures><PCXModule name=\"M\">" + features + "</PCXModule></PCXFeatures>");
+            string xsd = new FeatureXML.FeatureSchema("<featureset>" + template + "</featureset>").ToString();
+            return "<inputInformation><batchType>xml</batchType><XsdString>" + System.Security.SecurityElement.Escape(xsd) + "</XsdString><inputFile>" + new Uri(Path.Combine(dir, input)) +
+                   "</inputFile><outputFile>" + new Uri(Path.Combine(dir, output)) + "</outputFile></inputInformation>";
+        }
+
+        /// <summary>
+        /// 1200 features (blocks of 500/500/200) come out as one document, formatted as a single block always was (declaration,
+        /// CRLF, the indented PCXFeatures); fed back as input (a rerun) the program's own reader takes all 1200.
+        /// </summary>
         [Fact]
         public void XmlFileBatchTransformsEveryFeatureAlsoPast500()
         {
-            string input = Path.Combine(dir, "in.xml"), output = Path.Combine(dir, "out.xml");
-            File.WriteAllText(input, "<PCXFeatures><PCXModule name=\"Datum transformation\">" +
-                              string.Concat(Enumerable.Range(1, 501).Select(i => Feature("P" + i, Pt(52.1, 5.2, 43.125)))) + "</PCXModule></PCXFeatures>");
-            string xsd = new FeatureXML.FeatureSchema("<featureset>" + Pt(0, 0) + "</featureset>").ToString();
-            string info = "<inputInformation><batchType>xml</batchType><XsdString>" + System.Security.SecurityElement.Escape(xsd) + "</XsdString><inputFile>" + new Uri(input) +
-                          "</inputFile><outputFile>" + new Uri(output) + "</outputFile></inputInformation>";
+            string steps = Step(null, CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), output = Path.Combine(dir, "out.xml");
+            string info = XmlFile(string.Concat(Enumerable.Range(1, 1200).Select(i => Feature("P" + i, Pt(52.1, 5.2, 43.125)))), Pt(0, 0));
 
-            XElement result = XElement.Parse(Run(Batch(101, Step(null, CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Datum transformation", "", info)));
+            XElement result = XElement.Parse(Run(Batch(101, steps, "geo", "deg", "Datum transformation", "", info)));
 
-            Assert.Equal("501", result.Descendants("LinesMatched").Single().Value);
-            // one <PCXFeatures> block per run of 500 features
-            XElement blocks = XElement.Parse("<runs>" + File.ReadAllText(output).Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "") + "</runs>");
-            List<XElement> features = blocks.Descendants("PCXFeature").ToList();
-            Assert.Equal(501, features.Count);
-            Assert.Equal("P501", features[500].Element("featureID").Value);
-            Assert.Equal(52.100787251, D(features[500], "lat"), 1e-9);
-            Assert.Equal(3.103, D(features[500], "hgt"), 1e-3);
+            Assert.Equal("1200", result.Descendants("LinesMatched").Single().Value);
+            XElement written = XElement.Load(output);
+            Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n" + written, File.ReadAllText(output));
+            List<XElement> features = written.Element("PCXModule").Elements("PCXFeature").ToList();
+            Assert.Equal(1200, features.Count);
+            Assert.Equal("P1200", features[1199].Element("featureID").Value);
+            Assert.Equal(52.100787251, D(features[1199], "lat"), 1e-9);
+            Assert.Equal(3.103, D(features[1199], "hgt"), 1e-3);
+            XElement rerun = XElement.Parse(Run(Batch(101, steps, "geo", "deg", "Datum transformation", "", XmlFile(null, Pt(0, 0), "out.xml", "rerun.xml"))));
+            Assert.Equal("1200", rerun.Descendants("LinesMatched").Single().Value);
+            Assert.Equal(1200, XElement.Load(Path.Combine(dir, "rerun.xml")).Descendants("PCXFeature").Count());
+        }
+
+        /// <summary>7040 from an XML file with one date outside every model: the feature with a good date is kept, the other is left out.</summary>
+        [Fact]
+        public void MagneticVariationFromAFileKeepsTheGoodDates()
+        {
+            string date = "<feature><featuretype><geometric>date</geometric></featuretype><date>{0}T00:00:00Z</date></feature>";
+            string info = XmlFile(Feature("G", Pt(52.0, 5.0, 0), string.Format(date, "2026-12-10")) + Feature("B", Pt(52.0, 5.0, 0), string.Format(date, "1990-01-01")),
+                                  Pt(0, 0) + string.Format(date, "2000-01-01"));
+
+            Run(Batch(7040, Step(null, CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation", "", info));
+
+            XElement feature = XElement.Load(Path.Combine(dir, "out.xml")).Descendants("PCXFeature").Single();
+            Assert.Equal("G", feature.Element("featureID").Value);
+            Assert.Equal("WMM2025", feature.Descendants("definition").First().Value);
         }
 
         #endregion transformations

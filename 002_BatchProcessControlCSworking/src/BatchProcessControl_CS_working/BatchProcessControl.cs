@@ -477,6 +477,7 @@ namespace BatchProcessControl
             int linecountermatch = 0;
             int maxLinesPerSplit = 500;//max lines in one loop session
             FileStream outputFile = null;
+            XmlWriter output = null; // one document: the first block's PCXFeatures/PCXModule, every block's features in it
             XmlTextReader schemainput;
             XmlReaderSettings settings;
             XmlReader reader;
@@ -523,10 +524,15 @@ namespace BatchProcessControl
                                 outputFile.Write(Encoding.UTF8.GetBytes(firstLine), 0,
                                                  Encoding.UTF8.GetByteCount(firstLine));
                                 firstLine= "";
+                                output = XmlWriter.Create(outputFile, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true, Encoding = new UTF8Encoding(false) });
+                                output.WriteStartElement(moduleOut.Name.LocalName);
+                                output.WriteStartElement(moduleOut.Elements().First().Name.LocalName);
+                                foreach (XAttribute att in moduleOut.Elements().First().Attributes())
+                                    output.WriteAttributeString(att.Name.LocalName, att.Value);
                             }
+                            foreach (XElement feature in moduleOut.Elements().First().Elements())
+                                feature.WriteTo(output);
                             String thelog = moduleOut.ToString();
-                            outputFile.Write(Encoding.UTF8.GetBytes(thelog), 0, 
-                                Encoding.UTF8.GetByteCount(thelog));
                             countByte += thelog.Length;
                             if (NeedAnotherLoop)
                             {
@@ -545,6 +551,8 @@ namespace BatchProcessControl
                     schemainput.Close();
                 if (reader != null)
                     reader.Close();
+                if (output != null)
+                    output.Close(); // closes the PCXModule and PCXFeatures left open
                 if (outputFile != null)
                     outputFile.Close();
             }

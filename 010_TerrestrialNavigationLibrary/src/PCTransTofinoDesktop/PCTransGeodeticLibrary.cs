@@ -459,7 +459,7 @@ namespace PCTransGeodeticLibrary
             Band = ((((double)Letter1) * 8.0) - X) - 80.0;
             if (Letter1 > 7)
             {
-                Band -= Y;
+                Band -= Letter1 > 14 ? Y : Y / 2; // I skipped before J, I and O from P on
             }
         }
 

@@ -841,11 +841,7 @@ namespace ModulesCode
                     PcxFeature ptF1 = new PcxFeature(sType);
                     ptF1.CreatePointFeature(tangenL, mUnit);
                     PcxFeature.metricUnit mDisU = PcxFeature.metricUnit.deg;
-                    PcxFeature.metricUnit aUnit = PcxFeature.metricUnit.m;
-                    if ((a.line.AzimuthDistance!=null) && (a.line.AzimuthDistance.distUnit.ToUpper().CompareTo("NM") == 0))
-                    {
-                        aUnit = PcxFeature.metricUnit.NM;
-                    }
+                    PcxFeature.metricUnit aUnit = PcxFeature.metricUnit.m; // NearestApproach gives metres, whatever the line's unit
                     PcxFeature aziF = new PcxFeature(PcxFeature.SpecialType.na);
                     aziF.CreateAzimuthDistance(tanL[3],
                         tanL[4], mDisU,
@@ -1527,7 +1523,7 @@ namespace ModulesCode
 
                     }
                 }
-                else
+                else if (InfoOfBatch.dataType == DataCheck.DataFormat.Nofile) // a file keeps its other features
                 {
                     return XElement.Parse(WMMCOEF[0]);
                 }
