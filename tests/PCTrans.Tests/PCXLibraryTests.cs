@@ -492,7 +492,10 @@ namespace PCTrans.Tests
             Assert.False(gone.IsValid());
             Assert.Contains("<error>", gone.Status);
             Assert.False(db.AllowStore("gone", "bob"));
-            // the system store is protected: every named user may write, Anonymous may not
+            // the system store is protected: every named user may write, Anonymous may not; so it stays when the manager's
+            // Preferences (the system preferences, user _PCX) add it again (ModulePanel.CollectUserPreferences -> PLCDataBase.AddStore)
+            db.AddPOIStore(path, "_PCX");
+            Assert.Equal("protected", db.DBStores().Single(s => s.Name == "mypoi").Status);
             Assert.True(db.AllowStore("mypoi", "bob"));
             Assert.False(db.AllowStore("mypoi", "Anonymous"));
         }

@@ -49,7 +49,7 @@ namespace PCXLibrary.POI
         {
             if (!string.IsNullOrEmpty(PoiDB))
             {
-                activeStore = LoadStore(new DBInfo(PoiDB, "open"));
+                activeStore = LoadStore(new DBInfo(PoiDB, UserName == "_PCX" ? "protected" : "open"));   // _PCX: the system preferences' store
             }
         }
 

@@ -951,7 +951,7 @@ namespace PCXModules.ModuleView
                 else
                     h[2] = Double.NaN;
 
-                vdObject.DestinationGeoPoint = h;
+                vdObject.DestinationGeoPoint = proxyP4.Transform(etrs89geoCrs, h, proxyTP.CRSPCTrans(cdRepository.CheckDatumID(vdObject.DestinationGeoDatum), "longlat", new string[] { }));
                 vdObject.McSfValues.Mc = proxyPG.ConvergenceRD(h[1], h[0], false);
                 vdObject.McSfValues.Sf = proxyPG.ScaleFactorRD(src[0], src[1]);
 
