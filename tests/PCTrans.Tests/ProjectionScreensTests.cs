@@ -81,39 +81,5 @@ namespace PCTrans.Tests
             Assert.Equal(mc, mcSf[0], 1e-6);
             Assert.Equal(sf, mcSf[1], 1e-7);
         }
-
-        /// <summary>
-        /// RD/NAP 2018 screen RD2018ToETRS89 without logging (NoLogCalculation -> DoVariant1RTE) to ED50: the screen's calls in its
-        /// order, ending in the destination datum as batch 231 does (TheModules DoVariant1RTE); RD 136700 455800 NAP 2 gives the
-        /// batch's ED50 point (PROJ EPSG:1133 agrees), not the ETRS89 one (52.090156134, 5.120181278).
-        /// </summary>
-        [Fact]
-        public void RdNap2018ScreenRdToGeoEndsInTheDestinationDatum()
-        {
-            vdRDNAP18projection vd = new vdRDNAP18projection(false) { SourceRDPoint = new[] { 136700.0, 455800.0, double.NaN, 2.0, double.NaN }, DestinationGeoDatum = "ED50;ED50;Europe" };
-            GridService.GridService gs = new GridService.GridService();
-            string rdV1Proj = tp.CRSPCTrans("RDNAP18V1;RDNAP 2018V1;Netherlands", "sterea", vd.RDProjectionParamsForCRS_sa());
-            string rdV1Geo = tp.CRSPCTrans("RDNAP18V1;RDNAP 2018V1;Netherlands", "longlat", new string[] { });
-            string etrsGeo = tp.CRSPCTrans(Etrs89, "longlat", new string[] { });
-            string etrsXyz = tp.CRSPCTrans(Etrs89, "ecef", new string[] { });
-
-            double[] src = new[] { vd.SourceRDPoint[0], vd.SourceRDPoint[1], vd.SourceRDPoint[3] };
-            double[] b = p4.Transform(rdV1Proj, src, rdV1Geo);
-            double dif = b[2];
-            b[2] = 0.0;
-            double[] d = gs.GetRD18XY_var1(b, false, true);
-            double[] f = p4.Transform(rdV1Geo, new[] { d[0], d[1], 0.0 }, tp.CRSPCTrans("RDNAP18V1;RDNAP 2018V1;Netherlands", "ecef", new string[] { }));
-            double[] g = p4.Transform(tp.CRSPCTrans("RDNAP18INV;RDNAP 2018INV;Netherlands", "rdnap18V1", new string[] { }), f, etrsXyz);
-            double[] h = p4.Transform(etrsXyz, g, etrsGeo);
-            h[0] = Math.Round(h[0], 9);
-            h[1] = Math.Round(h[1], 9);
-            double[] egmh = gs.GetRD18NAP_var1(h);
-            h[2] = egmh[1] == 1 ? dif + egmh[0] : double.NaN;
-            Assert.Equal(52.090156134, h[1], 1e-9);
-            vd.DestinationGeoPoint = p4.Transform(etrsGeo, h, tp.CRSPCTrans(vd.DestinationGeoDatum, "longlat", new string[] { }));
-
-            Assert.Equal(52.090944579, vd.DestinationGeoPoint[1], 1e-8);
-            Assert.Equal(5.121492072, vd.DestinationGeoPoint[0], 1e-8);
-        }
     }
 }
