@@ -436,16 +436,16 @@ namespace PCTrans.Tests
             // LAT2018 stand-in grid node (4E, 52.5N)
             yield return new object[] { 703, Batch(703, Step(Feature("P", Pt(52.5, 4.0, 0)), CrsOf(Etrs, "longlat"), CrsOf(Etrs, "longlat")), "na", "m", "Tidal reduction levels"),
                 new[] { "LAT18G -1.2 1e-9", "LAT18E 40.8114 1e-9", "LAT18S 42.0114 1e-9" } };
-            // WMM2020 stand-in (degrees 1-4 of the real coefficients), synthesised by hand for 52N 5E on 2022-01-01
+            // WMM2020 (the full model) for 52N 5E on 2022-01-01; the published model gives D 2.07036, I 67.14764, F 49300.23 nT
             string date = "<feature><featuretype><geometric>date</geometric></featuretype><date>2022-01-01T00:00:00Z</date></feature>";
             yield return new object[] { 7040, Batch(7040, Step(Feature("P", Pt(52.0, 5.0, 0), date), CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation"),
-                new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
+                new[] { "declination 2.070356 1e-5", "inclination 67.147637 1e-5", "total 49300.229 0.01" } };
             // the same place as UTM 31N (its cm replaces the CRS's lon_0) and as RD (whose ellipsoidal height of ~43 m must not reach the model, which takes km)
             yield return new object[] { 7041, Batch(7041, Step(Feature("P", PointOf("utm", "<eas>637294.3659</eas><nor>5762926.8128</nor><cm>3</cm><hem>N</hem>"), date), Utm(Etrs, -81), CrsOf(Wgs, "longlat")), "utm", "m", "Magnetic variation"),
-                new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
+                new[] { "declination 2.070356 1e-5", "inclination 67.147637 1e-5", "total 49300.229 0.01" } };
             yield return new object[] { 7042, Batch(7042, Step(Feature("P", PointOf("rdnap", "<X>128410.0925</X><Y>445806.5256</Y><Z>NaN</Z><NAPHeight>0</NAPHeight><MSLHeight>NaN</MSLHeight>"), date), CrsOf(Rd08, "rdnap", RdParams), CrsOf(Wgs, "longlat")), "rdnap", "m", "Magnetic variation"),
-                new[] { "declination 3.330668 1e-5", "inclination 65.699990 1e-5", "total 50583.299 0.01" } };
-            // on today's date, with which the screen opens (vdMagneticVariation), the shipped WMM2025 stand-in is the model (until 2030)
+                new[] { "declination 2.070356 1e-5", "inclination 67.147637 1e-5", "total 49300.229 0.01" } };
+            // on today's date, with which the screen opens (vdMagneticVariation), the shipped WMM2025 is the model (until 2030)
             string today = date.Replace("2022-01-01", DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             yield return new object[] { 7040, Batch(7040, Step(Feature("P", Pt(52.0, 5.0, 0), today), CrsOf(Etrs, "longlat"), CrsOf(Wgs, "longlat")), "na", "deg", "Magnetic variation"),
                 new[] { "definition WMM2025 0" } };
