@@ -122,7 +122,7 @@ namespace AntillesTransformation.Region
                 this.dy = _leeward.dy;
                 this.dz = _leeward.dz;
             }
-            else
+            else if (_windward != null)
             {
                 this.CM = _windward.CM;
                 this.dx = _windward.dx;
