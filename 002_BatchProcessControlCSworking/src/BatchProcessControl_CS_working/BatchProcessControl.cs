@@ -569,6 +569,8 @@ namespace BatchProcessControl
 
             while (inputFile.Position < length)
             {
+                if (byteInLine + 2 >= checkbytes.Length)
+                    Array.Resize(ref checkbytes, checkbytes.Length * 2);
                 checkbytes[byteInLine] = (byte)inputFile.ReadByte();
                 if ((checkbytes[byteInLine] == 0x0a) || (checkbytes[byteInLine] == 0x0d))
                 {//New "text" line read
@@ -629,6 +631,8 @@ namespace BatchProcessControl
 
             while (inputFile.Position < length)
             {
+                if (byteInLine + 2 >= checkbytes.Length)
+                    Array.Resize(ref checkbytes, checkbytes.Length * 2);
                 checkbytes[byteInLine] = (byte)inputFile.ReadByte();
                 if ((checkbytes[byteInLine] == 0x0a) || (checkbytes[byteInLine] == 0x0d))
                 {//New "text" line read
@@ -716,9 +720,9 @@ namespace BatchProcessControl
                     {
 
                         if (inputFeatureFile.NodeType == XmlNodeType.Element)
-                            tempPCXFeature += String.Format("<{0}>", inputFeatureFile.Name);
+                            tempPCXFeature += StartTag(inputFeatureFile);
                         else if (inputFeatureFile.NodeType == XmlNodeType.Text)
-                            tempPCXFeature += String.Format("{0}", inputFeatureFile.Value);
+                            tempPCXFeature += String.Format("{0}", System.Security.SecurityElement.Escape(inputFeatureFile.Value));
                         else if (inputFeatureFile.NodeType == XmlNodeType.EndElement)
                             tempPCXFeature += String.Format("</{0}>", inputFeatureFile.Name);
                     }
@@ -759,13 +763,28 @@ namespace BatchProcessControl
                         else
                         {
                             linecounter++;
-                            tempPCXFeature = String.Format("<{0}>", inputFeatureFile.Name); ;
+                            tempPCXFeature = StartTag(inputFeatureFile);
                         }
                     }
                 }
             }
             linecountermatch = xmlFeatureCounter;
             return ret;
+        }
+
+        private static String StartTag(XmlReader reader)
+        {
+            StringBuilder tag = new StringBuilder("<" + reader.Name);
+            if (reader.MoveToFirstAttribute())
+            {
+                do
+                {
+                    if (reader.NamespaceURI.Length == 0)
+                        tag.AppendFormat(" {0}=\"{1}\"", reader.Name, System.Security.SecurityElement.Escape(reader.Value));
+                } while (reader.MoveToNextAttribute());
+                reader.MoveToElement();
+            }
+            return tag.Append(">").ToString();
         }
 
               // Mark validation warnings and errors as a mismatch.
