@@ -261,11 +261,11 @@ namespace FeatureXML
             {
                 return Feature1 as Line;
             }
-            if (Feature2.GetType().Equals(typeof(Line)))
+            if (Feature2 != null && Feature2.GetType().Equals(typeof(Line)))
             {
                 return Feature2 as Line;
             }
-            if (Feature3.GetType().Equals(typeof(Line)))
+            if (Feature3 != null && Feature3.GetType().Equals(typeof(Line)))
             {
                 return Feature3 as Line;
             }
@@ -288,7 +288,7 @@ namespace FeatureXML
 
         public Line DefinedLineB()
         {
-            if (Feature2.GetType().Equals(typeof(Line)))
+            if (Feature2 != null && Feature2.GetType().Equals(typeof(Line)))
             {
                 Line l = Feature2 as Line;
                 if (l.pointA != null)
@@ -302,7 +302,7 @@ namespace FeatureXML
        
         public Line LineDefinition()
         {
-            if (Feature3.GetType().Equals(typeof(Line)))
+            if (Feature3 != null && Feature3.GetType().Equals(typeof(Line)))
             {
                 Line l = Feature3 as Line;
                 if (l.pointA == null)
@@ -310,7 +310,7 @@ namespace FeatureXML
                     return l;
                 }
             }
-            if (Feature2.GetType().Equals(typeof(Line)))
+            if (Feature2 != null && Feature2.GetType().Equals(typeof(Line)))
             {
                 Line l = Feature2 as Line;
                 if (l.pointA == null)
@@ -335,11 +335,11 @@ namespace FeatureXML
             {
                 return Feature1 as Circle;
             }
-            if (Feature2.GetType().Equals(typeof(Circle)))
+            if (Feature2 != null && Feature2.GetType().Equals(typeof(Circle)))
             {
                 return Feature2 as Circle;
             }
-            if (Feature3.GetType().Equals(typeof(Circle)))
+            if (Feature3 != null && Feature3.GetType().Equals(typeof(Circle)))
             {
                 return Feature3 as Circle;
             }
@@ -358,7 +358,7 @@ namespace FeatureXML
 
         public Circle DefinedCircleB()
         {
-            if (Feature2.GetType().Equals(typeof(Circle)))
+            if (Feature2 != null && Feature2.GetType().Equals(typeof(Circle)))
             {
                 return Feature2 as Circle;
             }
@@ -371,11 +371,11 @@ namespace FeatureXML
             {
                 return Feature1 as AziDis;
             }
-            if (Feature2.GetType().Equals(typeof(AziDis)))
+            if (Feature2 != null && Feature2.GetType().Equals(typeof(AziDis)))
             {
                 return Feature2 as AziDis;
             }
-            if (Feature3.GetType().Equals(typeof(AziDis)))
+            if (Feature3 != null && Feature3.GetType().Equals(typeof(AziDis)))
             {
                 return Feature3 as AziDis;
             }
@@ -388,11 +388,11 @@ namespace FeatureXML
             {
                 return Feature1 as Astronomy;
             }
-            if (Feature2.GetType().Equals(typeof(Astronomy)))
+            if (Feature2 != null && Feature2.GetType().Equals(typeof(Astronomy)))
             {
                 return Feature2 as Astronomy;
             }
-            if (Feature3.GetType().Equals(typeof(Astronomy)))
+            if (Feature3 != null && Feature3.GetType().Equals(typeof(Astronomy)))
             {
                 return Feature3 as Astronomy;
             }
