@@ -36,6 +36,7 @@ namespace FeatureXML.Lists
                         else
                         {
                             DI.SetStep(cnt);
+                            dcss = new FromToInfo(DI, true);
                             FromCRS_S2 = dcss.CRSsrc.ToString();
                             ToCRS_S2 = dcss.CRStgt.ToString();
                         }
