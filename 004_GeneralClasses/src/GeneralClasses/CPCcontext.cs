@@ -39,17 +39,17 @@ namespace GeneralControls
 
         void mia_Click(object sender, RoutedEventArgs e)
         {
-            ehCopy(this, e);
+            ehCopy?.Invoke(this, e);
         }
 
         void mib_Click(object sender, RoutedEventArgs e)
         {
-            ehPaste(this, e);
+            ehPaste?.Invoke(this, e);
         }
 
         void mic_Click(object sender, RoutedEventArgs e)
         {
-            ehClear(this, e);
+            ehClear?.Invoke(this, e);
         }
     }
 }
