@@ -83,6 +83,8 @@ namespace GeneralControls.Security
 
             try
             {
+                if (string.IsNullOrEmpty(Password))
+                    return false;
                 DirectoryEntry directoryEntry = new DirectoryEntry("LDAP://" + _LDAP_server, userName, Password);
                 object nativeObject = directoryEntry.NativeObject;
                 result = true;
