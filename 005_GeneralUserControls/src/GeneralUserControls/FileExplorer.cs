@@ -141,7 +141,7 @@ namespace GeneralUserControls
                             btnSelect.Visibility = Visibility.Visible;
                             break;
                         }
-                    case FileExplorerMode.Files:
+                    case FileExplorerMode.CreateFile:
                         {
                             btnCreateFile.Visibility = Visibility.Visible;
                             break;
@@ -481,7 +481,7 @@ namespace GeneralUserControls
         {
             if (FileSelected != null && SelectedFile != null)
             {
-                if (SelectedFile.Length == 0) _selectedFile = PathForFiles;
+                if (FolderMode() || SelectedFile.Length == 0) _selectedFile = PathForFiles;
                 FileSelected(this, e);
             }
         }
@@ -558,7 +558,7 @@ namespace GeneralUserControls
             {
                 if (!Directory.Exists(path)) Directory.CreateDirectory(path);
             }
-            catch (IOException err)
+            catch (Exception err)
             {
                 SetHeader(err.Message, true);
                 path = string.Empty;
@@ -575,7 +575,7 @@ namespace GeneralUserControls
             {
                 if (!File.Exists(path)) File.Create(path).Close();
             }
-            catch (IOException err)
+            catch (Exception err)
             {
                 SetHeader(err.Message, true);
                 path = string.Empty;
