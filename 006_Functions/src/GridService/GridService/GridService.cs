@@ -111,29 +111,30 @@ namespace GridService
                 for (int nr = 0; nr < RDpoints.Length; nr += ntgrref)
                 {
                     double[] dxyh = executiveRD.Interpolate(RDpoints[nr], RDpoints[nr + 1]);
+                    int nrout = nr / ntgrref * (ntgrref + 1);
                     if (fixit)
                     {
-                        refxyh[nr] = RDpoints[nr];
+                        refxyh[nrout] = RDpoints[nr];
                         if ((!Double.IsNaN(dxyh[0])) && (dxyh[2] == 1))
-                            refxyh[nr] -= dxyh[0];
-                        refxyh[nr + 1] = RDpoints[nr + 1];
+                            refxyh[nrout] -= dxyh[0];
+                        refxyh[nrout + 1] = RDpoints[nr + 1];
                         if ((!Double.IsNaN(dxyh[1])) && (dxyh[2] == 1))
-                            refxyh[nr + 1] -= dxyh[1];
-                        refxyh[nr + 2] = RDpoints[nr + 2];
+                            refxyh[nrout + 1] -= dxyh[1];
+                        refxyh[nrout + 2] = RDpoints[nr + 2];
                         if(ntgrref == 3)
-                            refxyh[nr + 3] = dxyh[2];
+                            refxyh[nrout + 3] = dxyh[2];
                     }
                     else
                     {
-                        refxyh[nr] = dxyh[0];
-                        refxyh[nr + 1] = dxyh[1];
-                        refxyh[nr + 2] = dxyh[2];
+                        refxyh[nrout] = dxyh[0];
+                        refxyh[nrout + 1] = dxyh[1];
+                        refxyh[nrout + 2] = dxyh[2];
                     }
                     if (ntgrref == 5)
                     {
-                        refxyh[nr + 3] = RDpoints[nr + 3];
-                        refxyh[nr + 4] = RDpoints[nr + 4];
-                        refxyh[nr + 5] = dxyh[2];
+                        refxyh[nrout + 3] = RDpoints[nr + 3];
+                        refxyh[nrout + 4] = RDpoints[nr + 4];
+                        refxyh[nrout + 5] = dxyh[2];
                     }
                 }
             }
@@ -164,29 +165,30 @@ namespace GridService
                 for (int nr = 0; nr < RDpoints.Length; nr += ntgrref)
                 {
                     double[] dxyh = dGrid.Interpolate(RDpoints[nr], RDpoints[nr + 1]);
+                    int nrout = nr / ntgrref * (ntgrref + 1);
                     if (fixit)
                     {
-                        refxyh[nr] = RDpoints[nr];
+                        refxyh[nrout] = RDpoints[nr];
                         if ((!Double.IsNaN(dxyh[0])) && (dxyh[2] == 1))
-                            refxyh[nr] -= dxyh[0];
-                        refxyh[nr + 1] = RDpoints[nr + 1];
+                            refxyh[nrout] -= dxyh[0];
+                        refxyh[nrout + 1] = RDpoints[nr + 1];
                         if ((!Double.IsNaN(dxyh[1])) && (dxyh[2] == 1))
-                            refxyh[nr + 1] -= dxyh[1];
-                        refxyh[nr + 2] = RDpoints[nr + 2];
+                            refxyh[nrout + 1] -= dxyh[1];
+                        refxyh[nrout + 2] = RDpoints[nr + 2];
                         if (ntgrref == 3)
-                            refxyh[nr + 3] = dxyh[2];
+                            refxyh[nrout + 3] = dxyh[2];
                     }
                     else
                     {
-                        refxyh[nr] = dxyh[0];
-                        refxyh[nr + 1] = dxyh[1];
-                        refxyh[nr + 2] = dxyh[2];
+                        refxyh[nrout] = dxyh[0];
+                        refxyh[nrout + 1] = dxyh[1];
+                        refxyh[nrout + 2] = dxyh[2];
                     }
                     if (ntgrref == 5)
                     {
-                        refxyh[nr + 3] = RDpoints[nr + 3];
-                        refxyh[nr + 4] = RDpoints[nr + 4];
-                        refxyh[nr + 5] = dxyh[2];
+                        refxyh[nrout + 3] = RDpoints[nr + 3];
+                        refxyh[nrout + 4] = RDpoints[nr + 4];
+                        refxyh[nrout + 5] = dxyh[2];
                     }
                 }
             }
@@ -283,29 +285,36 @@ namespace GridService
                     double[] dxyh = new double[3];
 
                     dxyh = executiveRD18XYv1.Interpolate(DecDegPoints[nr], DecDegPoints[nr + 1],ToRDNAP);
+                    int nrout = nr / ntgrref * (ntgrref + 1);
                     if (fixit)
                     {
                         if ((!Double.IsNaN(dxyh[0])) && (!Double.IsNaN(dxyh[1])))
                         {
-                            refxyh[nr] = dxyh[0];
-                            refxyh[nr + 1] = dxyh[1];
-                            refxyh[nr + 2] = DecDegPoints[nr + 2];
-                            refxyh[nr + 3] = dxyh[2];
+                            refxyh[nrout] = dxyh[0];
+                            refxyh[nrout + 1] = dxyh[1];
+                            refxyh[nrout + 2] = DecDegPoints[nr + 2];
+                            refxyh[nrout + 3] = dxyh[2];
                         }
                         else
                         {
-                            refxyh[nr] = DecDegPoints[nr];
-                            refxyh[nr + 1] = DecDegPoints[nr + 1];
-                            refxyh[nr + 2] = DecDegPoints[nr + 2];
-                            refxyh[nr + 3] = dxyh[2];
+                            refxyh[nrout] = DecDegPoints[nr];
+                            refxyh[nrout + 1] = DecDegPoints[nr + 1];
+                            refxyh[nrout + 2] = DecDegPoints[nr + 2];
+                            refxyh[nrout + 3] = dxyh[2];
                         }
                     }
                     else
                     {
-                        refxyh[nr] = DecDegPoints[nr] - dxyh[0];
-                        refxyh[nr + 1] = DecDegPoints[nr + 1] - dxyh[1];
-                        refxyh[nr + 2] = DecDegPoints[nr + 2];
-                        refxyh[nr + 3] = dxyh[2];
+                        refxyh[nrout] = DecDegPoints[nr] - dxyh[0];
+                        refxyh[nrout + 1] = DecDegPoints[nr + 1] - dxyh[1];
+                        refxyh[nrout + 2] = DecDegPoints[nr + 2];
+                        refxyh[nrout + 3] = dxyh[2];
+                    }
+                    if (ntgrref == 5)
+                    {
+                        refxyh[nrout + 3] = DecDegPoints[nr + 3];
+                        refxyh[nrout + 4] = DecDegPoints[nr + 4];
+                        refxyh[nrout + 5] = dxyh[2];
                     }
                 }
             }
@@ -330,29 +339,36 @@ namespace GridService
                     double[] dxyh = new double[3];
                     dGeo.SetDataPath(StayAway);
                     dxyh = dGeo.Interpolate(DecDegPoints[nr], DecDegPoints[nr + 1], ToRDNAP);
+                    int nrout = nr / ntgrref * (ntgrref + 1);
                     if (fixit)
                     {
                         if ((!Double.IsNaN(dxyh[0])) && (!Double.IsNaN(dxyh[1])))
                         {
-                            refxyh[nr] = dxyh[0];
-                            refxyh[nr + 1] = dxyh[1];
-                            refxyh[nr + 2] = DecDegPoints[nr + 2];
-                            refxyh[nr + 3] = dxyh[2];
+                            refxyh[nrout] = dxyh[0];
+                            refxyh[nrout + 1] = dxyh[1];
+                            refxyh[nrout + 2] = DecDegPoints[nr + 2];
+                            refxyh[nrout + 3] = dxyh[2];
                         }
                         else
                         {
-                            refxyh[nr] = DecDegPoints[nr];
-                            refxyh[nr + 1] = DecDegPoints[nr + 1];
-                            refxyh[nr + 2] = DecDegPoints[nr + 2];
-                            refxyh[nr + 3] = dxyh[2];
+                            refxyh[nrout] = DecDegPoints[nr];
+                            refxyh[nrout + 1] = DecDegPoints[nr + 1];
+                            refxyh[nrout + 2] = DecDegPoints[nr + 2];
+                            refxyh[nrout + 3] = dxyh[2];
                         }
                     }
                     else
                     {
-                        refxyh[nr] = DecDegPoints[nr] - dxyh[0];
-                        refxyh[nr + 1] = DecDegPoints[nr + 1] - dxyh[1];
-                        refxyh[nr + 2] = DecDegPoints[nr + 2];
-                        refxyh[nr + 3] = dxyh[2];
+                        refxyh[nrout] = DecDegPoints[nr] - dxyh[0];
+                        refxyh[nrout + 1] = DecDegPoints[nr + 1] - dxyh[1];
+                        refxyh[nrout + 2] = DecDegPoints[nr + 2];
+                        refxyh[nrout + 3] = dxyh[2];
+                    }
+                    if (ntgrref == 5)
+                    {
+                        refxyh[nrout + 3] = DecDegPoints[nr + 3];
+                        refxyh[nrout + 4] = DecDegPoints[nr + 4];
+                        refxyh[nrout + 5] = dxyh[2];
                     }
                 }
             }
