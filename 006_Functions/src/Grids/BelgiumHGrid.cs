@@ -141,10 +141,10 @@ namespace GridService.Grids
       int index_ur = -1;
 
       //row index = row number * total columns in a single row (not modified to prevent later confusion, using the given x and y corners)
-      index_ll = (int)(xo - matrixInfo.WestLimit * 60 + (yo - matrixInfo.SouthLimit * 60) * matrixInfo.NrLongitudePoints);
-      index_ul = (int)(xo - matrixInfo.WestLimit * 60 + (y1 - matrixInfo.SouthLimit * 60) * matrixInfo.NrLongitudePoints);
-      index_lr = (int)(x1 - matrixInfo.WestLimit * 60 + (yo - matrixInfo.SouthLimit * 60) * matrixInfo.NrLongitudePoints);
-      index_ur = (int)(x1 - matrixInfo.WestLimit * 60 + (y1 - matrixInfo.SouthLimit * 60) * matrixInfo.NrLongitudePoints);
+      index_ll = (int)(Math.Round((xo - matrixInfo.WestLimit * 60) / step_size_x) + Math.Round((yo - matrixInfo.SouthLimit * 60) / step_size_y) * matrixInfo.NrLongitudePoints);
+      index_ul = (int)(Math.Round((xo - matrixInfo.WestLimit * 60) / step_size_x) + Math.Round((y1 - matrixInfo.SouthLimit * 60) / step_size_y) * matrixInfo.NrLongitudePoints);
+      index_lr = (int)(Math.Round((x1 - matrixInfo.WestLimit * 60) / step_size_x) + Math.Round((yo - matrixInfo.SouthLimit * 60) / step_size_y) * matrixInfo.NrLongitudePoints);
+      index_ur = (int)(Math.Round((x1 - matrixInfo.WestLimit * 60) / step_size_x) + Math.Round((y1 - matrixInfo.SouthLimit * 60) / step_size_y) * matrixInfo.NrLongitudePoints);
 
       //the values for x and y must be transformed into degrees once again
       xo = xo / (60);
