@@ -51,8 +51,18 @@ namespace GridService.Grids
                 // Gridpoints near coordinates to transform
                 double bst4Xrd = Xrd - (Xrd % step_size_x);
                 double est4Xrd = bst4Xrd + step_size_x;
+                if (est4Xrd > matrixInfo.EastLimit)
+                {
+                    bst4Xrd -= step_size_x;
+                    est4Xrd -= step_size_x;
+                }
                 double bst4Yrd = Yrd - (Yrd % step_size_y);
                 double est4Yrd = bst4Yrd + step_size_y;
+                if (est4Yrd > matrixInfo.NorthLimit)
+                {
+                    bst4Yrd -= step_size_y;
+                    est4Yrd -= step_size_y;
+                }
 
                 double[] corrValue = CheckMatrix(bst4Xrd, est4Xrd, bst4Yrd, est4Yrd, Xrd, Yrd);
                 if (!double.IsNaN(corrValue[0]))
