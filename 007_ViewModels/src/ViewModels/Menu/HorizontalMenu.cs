@@ -52,7 +52,7 @@ namespace IHydro.ViewModels.Menu
             TheSubOptions = _menuOptions.GetOption(_selectedMainOption.Id)?.Options;
           }
         }
-        else
+        else if (value != _selectedMainOption)
           _selectedMainOption = null;
 
         OnPropertyChanged("SelectedMainOption");
@@ -81,7 +81,7 @@ namespace IHydro.ViewModels.Menu
         {
           _selectedSubOption = null;
           if (_selectedMainOption == null)
-            SelectedOptionChanged(this, _selectedSubOption);
+            SelectedOptionChanged?.Invoke(this, _selectedSubOption);
         }
       }
     }
