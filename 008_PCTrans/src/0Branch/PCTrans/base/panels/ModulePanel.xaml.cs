@@ -504,6 +504,7 @@ namespace PCTrans.Base
             if (NewAppList.Count() > 0)
             {
                 module newApp = NewAppList.ElementAt(0);
+                if (ActiveApp == null) ActiveApp = new AppInView();
                 ActiveApp.ActiveModule = newApp;
                 StartApp();
                 spvisual.IsEnabled =true;
