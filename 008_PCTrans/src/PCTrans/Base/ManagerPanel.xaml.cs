@@ -106,6 +106,10 @@ namespace PCTrans.Base
             {
                 this.btnAddUsr.IsEnabled = true;
             }
+            else
+            {
+                this.btnAddUsr.IsEnabled = false;
+            }
         }
 
         public event EventHandler<Notification> Notifying;
