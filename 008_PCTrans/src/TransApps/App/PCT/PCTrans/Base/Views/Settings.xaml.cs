@@ -534,11 +534,11 @@ namespace PCTrans.Base
                 this.prdfFormatsOO.SelectedIndex = -1;
                 #endregion
 
-                if (this.AdditionTab == true)
+                if (this.AdditionTab == true && PolyServices != null)
                 {
                     PolyService = PolyServices.GetService(setter.PreferenceSet.PolygonServiceName);
                     administration.SelectedPolyService = PolyService;
-                    this.SAP.ResetServiceList(ServiceOptions(), PolyService.srvName);
+                    this.SAP.ResetServiceList(ServiceOptions(), PolyService != null ? PolyService.srvName : "");
                 }
 
                 DataCheck DC = new DataCheck(); // to reset on the screen
@@ -750,7 +750,7 @@ namespace PCTrans.Base
                     // get the format options to be save into the preferences: in and out as Geo and as Ort
                     Prefs.IO_format = this.DataFormatTabs;
 
-                    if (this.AdditionTab == true)
+                    if (this.AdditionTab == true && this.PolyService != null)
                         Prefs.PolygonServiceName = this.PolyService.srvName;
                     
                     SetPreferences(Prefs, false);
