@@ -292,10 +292,12 @@ namespace PCTrans.Base
 
 		private void SetHeaderFields(int SelectedIndex)
 		{
+			cmbxpoidbs.SelectionChanged -= poidbs_SelectionChanged;
 			cmbxpoidbs.ItemsSource = StoreNames();
 			if (SelectedIndex >= 0 && SelectedIndex < cmbxpoidbs.Items.Count) {
 				cmbxpoidbs.SelectedIndex = SelectedIndex;
 			}
+			cmbxpoidbs.SelectionChanged += poidbs_SelectionChanged;
 			KnownStore.activeStore = cmbxpoidbs.SelectedValue.ToString();
 			txtblkDBactive.Text = KnownStore.activeStore;
 			txtblkuser.Text = ActiveUser;
