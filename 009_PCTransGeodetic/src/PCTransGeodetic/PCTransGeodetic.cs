@@ -221,7 +221,7 @@ namespace PCTransGeodetic
         {
             if (pointA.Length == 3 && AprPoint.Length == 3)
             {
-                 double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, azimuth, pointA, AZradians, loxodromeLs);
+                 double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, AZradians == radians ? azimuth : (radians ? GeodeticFunctions.DtR(azimuth) : GeodeticFunctions.RtD(azimuth)), pointA, radians, loxodromeLs);
 
                 GeoPoint LineP1 = new GeoPoint(pointA, radians);
                 LineP1.setEllips(axis, flattening);
@@ -290,7 +290,7 @@ namespace PCTransGeodetic
                 if (loxodromeLine1)
                     Ls.TypeOfLine = GeoLine.LineType.loxodrome;
                 
-                double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, azimuth,pointAL2, AZradians, loxodromeLine2);
+                double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, AZradians == radians ? azimuth : (radians ? GeodeticFunctions.DtR(azimuth) : GeodeticFunctions.RtD(azimuth)),pointAL2, radians, loxodromeLine2);
 
                 GeoPoint LineP3 = new GeoPoint(pointAL2, radians);
                 LineP3.setEllips(axis, flattening);
@@ -312,7 +312,7 @@ namespace PCTransGeodetic
         {
             if (pointAL1.Length == 3 && pointAL2.Length == 3)
             {
-                double[] B = DirectGeodeticProblem(axis, flattening,distanceL1,distsizeL1 ,azimuthL1, pointAL1, AZradiansL1, loxodromeLine1);
+                double[] B = DirectGeodeticProblem(axis, flattening,distanceL1,distsizeL1 ,AZradiansL1 == radians ? azimuthL1 : (radians ? GeodeticFunctions.DtR(azimuthL1) : GeodeticFunctions.RtD(azimuthL1)), pointAL1, radians, loxodromeLine1);
 
                 GeoPoint LineP1 = new GeoPoint(pointAL1, radians);
                 LineP1.setEllips(axis, flattening);
@@ -325,7 +325,7 @@ namespace PCTransGeodetic
                 if (loxodromeLine1)
                     Ls.TypeOfLine = GeoLine.LineType.loxodrome;
 
-                double[] A = DirectGeodeticProblem(axis, flattening, distanceL2, distsizeL2, azimuthL2, pointAL2, AZradiansL2, loxodromeLine2);
+                double[] A = DirectGeodeticProblem(axis, flattening, distanceL2, distsizeL2, AZradiansL2 == radians ? azimuthL2 : (radians ? GeodeticFunctions.DtR(azimuthL2) : GeodeticFunctions.RtD(azimuthL2)), pointAL2, radians, loxodromeLine2);
 
                 GeoPoint LineP3 = new GeoPoint(pointAL2, radians);
                 LineP3.setEllips(axis, flattening);
@@ -372,7 +372,7 @@ namespace PCTransGeodetic
         {
             if (pointAL.Length == 3)
             {
-                double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, azimuth, pointAL, AZradians, loxodromeLine);
+                double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, AZradians == radians ? azimuth : (radians ? GeodeticFunctions.DtR(azimuth) : GeodeticFunctions.RtD(azimuth)), pointAL, radians, loxodromeLine);
 
                 GeoPoint LineP1 = new GeoPoint(pointAL, radians);
                 LineP1.setEllips(axis, flattening);
@@ -421,7 +421,7 @@ namespace PCTransGeodetic
         {
             if (pointAL.Length == 3)
             {
-                double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, azimuth, pointAL, AZradians, loxodromeLine);
+                double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, AZradians == radians ? azimuth : (radians ? GeodeticFunctions.DtR(azimuth) : GeodeticFunctions.RtD(azimuth)), pointAL, radians, loxodromeLine);
 
                 GeoPoint LineP1 = new GeoPoint(pointAL, radians);
                 LineP1.setEllips(axis, flattening);
@@ -478,7 +478,7 @@ namespace PCTransGeodetic
         {
             if (pointAL.Length == 3 && CircleCP.Length == 3)
             {
-                double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, azimuth, pointAL, AZradians, loxodromeLine);
+                double[] B = DirectGeodeticProblem(axis, flattening, distance, distsize, AZradians == radians ? azimuth : (radians ? GeodeticFunctions.DtR(azimuth) : GeodeticFunctions.RtD(azimuth)), pointAL, radians, loxodromeLine);
 
                 GeoPoint LineP1 = new GeoPoint(pointAL, radians);
                 LineP1.setEllips(axis, flattening);
