@@ -97,7 +97,7 @@ namespace PCTransGeodeticLibrary
                 {
                     nimf.NumberDecimalSeparator = (minutes.Contains(".")) ? "." : ",";
                     minut = System.Convert.ToDecimal(minutes, nimf);
-                    parsed = (double)(degrm + minut/60);
+                    parsed = (double)(degrm < 0 ? degrm - minut/60 : degrm + minut/60);
                     if (!string.IsNullOrEmpty(hemisphere))
                     {
                         if (hemisphere.ToUpper().IndexOfAny(new char[] { 'S', 'Z','W' }) > -1)
@@ -141,7 +141,7 @@ namespace PCTransGeodeticLibrary
                         nimf.NumberDecimalSeparator = (seconds.Contains(".")) ? "." : ",";
                         second = System.Convert.ToDecimal(seconds, nimf);
                     }
-                    parsed = (double)(degrm + minut/60 + second/3600);
+                    parsed = (double)(degrm < 0 ? degrm - minut/60 - second/3600 : degrm + minut/60 + second/3600);
                     if (!string.IsNullOrEmpty(hemisphere))
                     {
                         if (hemisphere.ToUpper().IndexOfAny(new char[] { 'S', 'Z','W' }) > -1)
