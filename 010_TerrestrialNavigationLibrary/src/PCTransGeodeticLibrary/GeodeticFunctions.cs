@@ -9,6 +9,7 @@ namespace PCTransGeodeticLibrary
         public static List<PCTransGeodeticLibrary.PLC.GeoPoint> interpol(PCTransGeodeticLibrary.PLC.ellipsoid dc, double stepsize, int flag, List<PCTransGeodeticLibrary.PLC.GeoPoint> LinePointsInRad)
         {
             List<PCTransGeodeticLibrary.PLC.GeoPoint> points = new List<PCTransGeodeticLibrary.PLC.GeoPoint>();
+            LinePointsInRad = new List<PCTransGeodeticLibrary.PLC.GeoPoint>(LinePointsInRad);
             LinePointsInRad.Add(LinePointsInRad.ElementAt(0));
 
             PCTransGeodeticLibrary.PLC.GeoLine Line;
@@ -1176,6 +1177,7 @@ namespace PCTransGeodeticLibrary
             else if (Math.Abs(perpendi.Distance - (Circle1.Radius() + Circle2.Radius())) <= 0.1)
             {
                 PCTransGeodeticLibrary.PLC.GeoPoint raakpunt = Circle2.CentrePoint().Copy();
+                perpendi.Distance = Circle2.Radius();
                 double tmpAzBA = double.NaN;
                 if (Circle1.LoxoDrome())
                     GeolineLoxodromeToGeopoint(perpendi, raakpunt, out tmpAzBA);
@@ -1531,7 +1533,7 @@ namespace PCTransGeodeticLibrary
                     count = 69;
                 else
                     count++;
-            } while (Math.Abs(delta_psi21) > eps && Math.Abs(delta_psi22) > eps && count < 10);
+            } while ((Math.Abs(delta_psi21) > eps || Math.Abs(delta_psi22) > eps) && count < 10);
             return count;
         }
 
@@ -1967,7 +1969,7 @@ namespace PCTransGeodeticLibrary
             double[] result = new double[3];
             double h = RtD(radIn);
             int index = 0; result[index] = (int)h; result[index + 1] = (int)((h - result[0]) * 60); result[index + 2] = ((h - result[0]) * 60 - result[1]) * 60;
-            if (result[2] < 0.0001)
+            if (Math.Abs(result[2]) < 0.0001)
                 result[2] = 0;
             return string.Format("{0}_{1}_{2}", result[0], result[1], result[2]);
         }
