@@ -562,7 +562,7 @@ namespace PCTransGeodeticLibrary
             TE = (Letter3 * ONEHT) + FalseNor;
             NORTH = (Letter2 - Low + 1) * ONEHT;
 
-            if ((Low == 9) && (Letter1 > 14))
+            if ((Low == 9) && (Letter2 > 14))
             {
                 NORTH = NORTH - ONEHT;
             }
