@@ -100,7 +100,7 @@ namespace PCTransGeodeticLibrary.PLC
             var ReturnValues = new double[4];
 
             checkellips();
-            if (PointB().Z == 10)
+            if (TypeOfLine == LineType.loxodrome)
             {
                 TypeOfLine = LineType.loxodrome;
                 GeodeticFunctions.GeolineLoxodromeToAzimuthDistance(this);
@@ -122,7 +122,7 @@ namespace PCTransGeodeticLibrary.PLC
                 ReturnValues[1] = AzimuthBA;
             }
             ReturnValues[2] = Distance;
-            ReturnValues[3] = _pointB.Z - _pointA.Z;
+            ReturnValues[3] = _pointA.Z - _pointB.Z;
             return ReturnValues;
         }
 
