@@ -163,7 +163,7 @@ namespace PCTransGeodeticLibrary.PLC
             }
 
             int Numpoints = PolygonPoints.Count - 1;
-            TestPoint = new GeoPoint(pointToCheck.Y, pointToCheck.X + 0.001, 0.0, true);
+            TestPoint = TestPoint.Copy();
             TestPoint.datumconstants = PolygonEllipsoid;
             for (int i = 0; i < Numpoints; i++)
             {
