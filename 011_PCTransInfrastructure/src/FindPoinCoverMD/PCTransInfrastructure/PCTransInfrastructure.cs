@@ -191,8 +191,8 @@ namespace PCTransInfrastructure
                                 }
                                 else
                                 {
-                                    UriBuilder userMenuUB = new UriBuilder(userUB.Path + this.UserMenuOptionsFile);
-                                    UriBuilder userprefUB = new UriBuilder(userUB.Path + this.UserPreferencesFile);
+                                    UriBuilder userMenuUB = new UriBuilder(userUB.Uri.LocalPath + this.UserMenuOptionsFile);
+                                    UriBuilder userprefUB = new UriBuilder(userUB.Uri.LocalPath + this.UserPreferencesFile);
                                     success = this.DoUpdate20200615(userMenuUB, userprefUB, TheModules);
                                 }
                             }
@@ -411,8 +411,8 @@ namespace PCTransInfrastructure
                                 }
                                 else
                                 {
-                                    UriBuilder userMenuUB = new UriBuilder(userUB.Path + this.UserMenuOptionsFile);
-                                    UriBuilder userprefUB = new UriBuilder(userUB.Path + this.UserPreferencesFile);
+                                    UriBuilder userMenuUB = new UriBuilder(userUB.Uri.LocalPath + this.UserMenuOptionsFile);
+                                    UriBuilder userprefUB = new UriBuilder(userUB.Uri.LocalPath + this.UserPreferencesFile);
                                     success = this.DoUpdate20210630(userMenuUB, userprefUB);
                                 }
                             }
