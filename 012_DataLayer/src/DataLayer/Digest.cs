@@ -171,11 +171,10 @@ namespace PCXDataLayer
                     {
                         String hashFileExt = String.Format(".{0}", xElement.Name.ToString());
                         String hashFileName = String.Empty;
-                        int pos = sourceFile.LastIndexOf("."); //possible first
+                        int pos = sourceFile.Length - Path.GetExtension(sourceFile).Length; //possible first
                         if (pos > 0)    //There is an extension
                         {
-                            String origExt = sourceFile.Substring(pos);
-                            hashFileName = sourceFile.Replace(origExt, hashFileExt);
+                            hashFileName = sourceFile.Substring(0, pos) + hashFileExt;
                         }
                         else
                             hashFileName = sourceFile + hashFileExt;
