@@ -449,7 +449,8 @@ namespace PCXFeature
         public void SetProjectionDescription(string descriptor)
         {
             projparams = new XElement("ProjectionParameters",
-                                new XElement("Projection", descriptor));
+                                new XElement("Projection", descriptor),
+                                new XElement("parameters"));
         }
 
 
