@@ -275,7 +275,11 @@ namespace PCXFeature
                     plcFeature.SetRDPointA(pointC, soc);
                     break;
                 case SpecialType.utm:
+                case SpecialType.gktm:
                     plcFeature.SetUTMPointA(pointC, soc);
+                    break;
+                case SpecialType.ecef:
+                    plcFeature.SetECEFPointA(pointC, soc);
                     break;
                 case SpecialType.xyz:
                     plcFeature.SetXYZPointA(pointC, soc);
