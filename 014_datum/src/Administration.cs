@@ -154,7 +154,14 @@ namespace PCXLibrary
             if (temporaryPreferences)
             {
                 // Change the PREFERENCES Temporarily
-                UserSettings.PreferenceSet = new Defaults(normalPrefs, specialPrefs);
+                if (ChangePcxPreferences)
+                {
+                    PCXSettings.PreferenceSet = new Defaults(normalPrefs, PCXSettings.PreferenceSet.User);
+                }
+                else
+                {
+                    UserSettings.PreferenceSet = new Defaults(normalPrefs, specialPrefs);
+                }
             }
             else
             {
