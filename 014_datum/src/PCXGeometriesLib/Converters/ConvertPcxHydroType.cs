@@ -64,8 +64,12 @@ namespace PCXLibrary.Converters
           cty = CoordinateType.geo;
           break;
         case PCXFeature.PcxFeature.SpecialType.gktm:
+          cty = CoordinateType.utm;
+          GausKruger = true;
+          break;
         case PCXFeature.PcxFeature.SpecialType.utm:
           cty = CoordinateType.utm;
+          GausKruger = false;
           break;
 
         case PCXFeature.PcxFeature.SpecialType.xyz:
