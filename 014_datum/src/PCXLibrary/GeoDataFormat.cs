@@ -100,6 +100,10 @@ namespace PCXLibrary
             if (he != Geo.he) difCnt++;
             if (HG != Geo.HG) difCnt++;
             if (comment != Geo.comment) difCnt++;
+            if (NMEA != Geo.NMEA) difCnt++;
+            if (string.Compare(noDecPosition, Geo.noDecPosition) != 0) difCnt++;
+            if (string.Compare(noDecHeight, Geo.noDecHeight) != 0) difCnt++;
+            if (string.Compare(DecimalSeparator, Geo.DecimalSeparator) != 0) difCnt++;
             if (nr_separator.CompareTo(Geo.nr_separator) != 0) difCnt++;
             if (dms_separator.CompareTo(Geo.dms_separator) != 0) difCnt++;
             if (Hem_separator.CompareTo(Geo.Hem_separator) != 0) difCnt++;
