@@ -125,7 +125,7 @@ namespace PCXLibrary
             }
             if (sectionlist != null)
             {
-                //it wil fail when there is no sectionlist. The districts will unite the datums is no sectionlist is present
+                //sections add their datums here. The districts will unite the datums is no sectionlist is present
                 foreach (Section section in sectionlist.GetSections())
                 {
                     datumSelection.AddRange(section.SectionDatums);
@@ -135,7 +135,7 @@ namespace PCXLibrary
             }
             else
             {
-                _horizontalDatums = new List<datumAllIn>();
+                FromDatumFieldToRepository(AllDatum, datumSelection);
             }
             DatumOriginator = AllDatum.DatumsOriginator;
         }
