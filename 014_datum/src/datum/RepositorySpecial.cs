@@ -36,10 +36,10 @@ namespace PCXLibrary
         {
             List<trsDatumInfo> resultList = new List<trsDatumInfo>();
 
-            for (int i = 1; i < _datumsInSection.Count; i++)
+            for (int i = 1; i <= _datumsInSection.Count; i++)
             {
                 Datum datumUP = _datumsInSection[i - 1];
-                Datum datumLO = _datumsInSection[i];
+                Datum datumLO = i < _datumsInSection.Count ? _datumsInSection[i] : null;
     
                 trsDatumInfo output = testdate(DateToCheckOn, datumUP, datumLO);
 
