@@ -954,6 +954,7 @@ namespace PCXModules.ModuleView
         void SrcPanel2_FilterPOI(object sender, EventArgs e)
         {
             UpdateParams();
+            UsePoiPanel2 = true;
             FilterFeature(PoiInput2Store, "geo_LINE");
         }
 
