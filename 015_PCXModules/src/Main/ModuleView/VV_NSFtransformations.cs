@@ -432,6 +432,10 @@ namespace PCXModules.ModuleView
               feature.CreatePointFeature(
                  vdObject.SourcePoint, PcxFeature.metricUnit.m, false);
             }
+            else
+            {
+              return null;
+            }
 
             return feature;
         }
@@ -439,7 +443,7 @@ namespace PCXModules.ModuleView
         private XElement CreateFeatureSet(Boolean template)
         {
             XElement FeatureSet = new XElement("featureset");
-            PcxFeature feature = BP1_ToFeature(template);
+            PcxFeature feature = BP1_ToFeature(template) ?? new PcxFeature(PcxFeature.SpecialType.na);
             FeatureSet.Add(feature.Feature());
             return FeatureSet;
         }
