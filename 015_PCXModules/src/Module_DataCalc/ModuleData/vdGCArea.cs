@@ -124,7 +124,7 @@ namespace PCXModules.ModuleData
       if (Index >= 0 && Index < AreaPointsList.Count)
       {
         Coordinate coor = AreaPointsList.ElementAt(Index);
-        this.SourcePointObject = coor.Point;
+        this.SourcePointObject = coor.Point.CopyCoord();
         this.LineType = coor.LegType;
       }
     }
