@@ -450,6 +450,7 @@ namespace PCXModules.ModuleView
                 }
                 vdObject.SourceLineType = ((string)line.LineType());
                 SrcLDP.SetLineDef(line.LineWith2Points());
+                vdObject.LineDefinitionW2P = line.LineWith2Points();
                 POIselection1 = SHG.Hit;
                 UpdateView();
             }
