@@ -907,7 +907,7 @@ namespace PCXModules.ModuleView
                     string datumDestination = cdRepository.CheckDatumID(vdObject.DestinationGeoDatum);
 
                     //Duplicate from screen as RDNAP calculator will calculate both
-                    double helpNAPorMSLHeight = SourcePoint[3].Equals(Double.NaN) ? SourcePoint[2] : SourcePoint[3];
+                    double helpNAPorMSLHeight = SourcePoint[3].Equals(Double.NaN) ? (SourcePoint[4].Equals(Double.NaN) ? SourcePoint[2] : SourcePoint[4]) : SourcePoint[3];
 
                     if (datumDestination.Equals(wgs84))
                     {
