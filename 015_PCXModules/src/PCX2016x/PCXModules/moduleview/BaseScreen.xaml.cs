@@ -241,8 +241,13 @@ namespace PCXModules.ModuleView
                 return path;
             }
 
-            string end = path.Substring(path.LastIndexOf("\\"));
-            return path.Substring(0, maxchar - end.Length + 3) + "..." + end;
+            int slash = path.LastIndexOf("\\");
+            string end = slash >= 0 ? path.Substring(slash) : path;
+            if (end.Length > maxchar - 3)
+            {
+                end = end.Substring(end.Length - (maxchar - 3));
+            }
+            return path.Substring(0, maxchar - end.Length - 3) + "..." + end;
         }
 
         /// <summary>
