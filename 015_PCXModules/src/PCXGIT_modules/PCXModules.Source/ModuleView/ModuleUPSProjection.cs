@@ -700,7 +700,7 @@ namespace PCXModules.ModuleView
                     normResult = Proj4T.Transform(SRC_Str, partpoint, DST_Str);
 
                     #region arrange output
-                    if (!IsValidPoint(normResult)) { useProj4 = false; }
+                    if (normResult.Length < 3 || !IsValidPoint(normResult)) { useProj4 = false; this.UpdateView(true); return; }
                     if (this.ActionIs.Equals("GeoToUPS"))
                     {
                         // structure to set onto the UPSpoint  is (X, Y, sq, H)
