@@ -356,7 +356,7 @@ namespace PCXModules
             {
                 foreach (var element in _featureControls)
                 {
-                    if (element.GetType() == typeof(LineTypePanel))
+                    if (element != null && element.GetType() == typeof(LineTypePanel))
                     {
                         return (element as LineTypePanel).LineType;
                     }
@@ -370,7 +370,7 @@ namespace PCXModules
             {
                 foreach (var element in _featureControls)
                 {
-                    if (element.GetType() == typeof(DiffVector))
+                    if (element != null && element.GetType() == typeof(DiffVector))
                     {
                         return (element as DiffVector);
                     }
