@@ -85,7 +85,7 @@ namespace PCXModules.ModuleData
 
     public string SourceFE
     {
-      get { return (string.Format(@"<CRSecef><frame>{0}</frame><epoch>{1}</epoch></CRSecef>", SrcECEFPoint.XYZFrame, SourceEpoch)); }
+      get { return (string.Format(System.Globalization.CultureInfo.InvariantCulture, @"<CRSecef><frame>{0}</frame><epoch>{1}</epoch></CRSecef>", SrcECEFPoint.XYZFrame, SourceEpoch)); }
     }
 
     public List<string> SourceECEFFrames { get; set; }
@@ -139,7 +139,7 @@ namespace PCXModules.ModuleData
 
     public string DestinationFE
     {
-      get { return (string.Format(@"<CRSecef><frame>{0}</frame><epoch>{1}</epoch></CRSecef>", DstECEFPoint.XYZFrame, DestinationEpoch)); }
+      get { return (string.Format(System.Globalization.CultureInfo.InvariantCulture, @"<CRSecef><frame>{0}</frame><epoch>{1}</epoch></CRSecef>", DstECEFPoint.XYZFrame, DestinationEpoch)); }
     }
 
     public List<string> DestinationECEFFrames { get; set; }
