@@ -64,7 +64,7 @@ namespace PCXModules.ModuleView
                     SrcLDP.LinePoint1 = PointFromCB;
                     break;
                 case 2:
-                    SrcMeridian.Point = PointFromCB;
+                    SrcLDP.LinePoint2 = PointFromCB;
                     break;
             }
         }
