@@ -429,6 +429,7 @@ namespace PCXModules.ModuleView
                                 { 
                                     rw = rw.Substring(0, 1);
                                     vdObject.zoneCMInfo.ZoneNumber = Convert.ToInt32(rw);
+                                    ZoneCMParameters.setZoneCMPaneldata(vdObject.zoneCMInfo);
                                 }
                         }
                         
@@ -1101,7 +1102,10 @@ namespace PCXModules.ModuleView
 
                             XElement Afeature = new XElement("featureset");
                             PcxFeature PF = ModSourcePoint_ToFeature(SourcePoint, PcxFeature.SpecialType.gktm);
-                            Afeature.Add(PF.Feature());
+                            if (PF != null)
+                                Afeature.Add(PF.Feature());
+                            else
+                                Afeature = _sourceFeature;
                             Step1 = CreateStep(PS1, PS2, Afeature, FilesToCreate);
 
                             PS3.CreateCoordinateReferenceSystem("longlat", cdRepository.GetDatumString(wgs84ETRS), "PCTrans");
