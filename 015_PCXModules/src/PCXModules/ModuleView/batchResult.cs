@@ -124,7 +124,7 @@ namespace PCXModules.ModuleView
 
         public bool HasOneFeature()
         {
-            if (IsFeature() && resultOutput.Element("PCXFeature").Elements("FileOutput").Count() == 0)
+            if (IsFeature() && resultOutput.Elements("PCXFeature").Count() > 0 && resultOutput.Element("PCXFeature").Elements("FileOutput").Count() == 0)
                 return true;
             else
                 return false;
