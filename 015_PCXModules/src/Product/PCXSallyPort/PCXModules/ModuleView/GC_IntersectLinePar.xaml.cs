@@ -86,7 +86,7 @@ namespace PCXModules.ModuleView
             }
             if (PasteForPointX == 2)
             {
-                SrcParallel.Point = PointFromCB;
+                SrcLDP.LinePoint2 = PointFromCB;
                 return;
             }
         }
