@@ -279,7 +279,7 @@ namespace PCXModules.ModuleData {
 		public void Synchronize() {
 			if (ZoneCMInfo.ZoneInRechtswert) {
 				if ((int)(SrcXYZPoint.Eas / 1000000) != zoneCMInfo.ZoneNumber) {
-					SrcXYZPoint.Eas = SrcXYZPoint.Eas + (zoneCMInfo.ZoneNumber * 1000000);
+					SrcXYZPoint.Eas = (SrcXYZPoint.Eas % 1000000) + (zoneCMInfo.ZoneNumber * 1000000);
 				}
 			} else {
 				if ((int)(SrcXYZPoint.Eas / 1000000) == zoneCMInfo.ZoneNumber) {
