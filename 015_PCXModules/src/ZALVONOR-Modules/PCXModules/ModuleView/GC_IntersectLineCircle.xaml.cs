@@ -339,6 +339,7 @@ namespace PCXModules.ModuleView
         {
             if ((e != null) && (e.type == GeneralControls.ChangedDataType.cdt.ad) && (e.Vector == GeneralControls.ChangedDataType.dim.disUnit))
             {
+                UpdateParams();
                 CleanResult();
                 vdObject.CircleRadiusUnit = CircleRadiusLine.DistanceUnit;
                 UpdateView();
