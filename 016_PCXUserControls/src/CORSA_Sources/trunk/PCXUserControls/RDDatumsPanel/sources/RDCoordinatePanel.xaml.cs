@@ -57,7 +57,7 @@ namespace PCXUserControls
             cMessage.CBAction = CBAttrib.CopyOrPaste.paste;
             cMessage.CBPointType = CBAttrib.PointType.rd;
 
-            CBCopyPaste(this, cMessage);
+            if (CBCopyPaste != null) { CBCopyPaste(this, cMessage); }
         }
 
         void cm_ehCopy(object sender, EventArgs e)
@@ -68,7 +68,7 @@ namespace PCXUserControls
             cMessage.CBPointType = CBAttrib.PointType.rd;
             cMessage.CBpoint = this.GetRDCoordinate(); 
             Clipboard.SetText(GetRDCoordinate().CBToString);
-            CBCopyPaste(this, cMessage);
+            if (CBCopyPaste != null) { CBCopyPaste(this, cMessage); }
         }
 
         void cm_ehClear(object sender, EventArgs e)
@@ -358,7 +358,12 @@ namespace PCXUserControls
             if (Nr.Length > 0)
             {
                 if (Nr.Contains(".")) { float_Converter.NumberDecimalSeparator = "."; }
-                CoordinateOut.IDnr = System.Convert.ToInt32(Nr, float_Converter);
+                double nrValue;
+                if (double.TryParse(Nr, System.Globalization.NumberStyles.Float, float_Converter, out nrValue)
+                    && nrValue >= Int32.MinValue && nrValue <= Int32.MaxValue)
+                {
+                    CoordinateOut.IDnr = System.Convert.ToInt32(nrValue);
+                }
                
             }
             return CoordinateOut;
