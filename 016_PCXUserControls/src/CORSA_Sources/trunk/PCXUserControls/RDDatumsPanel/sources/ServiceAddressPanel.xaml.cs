@@ -45,6 +45,7 @@ namespace PCXUserControls
                 serviceNames.Add(str);
             
             cmbxServiceNames.ItemsSource = serviceNames;
+            cmbxServiceNames.Items.Refresh();
 
             if (string.IsNullOrEmpty(ServiceName)) cmbxServiceNames.SelectedIndex = 0;
             else cmbxServiceNames.SelectedValue = ServiceName;
