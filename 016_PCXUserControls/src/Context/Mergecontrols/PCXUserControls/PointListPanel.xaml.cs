@@ -19,14 +19,16 @@ namespace PCXUserControls
       public event EventHandler<PointIndex> EditPoint;
       #endregion
       #region Public methods
+      private PolygonPointList pointList;
       public PolygonPointList PointList
       {
          get
          {
-            return PolyPointDG.ItemsSource as PolygonPointList;
+            return pointList;
          }
          set
          {
+            pointList = value;
             PolyPointDG.ItemsSource = null;
             PolyPointDG.IsEnabled = true;
             btnClearList.IsEnabled = true;
