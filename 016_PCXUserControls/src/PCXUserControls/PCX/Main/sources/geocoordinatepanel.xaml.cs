@@ -241,7 +241,10 @@ namespace PCXUserControls
             {
                 //accept . as a decimal separator
                 if (num.Contains(".")) { nfmt.NumberDecimalSeparator = "."; }
-                CoordinateOut.IDnr = Convert.ToInt32(num, nfmt);
+                double idval;
+                if (Double.TryParse(num, System.Globalization.NumberStyles.Float, nfmt, out idval)
+                    && idval >= Int32.MinValue && idval <= Int32.MaxValue)
+                { CoordinateOut.IDnr = Convert.ToInt32(idval); }
             }
             return CoordinateOut;
         }
