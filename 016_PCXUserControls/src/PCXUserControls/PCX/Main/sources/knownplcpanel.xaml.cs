@@ -52,14 +52,14 @@ namespace PCXUserControls
             get
             {
                 string retVal = string.Empty;
-                if (cmbbxPois.SelectedValue != null) { retVal = cmbbxPois.SelectedValue.ToString(); }
+                if (cmbbxPoiDBs.SelectedValue != null) { retVal = cmbbxPoiDBs.SelectedValue.ToString(); }
                 return retVal;
             }
 
             set
             {
-                if (String.IsNullOrEmpty(value)) { cmbbxPois.SelectedIndex = -1; }
-                else { cmbbxPois.SelectedValue = value; }
+                if (String.IsNullOrEmpty(value)) { cmbbxPoiDBs.SelectedIndex = -1; }
+                else { cmbbxPoiDBs.SelectedValue = value; }
             }
         }
 
