@@ -250,7 +250,7 @@ namespace PCXUserControls
         public bool LineDefinition2P
         {
             get { return FieldStatus2P; }
-            set { FieldStatus2P = value; }
+            set { SetLineDef(value); }
         }
 
 
