@@ -170,7 +170,7 @@ namespace PCXUserControls
                         item = string.Format("{0}E - {1}W  CM {2}E/W", cm - 1.5, 180 - 1.5, cm);
                         _zn.Add(string.Format("{0}", i));
                         _from.Add(string.Format("{0}E", cm - 1.5));
-                        _to.Add(string.Format("{0}E", 180 - 1.5));
+                        _to.Add(string.Format("{0}W", 180 - 1.5));
                         _cm.Add(string.Format("{0}E/W", cm));
                     }
                     else
