@@ -336,6 +336,7 @@ namespace PCXUserControls
             e.Handled = !IsCharAllowed(e.Text);
             if (!e.Handled) // valid
             {
+                MinSign = this.txtbx_Num.Text.StartsWith("-");
                 if (this.txtbx_Num.Text.CompareTo("NaN") == 0)
                 {
                     txtbx_Num.Text = string.Empty;
