@@ -248,6 +248,7 @@ namespace PCXUserControls
         private void InitializeFields()
         {
             SetVisibility(Visibility.Collapsed, gbScP, gbLon, gbLat, nbFE, nbFN, sphere, nbScf, nbScale);
+            SetVisibility(Visibility.Visible, gbPar1, gbPar2);
 
             switch (_ActiveProjection)
             {
