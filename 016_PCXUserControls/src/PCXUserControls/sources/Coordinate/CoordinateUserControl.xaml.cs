@@ -401,6 +401,7 @@ namespace PCXUserControls
             this.cbFamilyList.ItemsSource = ids;
             this.cbFamilyList.SelectedIndex = -1;
             completeList = datums;
+            selecteddatum = null;
             ClearUp();
         }
 
