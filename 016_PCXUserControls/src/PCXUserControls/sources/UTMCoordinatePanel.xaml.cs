@@ -354,7 +354,9 @@ namespace PCXUserControls
                 if (idnr.Contains("."))
                     nfo.NumberDecimalSeparator = ".";
 
-                tempCoor.IDnr = Convert.ToInt32(idnr, nfo);
+                double id;
+                if (double.TryParse(idnr, NumberStyles.Float, nfo, out id) && id >= int.MinValue && id <= int.MaxValue)
+                    tempCoor.IDnr = Convert.ToInt32(id);
             }
 
             // Numeric: CM, UTMHeight
