@@ -264,6 +264,10 @@ namespace PCXUserControls
             this.AzimuthUnit = Newset.AzimuthUnit;
             this.AzimuthB = Newset.AzimuthB;
             this.DistanceUnit = Newset.DistanceUnit;
+            this.cbDist.SelectionChanged -= DistanceUnitChange;
+            if (this.activeDistUnit == distanceUnit.NM) { this.cbDist.SelectedValue = " NM"; this.nbDistance.UseAccuracy(this.NMDistanceAccur); }
+            else if (this.activeDistUnit == distanceUnit.m) { this.cbDist.SelectedValue = " m."; this.nbDistance.UseAccuracy(this.mDistanceAccur); }
+            if (this.cbDist.Visibility == Visibility.Visible) { this.cbDist.SelectionChanged += DistanceUnitChange; }
             this.Distance = Newset.Distance;
             this.Difference = Newset.Difference;
             this.nbDistance.DataChanged += FireDisDataChanged;
