@@ -272,7 +272,10 @@ namespace RDNap18Projection
 
             } //end-while
 
-            return isValid;
+            System.Globalization.NumberFormatInfo nf = new System.Globalization.NumberFormatInfo();
+            nf.NumberDecimalSeparator = input.Contains(",") ? "," : ".";
+            double parsedNumber;
+            return isValid && double.TryParse(input, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, nf, out parsedNumber);
         }
 
 
@@ -335,8 +338,11 @@ namespace RDNap18Projection
 
 
             DecimalNumber = double.NaN;
-            if (isValid)
-                DecimalNumber = System.Convert.ToDouble(DecimalNUmberstring, nf);
+            if (isValid && !double.TryParse(DecimalNUmberstring, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, nf, out DecimalNumber))
+            {
+                DecimalNumber = double.NaN;
+                isValid = false;
+            }
 
             return isValid;
         }
