@@ -371,7 +371,7 @@ namespace RDNapProjection
                     }
 
             }
-            return isnumber;
+            return isnumber && fInput.Any(c => Char.IsDigit(c));
         }
 
 
@@ -430,7 +430,8 @@ namespace RDNapProjection
             if (input.Contains(",")) nf.NumberDecimalSeparator = ",";
             nf.NumberDecimalDigits = (nDecimalDigits == -1) ? 0 : nDecimalDigits;
             DecimalNumber = double.NaN;
-            if (isnumber) DecimalNumber = Convert.ToDouble(decimals, nf);
+            if (isnumber) isnumber = double.TryParse(decimals, NumberStyles.Float | NumberStyles.AllowThousands, nf, out DecimalNumber);
+            if (!isnumber) DecimalNumber = double.NaN;
             return isnumber;
         }
 
