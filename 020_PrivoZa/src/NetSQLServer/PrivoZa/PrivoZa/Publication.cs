@@ -85,7 +85,7 @@ namespace PrivoZa
         {
             this._polygon = new List<double>();
             
-            string[] newpoints = polygonPosList.Value.Split(new char[] { ' ' });
+            string[] newpoints = polygonPosList.Value.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             for (int index = 0; index < newpoints.Count(); index += 2)
              {
                  double x = Convert.ToDouble(newpoints[index],CultureInfo.InvariantCulture);
