@@ -178,7 +178,7 @@ namespace PCXModules.ModuleView
                     // create default output text
 
                     string outputFile = string.Empty;
-                    int cp = _FileWithInputData.LocalPath.LastIndexOf(".");
+                    int cp = _FileWithInputData.LocalPath.Length - Path.GetExtension(_FileWithInputData.LocalPath).Length;
                     if (cp > 0)
                     {
                         outputFile = _FileWithInputData.LocalPath.Insert(cp, "_exp");
@@ -587,7 +587,7 @@ namespace PCXModules.ModuleView
                     if (FileForOutputData == null)
                     {
                         string outputFile = string.Empty;
-                        int cp = FileWithInputData.LocalPath.LastIndexOf(".");
+                        int cp = FileWithInputData.LocalPath.Length - Path.GetExtension(FileWithInputData.LocalPath).Length;
 
                         if (cp > 0)
                         {
@@ -624,7 +624,7 @@ namespace PCXModules.ModuleView
                     {
                         //create default output text
                         string outputFile = string.Empty;
-                        int cp = FileWithInputData.LocalPath.LastIndexOf(".");
+                        int cp = FileWithInputData.LocalPath.Length - Path.GetExtension(FileWithInputData.LocalPath).Length;
 
                         if (cp > 0)
                         {
@@ -876,7 +876,7 @@ namespace PCXModules.ModuleView
 
                 //Create export file based on POI input File, flag for Poi add so no existing POIpoint input file found check
                 String FileWithPoi = _FileForOutputData.LocalPath;
-                int indexOfEx = FileWithPoi.LastIndexOf(".");
+                int indexOfEx = FileWithPoi.Length - Path.GetExtension(FileWithPoi).Length;
                 if (indexOfEx > 0)
                 {
                     FileWithPoi = _FileForOutputData.LocalPath.Insert(indexOfEx, "_POIf");
