@@ -394,6 +394,7 @@ namespace PCXModules.ModuleView
         private void SrcPanel_FilterPOI(object sender, EventArgs e)
         {
             UpdateParams();
+            UsePoiPanel2 = false;
             FilterFeature(PoiInput1Store, "geo_LINE");
         }
 
@@ -673,6 +674,7 @@ namespace PCXModules.ModuleView
         private void DstLinePanel_FilterPOI(object sender, EventArgs e)
         {
             UpdateParams();
+            UsePoiPanel2 = true;
             FilterFeature(PoiInput2Store, "geo_POINT");
         }
 
