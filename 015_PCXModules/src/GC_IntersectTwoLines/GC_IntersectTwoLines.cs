@@ -467,6 +467,7 @@ namespace PCXModules.ModuleView
                 }
                 vdObject.SourceLine1Type = (string)fc.LineType();
                 Src1LDP.SetLineDef(fc.LineWith2Points());
+                vdObject.Line1DefinitionW2P = fc.LineWith2Points();
                 POIselection1 = SHG.Hit;
                 UpdateView();
             }
@@ -1004,6 +1005,7 @@ namespace PCXModules.ModuleView
                 }
                 vdObject.SourceLine2Type = (string)fc.LineType();
                 Src2LDP.SetLineDef(fc.LineWith2Points());
+                vdObject.Line2DefinitionW2P = fc.LineWith2Points();
                 POIselection2 = SHG.Hit;
                 UpdateView();
             }

@@ -401,6 +401,7 @@ namespace PCXModules.ModuleView
 
                 vdObject.SourceLineType = (string)fc.LineType();
                 SrcLDP.SetLineDef(fc.LineWith2Points());
+                vdObject.LineDefinitionW2P = fc.LineWith2Points();
                 POIselection = SHG.Hit;
                 UpdateView();
             }

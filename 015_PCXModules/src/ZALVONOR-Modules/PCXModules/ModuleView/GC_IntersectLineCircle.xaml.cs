@@ -474,6 +474,7 @@ namespace PCXModules.ModuleView
 
                 vdObject.SourceLine1Type = (string)femptyallowed.LineType();
                 SrcLine1LDP.SetLineDef(femptyallowed.LineWith2Points());
+                vdObject.Line1DefinitionW2P = femptyallowed.LineWith2Points();
 
                 POIselectionL1 = SHG.Hit;
                 UpdateView();

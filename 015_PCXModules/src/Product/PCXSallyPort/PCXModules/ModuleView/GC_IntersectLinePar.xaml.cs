@@ -416,6 +416,7 @@ namespace PCXModules.ModuleView
                 }
                 vdObject.SourceLineType = (string)FC.LineType();
                 SrcLDP.SetLineDef(FC.LineWith2Points()); // with or without distance and azimuth
+                vdObject.LineDefinitionW2P = FC.LineWith2Points();
                 POIselection = SHG.Hit;
                 UpdateView();
             }
