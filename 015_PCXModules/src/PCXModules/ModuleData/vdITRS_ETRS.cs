@@ -104,7 +104,7 @@ namespace PCXModules.ModuleData
         }
         public String SourceFEinverse
         {
-            get { return String.Format("<CRSecef><frame>{0}</frame><epoch>{1}</epoch></CRSecef>", SourceDatum, DestinationEpoch); }
+            get { return String.Format(System.Globalization.CultureInfo.InvariantCulture, "<CRSecef><frame>{0}</frame><epoch>{1}</epoch></CRSecef>", SourceDatum, DestinationEpoch); }
         }
         public XYZCoordinate srcECEF
         {
@@ -140,7 +140,7 @@ namespace PCXModules.ModuleData
         }
         public String DestinationFE
         {
-            get { return String.Format("<CRSecef><frame>{0}</frame><epoch>{1}</epoch></CRSecef>", DestinationDatum, DestinationEpoch); }
+            get { return String.Format(System.Globalization.CultureInfo.InvariantCulture, "<CRSecef><frame>{0}</frame><epoch>{1}</epoch></CRSecef>", DestinationDatum, DestinationEpoch); }
         }
         public String DestinationFEinverse
         {
