@@ -34,7 +34,7 @@ namespace PCXUserControls
             CBAttrib cb = new CBAttrib();
             cb.CBAction = CBAttrib.CopyOrPaste.paste;
             cb.CBPointType = CBAttrib.PointType.geo;
-            CBCopyPaste(this, cb);
+            if (CBCopyPaste != null) { CBCopyPaste(this, cb); }
         }
 
         private void cm_ehCopy(object sender, EventArgs e)
@@ -44,7 +44,7 @@ namespace PCXUserControls
             cb.CBPointType = CBAttrib.PointType.geo;
             cb.CBpoint = this.GetGeographicCoordinate();
             Clipboard.SetText(((GeoCoordinate)cb.CBpoint).CBToString);
-            CBCopyPaste(this, cb);
+            if (CBCopyPaste != null) { CBCopyPaste(this, cb); }
         }
 
         private void cm_ehClear(object sender, EventArgs e)
