@@ -371,7 +371,10 @@ namespace RDNapProjection
                     }
 
             }
-            return isnumber && fInput.Any(c => Char.IsDigit(c));
+            NumberFormatInfo nf = new NumberFormatInfo();
+            nf.NumberDecimalSeparator = fInput.Contains(",") ? "," : ".";
+            double parsedNumber;
+            return isnumber && double.TryParse(fInput, NumberStyles.Float | NumberStyles.AllowThousands, nf, out parsedNumber);
         }
 
 
