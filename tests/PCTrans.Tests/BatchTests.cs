@@ -649,6 +649,19 @@ namespace PCTrans.Tests
             Assert.Equal("3", result.Descendants("LinesMatched").Single().Value);
         }
 
+        /// <summary>A line longer than 120 bytes (here a comment) does not stop the lines after it.</summary>
+        [Fact]
+        public void FlatFileBatchReadsPastALongLine()
+        {
+            string content = "# " + new string('x', 200) + "\r\n1 52.1 5.2 43.125\r\n";
+            string batch = Batch(101, Step(null, CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Datum transformation", "", FlatFile(content));
+
+            XElement result = XElement.Parse(Run(batch));
+
+            Assert.Equal(new[] { "1 52.100787251 5.201309143 3.103" }, File.ReadAllLines(Path.Combine(dir, "out.txt")));
+            Assert.Equal("1", result.Descendants("LinesMatched").Single().Value);
+        }
+
         [Fact]
         public void FlatFileBatchOfTwoStepsKeepsStepOneAfterTheFirst500Lines()
         {
@@ -698,6 +711,18 @@ namespace PCTrans.Tests
             XElement rerun = XElement.Parse(Run(Batch(101, steps, "geo", "deg", "Datum transformation", "", XmlFile(null, Pt(0, 0), "out.xml", "rerun.xml"))));
             Assert.Equal("1200", rerun.Descendants("LinesMatched").Single().Value);
             Assert.Equal(1200, XElement.Load(Path.Combine(dir, "rerun.xml")).Descendants("PCXFeature").Count());
+        }
+
+        /// <summary>A feature whose text holds an escaped ampersand is read from the file and written out with it.</summary>
+        [Fact]
+        public void XmlFileBatchKeepsAFeatureWithAnEscapedCharacter()
+        {
+            string info = XmlFile(Feature("A&amp;B", Pt(52.1, 5.2, 43.125)), Pt(0, 0));
+
+            XElement result = XElement.Parse(Run(Batch(101, Step(null, CrsOf(Etrs, "longlat"), CrsOf(Ed50, "longlat")), "geo", "deg", "Datum transformation", "", info)));
+
+            Assert.Equal("1", result.Descendants("LinesMatched").Single().Value);
+            Assert.Equal("A&B", XElement.Load(Path.Combine(dir, "out.xml")).Descendants("featureID").Single().Value);
         }
 
         /// <summary>7040 from an XML file with one date outside every model: the feature with a good date is kept, the other is left out.</summary>

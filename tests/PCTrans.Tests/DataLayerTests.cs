@@ -212,6 +212,15 @@ namespace PCTrans.Tests
             Assert.Equal("<hashCheck><check>Fault</check></hashCheck>", check.CheckFileHash(data, new Uri(hashFile)));
         }
 
+        [Fact]
+        public void DigestHashFileOfAFileWithoutExtensionInAFolderWithADot()
+        {
+            // the hash file is the data file's name plus the algorithm as extension, next to it
+            Uri data = new Uri(WriteFile(Path.Combine("my.data", "points"), "abc"));
+            new Digest("MD5").FileHash(data, true);
+            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", File.ReadAllText(Path.Combine(home, "my.data", "points.MD5")));
+        }
+
         #endregion Digest
     }
 }

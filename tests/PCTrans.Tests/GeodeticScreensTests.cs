@@ -36,6 +36,21 @@ namespace PCTrans.Tests
             Assert.Equal(7556.735896, vd.AreaSize, 4);
         }
 
+        /// <summary>A stored point taken up with SetPoint, then a new point added: the stored point stays as it was.</summary>
+        [Fact]
+        public void AreaScreenKeepsAStoredPointWhenAnotherIsAdded()
+        {
+            vdGCArea vd = new vdGCArea(false);
+            vd.SourcePoint = new[] { 4.0, 52, 0 };
+            vd.AddPoint();
+
+            vd.SetPoint(0);
+            vd.SourcePoint = new[] { 5.0, 53, 0 };
+            vd.AddPoint();
+
+            Assert.Equal(new double[] { 52, 4, 100, 53, 5, 100 }, vd.AreaPointsToArray());
+        }
+
         /// <summary>
         /// GC_InverseGeodeticProblem (603) and GC_DirectGeodeticProblem (602) on the loxodrome Flinders Peak - Buninyong
         /// (az = atan2(dLambda, dPsi) = 307.02116806, s = 54972.3362 m): the inverse result, taken over in nautical miles,

@@ -112,6 +112,14 @@ namespace PCTrans.Tests
             Assert.Equal(onMer[1], geo.IntersectLonAz(A, F, azLine, false, 300000, "m", new double[] { 4, 50, 0 }, 5, false, false)[1], 7);
         }
 
+        [Fact]
+        public void IntersectLatAzWithTheAzimuthInRadiansAndThePointInDegrees()
+        {
+            // the azimuth has its own unit flag, apart from the unit of the point
+            double azLox = geo.GetAzimuthDistance(A, F, new double[] { 4, 50, 0 }, new double[] { 6, 54, 0 }, false, true)[0];
+            Assert.Equal(4.9775327878, geo.IntersectLatAz(A, F, azLox * Math.PI / 180, true, 300000, "m", new double[] { 4, 50, 0 }, 52, false, true)[0], 8);
+        }
+
         [Theory]
         [InlineData(10000, "M", 51.9101256886, 52.0898729321)]
         [InlineData(5, "NM", double.NaN, double.NaN)]
@@ -160,6 +168,16 @@ namespace PCTrans.Tests
         }
 
         [Fact]
+        public void CirclesTouchingOnTheOutsideMeetInTheTouchingPoint()
+        {
+            // each radius half the distance of the centres: one point, midway on the geodesic between them
+            double r = Dist(4.9, 52, 5.1, 52) / 2;
+            double[] touch = geo.TwoCirclesIntersect(A, F, new double[] { 4.9, 52, 0, 5.1, 52, 0 }, false, r, "M", false, r, "M", false);
+            Assert.Equal(5.0, touch[0], 6);
+            Assert.Equal(r, Dist(4.9, 52, touch[0], touch[1]), 2);
+        }
+
+        [Fact]
         public void AreaOfAQuadrangle()
         {
             // [lat, lon, legtype] in degrees; legs 10 = loxodrome. Authalic: a^2/2 dLambda (q(53) - q(52)) = 7556.735896 km2
@@ -177,6 +195,13 @@ namespace PCTrans.Tests
         {
             // position [lon, lat]; triangle as [lat, lon] pairs: 52N4E, 53N5E, 52N5E
             Assert.Equal(expected, geo.Interior(A, F, new[] { lon, lat }, new double[] { 52, 4, 53, 5, 52, 5, 52, 4 }));
+        }
+
+        [Fact]
+        public void PointInPolygonWithTheTestLineThroughACorner()
+        {
+            // the line east from 52.5N 4.5E runs through the corner 52.5N 5E; the point is inside
+            Assert.Equal("<result>inside</result>", geo.Interior(A, F, new[] { 4.5, 52.5 }, new double[] { 52, 4, 52.5, 5, 53, 4, 52, 4 }));
         }
 
         [Theory]
@@ -215,6 +240,19 @@ namespace PCTrans.Tests
             double[] step2 = geo.MGRSDecodeP2(step1, "WGS84");
             Assert.Equal(628879, step2[2]);
             Assert.Equal(5804223, step2[3]);
+        }
+
+        [Fact]
+        public void MgrsDecodeInAZoneWithTheJToRColumns()
+        {
+            // 50.11N 8.68E: UTM 32N E 477118.926 N 5550910.149 (Krueger series); zone 32 has columns J..R, M = 400 km
+            double[] step1 = geo.MGRSDecode("32UMA7711850910");
+            // the caller projects (CM 9E, band 48N) to UTM: E 500000 N 5316300.224
+            step1[4] = 500000;
+            step1[5] = 5316300.224;
+            double[] step2 = geo.MGRSDecodeP2(step1, "WGS84");
+            Assert.Equal(477118, step2[2]);
+            Assert.Equal(5550910, step2[3]);
         }
 
         [Theory]

@@ -96,6 +96,16 @@ namespace PCTrans.Tests
         }
 
         [Theory]
+        [InlineData(155000, 0.0805, -0.1555)]
+        [InlineData(300000, 0.153, -0.141)]
+        public void Lambert72CorrectionOnTheNorthEdgeOfTheGrid(double x, double dx, double dy)
+        {
+            // the grid's upper row (y 260000) and its north-east corner are inside the grid
+            double[] lam = gs.GetLamBelXYZ(new double[] { x, 260000, 12 }, 0);
+            Assert.Equal(new[] { dx, dy, 1 }, Round(lam, 4));
+        }
+
+        [Theory]
         [InlineData(-1, 100 - 43.5)]
         [InlineData(1, 100 + 43.5)]
         [InlineData(0, 43.5)]

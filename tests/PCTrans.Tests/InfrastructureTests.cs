@@ -190,5 +190,20 @@ namespace PCTrans.Tests
             var broken = new PublicationPolygons().ThePolygons("<Products><FeatureMember>");
             Assert.StartsWith("<error>", broken.Single().Name);
         }
+
+        [Fact]
+        public void CellTestReadsAPosListSpreadOverLines()
+        {
+            Directory.CreateDirectory(home);
+            string gml = Path.Combine(home, "products.xml");
+            File.WriteAllText(gml,
+                "<Products xmlns:gml=\"http://www.opengis.net/gml\"><FeatureMember><ID>NL1234</ID>" +
+                "<FMGeoExtent srsName=\"nlho:WGS84:WGS84:World\"><gml:Polygon><gml:exterior><gml:LinearRing>" +
+                "<gml:posList>\n  52 4  53 4\n  53 5 52 5\n  52 4\n</gml:posList></gml:LinearRing></gml:exterior></gml:Polygon></FMGeoExtent></FeatureMember>" +
+                "</Products>");
+
+            var pubs = new PublicationPolygons().ThePolygons(infra.CollectPolygons(new Uri(gml)));
+            Assert.Equal(new double[] { 52, 4, 53, 4, 53, 5, 52, 5, 52, 4 }, pubs.Single().ProductSpatial);
+        }
     }
 }

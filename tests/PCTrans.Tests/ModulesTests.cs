@@ -331,6 +331,45 @@ namespace PCTrans.Tests
             Assert.Equal(5867475.193, double.Parse(written[2], CultureInfo.InvariantCulture), 2);
         }
 
+        /// <summary>A result whose module holds no feature has no single feature to show.</summary>
+        [Fact]
+        public void BatchResultOfAnEmptyModule()
+        {
+            batchResult result = new batchResult("<PCTransAction><output><PCXFeatures><PCXModule name=\"Module\"/></PCXFeatures></output></PCTransAction>");
+
+            Assert.True(result.IsFeature());
+            Assert.False(result.HasOneFeature());
+            Assert.Empty(result.featureSet());
+        }
+
+        /// <summary>
+        /// Input file in degrees and decimal minutes without hemisphere letters (the user's geographic-in format): a negative
+        /// degree keeps its minutes on its side, -4 30.000 is 4.5 degrees west. Expected values from Krüger's series on GRS80.
+        /// </summary>
+        [Fact]
+        public void FileBatchInDegreesAndMinutesWithoutHemisphereLetters()
+        {
+            string input = Path.Combine(dir, "dm.txt"), output = Path.Combine(dir, "dm_exp.txt");
+            File.WriteAllText(input, "1 52:30.000 -4:30.000 0.000\n");
+            GeoDataFormat inGeo = new GeoDataFormat { nr = true, m = true, nbefe = true, he = true, nr_separator = "s", LL_separator = "s", dms_separator = ":",
+                                                      Hem_separator = "s", hhc_separator = "s", noDecPosition = "3", noDecHeight = "3", comment_char = "#", DecimalSeparator = "." };
+            CartDataFormat outCart = new CartDataFormat { nr = true, x = true, y = true, xbefy = true, nr_separator = "s", xyz_separator = "s",
+                                                          hhc_separator = "s", noDecPosition = "3", noDecHeight = "3", comment_char = "#", DecimalSeparator = "." };
+            string regexIn = inGeo.GetRegex(true);
+            XElement inputInformation = new XElement("inputInformation",
+                new XElement("batchType", DataCheck.DataFormat.flatfile), new XElement("commentChar", inGeo.comment_char),
+                new XElement("nrMatchGroups", inGeo.MatchGroups()), new XElement("inputFile", new Uri(input)), new XElement("outputFile", new Uri(output)),
+                new XElement("regexIn", regexIn), new XElement("dataFormatIn", inGeo.GetMetaFlags()),
+                new XElement("regexOut", outCart.GetRegex(false)), new XElement("dataFormatOut", outCart.GetMetaFlags()));
+            vdUTMprojection vd = new vdUTMprojection(true) { zoneCMInfo = new ZoneCMDO { ZoneNumber = 30, CentralMeridian = -3.0 } };
+
+            Run(GeoToUtmBatch(vd, 0, inputInformation.ToString()));
+
+            string[] written = File.ReadAllText(output).Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(398178.397, double.Parse(written[1], CultureInfo.InvariantCulture), 2);
+            Assert.Equal(5817709.526, double.Parse(written[2], CultureInfo.InvariantCulture), 2);
+        }
+
         /// <summary>
         /// Gauss-Krüger screen with the zone in the Rechtswert: Synchronize puts the zone before the easting, and the point the screen
         /// stores (XYZpointWOzone) has it taken off again, also for two-digit zones (0..119 on the zone panel).
@@ -348,6 +387,19 @@ namespace PCTrans.Tests
 
             Assert.Equal(rechtswert, vd.SourceXYZPoint[0], 6);
             Assert.Equal(599574.534, vd.XYZpointWOzone(false)[0], 6);
+        }
+
+        /// <summary>Synchronize on an easting that carries another zone: the zone before the easting is replaced, not added to.</summary>
+        [Fact]
+        public void GaussKruegerZoneInRechtswertReplacesAnotherZone()
+        {
+            vdGKprojection vd = new vdGKprojection(false);
+            vd.zoneCMInfo = new ZoneCMDO { ZoneNumber = 2, CentralMeridian = 6.0, ZoneInRechtswert = true, FalseEasting = 500000.0, ScaleFactor = 1.0 };
+            vd.SourceXYZPoint = new[] { 3599574.534, 5930873.54, 0.0 };
+
+            vd.Synchronize();
+
+            Assert.Equal(2599574.534, vd.SourceXYZPoint[0], 6);
         }
 
         /// <summary>

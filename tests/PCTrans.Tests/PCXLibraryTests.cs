@@ -156,6 +156,21 @@ namespace PCTrans.Tests
         }
 
         [Fact]
+        public void Administration_TemporarySystemPreferences_ChangeThePcxSet()
+        {
+            InfraProcessing pdl = NewDataRoot(out string root);
+            Administration adm = new Administration(pdl, null, Version);
+            adm.ChangePcxPreferences = true;
+
+            prefs p = adm.PCXSettings.getPrefs();
+            p.SrcDatum = "ETRS89;ETRS89;Europe";
+            adm.SavePreferencesData(p, true);
+
+            Assert.Equal("ETRS89;ETRS89;Europe", adm.PCXSettings.PreferenceSet.SrcDatum);
+            Assert.Equal("_PCX", adm.PCXSettings.PreferenceSet.User);
+        }
+
+        [Fact]
         public void Administration_CreatePoiDatabase_IsAnOpenStoreOfTheUser()
         {
             InfraProcessing pdl = NewDataRoot(out string root);

@@ -53,6 +53,14 @@ namespace PCTrans.Tests
         }
 
         [Fact]
+        public void Rd2018HeightThatIsNoNumberGivesTheError()
+        {
+            RDNap18Projection.IRDNap18Projection rd18 = new RDNap18Projection.RDNap18Projection();
+            Assert.Equal(new List<string> { Error }, rd18.FromETRS89ToRDNap18("52.155172897", "5.387203658", ""));
+            Assert.Equal(new List<string> { Error }, rd18.FromRDNap18ToETRS89("155000", "463000", ""));
+        }
+
+        [Fact]
         public void Rd2008FromEtrs89AndBack()
         {
             RDNapProjection.IRDNapProjection rd08 = new RDNapProjection.RDNapProjection();
@@ -81,6 +89,14 @@ namespace PCTrans.Tests
             List<string> rd = rd08.FromETRS89ToRDNap("48.0", "5.0", "43");
             Assert.Equal("NaN", rd[9]);
             Assert.Equal("0", rd[11]);
+        }
+
+        [Fact]
+        public void Rd2008HeightThatIsNoNumberGivesTheError()
+        {
+            RDNapProjection.IRDNapProjection rd08 = new RDNapProjection.RDNapProjection();
+            Assert.Equal(new List<string> { Error }, rd08.FromETRS89ToRDNap("52.155172897", "5.387203658", "1.2.3"));
+            Assert.Equal(new List<string> { Error }, rd08.FromRDNapToETRS89("155000", "463000", "1.2.3"));
         }
     }
 }
