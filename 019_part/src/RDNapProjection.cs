@@ -371,7 +371,10 @@ namespace RDNapProjection
                     }
 
             }
-            return isnumber;
+            NumberFormatInfo nf = new NumberFormatInfo();
+            nf.NumberDecimalSeparator = fInput.Contains(",") ? "," : ".";
+            double parsedNumber;
+            return isnumber && double.TryParse(fInput, NumberStyles.Float | NumberStyles.AllowThousands, nf, out parsedNumber);
         }
 
 
@@ -430,7 +433,8 @@ namespace RDNapProjection
             if (input.Contains(",")) nf.NumberDecimalSeparator = ",";
             nf.NumberDecimalDigits = (nDecimalDigits == -1) ? 0 : nDecimalDigits;
             DecimalNumber = double.NaN;
-            if (isnumber) DecimalNumber = Convert.ToDouble(decimals, nf);
+            if (isnumber) isnumber = double.TryParse(decimals, NumberStyles.Float | NumberStyles.AllowThousands, nf, out DecimalNumber);
+            if (!isnumber) DecimalNumber = double.NaN;
             return isnumber;
         }
 

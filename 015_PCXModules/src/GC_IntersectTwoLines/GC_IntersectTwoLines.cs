@@ -467,6 +467,7 @@ namespace PCXModules.ModuleView
                 }
                 vdObject.SourceLine1Type = (string)fc.LineType();
                 Src1LDP.SetLineDef(fc.LineWith2Points());
+                vdObject.Line1DefinitionW2P = fc.LineWith2Points();
                 POIselection1 = SHG.Hit;
                 UpdateView();
             }
@@ -954,6 +955,7 @@ namespace PCXModules.ModuleView
         void SrcPanel2_FilterPOI(object sender, EventArgs e)
         {
             UpdateParams();
+            UsePoiPanel2 = true;
             FilterFeature(PoiInput2Store, "geo_LINE");
         }
 
@@ -1003,6 +1005,7 @@ namespace PCXModules.ModuleView
                 }
                 vdObject.SourceLine2Type = (string)fc.LineType();
                 Src2LDP.SetLineDef(fc.LineWith2Points());
+                vdObject.Line2DefinitionW2P = fc.LineWith2Points();
                 POIselection2 = SHG.Hit;
                 UpdateView();
             }

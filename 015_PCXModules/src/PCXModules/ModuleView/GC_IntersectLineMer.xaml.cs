@@ -64,7 +64,7 @@ namespace PCXModules.ModuleView
                     SrcLDP.LinePoint1 = PointFromCB;
                     break;
                 case 2:
-                    SrcMeridian.Point = PointFromCB;
+                    SrcLDP.LinePoint2 = PointFromCB;
                     break;
             }
         }
@@ -401,6 +401,7 @@ namespace PCXModules.ModuleView
 
                 vdObject.SourceLineType = (string)fc.LineType();
                 SrcLDP.SetLineDef(fc.LineWith2Points());
+                vdObject.LineDefinitionW2P = fc.LineWith2Points();
                 POIselection = SHG.Hit;
                 UpdateView();
             }

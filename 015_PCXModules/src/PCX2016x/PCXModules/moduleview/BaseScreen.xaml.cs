@@ -178,7 +178,7 @@ namespace PCXModules.ModuleView
                     // create default output text
 
                     string outputFile = string.Empty;
-                    int cp = _FileWithInputData.LocalPath.LastIndexOf(".");
+                    int cp = _FileWithInputData.LocalPath.Length - Path.GetExtension(_FileWithInputData.LocalPath).Length;
                     if (cp > 0)
                     {
                         outputFile = _FileWithInputData.LocalPath.Insert(cp, "_exp");
@@ -241,8 +241,13 @@ namespace PCXModules.ModuleView
                 return path;
             }
 
-            string end = path.Substring(path.LastIndexOf("\\"));
-            return path.Substring(0, maxchar - end.Length + 3) + "..." + end;
+            int slash = path.LastIndexOf("\\");
+            string end = slash >= 0 ? path.Substring(slash) : path;
+            if (end.Length > maxchar - 3)
+            {
+                end = end.Substring(end.Length - (maxchar - 3));
+            }
+            return path.Substring(0, maxchar - end.Length - 3) + "..." + end;
         }
 
         /// <summary>
@@ -582,7 +587,7 @@ namespace PCXModules.ModuleView
                     if (FileForOutputData == null)
                     {
                         string outputFile = string.Empty;
-                        int cp = FileWithInputData.LocalPath.LastIndexOf(".");
+                        int cp = FileWithInputData.LocalPath.Length - Path.GetExtension(FileWithInputData.LocalPath).Length;
 
                         if (cp > 0)
                         {
@@ -619,7 +624,7 @@ namespace PCXModules.ModuleView
                     {
                         //create default output text
                         string outputFile = string.Empty;
-                        int cp = FileWithInputData.LocalPath.LastIndexOf(".");
+                        int cp = FileWithInputData.LocalPath.Length - Path.GetExtension(FileWithInputData.LocalPath).Length;
 
                         if (cp > 0)
                         {
@@ -871,7 +876,7 @@ namespace PCXModules.ModuleView
 
                 //Create export file based on POI input File, flag for Poi add so no existing POIpoint input file found check
                 String FileWithPoi = _FileForOutputData.LocalPath;
-                int indexOfEx = FileWithPoi.LastIndexOf(".");
+                int indexOfEx = FileWithPoi.Length - Path.GetExtension(FileWithPoi).Length;
                 if (indexOfEx > 0)
                 {
                     FileWithPoi = _FileForOutputData.LocalPath.Insert(indexOfEx, "_POIf");

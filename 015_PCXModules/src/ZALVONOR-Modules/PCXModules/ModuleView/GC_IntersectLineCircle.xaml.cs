@@ -339,6 +339,7 @@ namespace PCXModules.ModuleView
         {
             if ((e != null) && (e.type == GeneralControls.ChangedDataType.cdt.ad) && (e.Vector == GeneralControls.ChangedDataType.dim.disUnit))
             {
+                UpdateParams();
                 CleanResult();
                 vdObject.CircleRadiusUnit = CircleRadiusLine.DistanceUnit;
                 UpdateView();
@@ -473,6 +474,7 @@ namespace PCXModules.ModuleView
 
                 vdObject.SourceLine1Type = (string)femptyallowed.LineType();
                 SrcLine1LDP.SetLineDef(femptyallowed.LineWith2Points());
+                vdObject.Line1DefinitionW2P = femptyallowed.LineWith2Points();
 
                 POIselectionL1 = SHG.Hit;
                 UpdateView();

@@ -86,7 +86,7 @@ namespace PCXModules.ModuleView
             }
             if (PasteForPointX == 2)
             {
-                SrcParallel.Point = PointFromCB;
+                SrcLDP.LinePoint2 = PointFromCB;
                 return;
             }
         }
@@ -416,6 +416,7 @@ namespace PCXModules.ModuleView
                 }
                 vdObject.SourceLineType = (string)FC.LineType();
                 SrcLDP.SetLineDef(FC.LineWith2Points()); // with or without distance and azimuth
+                vdObject.LineDefinitionW2P = FC.LineWith2Points();
                 POIselection = SHG.Hit;
                 UpdateView();
             }

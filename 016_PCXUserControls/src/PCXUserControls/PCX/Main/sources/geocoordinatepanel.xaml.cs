@@ -34,7 +34,7 @@ namespace PCXUserControls
             CBAttrib cb = new CBAttrib();
             cb.CBAction = CBAttrib.CopyOrPaste.paste;
             cb.CBPointType = CBAttrib.PointType.geo;
-            CBCopyPaste(this, cb);
+            if (CBCopyPaste != null) { CBCopyPaste(this, cb); }
         }
 
         private void cm_ehCopy(object sender, EventArgs e)
@@ -44,7 +44,7 @@ namespace PCXUserControls
             cb.CBPointType = CBAttrib.PointType.geo;
             cb.CBpoint = this.GetGeographicCoordinate();
             Clipboard.SetText(((GeoCoordinate)cb.CBpoint).CBToString);
-            CBCopyPaste(this, cb);
+            if (CBCopyPaste != null) { CBCopyPaste(this, cb); }
         }
 
         private void cm_ehClear(object sender, EventArgs e)
@@ -241,7 +241,10 @@ namespace PCXUserControls
             {
                 //accept . as a decimal separator
                 if (num.Contains(".")) { nfmt.NumberDecimalSeparator = "."; }
-                CoordinateOut.IDnr = Convert.ToInt32(num, nfmt);
+                double idval;
+                if (Double.TryParse(num, System.Globalization.NumberStyles.Float, nfmt, out idval)
+                    && idval >= Int32.MinValue && idval <= Int32.MaxValue)
+                { CoordinateOut.IDnr = Convert.ToInt32(idval); }
             }
             return CoordinateOut;
         }
