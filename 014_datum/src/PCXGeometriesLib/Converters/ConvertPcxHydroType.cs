@@ -151,7 +151,7 @@ namespace PCXLibrary.Converters
     #region cast PLC metrics to global hydrotype
 
 
-    public azimuthUnit GetHydroDistanceMetric(PCXFeature.PcxFeature.metricUnit mu)
+    public azimuthUnit GetHydroAzimuthMetric(PCXFeature.PcxFeature.metricUnit mu)
     {
 
       azimuthUnit au = azimuthUnit.deg;
@@ -160,7 +160,7 @@ namespace PCXLibrary.Converters
 
       return au;
     }
-    public distanceUnit GetHydroAzimuthMetric(PCXFeature.PcxFeature.metricUnit mu)
+    public distanceUnit GetHydroDistanceMetric(PCXFeature.PcxFeature.metricUnit mu)
     {
       distanceUnit du = distanceUnit.m;
       if (mu.Equals(PCXFeature.PcxFeature.metricUnit.NM))
