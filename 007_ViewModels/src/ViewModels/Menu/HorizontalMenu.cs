@@ -141,9 +141,9 @@ namespace IHydro.ViewModels.Menu
       _mainOptionList = new List<Option>();
       foreach (Option mainOption in OptionTree.GetHomeOption.Options)
       {
-        Option khom = new Option("", mainOption.Name, mainOption.Description, mainOption.Enabled);
-        khom.Options = mainOption.Options;
-        _mainOptionList.Add(khom);
+        Option mainOptionCopy = new Option("", mainOption.Name, mainOption.Description, mainOption.Enabled);
+        mainOptionCopy.Options = mainOption.Options;
+        _mainOptionList.Add(mainOptionCopy);
       }
     }
 
@@ -151,11 +151,11 @@ namespace IHydro.ViewModels.Menu
     {
       string pad = (string)Id;
       int crumbs = pad.Count(p => p.Equals('/'));
-      int potlood = pad.LastIndexOf("/");
+      int lastSlash = pad.LastIndexOf("/");
       string newId = crumbs == 1
                              ? pad
-                                   : potlood > 0
-                                   ? pad.Substring(0, potlood) : pad;
+                                   : lastSlash > 0
+                                   ? pad.Substring(0, lastSlash) : pad;
       switch (crumbs)
       {
         case 0:
