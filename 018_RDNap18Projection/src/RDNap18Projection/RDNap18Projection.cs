@@ -252,14 +252,14 @@ namespace RDNap18Projection
             if (s.Count() >= 17)
                 return false;
 
-            int iii = 0;
+            int top = 0;
 
             if (s.Count() < 16)
-                iii = s.Count();
+                top = s.Count();
             else
-                iii = 15;
+                top = 15;
 
-            while ((i >= 0) && (i < iii) && (isValid != false))
+            while ((i >= 0) && (i < top) && (isValid != false))
             {
 
                 char ch = input[i];
@@ -291,17 +291,17 @@ namespace RDNap18Projection
                 return false;
             }
 
-            int iii = 0;
+            int top = 0;
             if (s.Count() < 16)
-                iii = s.Count();
+                top = s.Count();
             else
-                iii = 15;
+                top = 15;
 
             string DecimalNUmberstring = "";
             Boolean BreakLoop = false;
             int CountAfterPoint = -1;
 
-            while ((i >= 0) && (i < iii) && (isValid != false) && (!BreakLoop))
+            while ((i >= 0) && (i < top) && (isValid != false) && (!BreakLoop))
             {
                 char ch = input[i];
 
