@@ -158,9 +158,9 @@ namespace GridService
             {
                 int nrcoords = RDpoints.Length / ntgrref * (ntgrref + 1);
                 AppConfigControl cCtrl = new AppConfigControl(this);
-                string StayAway = cCtrl.GetAbsoluteSetting(GridService.RDXYGrid);
+                string gridPath = cCtrl.GetAbsoluteSetting(GridService.RDXYGrid);
                 global::GridService.Grids.RDGrid dGrid = new Grids.RDGrid();
-                dGrid.SetDataPath(StayAway, false);
+                dGrid.SetDataPath(gridPath, false);
                 refxyh = new double[nrcoords];
                 for (int nr = 0; nr < RDpoints.Length; nr += ntgrref)
                 {
@@ -221,9 +221,9 @@ namespace GridService
         {
             List<double> listEtrsDegPoints = new List<double>();
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting("RDG04Grid");
+            string gridPath = cCtrl.GetAbsoluteSetting(GridService.RDG04Grid);
             global::GridService.Grids.NLGeo2004 dGeo = new global::GridService.Grids.NLGeo2004();
-            dGeo.SetDataPath(StayAway,false);
+            dGeo.SetDataPath(gridPath,false);
             for (int nr = 0; nr < EtrsPoints.Length; nr += 3)
             {
                 double[] refxyh = dGeo.Interpolate(EtrsPoints[nr], EtrsPoints[nr + 1]);
@@ -254,9 +254,9 @@ namespace GridService
         {
             List<double> listEtrsDegPoints = new List<double>();
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting(GridService.RDG97Grid);
+            string gridPath = cCtrl.GetAbsoluteSetting(GridService.RDG97Grid);
             global::GridService.Grids.NZ97GeoGrid dGeo = new global::GridService.Grids.NZ97GeoGrid();
-            dGeo.SetDataPath(StayAway, false);
+            dGeo.SetDataPath(gridPath, false);
             for (int nr = 0; nr < EtrsPoints.Length; nr += 3)
             {
                 double[] refxyh = dGeo.Interpolate(EtrsPoints[nr], EtrsPoints[nr + 1]);
@@ -331,13 +331,13 @@ namespace GridService
             {
                 int nrcoords = DecDegPoints.Length / ntgrref * (ntgrref + 1);
                 AppConfigControl cCtrl = new AppConfigControl(this);
-                string StayAway = cCtrl.GetAbsoluteSetting(GridService.RD18XY_V1);
+                string gridPath = cCtrl.GetAbsoluteSetting(GridService.RD18XY_V1);
                 global::GridService.Grids.RD2018XY_Var1 dGeo = new global::GridService.Grids.RD2018XY_Var1();
                 refxyh = new double[nrcoords];
                 for (int nr = 0; nr < DecDegPoints.Length; nr += ntgrref)
                 {
                     double[] dxyh = new double[3];
-                    dGeo.SetDataPath(StayAway);
+                    dGeo.SetDataPath(gridPath);
                     dxyh = dGeo.Interpolate(DecDegPoints[nr], DecDegPoints[nr + 1], ToRDNAP);
                     int nrout = nr / ntgrref * (ntgrref + 1);
                     if (fixit)
@@ -394,9 +394,9 @@ namespace GridService
         {
             List<double> listDecDegPoints = new List<double>();
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting(GridService.RD18NAP_V1);
+            string gridPath = cCtrl.GetAbsoluteSetting(GridService.RD18NAP_V1);
             global::GridService.Grids.RD2018NAP_Var1 dGeo = new global::GridService.Grids.RD2018NAP_Var1();
-            dGeo.SetDataPath(StayAway,false);
+            dGeo.SetDataPath(gridPath,false);
             for (int nr = 0; nr < DecDegPoints.Length; nr += 3)
             {
                 double[] refxyh = dGeo.Interpolate2(DecDegPoints[nr], DecDegPoints[nr + 1]);
@@ -409,9 +409,9 @@ namespace GridService
         public double[] GetBeta2007(double[] XYpoints, bool FromGeoToGK)
         {
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting("BeTA2007");
+            string gridPath = cCtrl.GetAbsoluteSetting("BeTA2007");
             Grids.Beta2007Grid Gb = new Grids.Beta2007Grid();
-            Gb.SetDataPath(StayAway);
+            Gb.SetDataPath(gridPath);
             double[] XYApoints = new double[XYpoints.Length];
             for (int nr = 0; nr < XYpoints.Length; nr += 3)
             {
@@ -454,9 +454,9 @@ namespace GridService
         {
             List<double> refxyh = new List<double>();
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting("LAT2018GES");
+            string gridPath = cCtrl.GetAbsoluteSetting(GridService.LAT2018GES);
             global::GridService.Grids.LAT2018GESGrid latGrid = new global::GridService.Grids.LAT2018GESGrid();
-            latGrid.SetDataPath(StayAway);
+            latGrid.SetDataPath(gridPath);
             for (int nr = 0; nr < DecDegPoints.Length; nr += 3)
             {
                 double[] refxyh2018 = latGrid.Interpolate(DecDegPoints[nr], DecDegPoints[nr + 1]);
@@ -472,9 +472,9 @@ namespace GridService
         {
             List<double> refxyh = new List<double>();
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting("LAT2006");
+            string gridPath = cCtrl.GetAbsoluteSetting("LAT2006");
             global::GridService.Grids.LAT2006Grid latGrid = new global::GridService.Grids.LAT2006Grid();
-            latGrid.SetDataPath(StayAway);
+            latGrid.SetDataPath(gridPath);
             for (int nr = 0; nr < DecDegPoints.Length; nr += 3)
             {
                 double[] refxyh2006 = latGrid.Interpolate(DecDegPoints[nr], DecDegPoints[nr + 1]);
@@ -487,9 +487,9 @@ namespace GridService
         {
             List<double> refh = new List<double>();
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting("RK88");
+            string gridPath = cCtrl.GetAbsoluteSetting("RK88");
             global::GridService.Grids.RK88Grid rk88Grid = new global::GridService.Grids.RK88Grid();
-            rk88Grid.SetDataPath(StayAway);
+            rk88Grid.SetDataPath(gridPath);
             for (int nr = 0; nr < UTMPoints.Length; nr += 3)
             {
                 double[] refxyh88 = rk88Grid.Interpolate(UTMPoints[nr], UTMPoints[nr + 1]);
@@ -517,9 +517,9 @@ namespace GridService
         {
             List<double> dlg = new List<double>();
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting("EGM96");
+            string gridPath = cCtrl.GetAbsoluteSetting(GridService.EGM96_15);
             global::GridService.Grids.EGMmatrix egm = new global::GridService.Grids.EGMmatrix();
-            egm.SetDataPath(StayAway);
+            egm.SetDataPath(gridPath);
             for (int nr = 0; nr < geoPoints.Length; nr += 3)
             {
                 double[] vals = egm.Interpolate(geoPoints[nr], geoPoints[nr + 1],false);
@@ -534,8 +534,8 @@ namespace GridService
             AppConfigControl cCtrl = new AppConfigControl(this);
             string SthToRead = cCtrl.GetAbsoluteSetting("WMM");
             System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(SthToRead);
-            System.IO.FileInfo[] jsonfiles = di.GetFiles("WMM*.xml");
-            foreach (System.IO.FileInfo fileinfo in jsonfiles)
+            System.IO.FileInfo[] wmmFiles = di.GetFiles("WMM*.xml");
+            foreach (System.IO.FileInfo fileinfo in wmmFiles)
             {
                 string WMMFile = fileinfo.FullName;
                 System.Xml.Linq.XDocument wmmXML = System.Xml.Linq.XDocument.Load(WMMFile);
@@ -578,16 +578,13 @@ namespace GridService
                 switch (model)
                 {
                     case 2010:
-                        string SthToRead = cCtrl.GetAbsoluteSetting("WMM2010");
-                        WMMFilePath = SthToRead;
+                        WMMFilePath = cCtrl.GetAbsoluteSetting("WMM2010");
                         break;
                     case 2015:
-                        string SthToRead2 = cCtrl.GetAbsoluteSetting("WMM2015");
-                        WMMFilePath = SthToRead2;
+                        WMMFilePath = cCtrl.GetAbsoluteSetting("WMM2015");
                         break;
                     case 2019:
-                        string SthToRead3 = cCtrl.GetAbsoluteSetting("WMM2019");
-                        WMMFilePath = SthToRead3;
+                        WMMFilePath = cCtrl.GetAbsoluteSetting("WMM2019");
                         break;
                     default:
                         break;  
@@ -706,11 +703,11 @@ namespace GridService
         public double[] GetNearestEurefStationVelocity(double[] GeoPoints,string Frame)
         {
             AppConfigControl cCtrl = new AppConfigControl(this);
-            string StayAway = cCtrl.GetAbsoluteSetting("EUREFstations");
+            string gridPath = cCtrl.GetAbsoluteSetting("EUREFstations");
             System.Globalization.NumberFormatInfo nfi = new System.Globalization.NumberFormatInfo();
             nfi.NumberDecimalSeparator = ".";
             double[] nearestVelocities = new double[6];
-            Grids.EurefStations eurefStations = new Grids.EurefStations(StayAway);
+            Grids.EurefStations eurefStations = new Grids.EurefStations(gridPath);
             double dLat = GeoPoints[1];
             double dLon = GeoPoints[0];
             KdTree.KdTreeNode<double, string>[] stations = eurefStations.StationTree.GetNearestNeighbours(new double[] { dLat, dLon }, 1);
