@@ -102,18 +102,18 @@ namespace GridService.Grids
       foreach (XElement p in valueset.Elements("voi"))
       {
         int index = Convert.ToInt32(p.Element("index").Value);
-        double ghgh;
+        double heightCorrection;
         if (p.Element("Hc").Value.CompareTo("NaN") == 0)
         {
-          ghgh = double.NaN;
+          heightCorrection = double.NaN;
         }
         else
         {
-          ghgh = Convert.ToDouble(p.Element("Hc").Value, nfi);
+          heightCorrection = Convert.ToDouble(p.Element("Hc").Value, nfi);
         }
 
         //the record is added to the datagrid
-        BelHCorr[index] = ghgh;
+        BelHCorr[index] = heightCorrection;
         nr++;
       }
 
