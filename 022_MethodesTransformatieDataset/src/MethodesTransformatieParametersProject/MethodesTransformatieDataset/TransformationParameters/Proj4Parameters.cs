@@ -166,9 +166,9 @@ namespace TransformationParameters
 			XElement xmlRealization = new XElement("realization");
 			XElement xmlParamValues = new XElement("parameters");
 			char[] cTrimPlus = { '+' };
-			foreach (string kvvv in v)
+			foreach (string keyValue in v)
 			{
-				var kv = kvvv.Split(new char[] { '=' });
+				var kv = keyValue.Split(new char[] { '=' });
 				if (kv.Length == 1)
 				{
 					XElement xmlParam = new XElement(kv[0].Trim(cTrimPlus));
