@@ -518,18 +518,18 @@ namespace PCTransInfrastructure
 
                 string catTest = string.Empty;
 
-                XElement morm = null;
-                XElement soss = null;
+                XElement mainOption = null;
+                XElement subOptions = null;
 
-                List<Tuple<XElement, int>> Repostry = new List<Tuple<XElement, int>>();
+                List<Tuple<XElement, int>> subOptionItems = new List<Tuple<XElement, int>>();
                
                 foreach (ModulAtVx modul in ModulesAtX)//categories
                 {
-                    if (morm == null)
+                    if (mainOption == null)
                     {
                         catTest = modul.Cat.name;
 
-                        morm = new XElement("mainoption",
+                        mainOption = new XElement("mainoption",
                                         new XElement(displayName, catTest),
                                         new XElement(displayModuleActive, (modul.Active) ? "Y" : "N"));
 
@@ -539,27 +539,27 @@ namespace PCTransInfrastructure
                                                 new XElement(displaymoduleID, modul.Id),
                                                 new XElement(displayModuleActive, (modul.Active) ? "Y" : "N")),
                                             modul.VisIndex);
-                        Repostry.Add(newrep);
+                        subOptionItems.Add(newrep);
                     }
                     else
                     {
                         if (catTest.CompareTo(modul.Cat.name) != 0) //closing "old" category
                         {
-                            soss = new XElement("suboptions");
-                            foreach (Tuple<XElement, int> order in Repostry.OrderBy(i => i.Item2).ToList())
+                            subOptions = new XElement("suboptions");
+                            foreach (Tuple<XElement, int> order in subOptionItems.OrderBy(i => i.Item2).ToList())
                             {
-                                soss.Add(order.Item1);
+                                subOptions.Add(order.Item1);
                             }
-                            morm.Add(soss);
-                            rootelem.Element("mainoptions").Add(morm);
+                            mainOption.Add(subOptions);
+                            rootelem.Element("mainoptions").Add(mainOption);
 
 
                             //starting a new category
                             catTest = modul.Cat.name;
-                            morm = new XElement("mainoption",
+                            mainOption = new XElement("mainoption",
                                         new XElement(displayName, catTest),
                                         new XElement(displayModuleActive, (modul.Active) ? "Y" : "N"));
-                            Repostry = new List<Tuple<XElement, int>>();
+                            subOptionItems = new List<Tuple<XElement, int>>();
                             Tuple<XElement, int> newrep =
                                             new Tuple<XElement, int>(
                                            new XElement(displayOption,
@@ -567,7 +567,7 @@ namespace PCTransInfrastructure
                                                 new XElement(displaymoduleID, modul.Id),
                                                 new XElement(displayModuleActive, (modul.Active) ? "Y" : "N")),
                                             modul.VisIndex);
-                            Repostry.Add(newrep);
+                            subOptionItems.Add(newrep);
  
                         }
                         else
@@ -578,19 +578,19 @@ namespace PCTransInfrastructure
                                                 new XElement(displayModule, modul.Name),
                                                 new XElement(displaymoduleID, modul.Id),
                                                 new XElement(displayModuleActive, (modul.Active) ? "Y" : "N")),
-                                            modul.VisIndex); Repostry.Add(newrep);
+                                            modul.VisIndex); subOptionItems.Add(newrep);
                         }
                        
                     }
                 }
 
-                soss = new XElement("suboptions");
-                foreach (Tuple<XElement, int> order in Repostry.OrderBy(i => i.Item2).ToList())
+                subOptions = new XElement("suboptions");
+                foreach (Tuple<XElement, int> order in subOptionItems.OrderBy(i => i.Item2).ToList())
                 {
-                    soss.Add(order.Item1);
+                    subOptions.Add(order.Item1);
                 }
-               morm.Add(soss);
-                rootelem.Element("mainoptions").Add(morm);
+               mainOption.Add(subOptions);
+                rootelem.Element("mainoptions").Add(mainOption);
 
                 result = rootelem.ToString();
 
