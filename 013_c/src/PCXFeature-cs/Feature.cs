@@ -671,31 +671,31 @@ namespace PCXFeature
 
         string coordSize(PcxFeature.metricUnit soc)
         {
-            string socdom = string.Empty;
+            string unitName = string.Empty;
             switch (soc)
             {
                 case PcxFeature.metricUnit.deg:
-                    socdom = "deg";
+                    unitName = "deg";
                     break;
 
                 case PcxFeature.metricUnit.m:
-                    socdom = "m";
+                    unitName = "m";
                     break;
 
                 case PcxFeature.metricUnit.NM:
-                    socdom = "NM";
+                    unitName = "NM";
                     break;
 
                 case PcxFeature.metricUnit.rad:
-                    socdom = "rad";
+                    unitName = "rad";
                     break;
                 case PcxFeature.metricUnit.km2:
-                    socdom = "km2";
+                    unitName = "km2";
                     break;
                     
             }
             
-            return socdom;
+            return unitName;
         }
 
         XElement FeatType(string geom)
