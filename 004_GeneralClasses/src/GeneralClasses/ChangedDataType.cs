@@ -21,9 +21,9 @@ namespace GeneralControls
 			NewListItem = string.Empty;
 		}
 
-		public ChangedDataType(cdt Tiep,dim dimension)
+		public ChangedDataType(cdt changeType,dim dimension)
 		{
-			type = Tiep;
+			type = changeType;
 			Vector = dimension;
 			NewListItem = string.Empty;
 		}

@@ -599,9 +599,9 @@ namespace PCTrans.Base
 		private PoiAction ActiveAction(object tag)
 		{
 			string Tag = (string)tag;
-			IEnumerable<PoiAction> pael = ActiveModes.Where( node => node.ID.CompareTo( Tag ) == 0);
-			if (pael.Count() > 0) {
-				return pael.ElementAt(0);
+			IEnumerable<PoiAction> matchingActions = ActiveModes.Where( node => node.ID.CompareTo( Tag ) == 0);
+			if (matchingActions.Count() > 0) {
+				return matchingActions.ElementAt(0);
 			}
 			return null;
 		}
