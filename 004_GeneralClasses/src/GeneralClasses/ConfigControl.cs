@@ -64,7 +64,6 @@ namespace GeneralControls.ConfigurationControl
             get
             {
                 Dictionary<string, string> result = new Dictionary<string, string>();
-                KeyValueConfigurationCollection mothercage = appSettings.Settings;
                 foreach (string key in appSettings.Settings.AllKeys)
                 {
                     result.Add(key, appSettings.Settings[key].Value);
