@@ -129,21 +129,21 @@ namespace PCXModules.ModuleView
         {
             try
             {
-                PCXModules.ModuleView.batchResult jsonResult = new PCXModules.ModuleView.batchResult(batchResult);
-                if (!jsonResult.IsError())
+                PCXModules.ModuleView.batchResult bResult = new PCXModules.ModuleView.batchResult(batchResult);
+                if (!bResult.IsError())
                 {
-                    if (jsonResult.IsFeature())
+                    if (bResult.IsFeature())
                     {
                         string msg = String.Empty;
-                        if (jsonResult.HasOneFeature())
+                        if (bResult.HasOneFeature())
                         {
-                            foreach (XElement fSet in jsonResult.featureSet())
+                            foreach (XElement fSet in bResult.featureSet())
                             {
                                 var ss = from data in fSet.Elements("feature") select data;
                                 int feCount = 0;
                                 foreach (XElement f in ss)
                                 {
-                                    double[] p = jsonResult.pointA(f) == null ? null : new FeatureXML.Entiteiten.Point(jsonResult.pointA(f), jsonResult.special(f)).PointInArray();
+                                    double[] p = bResult.pointA(f) == null ? null : new FeatureXML.Entiteiten.Point(bResult.pointA(f), bResult.special(f)).PointInArray();
                                     if (feCount == 0)
                                     {
                                         vdObject.TangentLine1P1 = p;
@@ -156,7 +156,7 @@ namespace PCXModules.ModuleView
                                     }
                                     else if (feCount == 2)
                                     {
-                                        AziDis aziDis = new AziDis(jsonResult.AziDis(f));
+                                        AziDis aziDis = new AziDis(bResult.AziDis(f));
                                         vdObject.TangentLine1Azimuth = aziDis.azimuthAB;
                                         vdObject.TangentLine1BAzimuth = aziDis.azimuthBA;
                                         vdObject.TangentLine1Distance = aziDis.distance;
@@ -176,7 +176,7 @@ namespace PCXModules.ModuleView
                                     }
                                     else if (feCount == 5)
                                     {
-                                        AziDis aziDis = new AziDis(jsonResult.AziDis(f));
+                                        AziDis aziDis = new AziDis(bResult.AziDis(f));
                                         vdObject.TangentLine2Azimuth = aziDis.azimuthAB;
                                         vdObject.TangentLine2BAzimuth = aziDis.azimuthBA;
                                         vdObject.TangentLine2Distance = aziDis.distance;
@@ -198,20 +198,20 @@ namespace PCXModules.ModuleView
                     else
                     {
                         // log file to user in event queue
-                        if (jsonResult.IsBatchFile())
+                        if (bResult.IsBatchFile())
                         {
-                            notify("Batch", jsonResult.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
+                            notify("Batch", bResult.BatchFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                         // log file to user in event queue
-                        if (jsonResult.IsFeatureFile())
+                        if (bResult.IsFeatureFile())
                         {
-                            notify("Batch", jsonResult.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
+                            notify("Batch", bResult.FeatureFile(), "create file", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.information);
                         }
                     }
                 }
                 else
                 {
-                    notify("Batch", jsonResult.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
+                    notify("Batch", bResult.BatchError(), "Error in Batch", GeneralUserControls.NotificationCentre.NotificationDisplay.severity.error);
                 }
             }
             catch (Exception ex)
