@@ -1261,7 +1261,7 @@ namespace ModulesCode
                 {
                     #region convertToEllipsoid
                     double[] inputGeoPoint = a.GeoPoint.PointInArray();
-                    double interV = 1000, delLam = 1000, iLat = inputGeoPoint[0], iLon = inputGeoPoint[1],
+                    double interV = 1000, delLam = 1000, iLam = inputGeoPoint[0], iPhi = inputGeoPoint[1],
                         iZ = inputGeoPoint[2], tLam = inputGeoPoint[0], tPhi=inputGeoPoint[1];
                     double[] initCo = new double[3];
                     int j = 0;
@@ -1269,8 +1269,8 @@ namespace ModulesCode
                     while (!stop)
                     {       //1 coef_n
                         j++;
-                        initCo[0] = iLat;
-                        initCo[1] = iLon;
+                        initCo[0] = iLam;
+                        initCo[1] = iPhi;
                         initCo[2] = 0.0;
                         double[] beforeCoef =proxyGS.GetEGM96Coef(initCo);
                         List<double> daList = new List<double>();
@@ -1303,8 +1303,8 @@ namespace ModulesCode
                         {       
                             interV = Math.Abs(intx);
                             delLam = Math.Abs(inty);
-                            iLat = ellipsoidIn[0];
-                            iLon = ellipsoidIn[1];
+                            iLam = ellipsoidIn[0];
+                            iPhi = ellipsoidIn[1];
                         }
                         else
                         {
@@ -1315,8 +1315,8 @@ namespace ModulesCode
                         };
                     }//end while
                     
-                    initCo[0] = iLat;
-                    initCo[1] = iLon;
+                    initCo[0] = iLam;
+                    initCo[1] = iPhi;
                     initCo[2] = iZ;
                     double[] ellipsToBack =proxyP4.Transform(ASTRlist.FromCRS, initCo, ASTRlist.ToCRS);
                     double[] geoidal = new double[3];
