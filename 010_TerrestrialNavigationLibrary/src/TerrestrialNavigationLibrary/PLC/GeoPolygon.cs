@@ -130,7 +130,7 @@ namespace PCTransGeodeticLibrary.PLC
             double lon;
             lon = pointToCheck.X + 0.001;
             double lat = pointToCheck.Y;
-            double tmptmp2 = 0.0;
+            double attempt = 0.0;
             double tmpAzimuth = 0.0;
             GeoPoint TestPoint = new GeoPoint(lat, lon, 0.0, true);
             TestPoint.datumconstants = PolygonEllipsoid;
@@ -138,8 +138,8 @@ namespace PCTransGeodeticLibrary.PLC
 
             while (CrossCalculation(pointToCheck.Copy(), marge2, TestPoint) && !CrossCalculationNotPossible)
             {
-                tmptmp2 += 1.0;
-                double velocity = Math.Pow(-1.0, tmptmp2);
+                attempt += 1.0;
+                double sign = Math.Pow(-1.0, attempt);
                 tmpAzimuth += 0.01;
                 if (tmpAzimuth > Math.PI / 4.0)
                 {
@@ -147,9 +147,9 @@ namespace PCTransGeodeticLibrary.PLC
                 }
                 else
                 {
-                    lon = pointToCheck.X + 0.001 * Math.Cos(velocity * tmpAzimuth);
+                    lon = pointToCheck.X + 0.001 * Math.Cos(sign * tmpAzimuth);
                     TestPoint =
-                       new GeoPoint(pointToCheck.Y + 0.001 * Math.Sin(velocity *
+                       new GeoPoint(pointToCheck.Y + 0.001 * Math.Sin(sign *
                                                            tmpAzimuth), lon,
                                     0.0, true);
                     TestPoint.datumconstants = this.PolygonEllipsoid;
