@@ -877,10 +877,10 @@ namespace PCXModules.ModuleView
                 }
                 else
                 {
-                    double[] denhaagh = proxyP4.Transform(etrs89geoCrs, a, wgs84geoCrs);
-                    double[] nnap08 = proxyGS.GetEGM96Coef(denhaagh);
-                    EGMhDIF = a[2] - nnap08[0];
-                    a[2] = nnap08[0];
+                    double[] wgs84Geo = proxyP4.Transform(etrs89geoCrs, a, wgs84geoCrs);
+                    double[] egm96Geoid = proxyGS.GetEGM96Coef(wgs84Geo);
+                    EGMhDIF = a[2] - egm96Geoid[0];
+                    a[2] = egm96Geoid[0];
                 }
 
                 double[] c = proxyP4.Transform(etrs89geoCrs, a, etrs89XYZCrs);
