@@ -570,15 +570,15 @@ namespace PCTrans.Base
                 vdd = new vdGCCellTest(AllSettings.UserSettings.PreferenceSet.UseSelfies);
             }
             vdd.PolygonService = AllSettings.SelectedPolyService;
-            GC_CellTest vdGCarea = new GC_CellTest(vdd, ActiveApp.ActiveModule, AllSettings.pcxDL, Preferences, DatumDictionary, poiDBHandler, LastGeoCB);
-            vdGCarea.ChangeDatum += new EventHandler(ViewDatumPage);            
-            vdGCarea.PoiDBEvent += ViewPLCPage;
-            vdGCarea.CBAction += ClipBoardAction;
-            vdGCarea.Batch += DoBatch;
-            vdGCarea.EHFileBrowserPage += EHViewFFBrowserPage;
-            vdGCarea.StartDocView += StartDocView; 
-            vdGCarea.Notifying += NotifyMessage;
-            setApplic(vdGCarea);
+            GC_CellTest vvCellTest = new GC_CellTest(vdd, ActiveApp.ActiveModule, AllSettings.pcxDL, Preferences, DatumDictionary, poiDBHandler, LastGeoCB);
+            vvCellTest.ChangeDatum += new EventHandler(ViewDatumPage);            
+            vvCellTest.PoiDBEvent += ViewPLCPage;
+            vvCellTest.CBAction += ClipBoardAction;
+            vvCellTest.Batch += DoBatch;
+            vvCellTest.EHFileBrowserPage += EHViewFFBrowserPage;
+            vvCellTest.StartDocView += StartDocView; 
+            vvCellTest.Notifying += NotifyMessage;
+            setApplic(vvCellTest);
         }
         private void DoGCArea()
         {
@@ -1174,15 +1174,15 @@ namespace PCTrans.Base
                 }
             }
             
-            VV_ChartProjection vvLambertProjection = new VV_ChartProjection(vdd, ActiveApp.ActiveModule, AllSettings.pcxDL, Preferences, DatumDictionary, poiDBHandler, LastGeoCB, LastXyzCB);
-            vvLambertProjection.ChangeDatum += new EventHandler(ViewDatumPage);           
-            vvLambertProjection.PoiDBEvent += ViewPLCPage;
-            vvLambertProjection.CBAction += ClipBoardAction;
-            vvLambertProjection.Batch                  +=DoBatch;
-            vvLambertProjection.EHFileBrowserPage += EHViewFFBrowserPage;
-            vvLambertProjection.StartDocView += StartDocView; 
-            vvLambertProjection.Notifying += NotifyMessage;
-            setApplic(vvLambertProjection);
+            VV_ChartProjection vvChartProjection = new VV_ChartProjection(vdd, ActiveApp.ActiveModule, AllSettings.pcxDL, Preferences, DatumDictionary, poiDBHandler, LastGeoCB, LastXyzCB);
+            vvChartProjection.ChangeDatum += new EventHandler(ViewDatumPage);           
+            vvChartProjection.PoiDBEvent += ViewPLCPage;
+            vvChartProjection.CBAction += ClipBoardAction;
+            vvChartProjection.Batch                  +=DoBatch;
+            vvChartProjection.EHFileBrowserPage += EHViewFFBrowserPage;
+            vvChartProjection.StartDocView += StartDocView; 
+            vvChartProjection.Notifying += NotifyMessage;
+            setApplic(vvChartProjection);
         }
         private void DoTransformation()
         {
