@@ -246,7 +246,7 @@ namespace PCXModules.ModuleView
 
             SetGeoInput();
 
-            SrcField.CBpointAction += new EventHandler<CBAttrib>(SrcXXXField_CBpointAction);
+            SrcField.CBpointAction += new EventHandler<CBAttrib>(SrcField_CBpointAction);
 
             bp1 = new BasePanel1(SrcPanel);
             if (accessToPOI)
@@ -523,7 +523,7 @@ namespace PCXModules.ModuleView
             FilterFeature(PoiInput1Store, "geo_POINT");
         }
 
-        void SrcXXXField_CBpointAction(object sender, CBAttrib e)
+        void SrcField_CBpointAction(object sender, CBAttrib e)
         {
             SrcField.SetPaste(true);
             CopyPastePoint(e);
