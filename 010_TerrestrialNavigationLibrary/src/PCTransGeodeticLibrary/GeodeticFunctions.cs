@@ -417,7 +417,7 @@ namespace PCTransGeodeticLibrary
             double A = 1.0 + A4 / 16384.0 * (4096.0 + A4 * (-768.0 + A4 * (320.0 - 175.0 * A4)));
             double B = A4 / 1024.0 * (256.0 + A4 * (-128.0 + A4 * (74.0 - 47.0 * A4)));
 
-            double DSIG = double.NaN, SIG = double.NaN;
+            double DSIG = double.NaN;
             double W = double.NaN, Z = double.NaN;
             double CSIG = double.NaN;
             double SINSIG = double.NaN;
@@ -486,7 +486,7 @@ namespace PCTransGeodeticLibrary
             double AzimuthAB = Azimuth0_2Pi(Line.AzimuthAB);
             double Dist = Line.Distance;
 
-            double n = 2 * Math.Max(4, (int)Math.Ceiling(Dist / 70000.00)), n2;
+            double n = 2 * Math.Max(4, (int)Math.Ceiling(Dist / 70000.00));
             do
             {
                 n = n / 2.0;//need to check more often than once every 70 km
@@ -1149,11 +1149,11 @@ namespace PCTransGeodeticLibrary
         /// </returns>
         public static double[] TwoCircleIntersect(PCTransGeodeticLibrary.PLC.GeoCircle Circle1, PCTransGeodeticLibrary.PLC.GeoCircle Circle2)
         {
-            double[] schit = new double[6];
+            double[] intersections = new double[6];
 
             for (int i = 0; i < 6; i++)
             {
-                schit[i] = double.NaN;
+                intersections[i] = double.NaN;
             }
 
             if ((Circle1.CentrePoint().Equals(Circle2.CentrePoint()))
@@ -1161,7 +1161,7 @@ namespace PCTransGeodeticLibrary
                 && Circle1.linetypeOfRadius == Circle2.linetypeOfRadius
                 && Circle1.unit == Circle2.unit)
             {
-                return schit;
+                return intersections;
             }
 
             PCTransGeodeticLibrary.PLC.GeoLine perpendi = new PCTransGeodeticLibrary.PLC.GeoLine(Circle2.CentrePoint().Copy(), Circle1.CentrePoint().Copy());
@@ -1172,7 +1172,7 @@ namespace PCTransGeodeticLibrary
 
             if (perpendi.Distance > (Circle1.Radius() + Circle2.Radius()))
             {
-                return schit;
+                return intersections;
             }
             else if (Math.Abs(perpendi.Distance - (Circle1.Radius() + Circle2.Radius())) <= 0.1)
             {
@@ -1184,10 +1184,10 @@ namespace PCTransGeodeticLibrary
                 else
                     GeolineGeodesicToGeopoint(perpendi, raakpunt, out tmpAzBA);
 
-                schit[0] = raakpunt.X;
-                schit[1] = raakpunt.Y;
+                intersections[0] = raakpunt.X;
+                intersections[1] = raakpunt.Y;
 
-                return schit;
+                return intersections;
             }
             for (int u = 0; u < 2; u++)
             {
@@ -1244,19 +1244,19 @@ namespace PCTransGeodeticLibrary
                                            || Math.Abs(Xa1[1] - Xb1[1]) > 0.0000000001));
                 if (u == 0)
                 {
-                    schit[0] = Xb.X;
-                    schit[1] = Xb.Y;
-                    schit[2] = double.NaN;
+                    intersections[0] = Xb.X;
+                    intersections[1] = Xb.Y;
+                    intersections[2] = double.NaN;
                 }
                 else
                 {
-                    schit[3] = Xb.X;
-                    schit[4] = Xb.Y;
-                    schit[5] = double.NaN;
+                    intersections[3] = Xb.X;
+                    intersections[4] = Xb.Y;
+                    intersections[5] = double.NaN;
                 }
             }
 
-            return schit;
+            return intersections;
         }
 
         /// <summary>
@@ -1868,16 +1868,16 @@ namespace PCTransGeodeticLibrary
             double[] result = { double.NaN };
             int length = degIn.Length;
 
-            int stride = -2147483648;
+            int stride = int.MinValue;
             if (length % 3 == 0)
                 stride = 3;
-            if (stride == -2147483648)
+            if (stride == int.MinValue)
             {
                 if (length % 4 == 0)
                     stride = 4;
             }
 
-            if (stride != -2147483648)
+            if (stride != int.MinValue)
             {
                 result = new double[length];
                 int i = 0;
@@ -1926,16 +1926,16 @@ namespace PCTransGeodeticLibrary
         {
             double[] result = new double[3] { double.NaN, 0, 0 };
             int length = radIn.Length;
-            int stride = -2147483648;
+            int stride = int.MinValue;
             if (length % 3 == 0)
                 stride = 3;
-            if (stride == -2147483648)
+            if (stride == int.MinValue)
             {
                 if (length % 4 == 0)
                     stride = 4;
             }
 
-            if (stride != -2147483648)
+            if (stride != int.MinValue)
             {
                 result = new double[length];
                 int i = 0;
