@@ -29,12 +29,12 @@ namespace PCXUserControls
 
         public void Activate(bool active)
         {
-            buzBuz.Activate(active);
+            utmZone.Activate(active);
         }
 
         public void ZoneList(int start, int end)
         {
-            buzBuz.VisibilityList(start, end);
+            utmZone.VisibilityList(start, end);
         }
 
         public ZoneCMDO getZoneCMPaneldata()
@@ -44,13 +44,13 @@ namespace PCXUserControls
             DO.FalseEasting = double.Parse(txtblkFE.Text);
             DO.ScaleFactor = double.Parse(txtblkSF.Text);
             DO.ZoneInRechtswert = sngvk.VinkStatus;
-            DO.ZoneNumber = buzBuz.ZoneNumber;
+            DO.ZoneNumber = utmZone.ZoneNumber;
 
             if (!GausKrugerMode)
             {
                 DO.ZoneNumber++;
             }
-            DO.CentralMeridian = buzBuz.standardCM;
+            DO.CentralMeridian = utmZone.standardCM;
 
             return DO;
         }
@@ -68,11 +68,11 @@ namespace PCXUserControls
                     zonenumber--; //zonenr [1..60] becomes zone number [0..59]
                 }
 
-                buzBuz.ZoneNumber = zonenumber;
+                utmZone.ZoneNumber = zonenumber;
             }
             else
             {
-                buzBuz.standardCM = DO.CentralMeridian;
+                utmZone.standardCM = DO.CentralMeridian;
             }
         }
 
@@ -88,7 +88,7 @@ namespace PCXUserControls
                 double fLngZoneNr = (Longitude - 1.5) / 3.0;
                 int sLngZoneNrTimesThree = ((int)(fLngZoneNr)) + LngSign;
                 int ZoneNr = (LngSign == -1) ? sLngZoneNrTimesThree + 121 : sLngZoneNrTimesThree;
-                buzBuz.ZoneNumber = (ZoneNr == 120) ? 0 : ZoneNr;
+                utmZone.ZoneNumber = (ZoneNr == 120) ? 0 : ZoneNr;
             }
             else
             {
@@ -96,7 +96,7 @@ namespace PCXUserControls
                 int NrSign = (Longitude < 0) ? 1 : 31;
                 double lng = (Longitude < 0) ? (180.0 + Longitude) : Longitude;
                 int sLngZoneNrTimesSix = ((int)((lng) / 6.0)) + NrSign;
-                buzBuz.ZoneNumber = sLngZoneNrTimesSix -1;
+                utmZone.ZoneNumber = sLngZoneNrTimesSix -1;
             }
  
         }
@@ -109,7 +109,7 @@ namespace PCXUserControls
         {
             if (GausKrugerMode)
             {
-                buzBuz.Int6Deg = false;
+                utmZone.Int6Deg = false;
 
                 sngvk.VinkStatus = true;
                 sngvk.labeltext = "  Use zone in rechtswert";
@@ -117,12 +117,12 @@ namespace PCXUserControls
             }
             else //UTM mode
             {
-                buzBuz.Int6Deg = true;
+                utmZone.Int6Deg = true;
                 borderGKoptions.Visibility = System.Windows.Visibility.Collapsed;
  
             }
  
-            buzBuz.ZoneChanged += new System.EventHandler<ZoneInfo>(buzBuz_ZoneChanged);
+            utmZone.ZoneChanged += new System.EventHandler<ZoneInfo>(utmZone_ZoneChanged);
         }
 
         private void sngvk_CheckBoxChanged(object sender, EventArgs e)
@@ -130,7 +130,7 @@ namespace PCXUserControls
               if(ZoneInRechtsWertChanged!= null){ZoneInRechtsWertChanged(sender, e);}
         }
 
-        private void buzBuz_ZoneChanged(object sender, ZoneInfo e)
+        private void utmZone_ZoneChanged(object sender, ZoneInfo e)
         {
             if (ZoneChanged != null)
             {
