@@ -66,7 +66,7 @@ namespace PCTransGeodetic
         {
             string MGRS = string.Empty;	// return String
 
-            double e, n, esub, nsub;
+            double e, esub, nsub;
 
             e = Math.Pow(10.0, 5 - precision);                     // Round numbers to given precision
             esub = GeodeticFunctions.Round_MGRS(coordinateTM[0] / e) * e;
@@ -178,7 +178,7 @@ namespace PCTransGeodetic
         {
             double dsiz = 1;
             if (distanceunit.ToUpper().CompareTo("NM") == 0)
-                dsiz = 1852;
+                dsiz = GeodeticConstants.NauticalMile;
 
             GeoPoint P = new GeoPoint(coordinateS, radians);
             P.setEllips(axis, flattening);
@@ -750,7 +750,7 @@ namespace PCTransGeodetic
             double result=double.NaN;
             double LabRad = plInRad ? lab : GeodeticFunctions.DtR(lab);
             double PhiRad = plInRad ? phi : GeodeticFunctions.DtR(phi);
-            result = 2.0 * Math.Atan(Math.Tan((LabRad - 0.09402444252552566) / 2.0) * Math.Sin(((PhiRad + 0.9102794890519192) / 2.0)) / Math.Cos(((PhiRad - 0.9102794890519192) / 2.0)));
+            result = 2.0 * Math.Atan(Math.Tan((LabRad - GeodeticConstants.LabRDAmersfoort) / 2.0) * Math.Sin(((PhiRad + GeodeticConstants.PhiRDAmersfoort) / 2.0)) / Math.Cos(((PhiRad - GeodeticConstants.PhiRDAmersfoort) / 2.0)));
             if (!plInRad)
                 return GeodeticFunctions.RtD(result);
 
@@ -799,7 +799,6 @@ namespace PCTransGeodetic
               N2 = axis / Math.Sqrt(1 - (eps2 * sinP2 * sinP2));
           }
 
-          double F = double.NaN;
           double r0 = double.NaN;
 
           if (Double.IsNaN(phiPar2))
