@@ -148,7 +148,7 @@ namespace PCTransGeodeticLibrary.PLC
         /// <returns>Radius in meter</returns>
         public double Radius()
         {
-            double coeff = unit == 0 ? 1.0 : 1852.0;
+            double coeff = unit == 0 ? 1.0 : GeodeticConstants.NauticalMile;
             return _radius * coeff;
         }
         // return true if line_type if Loxodrome 
@@ -162,16 +162,15 @@ namespace PCTransGeodeticLibrary.PLC
         }
         public double[] TwoCircleIntersect(GeoCircle Circle2)
         {
-            double[] P = new double[6];
-            P = GeodeticFunctions.TwoCircleIntersect(this, Circle2);
+            double[] P = GeodeticFunctions.TwoCircleIntersect(this, Circle2);
 
             //conversion radians to degrees
-            P[0] = P[0] * 57.29577951308232;
-            P[1] = P[1] * 57.29577951308232;
+            P[0] = P[0] * GeodeticConstants.RadiansToDegrees;
+            P[1] = P[1] * GeodeticConstants.RadiansToDegrees;
             P[2] = double.NaN;
             //conversion radians to degrees
-            P[3] = P[3] * 57.29577951308232;
-            P[4] = P[4] * 57.29577951308232;
+            P[3] = P[3] * GeodeticConstants.RadiansToDegrees;
+            P[4] = P[4] * GeodeticConstants.RadiansToDegrees;
             P[5] = double.NaN;
 
             return P;
@@ -180,21 +179,20 @@ namespace PCTransGeodeticLibrary.PLC
         public double[] TangentPointCircle(GeoPoint TangentStartPoint, bool LineTypeIsLoxodrome)
         {
             double[] P = new double[12];
-            double[] PP = new double[10];
 
-            PP = GeodeticFunctions.TangentCirclePCTrans4(this, TangentStartPoint, LineTypeIsLoxodrome);
+            double[] PP = GeodeticFunctions.TangentCirclePCTrans4(this, TangentStartPoint, LineTypeIsLoxodrome);
 
-            P[0] = PP[0] * 57.29577951308232;
-            P[1] = PP[1] * 57.29577951308232;
+            P[0] = PP[0] * GeodeticConstants.RadiansToDegrees;
+            P[1] = PP[1] * GeodeticConstants.RadiansToDegrees;
             P[2] = double.NaN;
-            P[3] = PP[2] * 57.29577951308232;
-            P[4] = PP[3] * 57.29577951308232;
+            P[3] = PP[2] * GeodeticConstants.RadiansToDegrees;
+            P[4] = PP[3] * GeodeticConstants.RadiansToDegrees;
             P[5] = PP[4];
-            P[6] = PP[5] * 57.29577951308232;
-            P[7] = PP[6] * 57.29577951308232;
+            P[6] = PP[5] * GeodeticConstants.RadiansToDegrees;
+            P[7] = PP[6] * GeodeticConstants.RadiansToDegrees;
             P[8] = double.NaN;
-            P[9] = PP[7] * 57.29577951308232;
-            P[10] = PP[8] * 57.29577951308232;
+            P[9] = PP[7] * GeodeticConstants.RadiansToDegrees;
+            P[10] = PP[8] * GeodeticConstants.RadiansToDegrees;
             P[11] = PP[9];
             return P;
         }
@@ -202,26 +200,25 @@ namespace PCTransGeodeticLibrary.PLC
         public double[] TangentTwoCircles(GeoCircle SecondCircle, bool LineTypeIsLoxodrome)
         {
             double[] P = new double[18];
-            double[] PP = new double[14];
 
-            PP = GeodeticFunctions.TangentTwoCircles(this, SecondCircle, LineTypeIsLoxodrome);
-            P[0] = PP[0] * 57.29577951308232;
-            P[1] = PP[1] * 57.29577951308232;
+            double[] PP = GeodeticFunctions.TangentTwoCircles(this, SecondCircle, LineTypeIsLoxodrome);
+            P[0] = PP[0] * GeodeticConstants.RadiansToDegrees;
+            P[1] = PP[1] * GeodeticConstants.RadiansToDegrees;
             P[2] = double.NaN;
-            P[3] = PP[2] * 57.29577951308232;
-            P[4] = PP[3] * 57.29577951308232;
+            P[3] = PP[2] * GeodeticConstants.RadiansToDegrees;
+            P[4] = PP[3] * GeodeticConstants.RadiansToDegrees;
             P[5] = double.NaN;
-            P[6] = PP[4] * 57.29577951308232;
-            P[7] = PP[5] * 57.29577951308232;
+            P[6] = PP[4] * GeodeticConstants.RadiansToDegrees;
+            P[7] = PP[5] * GeodeticConstants.RadiansToDegrees;
             P[8] = PP[6];
-            P[9] = PP[7] * 57.29577951308232;
-            P[10] = PP[8] * 57.29577951308232;
+            P[9] = PP[7] * GeodeticConstants.RadiansToDegrees;
+            P[10] = PP[8] * GeodeticConstants.RadiansToDegrees;
             P[11] = double.NaN;
-            P[12] = PP[9] * 57.29577951308232;
-            P[13] = PP[10] * 57.29577951308232;
+            P[12] = PP[9] * GeodeticConstants.RadiansToDegrees;
+            P[13] = PP[10] * GeodeticConstants.RadiansToDegrees;
             P[14] = double.NaN;
-            P[15] = PP[11] * 57.29577951308232;
-            P[16] = PP[12] * 57.29577951308232;
+            P[15] = PP[11] * GeodeticConstants.RadiansToDegrees;
+            P[16] = PP[12] * GeodeticConstants.RadiansToDegrees;
             P[17] = PP[13];
             return P;
         }
