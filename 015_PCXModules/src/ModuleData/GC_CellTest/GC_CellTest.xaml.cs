@@ -103,7 +103,6 @@ namespace PCXModules.ModuleView
                         {
                             foreach (XElement Sheet in bR.featureSet())
                             {
-                                int row = 0;
                                 foreach (XElement Feature in Sheet.Elements("feature"))
                                 {
                                 }

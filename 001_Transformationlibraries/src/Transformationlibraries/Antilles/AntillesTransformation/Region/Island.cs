@@ -355,7 +355,6 @@ namespace AntillesTransformation.Region
             LATwgs =
                 LONwgs = double.NaN;
             double rad = 0.01745329252;
-            double p = 1.005052455;
             double AWGS = 6378137;
 
             double B1 = (Math.Pow(AWGS, 2) - Math.Pow(6356752.3141, 2)) / Math.Pow(AWGS, 2);
