@@ -635,7 +635,7 @@ namespace PCXModules.ModuleView
 
         private XElement CreateFeatureSet(bool template)
         {
-            XElement featureSet = new XElement("featureset") as XElement;
+            XElement featureSet = new XElement("featureset");
 
             PcxFeature f = BP1_ToFeature(template);
             PcxFeature p = BP2_ToFeature(template);
