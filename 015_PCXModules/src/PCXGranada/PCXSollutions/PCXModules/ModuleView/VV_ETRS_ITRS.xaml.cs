@@ -211,7 +211,7 @@ namespace PCXModules.ModuleView
             bool allowStore = this.KnownPOIDB.AllowStore(this.KnownPOIDB.activeStore, this.UserSettings.User);
             this.SrcPanel = new MenuPanel(somePOIInDB, allowStore);
             this.SrcPanel.SetDefaultBP1();
-            int inputType = (object)this.BatchData != null ? this.BatchData.GetTypeNr() : -1;
+            int inputType = this.BatchData != null ? this.BatchData.GetTypeNr() : -1;
             this.SrcPanel.AddReadFile(inputType, fileMenu.flat);
 
             this.SrcPanel.FilterPOI += this.SrcPanel_FilterPOI;
@@ -272,7 +272,7 @@ namespace PCXModules.ModuleView
             this.DstPanel = new MenuPanel(somePOIInDB, allowStore);
             this.DstPanel.AddUpdateDB();
             this.DstPanel.AddStoreDB();
-            bool outputToFile = (object)this.BatchData != null ? this.BatchData.HasOutputfile() : false;
+            bool outputToFile = this.BatchData != null ? this.BatchData.HasOutputfile() : false;
             this.DstPanel.AddStoreFile(outputToFile);
             this.DstPanel.AddPOIExportFile();
 
