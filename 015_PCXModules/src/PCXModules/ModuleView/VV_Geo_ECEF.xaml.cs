@@ -95,7 +95,7 @@ namespace PCXModules.ModuleView
                                 {
                                     if (f == 0)
                                     {
-                                        FeatureXML.Entiteiten.Point SrcPoint = new FeatureXML.Entiteiten.Point((XElement)bResult.pointA(f1), bResult.special(f1));
+                                        FeatureXML.Entiteiten.Point SrcPoint = new FeatureXML.Entiteiten.Point(bResult.pointA(f1), bResult.special(f1));
                                         double[] p = SrcPoint.PointInArray();
                                         if (ActionIs.Equals("EcefToGeo"))
                                             vdObject.DestinationGeoPoint = p;
