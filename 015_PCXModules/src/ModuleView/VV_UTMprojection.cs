@@ -523,7 +523,7 @@ namespace PCXModules.ModuleView
             {
                 PCTransGeodetic.PCTransGeodetic mC = new PCTransGeodetic.PCTransGeodetic();
                 int[] sD = mC.ZoneCmAtGeoCoordinate(this.vdObject.SourceGeoPoint, false, 0);
-                this.vdObject.ProjectionParameters.ZoneChanged((double)sD[(int)ZonePosition.cm]);
+                this.vdObject.ProjectionParameters.ZoneChanged(sD[(int)ZonePosition.cm]);
                 this.UTMProjectionParameters.SetProjectionPaneldata(this.vdObject.ProjectionParameters);
               
             }

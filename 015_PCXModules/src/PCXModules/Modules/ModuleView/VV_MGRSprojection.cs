@@ -612,7 +612,7 @@ namespace PCXModules.ModuleView
                 PCTransGeodetic.PCTransGeodetic PcTg = new PCTransGeodetic.PCTransGeodetic();
                 int[] ZoneCmCal = PcTg.ZoneCmAtGeoCoordinate(vdObject.SourceGeoPoint, false, 0);
 
-                vdObject.ProjectionParameters.ZoneChanged((double)ZoneCmCal[1]);
+                vdObject.ProjectionParameters.ZoneChanged(ZoneCmCal[1]);
                 UTMProjectionParameters.SetProjectionPaneldata(vdObject.ProjectionParameters);
             }
         }
