@@ -529,7 +529,7 @@ namespace PCXModules.ModuleView
                 System.Xml.Linq.XElement input = CreateBatchContent();
                 if (input.HasElements)
                 {
-                    ViewDataObject = (object)vdObject;
+                    ViewDataObject = vdObject;
                     InvokeBatch(input, UserSettings.IO_format);
                 }
                 else
@@ -542,7 +542,7 @@ namespace PCXModules.ModuleView
                 NoLogCalculation();
             }
 
-            SrcPanel.ResetFileInputSelection((Uri)null, (Uri)null);
+            SrcPanel.ResetFileInputSelection(null, null);
             Wait(false);
         }
         private void NoLogCalculation()
