@@ -840,7 +840,7 @@ namespace PCXUserControls
                         GeoField.CBCopyPaste += new EventHandler<CBAttrib>(PointField_CBCopyPaste);
                         GeoField.DatumRenew += Datum_DatumRenew;
                         GeoField.DataChanged += Fire_DataChanged;
-                        CoordinateBlock.Children.Add((UIElement)GeoField);
+                        CoordinateBlock.Children.Add(GeoField);
                         break;
 
                     case PCXLibrary.CoordinateType.utm:
@@ -849,7 +849,7 @@ namespace PCXUserControls
                         UTMField.CBCopyPaste += new EventHandler<CBAttrib>(PointField_CBCopyPaste);
                         UTMField.DatumRenew += Datum_DatumRenew;
                         UTMField.DataChanged += Fire_DataChanged;
-                        CoordinateBlock.Children.Add((UIElement)UTMField);
+                        CoordinateBlock.Children.Add(UTMField);
                         break;
 
                     case PCXLibrary.CoordinateType.rd:
@@ -857,7 +857,7 @@ namespace PCXUserControls
                         RDField = new RDCoordinatePanel();
                         RDField.CBCopyPaste += new EventHandler<CBAttrib>(PointField_CBCopyPaste);
                         RDField.DataChanged += Fire_DataChanged;
-                        CoordinateBlock.Children.Add((UIElement)RDField);
+                        CoordinateBlock.Children.Add(RDField);
                         break;
 
                     case PCXLibrary.CoordinateType.ecef:
@@ -866,7 +866,7 @@ namespace PCXUserControls
                         ECEFField.CBCopyPaste += new EventHandler<CBAttrib>(PointField_CBCopyPaste);
                         ECEFField.DatumRenew += Datum_DatumRenew;
                         ECEFField.DataChanged += Fire_DataChanged;
-                        CoordinateBlock.Children.Add((UIElement)ECEFField);
+                        CoordinateBlock.Children.Add(ECEFField);
                         break;
 
                     case PCXLibrary.CoordinateType.xyz:
@@ -875,7 +875,7 @@ namespace PCXUserControls
                         XYZField.CBCopyPaste += new EventHandler<CBAttrib>(PointField_CBCopyPaste);
                         XYZField.DatumRenew += Datum_DatumRenew;
                         XYZField.DataChanged += Fire_DataChanged;
-                        CoordinateBlock.Children.Add((UIElement)XYZField);
+                        CoordinateBlock.Children.Add(XYZField);
                         break;
                 }
             }
