@@ -120,7 +120,7 @@ namespace PCXModules.ModuleData
 		}
 		public object SourceLine1P1Object
 		{
-			get{return (object) SrcCoordinateL1P1;}
+			get{return SrcCoordinateL1P1;}
 			set{SrcCoordinateL1P1=(GeoCoordinate) value;}
 		}
 		//
@@ -140,7 +140,7 @@ namespace PCXModules.ModuleData
 		}
 		public object SourceLine1P2Object
 		{
-			get{return (object) SrcCoordinateL1P2;}
+			get{return SrcCoordinateL1P2;}
 			set{SrcCoordinateL1P2=(GeoCoordinate) value;}
 		}
 		//
@@ -172,7 +172,7 @@ namespace PCXModules.ModuleData
 		}
 		public object SourceLine2P1Object
 		{
-			get{return (object) SrcCoordinateL2P1;}
+			get{return SrcCoordinateL2P1;}
 			set{SrcCoordinateL2P1=(GeoCoordinate) value;}
 		}
 		//
@@ -192,7 +192,7 @@ namespace PCXModules.ModuleData
 		}
 		public object SourceLine2P2Object
 		{
-			get{return (object) SrcCoordinateL2P2;}
+			get{return SrcCoordinateL2P2;}
 			set{SrcCoordinateL2P2=(GeoCoordinate) value;}
 		}
 		//
@@ -285,7 +285,7 @@ namespace PCXModules.ModuleData
 		}
 		public object DestinationCoordinateObject
 		{
-			get{return (object) DstCoordinate;}
+			get{return DstCoordinate;}
 			set{DstCoordinate=(GeoCoordinate) value;}
 		}
 		//

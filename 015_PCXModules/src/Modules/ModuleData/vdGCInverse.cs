@@ -61,7 +61,7 @@ namespace PCXModules.ModuleData
 		}
 		public object SourcePointP1Object
 		{
-			get{return (object) SrcCoordinateP1;}
+			get{return SrcCoordinateP1;}
 			set{SrcCoordinateP1=(GeoCoordinate) value;}
 		}
 		//
@@ -81,7 +81,7 @@ namespace PCXModules.ModuleData
 		}
 		public object SourcePointP2Object
 		{
-			get{return (object) SrcCoordinateP2;}
+			get{return SrcCoordinateP2;}
 			set{SrcCoordinateP2=(GeoCoordinate) value;}
 		}
         public string LineType

@@ -95,7 +95,7 @@ namespace PCXModules.ModuleData
 		}
 		public object SourceLineP1Object
 		{
-			get{return (object) SrcCoordinateLP1;}
+			get{return SrcCoordinateLP1;}
 			set{SrcCoordinateLP1=(GeoCoordinate) value;}
 		}
 		//
@@ -121,7 +121,7 @@ namespace PCXModules.ModuleData
 		}
 		public object SourceLineP2Object
 		{
-			get{return (object) SrcCoordinateLP2;}
+			get{return SrcCoordinateLP2;}
 			set{SrcCoordinateLP2=(GeoCoordinate) value;}
 		}
         public string SourceLineType
@@ -190,7 +190,7 @@ namespace PCXModules.ModuleData
 		}
 		public object DestinationLineP1Object
 		{
-			get{return (object) DstCoordinateLP1;}
+			get{return DstCoordinateLP1;}
 			set{DstCoordinateLP1=(GeoCoordinate) value;}
 		}
         public string DestinationLineType
@@ -220,7 +220,7 @@ namespace PCXModules.ModuleData
 		}
 		public object DestinationLineP2Object
 		{
-			get{return (object) DstCoordinateLP2;}
+			get{return DstCoordinateLP2;}
 			set{DstCoordinateLP2=(GeoCoordinate) value;}
 		}
 		//

@@ -71,7 +71,7 @@ namespace PCXModules.ModuleData
 		}
 		public object OriginCoordinateObject
 		{
-			get{return (object) SrcCoordinatePoint;}
+			get{return SrcCoordinatePoint;}
 			set{SrcCoordinatePoint=(GeoCoordinate) value;}
 		}
         public string TangentLineType
@@ -108,7 +108,7 @@ namespace PCXModules.ModuleData
 		}
 		public object CircleCentrePointObject
 		{
-			get{return (object) SrcCoordinateCC;}
+			get{return SrcCoordinateCC;}
 			set{SrcCoordinateCC=(GeoCoordinate) value;}
 		}
         public double CircleRadius
@@ -161,7 +161,7 @@ namespace PCXModules.ModuleData
 		}
 		public object TangentLine1PointObject
 		{
-			get{return (object) DstTangentL1;}
+			get{return DstTangentL1;}
 			set{DstTangentL1=(GeoCoordinate) value;}
 		}
 		//
@@ -213,7 +213,7 @@ namespace PCXModules.ModuleData
 		}
 		public object TangentLine2PointObject
 		{
-			get{return (object) DstTangentL2;}
+			get{return DstTangentL2;}
 			set{DstTangentL2=(GeoCoordinate) value;}
 		}
 		//
