@@ -66,7 +66,7 @@ namespace PCXModules.ModuleData
 
         public object SourceGeoPointObject
         {
-            get { return (object)SrcGeoPoint; }
+            get { return SrcGeoPoint; }
             set { SrcGeoPoint = (GeoCoordinate)value; }
         }
 
@@ -91,7 +91,7 @@ namespace PCXModules.ModuleData
 
         public object DestinationGeoPointObject
         {
-            get { return (object)DstGeoPoint; }
+            get { return DstGeoPoint; }
             set { DstGeoPoint = (GeoCoordinate)value; }
         }
 
@@ -131,11 +131,11 @@ namespace PCXModules.ModuleData
             get {
                 if (UseOfLambert72)
                 {
-                    return (object)Src72XYZPoint;
+                    return Src72XYZPoint;
                 }
                 else
                 {
-                    return (object)Src08XYZPoint;
+                    return Src08XYZPoint;
                 }
             }
             set {
@@ -189,7 +189,7 @@ namespace PCXModules.ModuleData
 
         public object DestinationXYZPointObject
         {
-            get { return (object)DstXYZPoint; }
+            get { return DstXYZPoint; }
             set { DstXYZPoint = (XYZCoordinate)value; }
         }
 

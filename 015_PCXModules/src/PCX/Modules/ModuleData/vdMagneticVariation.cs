@@ -75,7 +75,7 @@ namespace PCXModules.ModuleData
         }
         public object SourceGeoPointObject
         {
-            get { return (object)SrcGeoPoint; }
+            get { return SrcGeoPoint; }
             set { SrcGeoPoint = (GeoCoordinate)value; }
         }
         public string SourceGeoDatum
@@ -101,7 +101,7 @@ namespace PCXModules.ModuleData
         }
         public object SourceRDPointObject
         {
-            get { return (object)SrcRDPoint; }
+            get { return SrcRDPoint; }
             set { SrcRDPoint = (RDCoordinate)value; }
         }
         public string SourceRDDatum
@@ -164,7 +164,7 @@ namespace PCXModules.ModuleData
         }
         public object SourceUTMPointObject
         {
-            get { return (object)SrcUTMPoint; }
+            get { return SrcUTMPoint; }
             set { SrcUTMPoint = (UTMCoordinate)value; }
         }
         public string SourceUTMDatum
