@@ -5,7 +5,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// The IGridService jobs over the small grids shipped in 006_Functions/Grids (named in GridService.dll.config).
+    /// The IGridService jobs over the small grids shipped in GridService/Grids (named in GridService.dll.config).
     /// The grid values there are linear in position, so the expected numbers follow by hand from their formulas.
     /// </summary>
     public class GridServiceTests
