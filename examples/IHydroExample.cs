@@ -1,6 +1,6 @@
-// Example: how a host program starts the IHydro (007) view models and selects a menu option.
+// Example: how a host program starts the IHydro view models and selects a menu option.
 // Build it into a net48 (WPF) host program that references IHydro.csproj; the exe needs App_Data\IHydroSettings\
-// (Brand.xml, MenuOptions.xml: 007 ships samples and copies them to the output) or app setting "IHydroData" naming
+// (Brand.xml, MenuOptions.xml: IHydro ships samples and copies them to the output) or app setting "IHydroData" naming
 // that folder, and may set "OptionAtStartup" (an option id like Home/Transformations/Datum) in its App.config.
 using System;
 using System.Linq;

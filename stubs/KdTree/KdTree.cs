@@ -1,5 +1,5 @@
 // Stand-in for the outside KdTree library (a modified copy of codeandcats/KdTree, which is not served by any
-// registry). It holds only the members 006 GridService calls (EurefStations, GetNearestEurefStationVelocity):
+// registry). It holds only the members GridService calls (EurefStations, GetNearestEurefStationVelocity):
 // points with a value, a nearest-neighbour search under the metric handed to the constructor, and the distance
 // of the nearest point found. The search is a plain scan over all points, which gives the same nodes as a tree.
 using System;

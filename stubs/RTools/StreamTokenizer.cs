@@ -1,5 +1,5 @@
 // Stand-in for the RTools.Util StreamTokenizer (RTools library, not served by any package registry).
-// Only the members PCTrans calls (022 Proj4Parameters) are here: a character-class tokenizer that yields
+// Only the members PCTrans calls (TransformationParameters Proj4Parameters) are here: a character-class tokenizer that yields
 // word, char and comment tokens, as used to read the proj4 "epsg" init file.
 using System.IO;
 using System.Text;

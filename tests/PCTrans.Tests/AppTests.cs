@@ -6,7 +6,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 008 start-up: the program reads its own PCTrans.exe.config (MainWindow.Level1Startup, HelpSystem).
+    /// PCTrans start-up: the program reads its own PCTrans.exe.config (MainWindow.Level1Startup, HelpSystem).
     /// </summary>
     public class AppTests
     {

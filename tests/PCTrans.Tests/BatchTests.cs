@@ -328,7 +328,7 @@ namespace PCTrans.Tests
         private const string Etrs = "ETRS89;ETRS89;Europe", Wgs = "WGS84;WGS84;World", Rd08 = "RDNAP;RDNAP 2008;Netherlands", Ed50 = "ED50;ED50;Europe", Bd72 = "BD72;Belgian datum 72;Belgium";
         private static readonly string[] RdParams = { "lat_0,52.15616055555", "lon_0,5.38763888888", "x_0,155000", "y_0,463000", "k,0.9999079" };
 
-        /// <summary>A CRS feature as the screens make it from the datum repository (022 CRSPCTrans).</summary>
+        /// <summary>A CRS feature as the screens make it from the datum repository (TransformationParameters CRSPCTrans).</summary>
         private static string CrsOf(string datum, string type, params string[] parms)
         {
             return "<PCXFeature><feature><featuretype><geometric>CRS</geometric></featuretype>" + Tp.CRSPCTrans(datum, type, parms) + "</feature></PCXFeature>";

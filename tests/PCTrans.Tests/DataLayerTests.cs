@@ -11,8 +11,8 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 012 PCXDataLayer: InfraProcessing as the program drives it (first run by InitPanel, then MainWindow,
-    /// 014 Administration/Manager/Preferences, the module screens), on a data root in a temp folder; Digest (module 705).
+    /// PCXDataLayer: InfraProcessing as the program drives it (first run by InitPanel, then MainWindow,
+    /// PCXLibrary Administration/Manager/Preferences, the module screens), on a data root in a temp folder; Digest (module 705).
     /// </summary>
     public class DataLayerTests : IDisposable
     {

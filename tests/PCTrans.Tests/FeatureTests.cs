@@ -7,7 +7,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 013 PcxFeature (.pcx feature XML) and 023 CreateBatchOptions (the "create batch/feature files" choice).
+    /// PCXFeature PcxFeature (.pcx feature XML) and XMLBatchFeature CreateBatchOptions (the "create batch/feature files" choice).
     /// </summary>
     public class FeatureTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 004 GeneralControls: settings of the caller's own .config, password encoding.
+    /// GeneralControls: settings of the caller's own .config, password encoding.
     /// (Users is tested on the store's usersLogin.xml in InfrastructureTests; UNCPath needs WMI, Windows only.)
     /// </summary>
     public class GeneralControlsTests

@@ -9,8 +9,8 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 022 TransformationParameters (CRS XML, datum repository, proj4 list, EUREF tables),
-    /// 017 Proj4Transformation over Proj4TransformationLibrary, and 001 Antilles.
+    /// TransformationParameters (CRS XML, datum repository, proj4 list, EUREF tables),
+    /// Proj4Transformation over Proj4TransformationLibrary, and AntillesTransformation Antilles.
     /// </summary>
     public class GeodeticChainTests
     {
@@ -100,7 +100,7 @@ namespace PCTrans.Tests
         [Fact]
         public void Rdnap18V1StepRunsTheRdnaptrans2018Chain()
         {
-            // 018 HDToRD18: ETRS89 ecef -> "RDNAP18 rdnap18V1" (ETRS89 to RD Bessel) -> RDNAP18 longlat -> RD; and back over RDNAP18INV
+            // RDNap18Projection HDToRD18: ETRS89 ecef -> "RDNAP18 rdnap18V1" (ETRS89 to RD Bessel) -> RDNAP18 longlat -> RD; and back over RDNAP18INV
             string etrsGeo = Crs("ETRS89;ETRS89;Europe", "longlat", NoParams);
             string etrsEcef = Crs("ETRS89;ETRS89;Europe", "ecef", NoParams);
             string step = Crs("RDNAP18;RDNAP 2018;Netherlands", "rdnap18V1", NoParams);

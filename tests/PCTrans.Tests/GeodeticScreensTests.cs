@@ -7,7 +7,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 015 geodetic computation screens that compute themselves (NoLogCalculation): their view-data classes filled as
+    /// PCXModules geodetic computation screens that compute themselves (NoLogCalculation): their view-data classes filled as
     /// UpdateParams and the add-point button fill them, handed to PCTransGeodetic as the screen hands them on, the result
     /// put back as the screen puts it. WGS84 axis and inverse flattening stand for GetAxisFlat of the screen's datum.
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// IPCTransGeodetic (009 over 010) on WGS84. Reference values: Vincenty (1975) Flinders Peak - Buninyong,
+    /// IPCTransGeodetic (PCTransGeodetic over PCTransGeodeticLibrary) on WGS84. Reference values: Vincenty (1975) Flinders Peak - Buninyong,
     /// and values computed independently (Vincenty inverse, Clairaut vertex, isometric latitude for loxodromes,
     /// authalic area, 6th-order Krueger series for UTM) outside this code.
     /// </summary>

@@ -10,8 +10,8 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// IPCTransInfrastructure (011): the file-based data store on a temp folder, as 012 InfraProcessing drives it
-    /// (plain folder strings for structure and users, file Uris for the rest; passwords encoded by 004 PWencryption).
+    /// IPCTransInfrastructure: the file-based data store on a temp folder, as PCXDataLayer InfraProcessing drives it
+    /// (plain folder strings for structure and users, file Uris for the rest; passwords encoded by GeneralControls PWencryption).
     /// </summary>
     public class InfrastructureTests : IDisposable
     {
@@ -72,7 +72,7 @@ namespace PCTrans.Tests
             Assert.False(infra.CheckUser(Root, "carol", PWencryption.Encrypt("bob", "pw")));
             Assert.True(infra.CheckUser(Root, "Anonymous", "no password needed"));
 
-            // 004 Users reads the same file by the same rule
+            // GeneralControls Users reads the same file by the same rule
             Users users = new Users(new Uri(Path.Combine(home, "Administration")), "usersLogin.xml", "Anonymous");
             Assert.True(users.ChallengeUser("Bob", PWencryption.Encrypt("bob", "pw")));
             Assert.False(users.ChallengeUser("bob", PWencryption.Encrypt("bob", "wrong")));
@@ -161,7 +161,7 @@ namespace PCTrans.Tests
         [Fact]
         public void CellTestReadsPublicationPolygonsFromGml()
         {
-            // 015 GC_CellTest: 011 CollectPolygons -> 020 ThePolygons -> 009 Interior on each ENC footprint ([lat, lon] pairs)
+            // PCXModules GC_CellTest: PCTransInfrastructure CollectPolygons -> PrivoZa ThePolygons -> PCTransGeodetic Interior on each ENC footprint ([lat, lon] pairs)
             Directory.CreateDirectory(home);
             string gml = Path.Combine(home, "products.xml");
             File.WriteAllText(gml,

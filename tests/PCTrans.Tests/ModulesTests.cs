@@ -15,7 +15,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 015 beneath the screens: the view-data (vd*) classes feeding a screen's batch and taking its result back,
+    /// PCXModules beneath the screens: the view-data (vd*) classes feeding a screen's batch and taking its result back,
     /// batchResult reading each shape BatchProcessControl returns (a computed feature, a file batch, created files, an error),
     /// and the screens' own rules in their helpers (Gauss-Krüger Rechtswert, chart display units).
     /// </summary>
@@ -126,7 +126,7 @@ namespace PCTrans.Tests
             Assert.Equal(hem, shown.Hem);
         }
 
-        /// <summary>The datum of the repository (022), as cdRepository.GetDatumString hands it to CreateCoordinateReferenceSystem.</summary>
+        /// <summary>The datum of the repository (TransformationParameters), as cdRepository.GetDatumString hands it to CreateCoordinateReferenceSystem.</summary>
         private static PcxFeature Crs(string proj, string datumId, XElement proj4Params = null)
         {
             PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.na);
@@ -260,7 +260,7 @@ namespace PCTrans.Tests
         }
 
         /// <summary>
-        /// A southern UTM result read back (003 Point gives hemisphere S as -1): VV_Transformation maps it onto the vd's 1 = S as the UTM
+        /// A southern UTM result read back (FeatureXML Point gives hemisphere S as -1): VV_Transformation maps it onto the vd's 1 = S as the UTM
         /// and UPS screens do; vdMGRSprojection takes every non-zero value as S.
         /// </summary>
         [Fact]
@@ -404,7 +404,7 @@ namespace PCTrans.Tests
 
         /// <summary>
         /// The datums as ModulePanel hands them to the Gauss-Krüger and Lambert screens for a new user (ReposView "All": every
-        /// datum of the shipped repository as it is) beside one section of the datum sections a new data store gets (011).
+        /// datum of the shipped repository as it is) beside one section of the datum sections a new data store gets (PCTransInfrastructure).
         /// </summary>
         private DatumLibrary ScreenDatums(string section)
         {

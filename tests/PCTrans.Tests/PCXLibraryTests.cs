@@ -11,7 +11,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 014 PCXLibrary: administration and login, preferences, data formats, the module menu,
+    /// PCXLibrary: administration and login, preferences, data formats, the module menu,
     /// regions/sections/datums and the POI stores.
     /// </summary>
     public class PCXLibraryTests

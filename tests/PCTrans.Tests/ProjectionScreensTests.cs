@@ -9,7 +9,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// 015 screens that compute without the batch path (NoLogCalculation): the vd object as the screen holds it,
+    /// PCXModules screens that compute without the batch path (NoLogCalculation): the vd object as the screen holds it,
     /// handed to the libraries with the arguments and array indices the screen uses (the screens are WPF controls).
     /// </summary>
     public class ProjectionScreensTests

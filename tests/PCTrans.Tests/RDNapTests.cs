@@ -5,7 +5,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// RDNAPTRANS 2018 (018) and 2008 (019) routes over the shipped stand-in grids and datum data.
+    /// RDNAPTRANS 2018 (RDNap18Projection) and 2008 (RDNapProjection) routes over the shipped stand-in grids and datum data.
     /// Reference point: Amersfoort, ETRS89 52.155172897 N 5.387203658 E h 43.2551 = RD 155000 463000 NAP 0.
     /// The stand-in x/y grids are not the real ones (x, y within 0.15 m); their heights N are exact there
     /// (NLGEO2018 43.2551, NLGEO2004 43.2639, NZ97 43.5702 at the south-west node).

@@ -5,7 +5,7 @@ using Xunit;
 namespace PCTrans.Tests
 {
     /// <summary>
-    /// The plain data objects of the 016 panels (no WPF object is created).
+    /// The plain data objects of the PCXUserControls panels (no WPF object is created).
     /// </summary>
     public class UserControlsTests
     {
