@@ -162,8 +162,8 @@ namespace PCTransGeodetic
                 }
                 else
                 {
-                    KoorInRad[0] = coordinateS[i];
-                    KoorInRad[1] = coordinateS[i + 1];
+                    KoorInRad[0] = coordinateS[i + 1];
+                    KoorInRad[1] = coordinateS[i];
                     KoorInRad[2] = coordinateS[i + 2];
                 }
                   

@@ -68,7 +68,7 @@ namespace PCTransGeodeticLibrary
                 parsed = (double)System.Convert.ToDecimal(degrees, nimf);
                 if (!string.IsNullOrEmpty(hemisphere))
                 {
-                    if (hemisphere.ToUpper().IndexOfAny(new char[] { 'S', 'Z','W' }) > -1)
+                    if (hemisphere.Trim().ToUpper().IndexOfAny(new char[] { 'S', 'Z','W' }) == 0)
                     {
                         parsed *= -1.0;
                     }
@@ -100,7 +100,7 @@ namespace PCTransGeodeticLibrary
                     parsed = (double)(degrm < 0 ? degrm - minut/60 : degrm + minut/60);
                     if (!string.IsNullOrEmpty(hemisphere))
                     {
-                        if (hemisphere.ToUpper().IndexOfAny(new char[] { 'S', 'Z','W' }) > -1)
+                        if (hemisphere.Trim().ToUpper().IndexOfAny(new char[] { 'S', 'Z','W' }) == 0)
                         {
                             parsed *= -1.0;
                         }
@@ -144,7 +144,7 @@ namespace PCTransGeodeticLibrary
                     parsed = (double)(degrm < 0 ? degrm - minut/60 - second/3600 : degrm + minut/60 + second/3600);
                     if (!string.IsNullOrEmpty(hemisphere))
                     {
-                        if (hemisphere.ToUpper().IndexOfAny(new char[] { 'S', 'Z','W' }) > -1)
+                        if (hemisphere.Trim().ToUpper().IndexOfAny(new char[] { 'S', 'Z','W' }) == 0)
                         {
                             parsed *= -1.0;
                         }

@@ -154,8 +154,13 @@ namespace PCXFeature
                     plcFeature.SetRDPointB(pointB, soc);
                     break;
                 case SpecialType.utm:
+                case SpecialType.gktm:
                     plcFeature.SetUTMPointA(pointA, soc);
                     plcFeature.SetUTMPointB(pointB, soc);
+                    break;
+                case SpecialType.ecef:
+                    plcFeature.SetECEFPointA(pointA, soc);
+                    plcFeature.SetECEFPointB(pointB, soc);
                     break;
                 case SpecialType.xyz:
                     plcFeature.SetXYZPointA(pointA, soc);
@@ -210,7 +215,11 @@ namespace PCXFeature
                     plcFeature.SetRDPointA(pointA, soa);
                     break;
                 case SpecialType.utm:
+                case SpecialType.gktm:
                     plcFeature.SetUTMPointA(pointA, soa);
+                    break;
+                case SpecialType.ecef:
+                    plcFeature.SetECEFPointA(pointA, soa);
                     break;
                 case SpecialType.xyz:
                     plcFeature.SetXYZPointA(pointA, soa);

@@ -135,6 +135,8 @@ namespace PCXUserControls
                 {
                     nbHMSL.Visibility = Visibility.Hidden;
                     nbHNAP.Visibility = Visibility.Hidden;
+                    nbZ.SetLabel("NAP height:");
+                    nbZ.SetSizeLabel();
                 }
             }
         }

@@ -48,7 +48,7 @@ namespace PCTransGeodeticLibrary.PLC
                 double height = NrOfElements == 3 ? points[t + 2] : double.NaN ;
                 if (rad)
                 {
-                   GeoPoint tmpPoint = new GeoPoint(points[t + 1], points[t], height, rad);
+                   GeoPoint tmpPoint = new GeoPoint(points[t], points[t + 1], height, rad);
                     tmpPoint.datumconstants = PolygonEllipsoid;
                     PolygonPoints.Add(tmpPoint);
                 }

@@ -32,6 +32,20 @@ namespace PCTrans.Tests
         }
 
         [Fact]
+        public void LineFeatureInEcefAndGaussKrueger()
+        {
+            PcxFeature ecef = new PcxFeature(PcxFeature.SpecialType.ecef);
+            ecef.CreateLineFeature(new[] { 3924000.0, 300000.0, 5002000.0 }, new[] { 3925000.0, 301000.0, 5001000.0 }, PcxFeature.metricUnit.m, false);
+            XElement e = ecef.Feature();
+            Assert.Equal(new[] { "3924000.000000000000", "3925000.000000000000" },
+                new[] { e.Element("pointa").Element("coordinate").Element("X").Value, e.Element("pointb").Element("coordinate").Element("X").Value });
+
+            PcxFeature gk = new PcxFeature(PcxFeature.SpecialType.gktm);
+            gk.CreateLineFeature(new[] { 2556000.0, 5804000.0, 3, 10 }, 45.0, 225.0, PcxFeature.metricUnit.deg, 1000.0, PcxFeature.metricUnit.m, false);
+            Assert.Equal("2556000.000000000000", gk.Feature().Element("pointa").Element("coordinate").Element("eas").Value);
+        }
+
+        [Fact]
         public void CrsFeature()
         {
             PcxFeature crs = new PcxFeature(PcxFeature.FeatureType.crs, PcxFeature.SpecialType.geo);

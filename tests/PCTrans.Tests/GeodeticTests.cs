@@ -183,6 +183,9 @@ namespace PCTrans.Tests
             // [lat, lon, legtype] in degrees; legs 10 = loxodrome. Authalic: a^2/2 dLambda (q(53) - q(52)) = 7556.735896 km2
             double area = geo.GetArea(A, F, new double[] { 52, 4, 10, 53, 4, 10, 53, 5, 10, 52, 5, 10 }, false);
             Assert.Equal(7556.735896, area, 4);
+            // the same polygon in radians, in the same [lat, lon, legtype] order
+            double d = Math.PI / 180;
+            Assert.Equal(area, geo.GetArea(A, F, new double[] { 52 * d, 4 * d, 10, 53 * d, 4 * d, 10, 53 * d, 5 * d, 10, 52 * d, 5 * d, 10 }, true), 4);
             // geodesic legs (legtype 0) bulge poleward: + 5.23 km2 at 53N, - 5.40 km2 at 52N (2/3 width x offset)
             Assert.InRange(geo.GetArea(A, F, new double[] { 52, 4, 0, 53, 4, 0, 53, 5, 0, 52, 5, 0 }, false), 7556.54, 7556.60);
         }
@@ -195,6 +198,17 @@ namespace PCTrans.Tests
         {
             // position [lon, lat]; triangle as [lat, lon] pairs: 52N4E, 53N5E, 52N5E
             Assert.Equal(expected, geo.Interior(A, F, new[] { lon, lat }, new double[] { 52, 4, 53, 5, 52, 5, 52, 4 }));
+        }
+
+        [Fact]
+        public void PointInAPolygonGivenInRadians()
+        {
+            // the triangle of PointInPolygon as [lat, lon] pairs in radians
+            double d = Math.PI / 180;
+            PCTransGeodeticLibrary.PLC.GeoPolygon triangle = new PCTransGeodeticLibrary.PLC.GeoPolygon(A, F, new double[] { 52 * d, 4 * d, 53 * d, 5 * d, 52 * d, 5 * d, 52 * d, 4 * d }, true, true);
+            PCTransGeodeticLibrary.PLC.GeoPoint point = new PCTransGeodeticLibrary.PLC.GeoPoint(52.2, 4.8, double.NaN, false);
+            point.setEllips(A, F);
+            Assert.Equal("<result>inside</result>", triangle.IsPointInterior(point));
         }
 
         [Fact]
@@ -322,6 +336,11 @@ namespace PCTrans.Tests
             Assert.True(double.IsNaN(dms.DegToDouble("", "N")));
             Assert.True(double.IsNaN(dms.DegMinSecToDouble("52", "", "30", "N")));
             Assert.Throws<FormatException>(() => dms.DegToDouble("52a", "N"));
+            // the full word: east and oost hold an S, zuid and west start with their letter
+            Assert.Equal(4.5, dms.DegToDouble("4.5", "East"), 12);
+            Assert.Equal(4.5125, dms.DegMinToDouble("4", "30,75", "Oost"), 12);
+            Assert.Equal(4.5125, dms.DegMinSecToDouble("4", "30", "45", "East"), 12);
+            Assert.Equal(-33.25, dms.DegToDouble("33.25", "Zuid"), 12);
         }
 
         [Fact]
